@@ -1,0 +1,10 @@
+using UniRx;
+
+namespace Modifiers
+{
+	public interface IModifiable
+	{
+		ModifierSlot Slot { get; set; }
+		Subject<Unit> OnSlotChanged { get; set; }
+	}
+}

@@ -1,0 +1,13 @@
+namespace Modifiers
+{
+
+	public enum RunesEffectKeyStorage {
+		KnockbackEffect,
+		FireEffect,
+		CritEffect,
+		CurseEffect,
+		BleedingEffect,
+		ElectricEffect,
+		SlowdownEffect,
+	}
+}

@@ -1,0 +1,45 @@
+using Custom;
+using ScrObj;
+using UI;
+using UI.Hint;
+using UI.InitialSetup;
+using UI.PopUp;
+using UI.PopUp.PerkPopUp;
+using UniRx;
+using UnityEngine;
+
+namespace Perks
+{
+	public interface IPerk : IImprovement<PerkData>
+	{
+		PerkData GetPerkData();
+
+		float DescriptionValue { get; }
+
+		string Measure { get; }
+
+		string Description { get; }
+
+		string Name { get; }
+
+		Sprite Icon { get; }
+
+		string GetDescription();
+
+		void Upgrade();
+
+		void Downgrade();
+
+		void Apply(PlayerStateBehaviour player);
+
+		void RefreshUpgrade();
+
+		void Dispose();
+
+		bool CanUpgrade();
+
+		Subject<IPerk> OnAnyChange { get; set; }
+
+		bool IsWorking { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace Projectiles
+{
+	public enum ShockWaveType
+	{
+		Far,
+		Close
+	}
+}

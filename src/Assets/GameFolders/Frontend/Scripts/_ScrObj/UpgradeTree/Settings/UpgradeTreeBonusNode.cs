@@ -1,0 +1,7 @@
+namespace ScrObj.UpgradeTree
+{
+    public class UpgradeTreeBonusNode : UpgradeTreeNode
+    {
+        public UpgradeTreeBonus bonus;
+    }
+}

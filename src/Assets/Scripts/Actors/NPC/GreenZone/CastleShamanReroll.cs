@@ -1,0 +1,7 @@
+public class CastleShamanReroll : Reroll
+{
+    public override string GetActSound()
+    {
+        return "SFX/Castle_location/RerollBlessing";
+    }
+}

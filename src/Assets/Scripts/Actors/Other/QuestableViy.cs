@@ -1,0 +1,54 @@
+using Managers;
+using MyExtensions;
+using Quests;
+using UniRx;
+using UniRx.Triggers;
+using UnityEngine;
+
+public class QuestableViy : QuestableObject
+{
+    [SerializeField] private Animator animator;
+
+    private bool used;
+    private bool isNeedDestroy;
+
+    [field: SerializeField]
+    [field: TypeReferences.Inherits(typeof(IQuest<ResettableData>))]
+    public TypeReferences.TypeReference QuestType { get; private set; }
+
+    protected override void Start()
+    {
+        base.Start();
+        gameObject.OnDisableAsObservable().Where(_ => isNeedDestroy).Subscribe(_ =>
+        {
+            Destroy(gameObject);
+        }).AddTo(this);
+        
+        arl.CurrentQuest.Where(quest => quest != null).SelectManyLatest(quest => Observable.Merge(quest.OnCompleted, quest.OnFailed)).Subscribe(_ =>
+        {
+            isNeedDestroy = true;
+        }).AddTo(this);
+    }
+
+    protected override bool isNeedSeenSound => false;
+
+    protected override string seeSound => "Actors/NPC/WastelandGeneration/Viy/Seen";
+
+    public override void Use(PlayerStateBehaviour playerStateBehaviour)
+    {
+        if (used)
+            return;
+
+        base.Use(playerStateBehaviour);
+
+        ark.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Viy/Act", transform));
+
+        used = true;
+    }
+
+    public void PullLever()
+    {
+        animator.Play("LeverAction");
+        ark.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Viy/LeverSound", transform));
+    }
+}

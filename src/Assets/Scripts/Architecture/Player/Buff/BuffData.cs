@@ -1,0 +1,11 @@
+using System;
+using Custom;
+
+namespace Buffs
+{
+    [Serializable]
+    public class BuffData : ImprovementData
+    {
+        public int Count = 1;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StatusPointContainer : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+}

@@ -1,0 +1,17 @@
+using BehaviorDesigner.Runtime;
+using UnityEngine;
+using UnityEngine.UI;
+using UniRx;
+using Behaviours;
+using Architecture;
+using Plugins.MyEnumerable;
+using Zenject;
+
+public class UpgradeModifierButton : MonoBehaviour {
+    private Text text;
+    
+    void Awake() {
+        text = transform.GetComponentInChildren<Text>();
+        text.text = "";
+    } 
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+
+namespace Assets.Scripts.Custom
+{
+    [CreateAssetMenu(fileName = "Rule Tile Sibling", menuName = "2D/Tiles/Rule Tile Sibling")]
+    public class RuleTileSibling : RuleTile
+    {
+        [SerializeField]
+        private List<TileBase> siblings;
+        [SerializeField]
+        private bool onlySiblings;
+
+        public override bool RuleMatch(int neighbor, TileBase other)
+        {
+            return neighbor switch
+            {
+                TilingRule.Neighbor.This => onlySiblings ? siblings.Contains(other) : siblings.Contains(other) || base.RuleMatch(neighbor, other),
+                TilingRule.Neighbor.NotThis => onlySiblings ? !siblings.Contains(other) : !siblings.Contains(other) && base.RuleMatch(neighbor, other),
+                _ => base.RuleMatch(neighbor, other),
+            };
+        }
+    }
+}

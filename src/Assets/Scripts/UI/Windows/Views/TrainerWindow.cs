@@ -1,0 +1,53 @@
+using Models;
+using UI.Windows;
+using UniRx;
+using UniRx.Triggers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Zenject;
+
+public class TrainerWindow : Window
+{
+    [SerializeReference]
+    private Button continueButton;
+	 public Subject<Unit> OnMore = new Subject<Unit>();
+	 public Subject<Unit> OnContinue = new Subject<Unit>();
+	 [Inject]
+	 private DemoWindowPresenter demoWindowPresenter;
+    protected override FmodAudioData WindowCloseSound =>
+        new("UI/PauseWindow/PauseClose", transform);
+
+    protected override FmodAudioData WindowOpenSound =>
+        new("UI/PauseWindow/PauseOpen", transform);
+
+    public override void Open()
+    {
+        base.Open();
+        EventSystem.current.SetSelectedGameObject(continueButton.gameObject);
+    }
+
+
+    public override void Apply()
+    {
+        EventSystem.current.currentSelectedGameObject.TryGetComponent<Button>(out var button);
+        if (button == null)
+        {
+            return;
+        }
+
+        base.Apply();
+
+        button.onClick.Invoke();
+    }
+	 public void More()
+	 {
+		 OnMore.OnNext(Unit.Default);
+		 demoWindowPresenter.Open();
+	 }
+
+	 public void Continue()
+	 {
+		 OnContinue.OnNext(Unit.Default);
+	 }
+}

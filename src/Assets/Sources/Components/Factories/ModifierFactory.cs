@@ -1,0 +1,9 @@
+public class ModifierFactory
+{
+    private EffectFactory effectFactory;
+
+    public ModifierFactory(EffectFactory effectFactory)
+    {
+        this.effectFactory = effectFactory;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Storages
+{
+    using Sirenix.OdinInspector;
+    using UnityEngine;
+
+    public class BaseStorage : SerializedScriptableObject
+    {
+    }
+}

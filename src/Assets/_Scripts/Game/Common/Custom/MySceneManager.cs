@@ -1,0 +1,10 @@
+using System;
+using UnityEngine.SceneManagement;
+
+public static class MySceneManager
+{
+    public static bool IsTestRoom(this UnityEngine.SceneManagement.Scene scene)
+    {
+        return scene.name.Contains("TestRoom");
+    }
+}

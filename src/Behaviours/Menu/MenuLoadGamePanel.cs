@@ -1,0 +1,26 @@
+using Models.Memento;
+using Plugins.MyEnumerable;
+using UnityEngine;
+using Architecture;
+using Zenject;
+
+public class MenuLoadGamePanel : MonoBehaviour {
+    private SaveManager saveManager;
+    [SerializeField]
+    private MenuLoadGameButton[] saveButtons;
+
+    [Inject]
+    private void Init(SaveManager saveManager) {
+        this.saveManager = saveManager;
+    }
+
+    void Start() {
+        SetSaves();
+    }
+
+    public void SetSaves() {
+        ((saveManager.LoadData().saveData?.GameData ?? new GameData[4])).Enumerated().ForEach(gameData => {
+            saveButtons[gameData.i].GetComponent<MenuLoadGameButton>().SetGameData(gameData.Item, gameData.i);
+        });
+    }
+}

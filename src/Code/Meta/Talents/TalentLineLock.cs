@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TalentLineLock : MonoBehaviour
+{
+    public TalentLine Line => line;
+    
+    [SerializeField]
+    private TalentLine line;
+}

@@ -1,0 +1,20 @@
+using Managers;
+using TMPro;
+using UnityEngine;
+using Zenject;
+
+namespace UI.Quests
+{
+    public class QuestUIBeast : MonoBehaviour
+    {
+        [SerializeField] private Color disabledColor;
+        [SerializeField] private TextMeshProUGUI text;
+
+        [Inject] private PlayersManager playersManager;
+
+        private void Start()
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

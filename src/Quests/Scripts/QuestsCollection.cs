@@ -1,0 +1,10 @@
+using UnityEngine;
+using Zenject;
+
+namespace Quests
+{
+    public class QuestsCollection
+    {
+        
+    }
+}

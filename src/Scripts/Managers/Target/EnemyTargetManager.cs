@@ -1,0 +1,12 @@
+using Communicate;
+using Zenject;
+
+namespace Managers.Target
+{
+    public class EnemyTargetManager
+    {
+        public EnemyTargetManager()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+
+namespace LitJson
+{
+	[AttributeUsage (AttributeTargets.Class)]
+	public sealed class InheritPropertiesAttribute : Attribute
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+
+namespace LitJson
+{
+	[AttributeUsage (AttributeTargets.Field |
+										AttributeTargets.Property)]
+	public class JsonIgnoreAttribute : Attribute
+	{
+	}
+}
