@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using StandIn;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>The start: boots the engine stand-in, loads the first scene and runs the frame loop.</summary>
+    public static class Program
+    {
+        public const string Usage = "usage: dotnet run --project host [-- --frames N] [--data DIR]";
+
+        public static int Main(string[] args)
+        {
+            int frames = 600;
+            string data = Path.Combine(Directory.GetCurrentDirectory(), "run-data");
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--frames" when i + 1 < args.Length && int.TryParse(args[i + 1], out var n): frames = n; i++; break;
+                    case "--data" when i + 1 < args.Length: data = args[++i]; break;
+                    default: Console.Error.WriteLine(Usage); return 2;
+                }
+            }
+            Boot(data);
+            Engine.Step(frames);
+            Console.WriteLine($"host: stopped after {Time.frameCount} frames{(Engine.QuitRequested ? " (Application.Quit)" : "")}");
+            return 0;
+        }
+
+        /// <summary>Does what the player does before the first frame: resets the engine, sets the data folder, loads the first scene.</summary>
+        public static void Boot(string dataPath)
+        {
+            Engine.Reset();
+            Directory.CreateDirectory(dataPath);
+            Application.persistentDataPath = dataPath;
+            Engine.SceneRequested += (name, mode) => Console.WriteLine($"scene {name}: requested ({mode})");
+            Scenes.Register();
+            Engine.LoadNow(Scenes.First);
+        }
+    }
+}

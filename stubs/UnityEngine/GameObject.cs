@@ -1,0 +1,186 @@
+// Stand-in for Unity's API: UnityEngine.GameObject — components, activation, tags and layers, lookup by name and tag.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using StandIn;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+    public sealed partial class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal Scene sceneRef;
+        internal bool isAsset, isPlaceholder;
+        private bool selfActive = true;
+        private Transform ownTransform;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, null) { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            isAsset = Engine.CreatingAssets;
+            ownTransform = new Transform();
+            AttachComponent(ownTransform);
+            Engine.Register(this);
+            if (components != null)
+                foreach (var t in components) AddComponent(t);
+        }
+
+        public Transform transform => ownTransform;
+        public GameObject gameObject => this;
+        public Scene scene => transform.parent != null ? transform.root.gameObject.scene : sceneRef;
+        public bool activeSelf => selfActive;
+        public bool activeInHierarchy => !isDestroyed && !isAsset && selfActive && Engine.IsLive(this) &&
+                                         (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool isStatic { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+
+        public void SetActive(bool value)
+        {
+            if (selfActive == value) return;
+            bool was = activeInHierarchy;
+            selfActive = value;
+            bool now = activeInHierarchy;
+            if (was != now) Engine.HierarchyActivationChanged(this, now);
+        }
+
+        public bool CompareTag(string tag) => this.tag == tag;
+
+        internal void SetActiveSilently(bool value) => selfActive = value;
+
+        internal void AttachComponent(Component c)
+        {
+            c.owner = this;
+            components.Add(c);
+        }
+
+        internal void ReplaceTransform(Transform replacement)
+        {
+            var old = ownTransform;
+            replacement.owner = this;
+            replacement.CopyFrom(old);
+            components[components.IndexOf(old)] = replacement;
+            ownTransform = replacement;
+            old.isDestroyed = true;
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type componentType)
+        {
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                if (componentType.IsInstanceOfType(ownTransform)) return ownTransform;
+                ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
+                return ownTransform;
+            }
+            foreach (var required in RequireComponent.Of(componentType))
+                if (GetComponent(required) == null) AddComponent(required);
+            var c = (Component)Activator.CreateInstance(componentType, true);
+            AttachComponent(c);
+            Engine.ComponentAdded(c);
+            return c;
+        }
+
+        public Component[] GetAllComponents() => components.Where(c => !c.isDestroyed).ToArray();
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.isDestroyed && type.IsInstanceOfType(c));
+        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.isDestroyed && c.GetType().Name == type);
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
+        public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
+        public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+        public Component[] GetComponents(Type type) => components.Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray();
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
+        public Component GetComponentInChildren(Type type, bool includeInactive) => ComponentsInChildren(type, includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => ComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>()); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+        public Component[] GetComponentsInChildren(Type type) => ComponentsInChildren(type, false).ToArray();
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => ComponentsInChildren(type, includeInactive).ToArray();
+
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+        public T GetComponentInParent<T>(bool includeInactive) => (T)(object)ComponentsInParent(typeof(T), includeInactive).FirstOrDefault();
+        public Component GetComponentInParent(Type type) => ComponentsInParent(type, false).FirstOrDefault();
+        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
+        public T[] GetComponentsInParent<T>(bool includeInactive) => ComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
+
+        internal IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy && !isAsset) yield break;
+            if (isAsset && !includeInactive && !selfActive) yield break;
+            foreach (var c in GetComponents(type)) yield return c;
+            foreach (Transform child in transform.Children())
+                foreach (var c in child.gameObject.ComponentsInChildren(type, includeInactive))
+                    yield return c;
+        }
+
+        internal IEnumerable<Component> ComponentsInParent(Type type, bool includeInactive)
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                if (!includeInactive && !t.gameObject.activeInHierarchy && !t.gameObject.isAsset) continue;
+                foreach (var c in t.gameObject.GetComponents(type)) yield return c;
+            }
+        }
+
+        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.Send(this, methodName, value);
+        public void SendMessage(string methodName, SendMessageOptions options) => Engine.Send(this, methodName, null);
+        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null);
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            Engine.Send(this, methodName, parameter);
+            foreach (Transform child in transform.Children().ToList()) child.gameObject.BroadcastMessage(methodName, parameter, options);
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                var parts = name.TrimStart('/').Split('/');
+                foreach (var root in Engine.LiveRoots().Where(g => g.name == parts[0] && g.activeInHierarchy))
+                {
+                    var t = root.transform.Find(string.Join("/", parts.Skip(1)));
+                    if (parts.Length == 1) return root;
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+                return null;
+            }
+            return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+
+        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
+    }
+
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
+
+        internal static IEnumerable<Type> Of(Type type) =>
+            type.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>()
+                .SelectMany(r => new[] { r.m_Type0, r.m_Type1, r.m_Type2 }).Where(t => t != null && !t.IsAbstract);
+    }
+}
