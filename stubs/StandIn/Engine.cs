@@ -57,7 +57,7 @@ namespace StandIn
         public static List<Exception> Exceptions { get; } = new List<Exception>();
         public static IReadOnlyList<string> SceneNames => sceneNames;
 
-        /// <summary>Raised at each frame's phases, for the stand-ins that run on the main loop (UniRx, DOTween, ...).</summary>
+        /// <summary>Raised at each frame's phases, for the stand-ins that run on the main loop (UniRx, DOTween, ...); kept across Reset.</summary>
         public static event Action FixedUpdated, Updated, LateUpdated, EndOfFrame;
         /// <summary>Raised when the game asks for a scene: its name and mode.</summary>
         public static event Action<string, LoadSceneMode> SceneRequested;
@@ -74,7 +74,7 @@ namespace StandIn
             pendingStarts.Clear(); coroutines.Clear(); invocations.Clear(); destroyQueue.Clear(); heldOperations.Clear();
             Exceptions.Clear();
             building = null; fixedAccumulator = 0f; QuitRequested = false; ExitCode = 0; CreatingAssets = false;
-            FixedUpdated = Updated = LateUpdated = EndOfFrame = null; SceneRequested = null;
+            SceneRequested = null;
             Time.Reset(); Application.Reset(); SceneManager.Reset();
             activeScene = NewScene("Untitled", -1, true);
             dontDestroyScene = NewScene("DontDestroyOnLoad", -1, true);
