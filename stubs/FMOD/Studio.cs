@@ -1,0 +1,113 @@
+// Stand-in for FMOD's core and Studio API (FMOD, FMOD.Studio): a plain audio engine that plays nothing.
+// An event instance keeps its playback state, parameters, volume, paused flag and 3D attributes; a bus or VCA
+// keeps its volume and paused flag per path (RuntimeManager), so what the game sets reads back.
+using System.Collections.Generic;
+
+namespace FMOD
+{
+    public enum RESULT { OK, ERR_INVALID_HANDLE }
+
+    public struct VECTOR { public float x, y, z; }
+
+    public struct ATTRIBUTES_3D { public VECTOR position, velocity, forward, up; }
+}
+
+namespace FMOD.Studio
+{
+    public enum STOP_MODE { ALLOWFADEOUT, IMMEDIATE }
+
+    public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING, STOPPING }
+
+    /// <summary>A handle to an event instance; default is an invalid handle, on which every call answers ERR_INVALID_HANDLE.</summary>
+    public struct EventInstance
+    {
+        /// <summary>The stand-in's state behind the handle.</summary>
+        public sealed class Data
+        {
+            public string Path;
+            public PLAYBACK_STATE State = PLAYBACK_STATE.STOPPED;
+            public bool Paused, Released;
+            public float Volume = 1f, Pitch = 1f;
+            public ATTRIBUTES_3D Attributes;
+            public UnityEngine.Transform AttachedTo;
+            public readonly Dictionary<string, float> Parameters = new Dictionary<string, float>();
+            public readonly Dictionary<string, string> Labels = new Dictionary<string, string>();
+        }
+
+        public Data State { get; }
+
+        internal EventInstance(string path) => State = new Data { Path = path };
+
+        private RESULT Do(System.Action<Data> change)
+        {
+            if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
+            change(State);
+            return RESULT.OK;
+        }
+
+        public bool isValid() => State != null && !State.Released;
+        public RESULT start() => Do(d => d.State = PLAYBACK_STATE.PLAYING);
+        public RESULT stop(STOP_MODE mode) => Do(d => d.State = PLAYBACK_STATE.STOPPED);
+        public RESULT release() => Do(d => d.Released = true);
+        public RESULT setPaused(bool paused) => Do(d => d.Paused = paused);
+        public RESULT setVolume(float volume) => Do(d => d.Volume = volume);
+        public RESULT setPitch(float pitch) => Do(d => d.Pitch = pitch);
+        public RESULT set3DAttributes(ATTRIBUTES_3D attributes) => Do(d => d.Attributes = attributes);
+        public RESULT setParameterByName(string name, float value, bool ignoreSeekSpeed = false) => Do(d => d.Parameters[name] = value);
+        public RESULT setParameterByNameWithLabel(string name, string label, bool ignoreSeekSpeed = false) => Do(d => d.Labels[name] = label);
+
+        public RESULT getPlaybackState(out PLAYBACK_STATE state)
+        {
+            state = State?.State ?? PLAYBACK_STATE.STOPPED;
+            return State == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
+        }
+
+        public RESULT getPaused(out bool paused)
+        {
+            paused = State?.Paused ?? false;
+            return State == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
+        }
+
+        public RESULT getVolume(out float volume)
+        {
+            volume = State?.Volume ?? 0f;
+            return State == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
+        }
+
+        public RESULT getParameterByName(string name, out float value)
+        {
+            value = 0f;
+            return State != null && State.Parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
+        }
+    }
+
+    /// <summary>A mixer bus or VCA: its volume and paused flag, kept per path by RuntimeManager.</summary>
+    public class MixerState
+    {
+        public float Volume = 1f;
+        public bool Paused;
+    }
+
+    public struct Bus
+    {
+        private readonly MixerState state;
+        internal Bus(MixerState state) => this.state = state;
+        public bool isValid() => state != null;
+        public RESULT setVolume(float volume) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.Volume = volume; return RESULT.OK; }
+        public RESULT setPaused(bool paused) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.Paused = paused; return RESULT.OK; }
+        public RESULT getVolume(out float volume) { volume = state?.Volume ?? 0f; return state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK; }
+        public RESULT getPaused(out bool paused) { paused = state?.Paused ?? false; return state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK; }
+    }
+
+    public struct VCA
+    {
+        private readonly MixerState state;
+        internal VCA(MixerState state) => this.state = state;
+        public bool isValid() => state != null;
+        public RESULT setVolume(float volume) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.Volume = volume; return RESULT.OK; }
+        public RESULT getVolume(out float volume) { volume = state?.Volume ?? 0f; return state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK; }
+    }
+}
+
+// Named only in a `using` by the game's files; nothing of it is used.
+namespace FMODUtils { internal static class Placeholder { } }
