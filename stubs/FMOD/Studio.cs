@@ -82,7 +82,7 @@ namespace FMOD.Studio
     }
 
     /// <summary>A mixer bus or VCA: its volume and paused flag, kept per path by RuntimeManager.</summary>
-    public class MixerState
+    internal sealed class MixerState
     {
         public float Volume = 1f;
         public bool Paused;
