@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace FMOD
 {
-    public enum RESULT { OK, ERR_INVALID_HANDLE }
+    public enum RESULT { OK, ERR_INVALID_HANDLE, ERR_EVENT_NOTFOUND }
 
     public struct VECTOR { public float x, y, z; }
 
@@ -45,7 +45,8 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public bool isValid() => State != null && !State.Released;
+        /// <summary>A released instance stays valid while it plays, as in FMOD; once stopped it is gone.</summary>
+        public bool isValid() => State != null && !(State.Released && State.State == PLAYBACK_STATE.STOPPED);
         public RESULT start() => Do(d => d.State = PLAYBACK_STATE.PLAYING);
         public RESULT stop(STOP_MODE mode) => Do(d => d.State = PLAYBACK_STATE.STOPPED);
         public RESULT release() => Do(d => d.Released = true);
@@ -77,7 +78,8 @@ namespace FMOD.Studio
         public RESULT getParameterByName(string name, out float value)
         {
             value = 0f;
-            return State != null && State.Parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
+            if (State == null) return RESULT.ERR_INVALID_HANDLE;
+            return State.Parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
         }
     }
 
