@@ -122,8 +122,13 @@ namespace StandIn
             if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
             if (t.IsValueType) return true;
+            if (IsSerializedDictionary(t)) return true;
             return t.IsSerializable && !t.IsInterface && !t.IsAbstract && !typeof(IEnumerable).IsAssignableFrom(t);
         }
+
+        /// <summary>A [Serializable] dictionary class of a library or the game (Unity serializes those through their own callbacks).</summary>
+        internal static bool IsSerializedDictionary(Type t) =>
+            t.IsSerializable && !t.IsAbstract && typeof(IDictionary).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
 
         internal static void CopyFields(object from, object to, Dictionary<object, object> map, int depth = 0)
         {
@@ -154,6 +159,12 @@ namespace StandIn
                 return r;
             }
             if (t.IsValueType) return value;
+            if (value is IDictionary dict && IsSerializedDictionary(t))
+            {
+                var r = (IDictionary)Activator.CreateInstance(t, true);
+                foreach (DictionaryEntry e in dict) r[CopyValue(e.Key, typeof(object), map, depth)] = CopyValue(e.Value, typeof(object), map, depth);
+                return r;
+            }
             if (depth > 8 || !IsSerializableType(t)) return null;
             var copy = Activator.CreateInstance(t, true);
             CopyFields(value, copy, map, depth + 1);

@@ -620,6 +620,11 @@ namespace StandIn
                     continue;
                 }
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType) continue;
+                if (Cloner.IsSerializedDictionary(t))
+                {
+                    if (value == null) f.SetValue(target, Activator.CreateInstance(t, true));
+                    continue;
+                }
                 if (value == null)
                 {
                     try { value = Activator.CreateInstance(t, true); }
