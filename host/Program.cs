@@ -29,7 +29,8 @@ namespace Host
             return 0;
         }
 
-        /// <summary>Does what the player does before the first frame: resets the engine, sets the data folder, loads the first scene.</summary>
+        /// <summary>Does what the player does before the first frame: resets the engine, sets the data folder, calls the
+        /// [RuntimeInitializeOnLoadMethod] methods, loads the first scene.</summary>
         public static void Boot(string dataPath)
         {
             Engine.Reset();
@@ -37,7 +38,9 @@ namespace Host
             Application.persistentDataPath = dataPath;
             Engine.SceneRequested += (name, mode) => Console.WriteLine($"scene {name}: requested ({mode})");
             Scenes.Register();
+            Engine.RunInitializeOnLoadMethods(typeof(Startup).Assembly, afterSceneLoad: false);
             Engine.LoadNow(Scenes.First);
+            Engine.RunInitializeOnLoadMethods(typeof(Startup).Assembly, afterSceneLoad: true);
         }
     }
 }

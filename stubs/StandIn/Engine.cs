@@ -547,6 +547,32 @@ namespace StandIn
             }
         }
 
+        // ---- boot ---------------------------------------------------------------------------------------------
+
+        /// <summary>
+        /// Calls the assembly's static [RuntimeInitializeOnLoadMethod] methods as the player does at boot: with afterSceneLoad
+        /// false those of the early kinds (SubsystemRegistration, AfterAssembliesLoaded, BeforeSplashScreen, BeforeSceneLoad,
+        /// in that order), with it true the AfterSceneLoad ones.
+        /// </summary>
+        public static void RunInitializeOnLoadMethods(Assembly assembly, bool afterSceneLoad)
+        {
+            Type[] types;
+            try { types = assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            var phase = new[] { RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
+                RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad, RuntimeInitializeLoadType.AfterSceneLoad };
+            var calls = types.Where(t => !t.ContainsGenericParameters)
+                .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Select(m => (m, a: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>(false)))
+                .Where(x => x.a != null && x.m.GetParameters().Length == 0 && (x.a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) == afterSceneLoad)
+                .OrderBy(x => Array.IndexOf(phase, x.a.loadType)).ToList();
+            foreach (var (m, _) in calls)
+            {
+                try { m.Invoke(null, null); }
+                catch (TargetInvocationException e) { Report(e.InnerException ?? e); }
+            }
+        }
+
         // ---- what the player or the physics would send ----------------------------------------------------------
 
         /// <summary>Sends a message (OnTriggerEnter2D, OnCollisionExit2D, OnPointerClick, ...) to every MonoBehaviour of the object.</summary>
@@ -555,6 +581,18 @@ namespace StandIn
             if (!target) return;
             foreach (var c in target.components.ToArray())
                 if (c is MonoBehaviour mb && !mb.isDestroyed) Messages.Call(mb, message, argument);
+        }
+
+        /// <summary>
+        /// The Collision2D that the physics would hand to the receiving collider's object when the other collider hits it: one
+        /// contact on the other's surface nearest the receiver, its normal pointing towards the receiver.
+        /// </summary>
+        public static Collision2D Collision(Collider2D receiver, Collider2D other, Vector2 relativeVelocity = default)
+        {
+            Vector2 self = receiver.bounds.center, point = other.ClosestPoint(self);
+            var normal = (self - point).sqrMagnitude > 1e-12f ? (self - point).normalized : (self - (Vector2)other.bounds.center).normalized;
+            var contact = new ContactPoint2D { point = point, normal = normal, relativeVelocity = relativeVelocity, collider = other, otherCollider = receiver };
+            return new Collision2D { collider = other, otherCollider = receiver, relativeVelocity = relativeVelocity, contactPoints = new[] { contact } };
         }
 
         internal static void RequestQuit(int code)

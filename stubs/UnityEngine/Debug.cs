@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-    public static class Debug
+    public class Debug
     {
         public static bool isDebugBuild => true;
         public static bool developerConsoleVisible { get; set; }

@@ -1,0 +1,115 @@
+// Stand-in for Unity's API: AnimationCurve (Evaluate linear between its keys) and Gradient (Evaluate over its color and alpha keys).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time, value, inTangent, outTangent;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
+        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+    }
+
+    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        [SerializeField] private List<Keyframe> m_Keys = new List<Keyframe>();
+
+        public AnimationCurve() { }
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+        public Keyframe[] keys { get => m_Keys.ToArray(); set => m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToList(); }
+        public int length => m_Keys.Count;
+        public Keyframe this[int index] => m_Keys[index];
+        public WrapMode preWrapMode { get; set; }
+        public WrapMode postWrapMode { get; set; }
+
+        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
+        public int AddKey(Keyframe key)
+        {
+            if (m_Keys.Any(k => k.time == key.time)) return -1;
+            int i = m_Keys.FindIndex(k => k.time > key.time);
+            if (i < 0) i = m_Keys.Count;
+            m_Keys.Insert(i, key);
+            return i;
+        }
+        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
+        public int MoveKey(int index, Keyframe key) { m_Keys.RemoveAt(index); return AddKey(key); }
+
+        /// <summary>The value at the time: linear between the two keys around it, the end key's value outside them.</summary>
+        public float Evaluate(float time)
+        {
+            if (m_Keys.Count == 0) return 0f;
+            if (time <= m_Keys[0].time) return m_Keys[0].value;
+            for (int i = 1; i < m_Keys.Count; i++)
+            {
+                Keyframe a = m_Keys[i - 1], b = m_Keys[i];
+                if (time <= b.time) return b.time > a.time ? Mathf.LerpUnclamped(a.value, b.value, (time - a.time) / (b.time - a.time)) : b.value;
+            }
+            return m_Keys[m_Keys.Count - 1].value;
+        }
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
+            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => Linear(timeStart, valueStart, timeEnd, valueEnd);
+    }
+
+    public enum GradientMode { Blend = 0, Fixed = 1 }
+
+    [Serializable]
+    public struct GradientColorKey
+    {
+        public Color color;
+        public float time;
+        public GradientColorKey(Color col, float time) { color = col; this.time = time; }
+    }
+
+    [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha, time;
+        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
+    }
+
+    [Serializable]
+    public class Gradient
+    {
+        [SerializeField] private GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+        [SerializeField] private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+
+        public GradientMode mode { get; set; }
+        public GradientColorKey[] colorKeys { get => (GradientColorKey[])m_ColorKeys.Clone(); set => m_ColorKeys = value.OrderBy(k => k.time).ToArray(); }
+        public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])m_AlphaKeys.Clone(); set => m_AlphaKeys = value.OrderBy(k => k.time).ToArray(); }
+
+        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
+
+        public Color Evaluate(float time)
+        {
+            var c = Sample(m_ColorKeys.Select(k => (k.time, (Vector4)k.color)).ToArray(), time, Vector4.one);
+            var a = Sample(m_AlphaKeys.Select(k => (k.time, new Vector4(k.alpha, 0f, 0f, 0f))).ToArray(), time, Vector4.one);
+            return new Color(c.x, c.y, c.z, a.x);
+        }
+
+        private Vector4 Sample((float time, Vector4 value)[] keys, float t, Vector4 none)
+        {
+            if (keys.Length == 0) return none;
+            t = Mathf.Clamp01(t);
+            if (t <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                var (ta, va) = keys[i - 1];
+                var (tb, vb) = keys[i];
+                if (t > tb) continue;
+                if (mode == GradientMode.Fixed) return vb;
+                return tb > ta ? va + (vb - va) * ((t - ta) / (tb - ta)) : vb;
+            }
+            return keys[keys.Length - 1].value;
+        }
+    }
+}

@@ -1,0 +1,489 @@
+// Stand-in for Unity's API: 2D physics queries (Physics2D) answered from the enabled Collider2D components of active objects,
+// in world space (position + offset, rotated and scaled); circles, boxes and capsules by their shapes, polygons and edges by
+// their bounds. No simulation: Rigidbody2D holds its values, AddForce changes its velocity, MovePosition moves the transform.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using StandIn;
+
+namespace UnityEngine
+{
+    public enum ForceMode2D { Force = 0, Impulse = 1 }
+    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+    public enum CapsuleDirection2D { Vertical = 0, Horizontal = 1 }
+    public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
+    public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
+    public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2 }
+
+    [Flags]
+    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
+
+    [Serializable]
+    public partial struct LayerMask
+    {
+        [SerializeField] private int m_Mask;
+
+        /// <summary>The layer table: Unity's built-in layers, then the game's own (those that src/ names), each its own index.</summary>
+        private static readonly string[] layers = BuildTable();
+
+        private static string[] BuildTable()
+        {
+            var t = new string[32];
+            t[0] = "Default"; t[1] = "TransparentFX"; t[2] = "Ignore Raycast"; t[4] = "Water"; t[5] = "UI";
+            string[] game = { "Player", "Enemy", "GhostEnemy", "BatteringRam", "Rigid", "Environment" };
+            for (int i = 0; i < game.Length; i++) t[6 + i] = game[i];
+            return t;
+        }
+
+        public int value { get => m_Mask; set => m_Mask = value; }
+
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+
+        public static int NameToLayer(string layerName) => Array.IndexOf(layers, layerName);
+        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layers[layer] ?? "" : "";
+
+        public static int GetMask(params string[] layerNames)
+        {
+            if (layerNames == null) throw new ArgumentNullException(nameof(layerNames));
+            int mask = 0;
+            foreach (var n in layerNames)
+            {
+                int layer = NameToLayer(n);
+                if (layer != -1) mask |= 1 << layer;
+            }
+            return mask;
+        }
+
+        public override string ToString() => m_Mask.ToString();
+    }
+
+    public struct RaycastHit2D
+    {
+        public Vector2 centroid { get; set; }
+        public Vector2 point { get; set; }
+        public Vector2 normal { get; set; }
+        public float distance { get; set; }
+        public float fraction { get; set; }
+        public Collider2D collider { get; internal set; }
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public Transform transform => collider != null ? collider.transform : null;
+
+        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
+    }
+
+    public struct ContactPoint2D
+    {
+        public Vector2 point { get; internal set; }
+        public Vector2 normal { get; internal set; }
+        public Vector2 relativeVelocity { get; internal set; }
+        public float separation { get; internal set; }
+        public float normalImpulse { get; internal set; }
+        public float tangentImpulse { get; internal set; }
+        public Collider2D collider { get; internal set; }
+        public Collider2D otherCollider { get; internal set; }
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
+        public bool enabled => true;
+    }
+
+    /// <summary>What a collision message carries; made by StandIn.Engine.Collision for a test or the host to send.</summary>
+    public partial class Collision2D
+    {
+        internal ContactPoint2D[] contactPoints = new ContactPoint2D[0];
+
+        /// <summary>The other object's collider.</summary>
+        public Collider2D collider { get; internal set; }
+        /// <summary>The receiving object's own collider.</summary>
+        public Collider2D otherCollider { get; internal set; }
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
+        public Transform transform => collider != null ? collider.transform : null;
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
+        public Vector2 relativeVelocity { get; internal set; }
+        public bool enabled { get; internal set; } = true;
+        public ContactPoint2D[] contacts => (ContactPoint2D[])contactPoints.Clone();
+        public int contactCount => contactPoints.Length;
+
+        public ContactPoint2D GetContact(int index) => contactPoints[index];
+        public int GetContacts(ContactPoint2D[] contacts) { int n = Math.Min(contacts.Length, contactPoints.Length); Array.Copy(contactPoints, contacts, n); return n; }
+        public int GetContacts(List<ContactPoint2D> contacts) { contacts.Clear(); contacts.AddRange(contactPoints); return contactPoints.Length; }
+    }
+
+    public partial class Collider2D
+    {
+        public bool isTrigger { get; set; }
+        public Vector2 offset { get; set; }
+        public float density { get; set; } = 1f;
+        public bool usedByEffector { get; set; }
+        public bool usedByComposite { get; set; }
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>(true);
+
+        /// <summary>The shape in world space: a convex outline rounded by a radius.</summary>
+        internal virtual Shape2D WorldShape() => Shape2D.Bounds(new[] { Vector2.zero }, this, 0f);
+
+        internal Vector2 WorldPoint(Vector2 local) => transform.TransformPoint(local + offset);
+
+        public Bounds bounds
+        {
+            get
+            {
+                var s = WorldShape();
+                Vector2 lo = s.Min - Vector2.one * s.Radius, hi = s.Max + Vector2.one * s.Radius;
+                float z = transform.position.z;
+                var b = new Bounds();
+                b.SetMinMax(new Vector3(lo.x, lo.y, z), new Vector3(hi.x, hi.y, z));
+                return b;
+            }
+        }
+
+        public bool OverlapPoint(Vector2 point) => Shape2D.Overlap(WorldShape(), Shape2D.Point(point));
+        public Vector2 ClosestPoint(Vector2 position) => WorldShape().ClosestPoint(position);
+        public bool IsTouching(Collider2D collider) => collider != null && Shape2D.Overlap(WorldShape(), collider.WorldShape());
+        public bool IsTouchingLayers() => IsTouchingLayers(Physics2D.AllLayers);
+        public bool IsTouchingLayers(int layerMask) => Physics2D.Overlaps(WorldShape(), layerMask).Any(c => c != this);
+    }
+
+    public partial class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+
+        internal override Shape2D WorldShape()
+        {
+            var s = transform.lossyScale;
+            return new Shape2D(new[] { WorldPoint(Vector2.zero) }, radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)));
+        }
+    }
+
+    public partial class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+        public float edgeRadius { get; set; }
+        public bool autoTiling { get; set; }
+
+        internal override Shape2D WorldShape()
+        {
+            Vector2 h = size / 2f;
+            var s = transform.lossyScale;
+            return new Shape2D(new[] { WorldPoint(new Vector2(-h.x, -h.y)), WorldPoint(new Vector2(h.x, -h.y)), WorldPoint(new Vector2(h.x, h.y)), WorldPoint(new Vector2(-h.x, h.y)) },
+                edgeRadius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)));
+        }
+    }
+
+    public partial class CapsuleCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = new Vector2(0.5f, 1f);
+        public CapsuleDirection2D direction { get; set; }
+
+        internal override Shape2D WorldShape()
+        {
+            var s = transform.lossyScale;
+            bool vertical = direction == CapsuleDirection2D.Vertical;
+            float across = vertical ? size.x * Math.Abs(s.x) : size.y * Math.Abs(s.y), along = vertical ? size.y * Math.Abs(s.y) : size.x * Math.Abs(s.x);
+            float r = across / 2f, half = Math.Max(0f, along / 2f - r);
+            Vector2 c = WorldPoint(Vector2.zero), axis = vertical ? (Vector2)transform.up : (Vector2)transform.right;
+            return new Shape2D(new[] { c - axis.normalized * half, c + axis.normalized * half }, r);
+        }
+    }
+
+    public partial class PolygonCollider2D : Collider2D
+    {
+        private List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
+
+        public Vector2[] points { get => (Vector2[])paths[0].Clone(); set => paths[0] = (Vector2[])(value ?? new Vector2[0]).Clone(); }
+        public int pathCount { get => paths.Count; set { while (paths.Count < value) paths.Add(new Vector2[0]); if (value >= 1 && paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
+        public Vector2[] GetPath(int index) => (Vector2[])paths[index].Clone();
+        public void SetPath(int index, Vector2[] points) => paths[index] = (Vector2[])points.Clone();
+        public int GetTotalPointCount() => paths.Sum(p => p.Length);
+
+        internal override Shape2D WorldShape() => Shape2D.Bounds(paths.SelectMany(p => p), this, 0f);
+    }
+
+    public partial class EdgeCollider2D : Collider2D
+    {
+        private Vector2[] edgePoints = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
+
+        public Vector2[] points { get => (Vector2[])edgePoints.Clone(); set => edgePoints = (Vector2[])(value ?? new Vector2[0]).Clone(); }
+        public int pointCount => edgePoints.Length;
+        public int edgeCount => Math.Max(0, edgePoints.Length - 1);
+        public float edgeRadius { get; set; }
+
+        internal override Shape2D WorldShape() => Shape2D.Bounds(edgePoints, this, edgeRadius);
+    }
+
+    public partial class Rigidbody2D
+    {
+        private RigidbodyType2D type;
+
+        public Vector2 velocity { get; set; }
+        public float angularVelocity { get; set; }
+        public RigidbodyType2D bodyType { get => type; set { type = value; if (value == RigidbodyType2D.Static) { velocity = Vector2.zero; angularVelocity = 0f; } } }
+        public bool isKinematic { get => type == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
+        public float gravityScale { get; set; } = 1f;
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public bool simulated { get; set; } = true;
+        public bool useFullKinematicContacts { get; set; }
+        public RigidbodyConstraints2D constraints { get; set; }
+        public bool freezeRotation { get => (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
+        public RigidbodyInterpolation2D interpolation { get; set; }
+        public CollisionDetectionMode2D collisionDetectionMode { get; set; }
+        public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
+        public bool IsAwake() => !asleep;
+        public bool IsSleeping() => asleep;
+        public void Sleep() => asleep = true;
+        public void WakeUp() => asleep = false;
+        private bool asleep;
+
+        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
+        public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0f, 0f, value); }
+
+        public void MovePosition(Vector2 position) => this.position = position;
+        public void MoveRotation(float angle) => rotation = angle;
+        public void MoveRotation(Quaternion rotation) => this.rotation = rotation.eulerAngles.z;
+
+        /// <summary>Impulse: v += f/m; Force: v += f/m * fixedDeltaTime. Only a dynamic, simulated body is pushed; frozen axes stay.</summary>
+        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        {
+            if (type != RigidbodyType2D.Dynamic || !simulated || mass <= 0f) return;
+            var dv = force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
+            if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) dv.x = 0f;
+            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) dv.y = 0f;
+            velocity += dv;
+            asleep = false;
+        }
+
+        public void AddRelativeForce(Vector2 relativeForce, ForceMode2D mode = ForceMode2D.Force) => AddForce(transform.TransformDirection(relativeForce), mode);
+    }
+
+    public static class Physics2D
+    {
+        public const int IgnoreRaycastLayer = 1 << 2;
+        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        public const int AllLayers = ~0;
+
+        private static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+        private static readonly HashSet<(Collider2D, Collider2D)> ignoredPairs = new HashSet<(Collider2D, Collider2D)>();
+
+        static Physics2D() => Engine.Resetting += () => { ignoredLayers.Clear(); ignoredPairs.Clear(); gravity = new Vector2(0f, -9.81f); queriesHitTriggers = true; queriesStartInColliders = true; };
+
+        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+        public static bool queriesHitTriggers { get; set; } = true;
+        public static bool queriesStartInColliders { get; set; } = true;
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+            if (ignore) ignoredLayers.Add(key); else ignoredLayers.Remove(key);
+        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers.Contains((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
+        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
+        {
+            if (ignore) { ignoredPairs.Add((collider1, collider2)); ignoredPairs.Add((collider2, collider1)); }
+            else { ignoredPairs.Remove((collider1, collider2)); ignoredPairs.Remove((collider2, collider1)); }
+        }
+        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => ignoredPairs.Contains((collider1, collider2));
+
+        /// <summary>The colliders that queries see: enabled, on active objects, not on a body that isn't simulated, in the mask.</summary>
+        internal static IEnumerable<Collider2D> Candidates(int layerMask) =>
+            Engine.LiveObjects().Where(g => g.activeInHierarchy && ((1 << g.layer) & layerMask) != 0)
+                .SelectMany(g => g.GetComponents<Collider2D>())
+                .Where(c => c.enabled && (queriesHitTriggers || !c.isTrigger) && (c.attachedRigidbody is var rb && (rb == null || rb.simulated)));
+
+        internal static IEnumerable<Collider2D> Overlaps(Shape2D query, int layerMask) =>
+            Candidates(layerMask).Where(c => Shape2D.Overlap(c.WorldShape(), query));
+
+        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) => OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
+            Overlaps(new Shape2D(new[] { point }, radius), layerMask).ToArray();
+
+        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => OverlapBoxAll(point, size, angle, layerMask).FirstOrDefault();
+        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
+        {
+            var rot = Quaternion.Euler(0f, 0f, angle);
+            Vector2 h = size / 2f;
+            var corners = new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) }.Select(c => point + (Vector2)(rot * c)).ToArray();
+            return Overlaps(new Shape2D(corners, 0f), layerMask).ToArray();
+        }
+
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => OverlapPointAll(point, layerMask).FirstOrDefault();
+        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) => Overlaps(Shape2D.Point(point), layerMask).ToArray();
+
+        public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers) => OverlapAreaAll(pointA, pointB, layerMask).FirstOrDefault();
+        public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers)
+        {
+            Vector2 lo = Vector2.Min(pointA, pointB), hi = Vector2.Max(pointA, pointB);
+            return Overlaps(new Shape2D(new[] { lo, new Vector2(hi.x, lo.y), hi, new Vector2(lo.x, hi.y) }, 0f), layerMask).ToArray();
+        }
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
+            CircleCast(origin, 0f, direction, distance, layerMask);
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
+            CircleCastAll(origin, 0f, direction, distance, layerMask);
+        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) =>
+            CircleCast(start, 0f, end - start, (end - start).magnitude, layerMask);
+        public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) =>
+            CircleCastAll(start, 0f, end - start, (end - start).magnitude, layerMask);
+
+        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
+            CircleCastAll(origin, radius, direction, distance, layerMask).FirstOrDefault();
+
+        /// <summary>Sweeps a circle from the origin along the direction; the hits nearest first.</summary>
+        public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            var dir = direction.normalized;
+            var hits = new List<RaycastHit2D>();
+            if (dir == Vector2.zero) return hits.ToArray();
+            foreach (var c in Candidates(layerMask))
+            {
+                var s = c.WorldShape();
+                var swept = new Shape2D(s.Points, s.Radius + radius);
+                if (!swept.Cast(origin, dir, out float t, out Vector2 normal) || t > distance) continue;
+                if (t == 0f && !queriesStartInColliders) continue;
+                var centroid = origin + dir * t;
+                hits.Add(new RaycastHit2D
+                {
+                    collider = c, centroid = centroid, point = t == 0f ? origin : centroid - normal * radius, normal = normal, distance = t,
+                    fraction = float.IsInfinity(distance) || distance <= 0f ? 0f : t / distance
+                });
+            }
+            return hits.OrderBy(h => h.distance).ToArray();
+        }
+    }
+
+    /// <summary>The stand-in's geometry: a convex outline (one point, a segment or a polygon) rounded by a radius, in world space.</summary>
+    internal readonly struct Shape2D
+    {
+        public readonly Vector2[] Points;
+        public readonly float Radius;
+
+        public Shape2D(Vector2[] points, float radius) { Points = points; Radius = radius; }
+
+        public static Shape2D Point(Vector2 p) => new Shape2D(new[] { p }, 0f);
+
+        /// <summary>The axis-aligned bounds of the collider's local points in world space (never quite flat).</summary>
+        public static Shape2D Bounds(IEnumerable<Vector2> localPoints, Collider2D c, float radius)
+        {
+            var world = localPoints.Select(c.WorldPoint).DefaultIfEmpty(c.WorldPoint(Vector2.zero)).ToList();
+            var lo = new Vector2(world.Min(p => p.x), world.Min(p => p.y)) - Vector2.one * 1e-4f;
+            var hi = new Vector2(world.Max(p => p.x), world.Max(p => p.y)) + Vector2.one * 1e-4f;
+            var s = c.transform.lossyScale;
+            return new Shape2D(new[] { lo, new Vector2(hi.x, lo.y), hi, new Vector2(lo.x, hi.y) }, radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)));
+        }
+
+        public Vector2 Min => new Vector2(Points.Min(p => p.x), Points.Min(p => p.y));
+        public Vector2 Max => new Vector2(Points.Max(p => p.x), Points.Max(p => p.y));
+
+        private IEnumerable<(Vector2 a, Vector2 b)> Edges()
+        {
+            if (Points.Length == 1) yield return (Points[0], Points[0]);
+            else if (Points.Length == 2) yield return (Points[0], Points[1]);
+            else for (int i = 0; i < Points.Length; i++) yield return (Points[i], Points[(i + 1) % Points.Length]);
+        }
+
+        public static bool Overlap(Shape2D a, Shape2D b) => Distance(a, b) <= a.Radius + b.Radius + 1e-5f;
+
+        /// <summary>The distance between the two outlines (0 where they cross), not counting the radii.</summary>
+        public static float Distance(Shape2D a, Shape2D b)
+        {
+            if (Intersect(a, b)) return 0f;
+            float best = float.PositiveInfinity;
+            foreach (var p in a.Points) foreach (var (s, e) in b.Edges()) best = Math.Min(best, (p - OnSegment(p, s, e)).magnitude);
+            foreach (var p in b.Points) foreach (var (s, e) in a.Edges()) best = Math.Min(best, (p - OnSegment(p, s, e)).magnitude);
+            return best;
+        }
+
+        /// <summary>Separating-axis test over the edges' normals and directions and the world axes.</summary>
+        private static bool Intersect(Shape2D a, Shape2D b)
+        {
+            var axes = new List<Vector2> { Vector2.right, Vector2.up };
+            foreach (var (s, e) in a.Edges().Concat(b.Edges()))
+            {
+                var d = e - s;
+                if (d.sqrMagnitude < 1e-12f) continue;
+                axes.Add(d.normalized);
+                axes.Add(new Vector2(-d.y, d.x).normalized);
+            }
+            foreach (var axis in axes)
+            {
+                float aMin = a.Points.Min(p => Vector2.Dot(p, axis)), aMax = a.Points.Max(p => Vector2.Dot(p, axis));
+                float bMin = b.Points.Min(p => Vector2.Dot(p, axis)), bMax = b.Points.Max(p => Vector2.Dot(p, axis));
+                if (aMax < bMin - 1e-6f || bMax < aMin - 1e-6f) return false;
+            }
+            return true;
+        }
+
+        private static Vector2 OnSegment(Vector2 p, Vector2 a, Vector2 b)
+        {
+            var d = b - a;
+            float len = d.sqrMagnitude;
+            return len < 1e-12f ? a : a + d * Mathf.Clamp01(Vector2.Dot(p - a, d) / len);
+        }
+
+        public Vector2 ClosestPoint(Vector2 p)
+        {
+            var point = Point(p);
+            if (Points.Length >= 3 && Intersect(this, point)) return p;
+            var best = Points[0];
+            foreach (var (s, e) in Edges())
+            {
+                var q = OnSegment(p, s, e);
+                if ((q - p).sqrMagnitude < (best - p).sqrMagnitude) best = q;
+            }
+            float d = (p - best).magnitude;
+            return d <= Radius ? p : best + (p - best) / d * Radius;
+        }
+
+        /// <summary>Where a ray from the origin along the unit direction first enters the shape, and the surface normal there.</summary>
+        public bool Cast(Vector2 origin, Vector2 dir, out float t, out Vector2 normal)
+        {
+            t = float.PositiveInfinity; normal = -dir;
+            if (Distance(this, Point(origin)) <= Radius) { t = 0f; return true; }
+            if (Points.Length >= 3) ConvexCast(Points, origin, dir, ref t, ref normal);
+            if (Radius > 0f)
+                foreach (var (a, b) in Edges())
+                {
+                    CircleCast(a, Radius, origin, dir, ref t, ref normal);
+                    var d = b - a;
+                    if (d.sqrMagnitude < 1e-12f) continue;
+                    var n = new Vector2(-d.y, d.x).normalized * Radius;
+                    ConvexCast(new[] { a - n, b - n, b + n, a + n }, origin, dir, ref t, ref normal);
+                }
+            return !float.IsPositiveInfinity(t);
+        }
+
+        private static void CircleCast(Vector2 c, float r, Vector2 o, Vector2 d, ref float best, ref Vector2 normal)
+        {
+            var m = o - c;
+            float b = Vector2.Dot(m, d), q = m.sqrMagnitude - r * r, disc = b * b - q;
+            if (q > 0f && b > 0f || disc < 0f) return;
+            float t = Math.Max(0f, -b - (float)Math.Sqrt(disc));
+            if (t >= best) return;
+            best = t;
+            normal = (o + d * t - c).normalized;
+        }
+
+        /// <summary>Cyrus-Beck clipping of the ray against a convex polygon.</summary>
+        private static void ConvexCast(Vector2[] poly, Vector2 o, Vector2 d, ref float best, ref Vector2 normal)
+        {
+            float area = 0f;
+            for (int i = 0; i < poly.Length; i++) { var p = poly[i]; var q = poly[(i + 1) % poly.Length]; area += p.x * q.y - q.x * p.y; }
+            float enter = 0f, exit = float.PositiveInfinity;
+            Vector2 enterNormal = -d;
+            for (int i = 0; i < poly.Length; i++)
+            {
+                Vector2 a = poly[i], e = poly[(i + 1) % poly.Length] - a;
+                if (e.sqrMagnitude < 1e-12f) continue;
+                var n = (area >= 0f ? new Vector2(e.y, -e.x) : new Vector2(-e.y, e.x)).normalized;
+                float num = Vector2.Dot(n, o - a), den = Vector2.Dot(n, d);
+                if (Math.Abs(den) < 1e-9f) { if (num > 0f) return; continue; }
+                float t = -num / den;
+                if (den < 0f) { if (t > enter) { enter = t; enterNormal = n; } }
+                else exit = Math.Min(exit, t);
+                if (enter > exit) return;
+            }
+            if (enter < best) { best = enter; normal = enterNormal; }
+        }
+    }
+}

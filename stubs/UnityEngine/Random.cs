@@ -1,0 +1,88 @@
+// Stand-in for Unity's API: UnityEngine.Random over a seeded System.Random (the same seed after each StandIn.Engine.Reset,
+// so runs repeat); Range for ints excludes max, for floats includes it.
+using System;
+using StandIn;
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        /// <summary>The generator's state: its seed and how many draws were made since.</summary>
+        [Serializable]
+        public struct State
+        {
+            [SerializeField] internal int seed;
+            [SerializeField] internal long draws;
+        }
+
+        public const int DefaultSeed = 12345;
+        private static System.Random rng;
+        private static State current;
+
+        static Random()
+        {
+            InitState(DefaultSeed);
+            Engine.Resetting += () => InitState(DefaultSeed);
+        }
+
+        public static void InitState(int seed)
+        {
+            rng = new System.Random(seed);
+            current = new State { seed = seed };
+        }
+
+        public static State state
+        {
+            get => current;
+            set { InitState(value.seed); for (long i = 0; i < value.draws; i++) Next(2); }
+        }
+
+        private static int Next(int bound) { current.draws++; return rng.Next(bound); }
+
+        /// <summary>In [0, 1], both ends included.</summary>
+        public static float value => Next(0x1000001) / (float)0x1000000;
+
+        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
+
+        public static int Range(int minInclusive, int maxExclusive)
+        {
+            if (minInclusive == maxExclusive) return minInclusive;
+            long span = Math.Abs((long)maxExclusive - minInclusive);
+            long offset = span > int.MaxValue ? (long)(value * (span - 1)) : Next((int)span);
+            return (int)(minInclusive < maxExclusive ? minInclusive + offset : minInclusive - offset);
+        }
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                float angle = value * 2f * Mathf.PI, r = Mathf.Sqrt(value);
+                return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
+            }
+        }
+
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                float z = Range(-1f, 1f), angle = value * 2f * Mathf.PI, r = Mathf.Sqrt(1f - z * z);
+                return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
+            }
+        }
+
+        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
+
+        /// <summary>A uniformly distributed rotation (Shoemake's method).</summary>
+        public static Quaternion rotation
+        {
+            get
+            {
+                float u1 = value, u2 = value * 2f * Mathf.PI, u3 = value * 2f * Mathf.PI;
+                float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
+                return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
+            }
+        }
+
+        public static Quaternion rotationUniform => rotation;
+    }
+}
