@@ -11,9 +11,6 @@ namespace UnityEngine
     public enum ForceMode2D { Force = 0, Impulse = 1 }
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
     public enum CapsuleDirection2D { Vertical = 0, Horizontal = 1 }
-    public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
-    public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2 }
 
     [Flags]
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
@@ -114,9 +111,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public float density { get; set; } = 1f;
-        public bool usedByEffector { get; set; }
-        public bool usedByComposite { get; set; }
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>(true);
 
         /// <summary>The shape in world space: a convex outline rounded by a radius.</summary>
@@ -222,14 +216,8 @@ namespace UnityEngine
         public float gravityScale { get; set; } = 1f;
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public bool simulated { get; set; } = true;
-        public bool useFullKinematicContacts { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
-        public bool freezeRotation { get => (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
-        public RigidbodyInterpolation2D interpolation { get; set; }
-        public CollisionDetectionMode2D collisionDetectionMode { get; set; }
-        public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
         public bool IsAwake() => !asleep;
         public bool IsSleeping() => asleep;
         public void Sleep() => asleep = true;
@@ -253,8 +241,6 @@ namespace UnityEngine
             velocity += dv;
             asleep = false;
         }
-
-        public void AddRelativeForce(Vector2 relativeForce, ForceMode2D mode = ForceMode2D.Force) => AddForce(transform.TransformDirection(relativeForce), mode);
     }
 
     public static class Physics2D
