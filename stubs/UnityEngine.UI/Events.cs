@@ -1,0 +1,49 @@
+// Stand-in for Unity's API: UnityEngine.Events — UnityEvent and its generic forms, a list of listeners called in order.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public partial class UnityEventBase
+    {
+        [NonSerialized] private List<Delegate> listeners = new List<Delegate>();
+
+        internal void Add(Delegate d) { if (d != null) (listeners ??= new List<Delegate>()).Add(d); }
+        internal void Remove(Delegate d) { if (d != null) listeners?.Remove(d); }
+        /// <summary>A copy, so that a listener added or removed while the event runs changes only the next run.</summary>
+        internal Delegate[] Snapshot() => listeners?.ToArray() ?? Array.Empty<Delegate>();
+        public void RemoveAllListeners() => listeners?.Clear();
+        public int GetPersistentEventCount() => 0;
+        public override string ToString() => base.ToString() + " " + GetType().FullName;
+    }
+
+    public partial class UnityEvent
+    {
+        public void AddListener(UnityAction call) => Add(call);
+        public void RemoveListener(UnityAction call) => Remove(call);
+        public void Invoke() { foreach (UnityAction a in Snapshot()) a(); }
+    }
+
+    public partial class UnityEvent<T0>
+    {
+        public void AddListener(UnityAction<T0> call) => Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Remove(call);
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Snapshot()) a(arg0); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
+        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Snapshot()) a(arg0, arg1); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> a in Snapshot()) a(arg0, arg1, arg2); }
+    }
+}

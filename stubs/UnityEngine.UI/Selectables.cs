@@ -1,0 +1,341 @@
+// Stand-in for Unity's API: UnityEngine.UI selectables — Selectable (interactable, selection, navigation), Button, Toggle,
+// Slider, Scrollbar, Dropdown. Each keeps its value and raises onValueChanged only on a change; a click or submit is
+// delivered by StandIn.Ui.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using StandIn;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [Serializable]
+    public struct Navigation : IEquatable<Navigation>
+    {
+        [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+
+        [SerializeField] private Mode m_Mode;
+        [SerializeField] private bool m_WrapAround;
+        [SerializeField] private Selectable m_SelectOnUp, m_SelectOnDown, m_SelectOnLeft, m_SelectOnRight;
+
+        public Mode mode { get => m_Mode; set => m_Mode = value; }
+        public bool wrapAround { get => m_WrapAround; set => m_WrapAround = value; }
+        public Selectable selectOnUp { get => m_SelectOnUp; set => m_SelectOnUp = value; }
+        public Selectable selectOnDown { get => m_SelectOnDown; set => m_SelectOnDown = value; }
+        public Selectable selectOnLeft { get => m_SelectOnLeft; set => m_SelectOnLeft = value; }
+        public Selectable selectOnRight { get => m_SelectOnRight; set => m_SelectOnRight = value; }
+        public static Navigation defaultNavigation => new Navigation { m_Mode = Mode.Automatic };
+
+        public bool Equals(Navigation other) => mode == other.mode && selectOnUp == other.selectOnUp && selectOnDown == other.selectOnDown &&
+                                                selectOnLeft == other.selectOnLeft && selectOnRight == other.selectOnRight;
+    }
+
+    public partial class Selectable : IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    {
+        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
+        protected enum SelectionState { Normal = 0, Highlighted = 1, Pressed = 2, Selected = 3, Disabled = 4 }
+
+        private static readonly List<Selectable> selectables = new List<Selectable>();
+        static Selectable() => Engine.Resetting += () => selectables.Clear();
+
+        [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
+        [SerializeField] private bool m_Interactable = true;
+        [SerializeField] private Graphic m_TargetGraphic;
+        [SerializeField] private Transition m_Transition = Transition.ColorTint;
+        private bool hasSelection, isPointerInside, isPointerDown;
+
+        public static Selectable[] allSelectablesArray => selectables.ToArray();
+        public static int allSelectableCount => selectables.Count;
+
+        public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
+        public Transition transition { get => m_Transition; set => m_Transition = value; }
+        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
+        public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
+
+        public bool interactable
+        {
+            get => m_Interactable;
+            set
+            {
+                if (m_Interactable == value) return;
+                m_Interactable = value;
+                if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
+                    EventSystem.current.SetSelectedGameObject(null);
+            }
+        }
+
+        /// <summary>Interactable, and no enabled CanvasGroup above it (up to one that ignores its parents) forbids interaction.</summary>
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable) return false;
+            for (var t = transform; t != null; t = t.parent)
+            {
+                bool stop = false;
+                foreach (var g in t.GetComponents<CanvasGroup>())
+                {
+                    if (!g.enabled) continue;
+                    if (!g.interactable) return false;
+                    stop |= g.ignoreParentGroups;
+                }
+                if (stop) break;
+            }
+            return true;
+        }
+
+        protected SelectionState currentSelectionState =>
+            !IsInteractable() ? SelectionState.Disabled : isPointerDown ? SelectionState.Pressed : hasSelection ? SelectionState.Selected
+            : isPointerInside ? SelectionState.Highlighted : SelectionState.Normal;
+
+        protected override void OnEnable() { if (!selectables.Contains(this)) selectables.Add(this); }
+        protected override void OnDisable()
+        {
+            selectables.Remove(this);
+            hasSelection = isPointerInside = isPointerDown = false;
+        }
+
+        public virtual void Select()
+        {
+            var es = EventSystem.current;
+            if (es == null || es.alreadySelecting) return;
+            es.SetSelectedGameObject(gameObject);
+        }
+
+        protected virtual void DoStateTransition(SelectionState state, bool instant) { }
+        protected bool IsHighlighted() => isPointerInside && !isPointerDown && IsInteractable();
+        protected bool IsPressed() => isPointerDown && IsActive() && IsInteractable();
+
+        // ---- navigation ----
+
+        public Selectable FindSelectable(Vector3 dir)
+        {
+            dir = dir.normalized;
+            var pos = transform.position;
+            Selectable best = null;
+            float bestScore = float.NegativeInfinity;
+            foreach (var s in selectables)
+            {
+                if (s == this || !s.IsInteractable() || s.navigation.mode == Navigation.Mode.None || !s.IsActive()) continue;
+                var v = s.transform.position - pos;
+                float dot = Vector3.Dot(dir, v);
+                if (dot <= 0f) continue;
+                float score = dot / v.sqrMagnitude;
+                if (score > bestScore) { bestScore = score; best = s; }
+            }
+            return best;
+        }
+
+        private Selectable Find(Selectable explicitTarget, Navigation.Mode axis, Vector3 dir) =>
+            m_Navigation.mode == Navigation.Mode.Explicit ? explicitTarget
+            : (m_Navigation.mode & axis) != 0 ? FindSelectable(transform.rotation * dir) : null;
+
+        public virtual Selectable FindSelectableOnLeft() => Find(m_Navigation.selectOnLeft, Navigation.Mode.Horizontal, Vector3.left);
+        public virtual Selectable FindSelectableOnRight() => Find(m_Navigation.selectOnRight, Navigation.Mode.Horizontal, Vector3.right);
+        public virtual Selectable FindSelectableOnUp() => Find(m_Navigation.selectOnUp, Navigation.Mode.Vertical, Vector3.up);
+        public virtual Selectable FindSelectableOnDown() => Find(m_Navigation.selectOnDown, Navigation.Mode.Vertical, Vector3.down);
+
+        public virtual void OnMove(AxisEventData eventData)
+        {
+            var next = eventData.moveDir switch
+            {
+                MoveDirection.Left => FindSelectableOnLeft(),
+                MoveDirection.Right => FindSelectableOnRight(),
+                MoveDirection.Up => FindSelectableOnUp(),
+                MoveDirection.Down => FindSelectableOnDown(),
+                _ => null
+            };
+            if (next != null && next.IsActive()) eventData.selectedObject = next.gameObject;
+        }
+
+        // ---- pointer and selection ----
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null)
+                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+            isPointerDown = true;
+        }
+        public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false; }
+        public virtual void OnPointerEnter(PointerEventData eventData) => isPointerInside = true;
+        public virtual void OnPointerExit(PointerEventData eventData) => isPointerInside = false;
+        public virtual void OnSelect(BaseEventData eventData) => hasSelection = true;
+        public virtual void OnDeselect(BaseEventData eventData) => hasSelection = false;
+    }
+
+    public partial class Button : IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        private void Press()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Press(); }
+        public virtual void OnSubmit(BaseEventData eventData) => Press();
+    }
+
+    public partial class Toggle : IPointerClickHandler, ISubmitHandler
+    {
+        public enum ToggleTransition { None = 0, Fade = 1 }
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+
+        [SerializeField] private bool m_IsOn;
+        public ToggleTransition toggleTransition = ToggleTransition.Fade;
+        public Graphic graphic;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public bool isOn { get => m_IsOn; set => Set(value, true); }
+        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+
+        private void Set(bool value, bool notify)
+        {
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (notify) onValueChanged.Invoke(m_IsOn);
+        }
+
+        private void InternalToggle()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            isOn = !isOn;
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) InternalToggle(); }
+        public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
+    }
+
+    public partial class Slider
+    {
+        public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField] private float m_MinValue, m_MaxValue = 1f, m_Value;
+        [SerializeField] private bool m_WholeNumbers;
+        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
+        public RectTransform fillRect { get; set; }
+        public RectTransform handleRect { get; set; }
+        public Direction direction { get; set; }
+
+        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
+        public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
+        public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
+        public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
+        public float normalizedValue
+        {
+            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
+            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
+        }
+        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
+
+        protected virtual void Set(float input, bool sendCallback = true)
+        {
+            float v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
+            if (m_WholeNumbers) v = Mathf.Round(v);
+            if (m_Value == v) return;
+            m_Value = v;
+            if (sendCallback) m_OnValueChanged.Invoke(v);
+        }
+
+        private bool horizontal => direction == Direction.LeftToRight || direction == Direction.RightToLeft;
+        private bool reversed => direction == Direction.RightToLeft || direction == Direction.TopToBottom;
+        private float stepSize => m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
+
+        public override void OnMove(AxisEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
+            int sign = eventData.moveDir switch
+            {
+                MoveDirection.Left when horizontal && navigation.mode != Navigation.Mode.Explicit => reversed ? 1 : -1,
+                MoveDirection.Right when horizontal && navigation.mode != Navigation.Mode.Explicit => reversed ? -1 : 1,
+                MoveDirection.Up when !horizontal && navigation.mode != Navigation.Mode.Explicit => reversed ? -1 : 1,
+                MoveDirection.Down when !horizontal && navigation.mode != Navigation.Mode.Explicit => reversed ? 1 : -1,
+                _ => 0
+            };
+            if (sign == 0) base.OnMove(eventData);
+            else Set(value + sign * stepSize);
+        }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        [Serializable] public class ScrollEvent : UnityEvent<float> { }
+
+        [SerializeField] private float m_Value, m_Size = 0.2f;
+        [SerializeField] private int m_NumberOfSteps;
+        public ScrollEvent onValueChanged = new ScrollEvent();
+        public RectTransform handleRect { get; set; }
+        public Slider.Direction direction { get; set; }
+        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
+        public int numberOfSteps { get => m_NumberOfSteps; set { m_NumberOfSteps = value; Set(m_Value, true); } }
+        public float value
+        {
+            get => m_NumberOfSteps > 1 ? Mathf.Round(m_Value * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1) : m_Value;
+            set => Set(value, true);
+        }
+        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
+
+        private void Set(float input, bool sendCallback)
+        {
+            float old = value;
+            m_Value = Mathf.Clamp01(input);
+            if (old != value && sendCallback) onValueChanged.Invoke(value);
+        }
+    }
+
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] private string m_Text;
+            [SerializeField] private Sprite m_Image;
+            public OptionData() { }
+            public OptionData(string text) { m_Text = text; }
+            public OptionData(Sprite image) { m_Image = image; }
+            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
+            public string text { get => m_Text; set => m_Text = value; }
+            public Sprite image { get => m_Image; set => m_Image = value; }
+        }
+
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+
+        [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] private int m_Value;
+        public Text captionText { get; set; }
+        public Image captionImage { get; set; }
+        public DropdownEvent onValueChanged = new DropdownEvent();
+        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
+
+        public int value { get => m_Value; set => Set(value, true); }
+        public void SetValueWithoutNotify(int input) => Set(input, false);
+
+        private void Set(int input, bool sendCallback)
+        {
+            int v = Mathf.Clamp(input, 0, m_Options.Count - 1);
+            if (m_Options.Count == 0) v = 0;
+            if (m_Value == v) return;
+            m_Value = v;
+            RefreshShownValue();
+            if (sendCallback) onValueChanged.Invoke(m_Value);
+        }
+
+        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
+        public void AddOptions(List<string> options) => AddOptions(options.Select(o => new OptionData(o)).ToList());
+        public void AddOptions(List<Sprite> options) => AddOptions(options.Select(o => new OptionData(o)).ToList());
+        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+
+        public void RefreshShownValue()
+        {
+            var data = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : null;
+            if (captionText != null) captionText.text = data?.text ?? "";
+            if (captionImage != null) captionImage.sprite = data?.image;
+        }
+    }
+}
