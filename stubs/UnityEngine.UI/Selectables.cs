@@ -318,8 +318,7 @@ namespace UnityEngine.UI
 
         private void Set(int input, bool sendCallback)
         {
-            int v = Mathf.Clamp(input, 0, m_Options.Count - 1);
-            if (m_Options.Count == 0) v = 0;
+            int v = m_Options.Count == 0 ? 0 : Mathf.Clamp(input, 0, m_Options.Count - 1);
             if (m_Value == v) return;
             m_Value = v;
             RefreshShownValue();

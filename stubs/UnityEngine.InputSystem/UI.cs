@@ -1,0 +1,73 @@
+// Stand-in for Unity's Input System UI module (UnityEngine.InputSystem.UI): a plain component holding its actions asset
+// and action references; with no asset set it takes the default UI actions (Navigate, Submit, Cancel, Point, Click, ...).
+using System.Linq;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.InputSystem.UI
+{
+    public class InputSystemUIInputModule : BaseInputModule
+    {
+        [SerializeField] private InputActionAsset m_ActionsAsset;
+        [SerializeField] private InputActionReference m_PointAction, m_MoveAction, m_SubmitAction, m_CancelAction, m_LeftClickAction,
+            m_MiddleClickAction, m_RightClickAction, m_ScrollWheelAction;
+
+        public float moveRepeatDelay { get; set; } = 0.5f;
+        public float moveRepeatRate { get; set; } = 0.1f;
+        public bool deselectOnBackgroundClick { get; set; } = true;
+
+        public InputActionAsset actionsAsset
+        {
+            get { if (m_ActionsAsset == null) AssignDefaultActions(); return m_ActionsAsset; }
+            set { m_ActionsAsset = value; m_PointAction = m_MoveAction = m_SubmitAction = m_CancelAction = m_LeftClickAction = m_MiddleClickAction = m_RightClickAction = m_ScrollWheelAction = null; }
+        }
+
+        private InputActionReference Ref(ref InputActionReference field, string name)
+        {
+            if (field == null && actionsAsset.FindAction("UI/" + name) is InputAction a) field = InputActionReference.Create(a);
+            return field;
+        }
+
+        public InputActionReference point { get => Ref(ref m_PointAction, "Point"); set => m_PointAction = value; }
+        public InputActionReference move { get => Ref(ref m_MoveAction, "Navigate"); set => m_MoveAction = value; }
+        public InputActionReference submit { get => Ref(ref m_SubmitAction, "Submit"); set => m_SubmitAction = value; }
+        public InputActionReference cancel { get => Ref(ref m_CancelAction, "Cancel"); set => m_CancelAction = value; }
+        public InputActionReference leftClick { get => Ref(ref m_LeftClickAction, "Click"); set => m_LeftClickAction = value; }
+        public InputActionReference middleClick { get => Ref(ref m_MiddleClickAction, "MiddleClick"); set => m_MiddleClickAction = value; }
+        public InputActionReference rightClick { get => Ref(ref m_RightClickAction, "RightClick"); set => m_RightClickAction = value; }
+        public InputActionReference scrollWheel { get => Ref(ref m_ScrollWheelAction, "ScrollWheel"); set => m_ScrollWheelAction = value; }
+
+        /// <summary>The default UI actions, as the Input System's DefaultInputActions asset has them.</summary>
+        public void AssignDefaultActions()
+        {
+            var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+            asset.name = "DefaultInputActions";
+            var ui = asset.AddActionMap("UI");
+            var navigate = ui.AddAction("Navigate", InputActionType.PassThrough);
+            foreach (var parts in new[] { new[] { "w", "s", "a", "d" }, new[] { "upArrow", "downArrow", "leftArrow", "rightArrow" } })
+            {
+                navigate.AddBinding(new InputBinding("2DVector", name: "Keyboard") { isComposite = true });
+                var names = new[] { "up", "down", "left", "right" };
+                for (int i = 0; i < 4; i++)
+                    navigate.AddBinding(new InputBinding("<Keyboard>/" + parts[i], groups: "Keyboard&Mouse", name: names[i]) { isPartOfComposite = true });
+            }
+            navigate.AddBinding(new InputBinding("<Gamepad>/leftStick", groups: "Gamepad"));
+            navigate.AddBinding(new InputBinding("<Gamepad>/dpad", groups: "Gamepad"));
+            Bind(ui.AddAction("Submit", InputActionType.Button), "*/{Submit}");
+            Bind(ui.AddAction("Cancel", InputActionType.Button), "*/{Cancel}");
+            Bind(ui.AddAction("Point", InputActionType.PassThrough), "<Mouse>/position");
+            Bind(ui.AddAction("Click", InputActionType.PassThrough), "<Mouse>/leftButton");
+            Bind(ui.AddAction("ScrollWheel", InputActionType.PassThrough), "<Mouse>/scroll");
+            Bind(ui.AddAction("MiddleClick", InputActionType.PassThrough), "<Mouse>/middleButton");
+            Bind(ui.AddAction("RightClick", InputActionType.PassThrough), "<Mouse>/rightButton");
+            asset.AddControlScheme(new InputControlScheme("Keyboard&Mouse", new[] { Need("<Keyboard>"), Need("<Mouse>") }));
+            asset.AddControlScheme(new InputControlScheme("Gamepad", new[] { Need("<Gamepad>") }));
+            m_ActionsAsset = asset;
+        }
+
+        private static void Bind(InputAction action, string path) => action.AddBinding(new InputBinding(path));
+        private static InputControlScheme.DeviceRequirement Need(string path) => new InputControlScheme.DeviceRequirement { controlPath = path };
+
+        protected override void OnEnable() => actionsAsset.Enable();
+        protected override void OnDisable() { if (m_ActionsAsset != null) m_ActionsAsset.Disable(); }
+    }
+}
