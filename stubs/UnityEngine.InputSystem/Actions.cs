@@ -34,12 +34,12 @@ namespace UnityEngine.InputSystem
     public sealed class InputAction : IDisposable
     {
         private const float PressPoint = 0.5f, ReleasePoint = 0.375f;
-        private static int endedFrame = -1;
+        private static int endedFrame;
 
         static InputAction()
         {
             Engine.EndOfFrame += () => endedFrame = Time.frameCount;
-            Engine.Resetting += () => endedFrame = -1;
+            Engine.Resetting += () => endedFrame = 0;
         }
 
         /// <summary>The frame an input belongs to: the current one, or the next one when it comes between frames.</summary>

@@ -41,11 +41,9 @@ namespace UnityEngine.EventSystems
         [SerializeField] private GameObject m_FirstSelected;
         public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
         public GameObject currentSelectedGameObject => selected;
-        [Obsolete] public GameObject lastSelectedGameObject => null;
         public bool sendNavigationEvents { get; set; } = true;
         public int pixelDragThreshold { get; set; } = 10;
         public bool alreadySelecting => selecting;
-        public bool isFocused => true;
         public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
 
         protected override void OnEnable() => current = this;
@@ -70,19 +68,6 @@ namespace UnityEngine.EventSystems
 
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
-        public void UpdateModules() { }
-    }
-
-    public struct RaycastResult
-    {
-        public GameObject gameObject;
-        public float distance, index;
-        public int depth, sortingLayer, sortingOrder;
-        public Vector3 worldPosition, worldNormal;
-        public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
-        public void Clear() => this = default;
     }
 
     public abstract class BaseInputModule : UIBehaviour
@@ -97,9 +82,7 @@ namespace UnityEngine.EventSystems
         public virtual bool IsPointerOverGameObject(int pointerId) => false;
     }
 
-    public abstract class PointerInputModule : BaseInputModule { }
-
-    public class StandaloneInputModule : PointerInputModule
+    public class StandaloneInputModule : BaseInputModule
     {
         public string horizontalAxis { get; set; } = "Horizontal";
         public string verticalAxis { get; set; } = "Vertical";
@@ -143,8 +126,6 @@ namespace UnityEngine.EventSystems
         public GameObject pointerClick { get; set; }
         public GameObject pointerPress { get => press; set { if (press != value) { lastPress = press; press = value; } } }
         private GameObject press;
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
         public List<GameObject> hovered = new List<GameObject>();
         public bool eligibleForClick { get; set; }
         public int pointerId { get; set; }
@@ -157,7 +138,6 @@ namespace UnityEngine.EventSystems
         public bool useDragThreshold { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public GameObject enterEventCamera => null;
         public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
         public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
     }

@@ -13,8 +13,6 @@ namespace UnityEngine.Events
         /// <summary>A copy, so that a listener added or removed while the event runs changes only the next run.</summary>
         internal Delegate[] Snapshot() => listeners?.ToArray() ?? Array.Empty<Delegate>();
         public void RemoveAllListeners() => listeners?.Clear();
-        public int GetPersistentEventCount() => 0;
-        public override string ToString() => base.ToString() + " " + GetType().FullName;
     }
 
     public partial class UnityEvent

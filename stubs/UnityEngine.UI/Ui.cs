@@ -32,10 +32,10 @@ namespace StandIn
             return null;
         }
 
-        private static EventSystem System => EventSystem.current;
+        private static EventSystem Current => EventSystem.current;
 
         public static PointerEventData Pointer(GameObject target, PointerEventData.InputButton button = PointerEventData.InputButton.Left) =>
-            new PointerEventData(System)
+            new PointerEventData(Current)
             {
                 button = button, pointerEnter = target, clickCount = 1,
                 position = target ? (Vector2)target.transform.position : Vector2.zero
@@ -76,34 +76,34 @@ namespace StandIn
         }
 
         /// <summary>Makes the object the EventSystem's selection (deselecting the old one), as a navigation key or Select() would.</summary>
-        public static void Select(GameObject target) => System?.SetSelectedGameObject(target);
+        public static void Select(GameObject target) => Current?.SetSelectedGameObject(target);
 
         /// <summary>Submit (the confirm key) on the given object, or on the current selection.</summary>
         public static void Submit(GameObject target = null)
         {
-            target ??= System?.currentSelectedGameObject;
-            var data = new BaseEventData(System);
+            target ??= Current?.currentSelectedGameObject;
+            var data = new BaseEventData(Current);
             Deliver<ISubmitHandler>(HandlerOf<ISubmitHandler>(target), h => h.OnSubmit(data));
         }
 
         /// <summary>Cancel (the back key) on the given object, or on the current selection.</summary>
         public static void Cancel(GameObject target = null)
         {
-            target ??= System?.currentSelectedGameObject;
-            var data = new BaseEventData(System);
+            target ??= Current?.currentSelectedGameObject;
+            var data = new BaseEventData(Current);
             Deliver<ICancelHandler>(HandlerOf<ICancelHandler>(target), h => h.OnCancel(data));
         }
 
         /// <summary>A navigation move from the current selection (or the given object), as the arrow keys send it.</summary>
         public static void Move(MoveDirection direction, GameObject target = null)
         {
-            target ??= System?.currentSelectedGameObject;
+            target ??= Current?.currentSelectedGameObject;
             var v = direction switch
             {
                 MoveDirection.Left => Vector2.left, MoveDirection.Right => Vector2.right,
                 MoveDirection.Up => Vector2.up, MoveDirection.Down => Vector2.down, _ => Vector2.zero
             };
-            var data = new AxisEventData(System) { moveDir = direction, moveVector = v };
+            var data = new AxisEventData(Current) { moveDir = direction, moveVector = v };
             Deliver<IMoveHandler>(HandlerOf<IMoveHandler>(target), h => h.OnMove(data));
         }
     }
