@@ -10,14 +10,21 @@ namespace UnityEngine
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum TransparencySortMode { Default, Perspective, Orthographic, CustomAxis }
 
-    /// <summary>Shader properties held by id: what Material and MaterialPropertyBlock keep.</summary>
+    /// <summary>Shader properties held by id: what Material and MaterialPropertyBlock keep. A list of pairs, so that
+    /// Instantiate copies it along with the material.</summary>
     [Serializable]
     internal sealed class PropertyValues
     {
-        internal Dictionary<int, object> values = new Dictionary<int, object>();
-        internal void Set(int id, object value) => values[id] = value;
-        internal T Get<T>(int id) => values.TryGetValue(id, out var v) && v is T t ? t : default;
-        internal void CopyTo(PropertyValues other) { other.values = new Dictionary<int, object>(values); }
+        [Serializable] internal struct Entry { public int id; public object value; }
+        internal List<Entry> entries = new List<Entry>();
+
+        internal void Set(int id, object value)
+        {
+            entries.RemoveAll(e => e.id == id);
+            entries.Add(new Entry { id = id, value = value });
+        }
+        internal T Get<T>(int id) => entries.FirstOrDefault(e => e.id == id).value is T v ? v : default;
+        internal void CopyTo(PropertyValues other) => other.entries = new List<Entry>(entries);
     }
 
     public partial class Renderer
@@ -84,7 +91,9 @@ namespace UnityEngine
         public float pixelsPerUnit { get; internal set; } = 100f;
         /// <summary>The sprite's extent in its own space; empty for the blank sprites that stand in for the game's art.</summary>
         public Bounds bounds { get; internal set; }
+        public Rect rect { get; internal set; }
         public Rect textureRect { get; internal set; }
+        public Vector2 pivot { get; internal set; }
     }
 
     public partial class Texture
@@ -136,6 +145,8 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => props.Set(Shader.PropertyToID(name), value);
         public void SetFloat(int id, float value) => props.Set(id, value);
         public float GetFloat(int id) => props.Get<float>(id);
+        public void SetVector(int id, Vector4 value) => props.Set(id, value);
+        public Vector4 GetVector(int id) => props.Get<Vector4>(id);
         public void SetTexture(string name, Texture value) => props.Set(Shader.PropertyToID(name), value);
     }
 
