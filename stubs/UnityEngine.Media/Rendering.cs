@@ -191,6 +191,7 @@ namespace UnityEngine.Rendering
 
     public static class GraphicsSettings
     {
+        static GraphicsSettings() => StandIn.Engine.Resetting += () => { transparencySortMode = default; transparencySortAxis = Vector3.forward; };
         public static TransparencySortMode transparencySortMode { get; set; }
         public static Vector3 transparencySortAxis { get; set; } = Vector3.forward;
     }
