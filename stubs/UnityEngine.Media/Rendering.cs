@@ -202,3 +202,8 @@ namespace UnityEngine.Experimental.Rendering
     public enum GraphicsFormat { None = 0, R8G8B8A8_UNorm = 8 }
     [Flags] public enum TextureCreationFlags { None = 0, MipChain = 1 }
 }
+
+namespace UnityEngine
+{
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+}
