@@ -71,8 +71,7 @@ namespace DG.Tweening
             Engine.LateUpdated += () => Update(UpdateType.Late);
             Engine.Resetting += () =>
             {
-                foreach (var t in tweens) t.Drop();
-                tweens.Clear();
+                foreach (var t in tweens.ToArray()) t.Despawn(false);
                 random = new System.Random(1);
             };
         }

@@ -99,7 +99,7 @@ namespace DG.Tweening
             {
                 double end = FullDuration, pos = full;
                 int last = Loops < 0 ? int.MaxValue : Loops - 1;
-                to = to < 0 ? 0 : to > end ? end : to;
+                to = to < 0 ? 0 : to > end - 1e-6 ? end : to;      // float steps that add up to the end reach it
                 if (wasComplete && to >= end) { if (parent == null) isPlaying = false; return; }
                 if (to >= pos)
                     while (true)
@@ -151,21 +151,14 @@ namespace DG.Tweening
             if (active) Despawn();
         }
 
-        /// <summary>Takes the tween out for good: OnKill fires, and so do those of its nested tweens.</summary>
-        internal void Despawn()
+        /// <summary>Takes the tween and its nested tweens out for good; OnKill fires unless the engine is being reset.</summary>
+        internal void Despawn(bool fire = true)
         {
             active = false;
             isPlaying = false;
             TweenManager.tweens.Remove(this);
-            Fire(onKill);
-            if (this is Sequence s) s.DespawnNested();
-        }
-
-        /// <summary>Engine reset: the tween is gone without a callback.</summary>
-        internal void Drop()
-        {
-            active = false;
-            isPlaying = false;
+            if (fire) Fire(onKill);
+            if (this is Sequence s) s.DespawnNested(fire);
         }
 
         internal void Complete(bool withCallbacks)
@@ -265,10 +258,10 @@ namespace DG.Tweening
 
         internal float LastInsert => lastInsert;
 
-        internal void DespawnNested()
+        internal void DespawnNested(bool fire)
         {
             foreach (var i in items)
-                if (i.Tween != null && i.Tween.active) i.Tween.Despawn();
+                if (i.Tween != null && i.Tween.active) i.Tween.Despawn(fire);
         }
 
         internal override void Startup()

@@ -102,7 +102,7 @@ namespace DG.Tweening.Core
             [typeof(Vector2)] = (Func<Vector2, Vector2, float, Vector2>)Vector2.LerpUnclamped,
             [typeof(Vector3)] = (Func<Vector3, Vector3, float, Vector3>)Vector3.LerpUnclamped,
             [typeof(Color)] = (Func<Color, Color, float, Color>)Color.LerpUnclamped,
-            [typeof(string)] = (Func<string, string, float, string>)Type,
+            [typeof(string)] = (Func<string, string, float, string>)Typed,
         };
 
         internal static readonly Dictionary<Type, Delegate> Adds = new Dictionary<Type, Delegate>
@@ -116,7 +116,7 @@ namespace DG.Tweening.Core
         };
 
         /// <summary>Text typed over: the first characters of the end text, then what is left of the start text.</summary>
-        private static string Type(string from, string to, float t)
+        private static string Typed(string from, string to, float t)
         {
             from ??= "";
             to ??= "";
