@@ -26,6 +26,7 @@ namespace Host
             Boot(data);
             Engine.Step(frames);
             Console.WriteLine($"host: stopped after {Time.frameCount} frames{(Engine.QuitRequested ? " (Application.Quit)" : "")}");
+            Engine.Reset(); // the end of the run, as quitting the player: the Zenject contexts dispose their IDisposables
             return 0;
         }
 
@@ -37,6 +38,7 @@ namespace Host
             Application.persistentDataPath = dataPath;
             Engine.SceneRequested += (name, mode) => Console.WriteLine($"scene {name}: requested ({mode})");
             Scenes.Register();
+            Scenes.MakeProjectContext();
             Engine.LoadNow(Scenes.First);
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using StandIn;
 using UnityEngine;
+using Zenject;
 
 namespace Host
 {
@@ -18,6 +19,20 @@ namespace Host
         {
             Engine.RegisterScene(First, () => Root(First, "Startup", "Startup"));
             Engine.RegisterScene("StartGame", () => Root("StartGame", "StartGame", "StartGame", "StartGameInstaller"));
+        }
+
+        /// <summary>
+        /// Makes the program's one ProjectContext, as the player does from Resources/ProjectContext before the first scene
+        /// context: a prefab holding the project's installers that are in the build (found by name).
+        /// </summary>
+        public static void MakeProjectContext()
+        {
+            var installers = new[] { "Custom.ProjectInstaller" }.Select(GameType).Where(t => t != null);
+            Engine.CreatingAssets = true;
+            try { ProjectContext.Prefab = Engine.Load(Engine.Prefab("ProjectContext", installers.Prepend(typeof(ProjectContext)).ToArray())); }
+            finally { Engine.CreatingAssets = false; }
+            try { _ = ProjectContext.Instance; }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
         private static GameObject Root(string scene, string name, params string[] componentTypes)
