@@ -39,7 +39,7 @@ namespace Zenject
         {
             if (Kind == From.Instance)
             {
-                Container.LazyInject(Instance);
+                Container.LazyInject(Instance); // as Zenject: an instance queued for injection is injected when first handed out
                 return new List<object> { Instance };
             }
             var concrete = ConcreteFor(contract);
@@ -77,7 +77,6 @@ namespace Zenject
                         made = new List<object> { Method(args) };
                         break;
                 }
-                foreach (var m in made) Container.LazyInject(m);
                 if (Cached) cache[concrete] = made;
                 return made;
             }
