@@ -130,7 +130,7 @@ namespace Zenject
         {
             for (var c = this; c != null; c = c.parent)
             {
-                int i = c.injectQueue.IndexOf(instance);
+                int i = c.injectQueue.FindIndex(o => ReferenceEquals(o, instance));
                 if (i < 0) continue;
                 c.injectQueue.RemoveAt(i);
                 c.InjectMembers(instance, new List<TypeValuePair>());
@@ -142,7 +142,7 @@ namespace Zenject
 
         public void Inject(object injectable, IEnumerable<object> extraArgs)
         {
-            injectQueue.Remove(injectable);
+            injectQueue.RemoveAll(o => ReferenceEquals(o, injectable));
             var args = Args(extraArgs);
             InjectMembers(injectable, args);
             CheckUnused(args, injectable.GetType());
