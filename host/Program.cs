@@ -26,6 +26,7 @@ namespace Host
             Boot(data);
             Engine.Step(frames);
             Console.WriteLine($"host: stopped after {Time.frameCount} frames{(Engine.QuitRequested ? " (Application.Quit)" : "")}");
+            Engine.Reset(); // the end of the run, as quitting the player: the Zenject contexts dispose their IDisposables
             return 0;
         }
 
@@ -39,6 +40,7 @@ namespace Host
             Engine.SceneRequested += (name, mode) => Console.WriteLine($"scene {name}: requested ({mode})");
             Scenes.Register();
             Engine.RunInitializeOnLoadMethods(typeof(Startup).Assembly, afterSceneLoad: false);
+            Scenes.MakeProjectContext();
             Engine.LoadNow(Scenes.First);
             Engine.RunInitializeOnLoadMethods(typeof(Startup).Assembly, afterSceneLoad: true);
         }
