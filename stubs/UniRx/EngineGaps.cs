@@ -44,6 +44,6 @@ namespace UnityEngine.UI
     public partial class Toggle
     {
         [System.Serializable] public class ToggleEvent : Events.UnityEvent<bool> { }
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleEvent onValueChanged = new ToggleEvent();
     }
 }

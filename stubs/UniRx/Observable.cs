@@ -199,32 +199,16 @@ namespace UniRx
 
 
         /// <summary>Repeats the source, but stops when a round completes without a value (so it can't spin forever).</summary>
-        public static IObservable<T> RepeatSafe<T>(this IObservable<T> source) =>
-            RxO.Create<T>(o =>
+        public static IObservable<T> RepeatSafe<T>(this IObservable<T> source) => RxO.Defer(() => RxO.Concat(Rounds(source)));
+
+        private static IEnumerable<IObservable<T>> Rounds<T>(IObservable<T> source)
+        {
+            for (bool gotValue = true; gotValue;)
             {
-                var current = new SerialDisposable();
-                bool stopped = false, running = false, again = false;
-                void Round()
-                {
-                    // A round that completes at once is restarted by the loop, not by recursion.
-                    if (running) { again = true; return; }
-                    running = true;
-                    do
-                    {
-                        again = false;
-                        bool gotValue = false;
-                        var inner = new SerialDisposable();
-                        current.Disposable = inner;
-                        inner.Disposable = source.Subscribe(System.Reactive.Observer.Create<T>(
-                            x => { gotValue = true; o.OnNext(x); },
-                            e => { stopped = true; o.OnError(e); },
-                            () => { if (!gotValue) { stopped = true; o.OnCompleted(); } else if (!stopped) Round(); }));
-                    } while (again && !stopped && !current.IsDisposed);
-                    running = false;
-                }
-                Round();
-                return current;
-            });
+                gotValue = false;
+                yield return RxO.Do(source, _ => gotValue = true);
+            }
+        }
 
         public static IObservable<T> Share<T>(this IObservable<T> source) => RxO.RefCount(RxO.Publish(source));
         public static IConnectableObservable<T> Publish<T>(this IObservable<T> source) => new Connectable<T>(RxO.Publish(source));
