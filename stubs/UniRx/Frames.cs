@@ -10,7 +10,7 @@ namespace UniRx
     public static partial class Observable
     {
         /// <summary>Runs step once a pass of the phase, from the next pass on, while it returns true.</summary>
-        private static IObservable<T> Passes<T>(MainLoop.Phase phase, Func<IObserver<T>, Func<bool>> start) =>
+        private static IObservable<T> Passes<T>(FrameCountType phase, Func<IObserver<T>, Func<bool>> start) =>
             RxO.Create<T>(o =>
             {
                 var step = start(o);
@@ -20,16 +20,16 @@ namespace UniRx
                 return tick;
             });
 
-        private static IObservable<long> Every(MainLoop.Phase phase) =>
+        private static IObservable<long> Every(FrameCountType phase) =>
             Passes<long>(phase, o => { long count = -1; return () => { if (count >= 0) o.OnNext(count); count++; return true; }; });
 
-        public static IObservable<long> EveryUpdate() => Every(MainLoop.Phase.Update);
-        public static IObservable<long> EveryFixedUpdate() => Every(MainLoop.Phase.FixedUpdate);
-        public static IObservable<long> EveryEndOfFrame() => Every(MainLoop.Phase.EndOfFrame);
+        public static IObservable<long> EveryUpdate() => Every(FrameCountType.Update);
+        public static IObservable<long> EveryFixedUpdate() => Every(FrameCountType.FixedUpdate);
+        public static IObservable<long> EveryEndOfFrame() => Every(FrameCountType.EndOfFrame);
 
         /// <summary>0 after the given number of frames (counting from the next pass), then every period frames if one is given.</summary>
         public static IObservable<long> TimerFrame(int dueTimeFrameCount, FrameCountType frameCountType = FrameCountType.Update) =>
-            Passes<long>(MainLoop.Of(frameCountType), o =>
+            Passes<long>(frameCountType, o =>
             {
                 int pass = 0, due = Math.Max(0, dueTimeFrameCount);
                 return () =>
@@ -42,7 +42,7 @@ namespace UniRx
             });
 
         public static IObservable<long> TimerFrame(int dueTimeFrameCount, int periodFrameCount, FrameCountType frameCountType = FrameCountType.Update) =>
-            Passes<long>(MainLoop.Of(frameCountType), o =>
+            Passes<long>(frameCountType, o =>
             {
                 int wait = Math.Max(0, dueTimeFrameCount), period = Math.Max(1, periodFrameCount);
                 long count = 0;
@@ -63,7 +63,7 @@ namespace UniRx
             RxO.Create<T>(o =>
             {
                 var pending = new CompositeDisposable();
-                var phase = MainLoop.Of(frameCountType);
+                var phase = frameCountType;
                 void Later(Action action)
                 {
                     int wait = Math.Max(0, frameCount);
@@ -92,7 +92,7 @@ namespace UniRx
             bool isUnity = !ReferenceEquals(unityObject, null);
             if (isUnity && unityObject == null) return Empty<TProperty>();
             var comparer = EqualityComparer<TProperty>.Default;
-            return Passes<TProperty>(MainLoop.Of(frameCountType), o =>
+            return Passes<TProperty>(frameCountType, o =>
             {
                 var previous = propertySelector(source);
                 o.OnNext(previous);

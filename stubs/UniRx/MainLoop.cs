@@ -14,8 +14,6 @@ namespace UniRx
 
     internal static class MainLoop
     {
-        internal enum Phase { FixedUpdate, Update, EndOfFrame }
-
         private sealed class Tick : IDisposable
         {
             public Action Action;
@@ -25,7 +23,6 @@ namespace UniRx
 
         private sealed class Timed : IDisposable
         {
-            public FrameScheduler Scheduler;
             public double Due;
             public Action Action;
             public bool Dead;
@@ -37,9 +34,9 @@ namespace UniRx
 
         static MainLoop()
         {
-            Engine.FixedUpdated += () => Run(Phase.FixedUpdate);
-            Engine.Updated += () => { RunTimed(); Run(Phase.Update); };
-            Engine.EndOfFrame += () => Run(Phase.EndOfFrame);
+            Engine.FixedUpdated += () => Run(FrameCountType.FixedUpdate);
+            Engine.Updated += () => { RunTimed(); Run(FrameCountType.Update); };
+            Engine.EndOfFrame += () => Run(FrameCountType.EndOfFrame);
             Engine.Resetting += () =>
             {
                 foreach (var list in ticks) { foreach (var t in list) t.Dead = true; list.Clear(); }
@@ -48,25 +45,22 @@ namespace UniRx
             };
         }
 
-        internal static Phase Of(FrameCountType type) =>
-            type == FrameCountType.FixedUpdate ? Phase.FixedUpdate : type == FrameCountType.EndOfFrame ? Phase.EndOfFrame : Phase.Update;
-
         /// <summary>Calls the action at each pass of the phase from the next one on, until disposed.</summary>
-        internal static IDisposable Every(Phase phase, Action action)
+        internal static IDisposable Every(FrameCountType phase, Action action)
         {
             var t = new Tick { Action = action };
             ticks[(int)phase].Add(t);
             return t;
         }
 
-        internal static IDisposable At(FrameScheduler scheduler, double due, Action action)
+        internal static IDisposable At(double due, Action action)
         {
-            var t = new Timed { Scheduler = scheduler, Due = due, Action = action };
+            var t = new Timed { Due = due, Action = action };
             timed.Add(t);
             return t;
         }
 
-        private static void Run(Phase phase)
+        private static void Run(FrameCountType phase)
         {
             var list = ticks[(int)phase];
             int n = list.Count;
@@ -83,7 +77,7 @@ namespace UniRx
         private static void RunTimed()
         {
             // Items due now run in the order of their due time; those scheduled meanwhile wait for the next frame.
-            var batch = timed.FindAll(t => !t.Dead && t.Due <= t.Scheduler.Seconds + 1e-6);
+            var batch = timed.FindAll(t => !t.Dead && t.Due <= FrameScheduler.Seconds + 1e-6);
             batch.Sort((a, b) => a.Due.CompareTo(b.Due));
             foreach (var t in batch)
             {
@@ -96,18 +90,14 @@ namespace UniRx
         }
     }
 
-    /// <summary>UniRx's MainThread scheduler for System.Reactive: its clock is the simulated time (scaled, or unscaled when
-    /// it ignores the time scale); work runs after the frame's Update, the earliest on the next pass.</summary>
+    /// <summary>UniRx's MainThread scheduler for System.Reactive: its clock is the simulated (scaled) time; work runs after
+    /// the frame's Update, once it is due.</summary>
     internal sealed class FrameScheduler : IScheduler
     {
         private static readonly DateTimeOffset epoch = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
-        public static readonly FrameScheduler MainThread = new FrameScheduler(false);
-        public static readonly FrameScheduler IgnoreTimeScale = new FrameScheduler(true);
-        private readonly bool unscaled;
+        public static readonly FrameScheduler MainThread = new FrameScheduler();
 
-        private FrameScheduler(bool unscaled) { this.unscaled = unscaled; }
-
-        public double Seconds => unscaled ? Time.unscaledTimeValue : Time.scaledTime;
+        public static double Seconds => Time.scaledTime;
         public DateTimeOffset Now => epoch.AddTicks((long)Math.Round(Seconds * TimeSpan.TicksPerSecond));
 
         public IDisposable Schedule<TState>(TState state, Func<IScheduler, TState, IDisposable> action) =>
@@ -119,7 +109,7 @@ namespace UniRx
         public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<IScheduler, TState, IDisposable> action)
         {
             var inner = new SerialDisposable();
-            var item = MainLoop.At(this, Seconds + Math.Max(0, dueTime.TotalSeconds), () => inner.Disposable = action(this, state));
+            var item = MainLoop.At(Seconds + Math.Max(0, dueTime.TotalSeconds), () => inner.Disposable = action(this, state));
             return new CompositeDisposable(item, inner);
         }
     }

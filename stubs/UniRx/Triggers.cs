@@ -35,7 +35,7 @@ namespace UniRx.Triggers
             disposables.Add(disposable);
             // An object that never woke gets no OnDestroy message: watch it each frame until it wakes or is gone.
             if (!activated && monitor == null)
-                monitor = MainLoop.Every(MainLoop.Phase.EndOfFrame, () => { if (this == null) OnDestroy(); });
+                monitor = MainLoop.Every(FrameCountType.EndOfFrame, () => { if (this == null) OnDestroy(); });
         }
 
         public void ForceRaiseOnDestroy() => OnDestroy();
