@@ -293,7 +293,7 @@ namespace Architecture
             RandomSpriteAnimationManager.Instance.AnimatedSprites.Clear();
         }
 
-        public void SaveAsync(bool onlyPermanentData)
+        public void SaveAsync(bool onlyPermanentData = false)
         {
             var data = ConstructSavedData();
             

@@ -199,14 +199,14 @@ namespace Managers {
             music.setParameterByNameWithLabel("Condition", newCondition);
         }
 
-        public void StopAllMusic(bool isDeath) {
+        public void StopAllMusic(bool isDeath = false, bool isAutoRelease = true) {
             if (isDeath) {
                 ChangeMusicState("Death");
             } else {
                 music.stop(STOP_MODE.ALLOWFADEOUT);
             }
 
-            music.release();
+            if (isAutoRelease) music.release();
         }
 
         public void FadeInMusic(float fadeTime) {

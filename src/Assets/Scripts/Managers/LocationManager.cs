@@ -103,7 +103,7 @@ namespace Managers
             disposable?.Dispose();
         }
 
-        public void RestartTo(string sceneName,bool saveOnlyPermanentData)
+        public void RestartTo(string sceneName,bool saveOnlyPermanentData = false)
         {
             if (sceneName != "BeachLocation")
             {
