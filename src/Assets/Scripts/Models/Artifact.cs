@@ -12,7 +12,6 @@ using Storages;
 using Utils;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
-using Rarity = ArtifactItem.ItemRarity;
 
 public class Artifact : Player.Improvement<ArtifactSettings, ArtifactData>, IEquatable<Artifact>, IArtifact
 {

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Communicate;
 using Custom;
+using Custom.Validators;
+using Custom.Values;
 using Actors.Enemies.Bosses;
 using Architecture;
 using Behavior.Actions;

@@ -1,0 +1,9 @@
+/// <summary>
+/// Ключи состояний игрока, в которых срабатывает модификатор (ModifierData.StateId).
+/// </summary>
+public enum ModifierStateKeyStorage
+{
+    Parry,
+    Dash,
+    Dash2
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Linq;
+using ScrObj;
+using UniRx;
+using UnityEngine;
+using Zenject;
+
+namespace Modifiers.Runes
+{
+    /// <summary>
+    /// Руна на уровне (сундук, магазин, хаб): при взаимодействии открывает окно выбора слота снаряжения
+    /// (ChooseModifierPresenter), куда ляжет её эффект; после применения сообщает OnApplyed и исчезает.
+    /// </summary>
+    public class RuneView : MonoBehaviour, IActionable
+    {
+        public class Factory : PlaceholderFactory<RuneView>
+        {
+            private readonly RuneSettings runeSettings;
+
+            public Factory(RuneSettings runeSettings)
+            {
+                this.runeSettings = runeSettings;
+            }
+
+            public override RuneView Create()
+            {
+                var types = runeSettings.defaultRuneTypes;
+                return CreateConcreteRune(types[UnityEngine.Random.Range(0, types.Count)].Type);
+            }
+
+            public RuneView CreateConcreteRune(Type effectType)
+            {
+                var rune = base.Create();
+                rune.SetEffect(effectType, runeSettings.runeSettings.FirstOrDefault(x => x.EffectType.Type == effectType));
+                return rune;
+            }
+        }
+
+        [SerializeField] private SpriteRenderer spriteRenderer;
+        [SerializeField] private ButtonHintWithName buttonHint;
+
+        public Subject<Transform> OnApplyed { get; } = new Subject<Transform>();
+        public ButtonHintWithName ButtonHintWithName => buttonHint;
+        public bool IsActed { get; set; }
+        public Type EffectType { get; private set; }
+
+        private RuneSettings.RuneData runeData;
+        private ChooseModifierPresenter chooseModifierPresenter;
+
+        [Inject]
+        private void Init(ChooseModifierPresenter chooseModifierPresenter)
+        {
+            this.chooseModifierPresenter = chooseModifierPresenter;
+        }
+
+        public void SetEffect(Type effectType, RuneSettings.RuneData runeData)
+        {
+            EffectType = effectType;
+            this.runeData = runeData;
+
+            if (spriteRenderer != null)
+                spriteRenderer.sprite = runeData.Sprite;
+        }
+
+        public void Act(GameObject actor)
+        {
+            var player = actor.GetComponent<PlayerStateBehaviour>();
+            if (player == null || IsActed || EffectType == null)
+                return;
+
+            chooseModifierPresenter.CreateModifier(EffectType, runeData, this);
+            chooseModifierPresenter.Open(player);
+        }
+
+        public void ApplyAndDestroy()
+        {
+            OnApplyed.OnNext(transform);
+            Destroy(gameObject);
+        }
+    }
+}
