@@ -70,7 +70,7 @@ namespace Perks
                 streams.Add(bowStream);
             }
 
-            player.StatsManagerPlayer.CritChance.AddModifier(modifier: critChanceModifier);
+            player.StatsManagerPlayer.CritChance.AddModifier(data: critChanceModifier);
 
             Observable.Merge(streams)
                 .Subscribe(_ => critChanceModifier.Value = CalculateValue())

@@ -34,7 +34,7 @@ namespace Perks
         {
             base.Apply(player);
 
-            player.StatsManagerPlayer.CritChance.AddModifier(modifier: critChanceModifier);
+            player.StatsManagerPlayer.CritChance.AddModifier(data: critChanceModifier);
 
             var dashStream = player.PlayerInputManager.Dash.Where(x => x);
             IObservable<bool> onHitStream = player.OnHit.SelectTo(false);

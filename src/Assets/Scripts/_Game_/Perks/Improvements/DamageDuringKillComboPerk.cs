@@ -35,7 +35,7 @@ namespace Perks
         {
             base.Apply(player);
 
-            player.StatsManagerPlayer.Damage.AddModifier(modifier: damageModifier);
+            player.StatsManagerPlayer.Damage.AddModifier(data: damageModifier);
 
             int killCombo = player.ComboManager.KillCombo.Count.Value;
             UpdateModifier(killCombo);
