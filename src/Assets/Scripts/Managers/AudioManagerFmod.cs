@@ -199,7 +199,7 @@ namespace Managers {
             music.setParameterByNameWithLabel("Condition", newCondition);
         }
 
-        public void StopAllMusic(bool isDeath) {
+        public void StopAllMusic(bool isDeath = false) {
             if (isDeath) {
                 ChangeMusicState("Death");
             } else {

@@ -5,6 +5,7 @@ using Custom;
 using DG.Tweening;
 using FMOD.Studio;
 using Managers;
+using Models;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

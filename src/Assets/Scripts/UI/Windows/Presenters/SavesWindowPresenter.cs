@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Architecture;
+using Managers;
 using Models.Memento;
 using UI.Windows;
 using UniRx;

@@ -1,6 +1,8 @@
 using System;
 using Custom;
 using DG.Tweening;
+using Managers;
+using Models;
 using UniRx;
 using UnityEngine;
 using Zenject;
