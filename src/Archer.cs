@@ -8,6 +8,7 @@ using Projectiles;
 using UniRx;
 using UniRx.Triggers;
 using Models;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 public sealed class Archer : PlayerStateBehaviour
 {

@@ -10,6 +10,7 @@ using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 namespace Projectiles.AxeProjectile
 {

@@ -12,6 +12,7 @@ using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
 using Observable = UniRx.Observable;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 namespace Projectiles.RotatedProjectile
 {

@@ -3,6 +3,7 @@ using Models;
 using Projectiles.RotatedProjectile;
 using UnityEngine;
 using Zenject;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 public class RotateStatePlayer : State
 {

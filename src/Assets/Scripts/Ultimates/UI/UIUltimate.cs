@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 namespace Equipment
 {

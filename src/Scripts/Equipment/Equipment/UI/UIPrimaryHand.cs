@@ -1,4 +1,3 @@
-using Input;
 using Models;
 using TMPro;
 using UI.General;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Input;
 using Models;
 using TMPro;
 using UI.General;

@@ -11,6 +11,8 @@ using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
+using ScrObj.PlayerEquipments.DamagingEquipments;
+using States;
 
 public sealed class Wizard : PlayerStateBehaviour
 {

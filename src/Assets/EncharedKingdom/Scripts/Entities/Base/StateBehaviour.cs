@@ -14,6 +14,7 @@ using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;
+using States;
 
 public abstract class StateBehaviour : MonoBehaviour, IStatsValidator, ICommunicate
 {

@@ -7,6 +7,7 @@ using Models;
 using UniRx;
 using UnityEngine;
 using Zenject;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 
 public class AutoBowArrow : MonoBehaviour, IPoolable<Vector2, Vector2, AutoBowUltimate, PlayerStateBehaviour, bool>

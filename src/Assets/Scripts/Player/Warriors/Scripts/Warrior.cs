@@ -6,6 +6,8 @@ using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
+using ScrObj.PlayerEquipments.DamagingEquipments;
+using States;
 using static BowView;
 
 public class Warrior : PlayerStateBehaviour

@@ -4,6 +4,7 @@ using Managers.Target;
 using Projectiles;
 using UniRx;
 using UnityEngine;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 using static MyNumber;
 using static UniRx.ObservableExtensions;
 

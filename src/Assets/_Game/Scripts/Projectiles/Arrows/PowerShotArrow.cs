@@ -7,6 +7,7 @@ using UnityEngine;
 using Zenject;
 using Models;
 using Managers;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 namespace Projectiles.Arrows {
     public class PowerShotArrow : MonoBehaviour, IPoolable<Vector2, GameObject, PowerShotUltimate,

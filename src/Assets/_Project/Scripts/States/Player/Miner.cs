@@ -15,6 +15,8 @@ using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
 using State = InsaneScatterbrain.States.State;
+using ScrObj.PlayerEquipments.DamagingEquipments;
+using States;
 
 public class Miner : PlayerStateBehaviour, ISecondaryCooldownable, ICooldownable
 {

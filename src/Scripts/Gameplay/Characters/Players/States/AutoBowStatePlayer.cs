@@ -2,6 +2,7 @@ using System;
 using UniRx;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 namespace States.Player {
     public class AutoBowStatePlayer : State {

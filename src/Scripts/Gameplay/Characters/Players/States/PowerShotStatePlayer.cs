@@ -4,6 +4,7 @@ using Models;
 using Projectiles.Arrows;
 using UniRx;
 using UnityEngine;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 namespace States.Player {
     public class PowerShotStatePlayer : State {

@@ -5,6 +5,7 @@ using Models;
 using Projectiles;
 using UnityEngine;
 using Zenject;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 public class KnifeThrowUltimateState : State
 {

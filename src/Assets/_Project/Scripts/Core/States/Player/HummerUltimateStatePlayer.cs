@@ -1,5 +1,6 @@
 using Models;
 using UnityEngine;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 public class HummerUltimateStatePlayer : State
 {

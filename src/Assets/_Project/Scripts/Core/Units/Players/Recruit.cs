@@ -15,6 +15,7 @@ using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
 using Zenject;
+using ScrObj.PlayerEquipments.DamagingEquipments;
 
 public class Recruit : PlayerStateBehaviour
 {

@@ -9,6 +9,9 @@ using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
+using ScrObj.PlayerEquipments.DamagingEquipments;
+using States;
+using ScrObj.PlayerEquipments.DamagingEquipments.ShootLogic;
 
 /// <summary>
 /// Класс Игрока

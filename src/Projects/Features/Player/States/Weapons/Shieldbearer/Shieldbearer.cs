@@ -12,6 +12,8 @@ using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
+using ScrObj.PlayerEquipments.DamagingEquipments;
+using States;
 
 public class Shieldbearer : PlayerStateBehaviour
 {
