@@ -2,7 +2,7 @@ using System;
 using Models;
 using System.Collections.Generic;
 using System.Linq;
-using Models.StatisticData;
+using static Models.StatisticData;
 using TypeReferences;
 using UniRx;
 

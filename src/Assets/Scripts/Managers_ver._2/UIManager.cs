@@ -17,6 +17,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Zenject;
+using Custom;
 using Tween = DG.Tweening.Tween;
 
 public class UIManager : MonoBehaviour

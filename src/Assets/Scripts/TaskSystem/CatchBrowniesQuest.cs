@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Architecture;
+using InsaneScatterbrain.MapGraph;
 using Managers;
 using Quests;
 using UniRx;

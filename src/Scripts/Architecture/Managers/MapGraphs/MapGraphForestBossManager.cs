@@ -55,7 +55,7 @@ public class MapGraphForestBossManager : MapGraphManager
             if (exit != null)
                 start = GetExitData(exit, savedExit.ExitRoom.Bounds).Position;
         }
-        exits.Add(new ExitData(Exit));
+        exits.Add(new ExitData(Exit, null));
     }
     protected override void ConfigureMapGraph()
     {

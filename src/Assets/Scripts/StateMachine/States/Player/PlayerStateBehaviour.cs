@@ -55,6 +55,7 @@ using Triggers.Achievements.Blessing;
 using UnityEngine.Serialization;
 using Architecture.StaticData;
 using Achievements.Steam;
+using Hub;
 using Common.Types.Damageable;
 using Common.Types.Effects;
 using Shared;

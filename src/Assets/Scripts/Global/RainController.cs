@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>The rain of a location: the weather's strengths that its particles and shaders read each frame.</summary>
+public class RainController : MonoBehaviour
+{
+    [Range(0f, 1f)] public float masterIntensity = 1f;
+    [Range(0f, 1f)] public float rainIntensity = 1f;
+    [Range(0f, 1f)] public float windIntensity;
+    [Range(0f, 1f)] public float fogIntensity;
+    [Range(0f, 1f)] public float lightningIntensity;
+}
