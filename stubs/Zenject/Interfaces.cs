@@ -38,11 +38,11 @@ namespace Zenject
     public interface ILateTickable { void LateTick(); }
 
     public interface IFactory { }
-    public interface IFactory<TValue> : IFactory { TValue Create(); }
-    public interface IFactory<TParam1, TValue> : IFactory { TValue Create(TParam1 param); }
-    public interface IFactory<TParam1, TParam2, TValue> : IFactory { TValue Create(TParam1 param1, TParam2 param2); }
-    public interface IFactory<TParam1, TParam2, TParam3, TValue> : IFactory { TValue Create(TParam1 param1, TParam2 param2, TParam3 param3); }
-    public interface IFactory<TParam1, TParam2, TParam3, TParam4, TValue> : IFactory { TValue Create(TParam1 param1, TParam2 param2, TParam3 param3, TParam4 param4); }
+    public interface IFactory<out TValue> : IFactory { TValue Create(); }
+    public interface IFactory<in TParam1, out TValue> : IFactory { TValue Create(TParam1 param); }
+    public interface IFactory<in TParam1, in TParam2, out TValue> : IFactory { TValue Create(TParam1 param1, TParam2 param2); }
+    public interface IFactory<in TParam1, in TParam2, in TParam3, out TValue> : IFactory { TValue Create(TParam1 param1, TParam2 param2, TParam3 param3); }
+    public interface IFactory<in TParam1, in TParam2, in TParam3, in TParam4, out TValue> : IFactory { TValue Create(TParam1 param1, TParam2 param2, TParam3 param3, TParam4 param4); }
 
     public interface IPoolable { void OnSpawned(); void OnDespawned(); }
     public interface IPoolable<TParam1> { void OnSpawned(TParam1 p1); void OnDespawned(); }

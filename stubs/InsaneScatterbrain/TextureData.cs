@@ -1,0 +1,26 @@
+// Stand-in for Insane Scatterbrain's Map Graph: TextureData, the texture a graph outputs, as pixels that become a Texture2D.
+using UnityEngine;
+
+namespace InsaneScatterbrain.MapGraph
+{
+    public class TextureData
+    {
+        private readonly int width, height;
+        private readonly Color32[] colors;
+
+        public TextureData(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            colors = new Color32[width * height];
+        }
+
+        public Texture2D ToTexture2D()
+        {
+            var texture = new Texture2D(width, height);
+            for (int i = 0; i < colors.Length; i++) texture.SetPixel(i % width, i / width, colors[i]);
+            texture.Apply();
+            return texture;
+        }
+    }
+}
