@@ -16,6 +16,7 @@ namespace Models
 		SlowdownEffect,
 		Water,
 		Trap,
-		Cheats
+		Cheats,
+		All
 	}
 }

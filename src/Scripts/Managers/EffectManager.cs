@@ -93,7 +93,7 @@ public class EffectManager : IDisposable
     {
         foreach (Effect.Data data in effectManagerData.Effects)
         {
-            Effect effect = effectFactory.Create(data, owner, stackCount: 1);
+            Effect effect = effectFactory.Create(data, owner, level: 1);
             AddEffect(effect, owner);
         }
     }

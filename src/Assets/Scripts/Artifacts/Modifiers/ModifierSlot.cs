@@ -104,7 +104,7 @@ namespace Modifiers
             }
         }
 
-        public ExtendableEffect GetEffect(ICommunicate owner, bool includeExtensions = false)
+        public ExtendableEffect GetEffect(ICommunicate owner = null, bool includeExtensions = false)
         {
             var effect = (ExtendableEffect)effectFactory.Create(EffectKey, EffectLevel, owner);
             effect.BaseData.Coefficient = Settings.Coefficient;

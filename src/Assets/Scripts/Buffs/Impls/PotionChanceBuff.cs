@@ -1,4 +1,3 @@
-using Buffs.Base;
 using Managers;
 using UnityEngine;
 

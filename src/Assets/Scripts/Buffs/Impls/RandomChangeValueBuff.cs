@@ -1,6 +1,5 @@
 using System;
 using Blessings.Behaviors;
-using Buffs.Base;
 using Communicate;
 using Effects.Base;
 using Effects.Concrete;

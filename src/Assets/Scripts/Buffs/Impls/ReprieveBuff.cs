@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Buffs.Base;
 using Communicate;
 using UniRx;
 using UnityEngine;

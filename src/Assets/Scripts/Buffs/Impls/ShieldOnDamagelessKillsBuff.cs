@@ -1,5 +1,4 @@
 using System;
-using Buffs.Base;
 using Effects.Concrete;
 using UniRx;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using Buffs.Base;
 using Inventory;
 using Player;
 using UniRx;

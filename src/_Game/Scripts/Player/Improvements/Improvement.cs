@@ -14,6 +14,7 @@ namespace Player {
         public TData ImprovementSavableData { get; protected set; }
         protected CompositeDisposable disposable = new CompositeDisposable();
         protected PlayerStateBehaviour eeu;
+        protected PlayerStateBehaviour PlayerOwner => eeu;
         
         public Improvement(TSettings improvementSettings, TData improvementSavableData) {
             ImprovementSettings    = improvementSettings;

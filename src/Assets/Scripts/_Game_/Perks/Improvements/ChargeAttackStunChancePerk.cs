@@ -1,7 +1,6 @@
 using Architecture;
 using Communicate;
 using Custom;
-using HealthSystem;
 using Models;
 using UniRx;
 using UnityEngine;

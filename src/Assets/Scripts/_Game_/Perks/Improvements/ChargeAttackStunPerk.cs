@@ -1,6 +1,5 @@
 using Communicate;
 using Custom;
-using HealthSystem;
 using Models;
 using UniRx;
 using UnityEngine;

@@ -54,7 +54,7 @@ public class EffectFactory
         }
     }
     
-    public Effect Create(Type effectId, int level, ICommunicate owner)
+    public Effect Create(Type effectId, int level, ICommunicate owner = null)
     {
         var data = settings.GetSettings(effectId);
         return Create(data, owner, level);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Effects.Base;
-using Effects.Runes;
 using Sirenix.OdinInspector;
 using TypeReferences;
 using UnityEngine;
