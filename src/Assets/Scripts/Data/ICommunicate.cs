@@ -15,6 +15,5 @@ namespace Communicate
         IBehaviorManager GetBehaviorManager();
         StatsManager GetStats();
         void AddEffect(Effect effect);
-        void RemoveEffect(string effectId);
     }
 }
