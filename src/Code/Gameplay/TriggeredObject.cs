@@ -4,7 +4,6 @@ using TypeReferences;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
-using Views.Objects;
 
 public abstract class TriggeredObject : Usable
 {

@@ -6,7 +6,6 @@ using UI.General;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
-using Views.Objects;
 using Zenject;
 using Object = UnityEngine.Object;
 

@@ -1,4 +1,3 @@
-using Artifacts;
 using Factories;
 using Models;
 using Player;

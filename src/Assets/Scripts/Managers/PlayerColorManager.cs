@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Architecture;
 using Models;
-using Models.ColorData;
+using static Models.ColorData;
 using UnityEngine;
 using Zenject;
 using Random = UnityEngine.Random;

@@ -1,5 +1,4 @@
 using System;
-using Blessings.Behaviors;
 using Buffs.Base;
 using Communicate;
 using Effects.Base;

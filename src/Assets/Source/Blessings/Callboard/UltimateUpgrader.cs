@@ -1,6 +1,5 @@
 using Audio;
 using Custom;
-using Inventory;
 using Plugins.InsaneScatterbrain.MapGraph.DataSets;
 using UI.General;
 using UI.Windows;

@@ -1,7 +1,6 @@
 using Audio;
 using Custom;
 using FunkyCode;
-using Inventory;
 using Plugins.InsaneScatterbrain.MapGraph.DataSets;
 using UI.General;
 using UI.Objects;

@@ -1,6 +1,5 @@
 using System;
 using Communicate;
-using Inventory;
 using Models;
 using Player;
 using UniRx;

@@ -1,6 +1,5 @@
 using System;
 using Custom.Values;
-using Inventory;
 using Managers;
 using Models;
 using Player;

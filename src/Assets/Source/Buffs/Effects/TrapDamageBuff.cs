@@ -1,6 +1,5 @@
 using System;
 using Buffs.Base;
-using Inventory;
 using Player;
 using UniRx;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using System;
 using Custom;
-using Inventory;
-using Inventory.Base;
 using Player;
 
 namespace Buffs

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Architecture.ColorStorage;
 using Effects;
 using Models;
 using UniRx;

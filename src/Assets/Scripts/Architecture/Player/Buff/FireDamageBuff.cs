@@ -1,5 +1,4 @@
 using System;
-using Architecture.ColorStorage;
 using Models;
 using UniRx;
 

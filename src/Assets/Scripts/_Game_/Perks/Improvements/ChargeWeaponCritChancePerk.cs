@@ -1,4 +1,3 @@
-using Inventory.Weapons;
 using Models;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using UI.Windows;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Yaga;
+using static Yaga;
 using Zenject;
 
 public class RunesRemoverWindow : Window

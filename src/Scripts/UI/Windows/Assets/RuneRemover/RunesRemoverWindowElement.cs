@@ -6,7 +6,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Yaga;
+using static Yaga;
 
 public class RunesRemoverWindowElement : MonoBehaviour, ISelectHandler, IDeselectHandler
 {

@@ -6,7 +6,7 @@ using Modifiers;
 using UI.Windows;
 using UniRx;
 using UnityEngine;
-using Yaga;
+using static Yaga;
 
 public class RunesRemoverPresenter : DataWindowPresenter<RunesRemoverWindow, BlessingData[]>
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using Architecture;
 using Cinemachine;
 using Models;
-using Models.ColorData;
+using static Models.ColorData;
 using Models.Memento;
 using Player;
 using UI.Windows;
