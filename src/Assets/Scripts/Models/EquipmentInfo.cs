@@ -10,8 +10,6 @@ namespace Models
         public readonly EquipmentData data;
         public readonly PlayerEquipment settings;
 
-        public bool IsEmpty => settings == null;
-
         public EquipmentInfo(EquipmentData data, PlayerEquipment settings)
         {
             this.data = data;

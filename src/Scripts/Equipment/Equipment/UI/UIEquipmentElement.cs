@@ -14,7 +14,7 @@ namespace Equipment
 
         public void SetPlayer(PlayerStateBehaviour player)
         {
-            if (player == null) return;
+            if (player == null || player == this.player) return;
 
             this.player = player;
             playerInventory = player.Inventory;
