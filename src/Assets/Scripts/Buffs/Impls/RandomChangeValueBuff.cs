@@ -1,5 +1,4 @@
 using System;
-using Blessings.Behaviors;
 using Communicate;
 using Effects.Base;
 using Effects.Concrete;

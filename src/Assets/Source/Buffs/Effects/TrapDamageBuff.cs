@@ -1,5 +1,4 @@
 using System;
-using Inventory;
 using Player;
 using UniRx;
 using UnityEngine;
