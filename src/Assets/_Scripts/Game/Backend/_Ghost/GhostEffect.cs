@@ -2,7 +2,7 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 using Zenject;
-using static Custom.MyMonoPool;
+using Custom;
 
 public class GhostEffect : MonoBehaviour, IPoolable<PlayerStateBehaviour, float, Color>
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Zenject;
-using static Custom.MyMonoPool;
+using Custom;
 
 public class GhostWeapon: MonoBehaviour
 {

@@ -6,7 +6,7 @@ using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
-using static Custom.MyMonoPool;
+using Custom;
 using Random = UnityEngine.Random;
 
 public class SwampBossSlugBubble : Projectile

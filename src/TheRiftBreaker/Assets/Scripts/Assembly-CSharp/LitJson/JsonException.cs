@@ -1,0 +1,13 @@
+using System;
+
+namespace LitJson
+{
+	public class JsonException : Exception
+	{
+		public JsonException() { }
+
+		public JsonException(string message) : base(message) { }
+
+		public JsonException(string message, Exception innerException) : base(message, innerException) { }
+	}
+}
