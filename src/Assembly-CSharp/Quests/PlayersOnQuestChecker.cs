@@ -1,7 +1,6 @@
 using System;
 using Custom;
 using Data;
-using Events;
 using InsaneScatterbrain;
 using InsaneScatterbrain.MapGraph;
 using InsaneScatterbrain.ScriptGraph;

@@ -1,5 +1,4 @@
 using Models.Memento;
-using Plugins.MyEnumerable;
 using UnityEngine;
 using Architecture;
 using Zenject;
@@ -20,7 +19,7 @@ public class MenuLoadGamePanel : MonoBehaviour {
 
     public void SetSaves() {
         ((saveManager.LoadData().saveData?.GameData ?? new GameData[4])).Enumerated().ForEach(gameData => {
-            saveButtons[gameData.i].GetComponent<MenuLoadGameButton>().SetGameData(gameData.Item, gameData.i);
+            saveButtons[gameData.index].GetComponent<MenuLoadGameButton>().SetGameData(gameData.item, gameData.index);
         });
     }
 }

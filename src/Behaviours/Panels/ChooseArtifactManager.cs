@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 using Managers;
 using Models;
-using Plugins.MyEnumerable;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

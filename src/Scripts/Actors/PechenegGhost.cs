@@ -1,6 +1,5 @@
 using Effects.Base;
 using Managers;
-using MyExtensions;
 using System.Linq;
 using BehaviorDesigner.Runtime;
 using UniRx;

@@ -9,7 +9,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Plugins.MyEnumerable;
 using UnityEngine.InputSystem;
 using Sirenix.OdinInspector;
 

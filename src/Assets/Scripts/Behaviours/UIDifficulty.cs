@@ -4,7 +4,6 @@ using Cinemachine;
 using DG.Tweening;
 using Lean.Localization;
 using Models;
-using Plugins.MyEnumerable;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

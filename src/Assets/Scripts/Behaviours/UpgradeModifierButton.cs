@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UniRx;
 using Behaviours;
 using Architecture;
-using Plugins.MyEnumerable;
 using Zenject;
 
 public class UpgradeModifierButton : MonoBehaviour {

@@ -8,7 +8,6 @@ using Effects.Concrete;
 
 using Effects.Base;
 
-using MideNia.UtilityGames;
 
 using Effects;
 

@@ -2,7 +2,6 @@ using System;
 
 using Base.Selectables;
 
-using Enums;
 
 using Models;
 

@@ -4,7 +4,6 @@ using Effects.Base;
 
 using Effects.Concrete;
 
-using Enums;
 
 using Managers;
 

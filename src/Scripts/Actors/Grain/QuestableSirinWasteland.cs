@@ -2,7 +2,6 @@ using System;
 using Architecture;
 using Cysharp.Threading.Tasks;
 using Managers;
-using MyExtensions;
 using Quests;
 using UniRx;
 using UniRx.Triggers;

@@ -1,5 +1,4 @@
 using Managers;
-using MyExtensions;
 using Quests;
 using UniRx;
 using UniRx.Triggers;

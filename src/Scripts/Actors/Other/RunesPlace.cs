@@ -1,5 +1,4 @@
 using Modifiers.Runes;
-using MyExtensions;
 using UnityEngine;
 using Zenject;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Architecture;
-using Extensions.UniRx;
 using Managers;
 using Models;
 using Modifiers;

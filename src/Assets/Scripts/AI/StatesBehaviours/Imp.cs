@@ -1,6 +1,5 @@
 using System;
 using Managers;
-using MyOwnNamespace.Interfaces;
 using UniRx;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using Actors.Enemies;
 using Managers;
-using MyOwnNamespace.Interfaces;
 using UniRx;
 using UnityEngine;
 using Zenject;

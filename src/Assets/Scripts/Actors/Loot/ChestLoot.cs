@@ -8,7 +8,6 @@ using Managers;
 using Models;
 using Modifiers.Runes;
 using TypeReferences;
-using Structure;
 using UnityEngine;
 using Zenject;
 

@@ -13,7 +13,6 @@ using TypeReferences;
 using Quests;
 using UniRx;
 using InsaneScatterbrain.ScriptGraph;
-using MyExtentions;
 
 public abstract class BlessingCharacter : MonoBehaviour
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Custom.Extensions;
 using Factories;
 using KeyStorages;
-using Torradex.Helpers.Collection;
 using Managers;
 using Models;
 using Models.Memento;

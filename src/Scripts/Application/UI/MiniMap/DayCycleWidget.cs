@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Extensions.UniRx;
 using Managers;
 using ScrObj;
 using UniRx;

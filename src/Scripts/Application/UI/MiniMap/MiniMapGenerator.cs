@@ -1,5 +1,4 @@
 using Cinemachine;
-using Extensions.UniRx;
 using Managers;
 using UniRx;
 using UnityEngine;

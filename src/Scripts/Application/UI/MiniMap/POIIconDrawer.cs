@@ -1,4 +1,3 @@
-using Extensions.UniRx;
 using Managers;
 using Themes.Netherworld;
 using UniRx;

@@ -26,8 +26,8 @@ public class MapGraphForestBossManager : MapGraphManager
 
         positions.Enumerated().ForEach(tuple =>
         {
-            var exit = exits[tuple.Index];
-            var obj = GameObjectFactory.Create(locationExitPrefab.gameObject, mainParent, new Vector3(tuple.Item.x, tuple.Item.y));
+            var exit = exits[tuple.index];
+            var obj = GameObjectFactory.Create(locationExitPrefab.gameObject, mainParent, new Vector3(tuple.item.x, tuple.item.y));
             var exitComponent = obj.GetComponent<LocationExit>();
             exitComponent.SetExit(exit.Position, exit.Exit);
             exitPrefabs.Add(exitComponent);

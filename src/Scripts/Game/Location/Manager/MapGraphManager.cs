@@ -4,7 +4,6 @@ using System.Linq;
 using FunkyCode;
 using InsaneScatterbrain.MapGraph;
 using InsaneScatterbrain.ScriptGraph;
-using MyExtension;
 using UniRx;
 using UnityEngine;
 using Zenject;

@@ -1,5 +1,4 @@
 using Cinemachine;
-using Core.SaveSystem.Core;
 using Custom.Global;
 using Factories;
 using FMODUnity;

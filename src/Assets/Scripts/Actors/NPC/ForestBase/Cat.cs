@@ -1,5 +1,4 @@
 using System;
-using Events;
 using Managers;
 using Models;
 using TMPro;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Archi_Full_Remake.Scripts.Adapters.Abstracts;
 using Architecture._SO.Scripts;
 using Custom.Values;
 using Managers;

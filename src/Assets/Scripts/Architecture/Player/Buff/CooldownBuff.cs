@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using Archi_Full_Remake.Scripts.Adapters.Abstracts;
 using Models;
 using UniRx;
 

@@ -21,7 +21,6 @@ using Modifiers;
 using Models;
 using Models.Memento;
 using PlayerDisplayer;
-using Triggers;
 using Managers;
 using Properties.Bow;
 using Projectiles;
@@ -38,29 +37,17 @@ using DG.Tweening.Plugins.Core.PathCore;
 using Player.Action.Actions;
 using Shrines;
 using Systems.ProjectileSystem;
-using Core.SaveLoad;
 using States.Player;
-using Triggers.Achievements.CraftItem;
-using Triggers.Achievements.Economy;
-using Triggers.Achievements.Exploration;
-using Triggers.Achievements.Player;
-using Triggers.Achievements.Quests;
 using UI.Localization;
 using UnityEngine.SceneManagement;
-using Utilities;
-using Utilities.Extensions;
 using Views;
 using Random = UnityEngine.Random;
-using Triggers.Achievements.Blessing;
 using UnityEngine.Serialization;
 using Architecture.StaticData;
 using Achievements.Steam;
-using Common.Types.Damageable;
-using Common.Types.Effects;
 using Shared;
 using UnityEngine.VFX;
 using Zenject;
-using And = Triggers.Achievements.Player.Criterias.Conditions.Leaf.ThinCondition.And;
 
 public abstract class PlayerStateBehaviour : StateBehaviour,
     IPlayerStatsValidator

@@ -1,7 +1,6 @@
 using System;
 using Game;
 using Models;
-using SOLLALIO.Common.ProcessManagerRoutine;
 
 namespace Talents
 {

@@ -3,7 +3,6 @@ using Architecture;
 using Game;
 using Lean.Localization;
 using Models;
-using SOLLALIO.Common.ProcessManagerRoutine;
 using static UniRx.ObservableExtensions;
 using static UniRx.DisposableExtensions;
 

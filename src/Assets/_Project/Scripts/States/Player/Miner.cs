@@ -4,7 +4,6 @@ using DamageNumbersPro;
 using DG.Tweening;
 using FMODUnity;
 using Models;
-using Modules.DamageEditor.Runtime.StateDataScriptableObjects;
 using Projectiles.Arrows;
 using Projectiles.Arrows.Ultimate;
 using SolidUtilities.Extensions;

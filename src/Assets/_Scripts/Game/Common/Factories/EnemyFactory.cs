@@ -1,6 +1,5 @@
 using System;
 using Communicate;
-using Multis.Base;
 using UnityEngine;
 using Zenject;
 

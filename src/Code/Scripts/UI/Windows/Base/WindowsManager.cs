@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AlmostEngine.Preview;
-using Commands;
-using Commands.Gameplay;
 using Effects.Base;
 using Managers;
 using UI.General;

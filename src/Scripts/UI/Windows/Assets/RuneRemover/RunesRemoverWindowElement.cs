@@ -1,6 +1,5 @@
 using Architecture;
 using Lean.Localization;
-using MyExtensions;
 using UI.Windows;
 using UniRx;
 using UnityEngine;

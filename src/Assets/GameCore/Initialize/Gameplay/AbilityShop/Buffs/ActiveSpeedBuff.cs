@@ -1,6 +1,5 @@
 using System;
 using FMOD.Studio;
-using GlobalEvents;
 using Models;
 using UniRx;
 using UnityEngine;

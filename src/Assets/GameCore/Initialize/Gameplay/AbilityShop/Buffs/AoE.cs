@@ -3,7 +3,6 @@ using System.Linq;
 using Communicate;
 using Effects.Base;
 using Effects.Concrete;
-using GlobalEvents;
 using Models;
 using UniRx;
 using UnityEngine;

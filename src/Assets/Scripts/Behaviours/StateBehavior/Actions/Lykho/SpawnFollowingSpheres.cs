@@ -1,7 +1,6 @@
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
-using Utilities;
 using Zenject;
 using Random = UnityEngine.Random;
 

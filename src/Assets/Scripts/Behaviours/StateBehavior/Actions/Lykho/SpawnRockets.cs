@@ -8,7 +8,6 @@ using Managers;
 using Sirenix.Utilities;
 using UnityEngine;
 using Zenject;
-using Utilities;
 using Random = UnityEngine.Random;
 
 namespace BehaviourDesigner.StateBehavior.Action

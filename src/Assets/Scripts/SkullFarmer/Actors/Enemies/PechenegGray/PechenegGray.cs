@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Common.Coroutines;
-using Common.Models;
 using FMODUnity;
 using Models;
 using UniRx;

@@ -3,7 +3,6 @@ using AudioManager.Enums;
 using DG.Tweening;
 using Models;
 using Projectiles;
-using Projectiles.Factory;
 using Projectiles.Halberds;
 using Projectiles.Halberds.ArtifactBowArrows;
 using Projectiles.Player;

@@ -1,5 +1,5 @@
 using Architecture;
-using Artifact;
+using static Artifact;
 using Buffs;
 using Lean.Localization;
 using Managers;

@@ -1,6 +1,5 @@
 using System;
 using Atomic.Elements;
-using Common.Utility;
 using Data;
 using FMODUnity;
 using Models;

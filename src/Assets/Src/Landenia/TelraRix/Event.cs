@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using LitJson;
+using UnityEngine;
+
+namespace TelraRix
+{
+    /// <summary>One analytics event: its name, the context that raised it, when, and its values. The EventManager keeps
+    /// the unsent ones on disk (as JSON) and sends them; the game has no analytics server here, so sending hands the
+    /// event's JSON to the log, and the event is done.</summary>
+    public class Event
+    {
+        public string Name;
+        public string Context;
+        public long Time;
+        public Dictionary<string, string> Values = new Dictionary<string, string>();
+
+        private Status status = Status.Idle;
+
+        [JsonIgnore] public bool IsIdle => status == Status.Idle;
+        [JsonIgnore] public bool IsDone => status == Status.Done;
+
+        public void Send()
+        {
+            if (status != Status.Idle) return;
+            status = Status.Sending;
+            Debug.Log("[TelraRix] " + JsonMapper.ToJson(this));
+            status = Status.Done;
+        }
+
+        private enum Status
+        {
+            Idle,
+            Sending,
+            Done
+        }
+    }
+
+    /// <summary>Builds an Event value by value: the device, the platform and the language, and any named value.</summary>
+    public class EventBuilder
+    {
+        private readonly Event evt;
+
+        private EventBuilder(Event evt)
+        {
+            this.evt = evt;
+        }
+
+        public static EventBuilder Create(string name, string context)
+        {
+            return new EventBuilder(new Event
+            {
+                Name = name,
+                Context = context,
+                Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()
+            });
+        }
+
+        public EventBuilder SetValue(string key, object value)
+        {
+            evt.Values[key] = Convert.ToString(value, CultureInfo.InvariantCulture);
+            return this;
+        }
+
+        public EventBuilder SetDeviceId() => SetValue("device_id", SystemInfo.deviceUniqueIdentifier);
+
+        public EventBuilder SetDeviceModel() => SetValue("device_model", SystemInfo.deviceModel);
+
+        public EventBuilder SetOs() => SetValue("os", SystemInfo.operatingSystem);
+
+        public EventBuilder SetGpu() => SetValue("gpu", SystemInfo.graphicsDeviceName);
+
+        public EventBuilder SetPlatform() => SetValue("platform", Application.platform);
+
+        public EventBuilder SetLanguage() => SetValue("language", Application.systemLanguage);
+
+        public Event GetEvent() => evt;
+    }
+}
