@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Actors.NPC.World.Civilian;
+using static Actors.NPC.World.Civilian;
 using AnimatorSpriteSwapSystem;
 using FMODUnity;
 using Models;
