@@ -90,6 +90,7 @@ namespace UnityEngine
         public static string deviceName => Environment.MachineName;
         public static string deviceUniqueIdentifier => "00000000000000000000000000000000";
         public static string operatingSystem => Environment.OSVersion.ToString();
+        public static string graphicsDeviceName => "Stand-in renderer";
     }
 
     /// <summary>Keys and their int, float or string values, in PlayerPrefs.json under persistentDataPath; written through on each change.</summary>
