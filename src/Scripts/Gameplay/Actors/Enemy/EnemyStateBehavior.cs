@@ -25,6 +25,13 @@ public abstract class EnemyStateBehaviour : StateBehaviour, IDisposable
     protected LayerMask attackLayer;
     protected CompositeDisposable targetDisposable = new CompositeDisposable();
     protected CompositeDisposable aqm = new CompositeDisposable();
+    protected CompositeDisposable disposable => aqm;
+    protected CompositeDisposable disposables => aqm;
+    protected CompositeDisposable Disposables => aqm;
+    protected CompositeDisposable _disposables => aqm;
+    protected CompositeDisposable compositeDisposable => aqm;
+    protected CompositeDisposable _compositeDisposable => aqm;
+    protected CompositeDisposable _subscriptions => aqm;
     public NavMeshAgent Agent;
 
     [SerializeField] protected bool autoSearchTarget = true;
@@ -240,7 +247,7 @@ public abstract class EnemyStateBehaviour : StateBehaviour, IDisposable
     {
         if (response == null || !response.IsDamaged)
             return;
-        cameraManager.Shake(cameraShakeParams.duration, cameraShakeParams.power);
+        cameraManager.Shake(cameraShakeParams.intensity, cameraShakeParams.time);
     }
 
     public void Dispose()

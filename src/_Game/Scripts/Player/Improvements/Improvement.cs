@@ -15,6 +15,7 @@ namespace Player {
         protected CompositeDisposable disposable = new CompositeDisposable();
         protected PlayerStateBehaviour eeu;
         protected PlayerStateBehaviour PlayerOwner => eeu;
+        protected PlayerStateBehaviour player => eeu;
         
         public Improvement(TSettings improvementSettings, TData improvementSavableData) {
             ImprovementSettings    = improvementSettings;

@@ -63,7 +63,7 @@ public abstract class StateBehaviour : MonoBehaviour, IStatsValidator, ICommunic
 
     private readonly HashSet<IDamagable> ObjectsUnderAttack = new();
 
-    protected readonly (float x, float y) cameraShakeParams = (3f, .2f);
+    protected readonly (float intensity, float time) cameraShakeParams = (3f, .2f);
 
     public Managers.ResourcesManager ResourcesManager { get; private set; }
     public AudioManagerFmod AudioManagerFmod { get; private set; }
@@ -99,6 +99,7 @@ public abstract class StateBehaviour : MonoBehaviour, IStatsValidator, ICommunic
     protected bool canWaterHandling;
 
     protected GlobalEventManager globalEventManager;
+    protected GlobalEventManager arr => globalEventManager;
 
     [Inject]
     public void Init(StatsManager statsManager, AudioManagerFmod audioManager, Managers.ResourcesManager resourcesManager,

@@ -13,7 +13,7 @@ using Zenject;
 public class AxeThrowState : State
 {
     public override string Id { get; }
-    public bool IsPerforming => weaponView != null && bowView.AttackCharge.Value >= bowView.Equipment.MinChargeSeconds;
+    public bool IsPerforming => weaponView != null && bowView.AttackCharge.Value >= bowView.MinChargeSeconds;
     public bool IsFlying => isStartFlying || axeProjectile != null && axeProjectile.IsFlying.Value;
     public float StaminaCost => staminaCost();
     private Vector2 movement => playerContext.PlayerInputManager.Movement.Value;

@@ -102,7 +102,8 @@ public abstract class PlayerStateBehaviour : StateBehaviour,
     public BowView BowView => Inventory.SecondaryWeaponView.Value as BowView;
     public ShieldView ShieldView => Inventory.SecondaryWeaponView.Value as ShieldView;
     public AudioListener Listener { get; private set; }
-    [SerializeField] public CameraTargetMoveType CameraTargetMoveType = CameraTargetMoveType.Aim;
+    public enum MoveType { Aim, Movement }
+    [SerializeField] public MoveType CameraTargetMoveType = MoveType.Aim;
     public bool BowLookingDirection = true;
     public string PlayerName => GetType().Name;
     public DirectionalSpriteSorting[] PrimaryDirectionalSpriteSortings;
