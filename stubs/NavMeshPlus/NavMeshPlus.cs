@@ -8,6 +8,9 @@ namespace UnityEngine.AI
 
         public void BuildNavMesh() => IsBuilt = true;
     }
+
+    /// <summary>Marks an object's area for the surface's bake (plain: nothing is baked here).</summary>
+    public class NavMeshModifier : MonoBehaviour { }
 }
 
 namespace NavMeshPlus.Components

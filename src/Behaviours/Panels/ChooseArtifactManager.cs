@@ -8,6 +8,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
+using Architecture;
 
 public class ChooseArtifactManager : MonoBehaviour
 {
@@ -60,7 +61,7 @@ public class ChooseArtifactManager : MonoBehaviour
         descriptionContainer.GetChildren().ForEach(x => {
             Destroy(x.gameObject);
         });
-        artifactItems = Enum.GetNames(typeof(ArtifactItemKeyStorage)).ToList();
+        artifactItems = Enum.GetNames(typeof(ArtifactKeyStorage)).ToList();
         buffs = Enum.GetNames(typeof(BuffKeyStorage)).ToList();
     }
 

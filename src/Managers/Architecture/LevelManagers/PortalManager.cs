@@ -10,10 +10,10 @@ public class PortalManager : MonoBehaviour
     [SerializeField] private Portal gravelandPortal;
 
     private GameManager gameManager;
-    private PlayersContainer playersContainer;
+    private Managers.PlayersManager playersContainer;
 
     [Inject]
-    private void Init(GameManager gameManager, PlayersContainer playersContainer)
+    private void Init(GameManager gameManager, Managers.PlayersManager playersContainer)
     {
         this.gameManager = gameManager;
         this.playersContainer = playersContainer;

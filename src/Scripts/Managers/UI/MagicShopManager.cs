@@ -25,7 +25,7 @@ public class MagicShopManager : MonoBehaviour
     private GameManager gameManager;
     private UIManager uiManager;
     private ResourcesManager resourcesManager;
-    private PlayersContainer playersContainer;
+    private PlayersManager playersContainer;
     
     private Button nextButton;
     private PlayerStateBehaviour player;

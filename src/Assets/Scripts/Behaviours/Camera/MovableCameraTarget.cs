@@ -52,7 +52,7 @@ public class MovableCameraTarget : MonoBehaviour
         
         var transposer = cameraManager.VirtualCamera.Value.GetCinemachineComponent<CinemachineFramingTransposer>();
 
-        if (player.CameraTargetMoveType == PlayerStateBehaviour.MoveType.Movement)
+        if (player.CameraTargetMoveType == CameraTargetMoveType.Movement)
         {
             SetupDirectionMoveType(player, transposer);
             return;

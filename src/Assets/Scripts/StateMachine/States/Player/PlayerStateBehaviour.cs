@@ -51,6 +51,7 @@ using Hub;
 using Shared;
 using UnityEngine.VFX;
 using Zenject;
+using Managers.Target;
 
 public abstract class PlayerStateBehaviour : StateBehaviour,
     IPlayerStatsValidator

@@ -15,6 +15,7 @@ using UnityEngine;
 using Zenject;
 using State = InsaneScatterbrain.States.State;
 using ScrObj.PlayerEquipments.DamagingEquipments;
+using ScrObj.PlayerEquipments.DamagingEquipments.ShootLogic;
 using States;
 
 public class Miner : PlayerStateBehaviour, ISecondaryCooldownable, ICooldownable

@@ -1,0 +1,9 @@
+namespace Enemy
+{
+    /// <summary>The enemies' animation state names that the bosses take by nameof (Lykho, FinalBoss).</summary>
+    public enum Enemy
+    {
+        Damage,
+        Death,
+    }
+}
