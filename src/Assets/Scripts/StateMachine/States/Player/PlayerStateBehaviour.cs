@@ -103,8 +103,7 @@ public abstract class PlayerStateBehaviour : StateBehaviour,
     public BowView BowView => Inventory.SecondaryWeaponView.Value as BowView;
     public ShieldView ShieldView => Inventory.SecondaryWeaponView.Value as ShieldView;
     public AudioListener Listener { get; private set; }
-    public enum MoveType { Aim, Movement }
-    [SerializeField] public MoveType CameraTargetMoveType = MoveType.Aim;
+    [SerializeField] public CameraTargetMoveType CameraTargetMoveType = CameraTargetMoveType.Aim;
     public bool BowLookingDirection = true;
     public string PlayerName => GetType().Name;
     public DirectionalSpriteSorting[] PrimaryDirectionalSpriteSortings;
