@@ -1,4 +1,3 @@
-using Containers;
 using Models;
 using System;
 using System.Linq;

@@ -1,5 +1,4 @@
 using System;
-using History;
 using InsaneScatterbrain;
 using ScrObj;
 using UniRx;

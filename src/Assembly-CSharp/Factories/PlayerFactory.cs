@@ -1,6 +1,5 @@
 using System;
 using Architecture;
-using Hero;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;

@@ -1,10 +1,7 @@
 using Custom;
 using ScrObj;
 using UI;
-using UI.Hint;
-using UI.InitialSetup;
 using UI.PopUp;
-using UI.PopUp.PerkPopUp;
 using UniRx;
 using UnityEngine;
 

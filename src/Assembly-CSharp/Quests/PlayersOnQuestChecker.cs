@@ -1,15 +1,10 @@
 using System;
 using Custom;
-using Data;
 using InsaneScatterbrain;
 using InsaneScatterbrain.MapGraph;
 using InsaneScatterbrain.ScriptGraph;
 using Managers;
-using MapCreationSystem.OutcomeStorage;
-using Quests.Missions;
 using ScrObj;
-using UI.Screens;
-using UI.TransitionScreen;
 using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;

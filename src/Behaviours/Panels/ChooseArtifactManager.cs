@@ -1,4 +1,5 @@
 using Factories;
+using Architecture;
 using System.Collections.Generic;
 using System;
 using System.Linq;

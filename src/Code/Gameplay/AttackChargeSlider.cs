@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Custom;
-using UI.Gameplay;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Serialization;

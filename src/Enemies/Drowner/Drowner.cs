@@ -1,5 +1,4 @@
 using System;
-using Behaviours.Enemies.ActionNodeTree;
 using Models;
 using UniRx;
 using UniRx.Triggers;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Communicate;
 using States;
 using States.General;
-using Default = Models.Default;
 using UniRx;
 using UnityEngine;
 

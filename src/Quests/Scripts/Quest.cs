@@ -1,7 +1,6 @@
 using System;
 using Architecture;
 using InsaneScatterbrain.MapGraph;
-using Architecture.Attributes;
 using Cinemachine;
 using DG.Tweening;
 using Lean.Localization;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Architecture;
-using Architecture.SaveManagement;
 using Managers;
 using UnityEngine;
 using Zenject;

@@ -1,6 +1,4 @@
 using System;
-using Ammunitions;
-using Weapons;
 using Zenject;
 
 namespace Achievements

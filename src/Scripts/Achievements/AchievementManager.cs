@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Car;
 using Cysharp.Threading.Tasks;
 using Managers;
 using Player;

@@ -1,7 +1,5 @@
 using Managers;
 using TMPro;
-using UI.ItemActivationUi;
-using UI.PlayerStateUi;
 using UniRx;
 using UnityEngine;
 using Zenject;

@@ -1,5 +1,4 @@
 using System;
-using Systems.SceneManagement;
 using UnityEngine;
 
 namespace Models.Memento

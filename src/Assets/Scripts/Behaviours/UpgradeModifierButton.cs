@@ -2,7 +2,6 @@ using BehaviorDesigner.Runtime;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using Behaviours;
 using Architecture;
 using Zenject;
 

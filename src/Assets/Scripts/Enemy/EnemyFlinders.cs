@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Custom;
-using Enemy;
 using FMODUnity;
 using Managers;
 using UniRx;

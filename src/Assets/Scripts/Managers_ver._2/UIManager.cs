@@ -4,7 +4,6 @@ using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using Equipment;
 using FMODUnity;
-using Items;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-using Assets.Scripts.Managers;
+using Managers;
 using Custom;
 using UniRx;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Managers;
 using Lean.Localization;
 using Plugins.InsaneScatterbrain.MapGraph.DataSets;
 using UniRx;

@@ -1,6 +1,6 @@
 using System;
 using Architecture;
-using Assets.Scripts.Managers;
+using Managers;
 using Modifiers.Runes;
 using UI.General;
 using UniRx;

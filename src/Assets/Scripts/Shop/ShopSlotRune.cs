@@ -1,4 +1,3 @@
-using Assets.Scripts.Managers;
 using Lean.Localization;
 using Modifiers.Runes;
 using Plugins.InsaneScatterbrain.MapGraph.DataSets;

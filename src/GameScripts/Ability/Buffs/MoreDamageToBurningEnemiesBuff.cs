@@ -1,6 +1,5 @@
 using System;
 
-using Base.Selectables;
 
 using Effects;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Achievements;
-using Services.Data;
 using TypeReferences;
 using UniRx;
 

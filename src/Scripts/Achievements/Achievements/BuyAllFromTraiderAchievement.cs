@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using _Scripts.Data.Runtime.Sounds;
 using FMODUnity;
 using TypeReferences;
 using UniRx;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Managers;
 using Models;
-using UIPresenters;
 using UniRx;
 using UnityEngine;
 using Zenject;

@@ -8,7 +8,6 @@ using Managers;
 using Models;
 using Quests;
 using TelraRix;
-using UIPresenters;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

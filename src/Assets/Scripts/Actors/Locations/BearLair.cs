@@ -1,7 +1,6 @@
 using Architecture;
 using InsaneScatterbrain;
 using Managers;
-using Save;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Zenject;

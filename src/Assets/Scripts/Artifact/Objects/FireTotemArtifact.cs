@@ -1,5 +1,4 @@
 using System;
-using Objects.Spell_Objects;
 using UniRx;
 using UnityEngine;
 using Zenject;

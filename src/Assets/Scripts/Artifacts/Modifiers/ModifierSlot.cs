@@ -9,7 +9,6 @@ using Models.Memento;
 using System.Linq;
 using TypeReferences;
 using Effects.Base;
-using static Custom.EffectsConstructingUtility;
 
 namespace Modifiers
 {

@@ -5,7 +5,6 @@ using Effects.Concrete;
 using FMOD.Studio;
 using Managers;
 using Models;
-using Pause;
 using UI.General;
 using UniRx;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using System;
 using Models;
-using Projectiles.ProjectileConstructor.Emitters.Habilities;
-using Projectiles.ProjectileConstructor.Emitters.Weapons;
 using Quests;
 using TypeReferences;
 using UniRx;

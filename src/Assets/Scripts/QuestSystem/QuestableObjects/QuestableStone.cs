@@ -3,6 +3,7 @@ using Effects.Concrete;
 using FMODUnity;
 using Managers;
 using Models;
+using Quests;
 using UniRx;
 using UnityEngine;
 using Zenject;

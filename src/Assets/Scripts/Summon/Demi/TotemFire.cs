@@ -8,7 +8,6 @@ using UniRx;
 using UniRx.Triggers;
 using System;
 using Managers;
-using Management;
 using Sirenix.OdinInspector;
 using Utils;
 using Models;

@@ -1,9 +1,7 @@
 using Architecture;
 using DG.Tweening;
 using External.LeanLocalization.Scripts;
-using UI.Game.Images;
 using Managers;
-using UI.General.Tips.Models;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

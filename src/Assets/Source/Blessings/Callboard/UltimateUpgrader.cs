@@ -6,7 +6,6 @@ using UI.Windows;
 using UnityEngine;
 using Zenject;
 using Managers;
-using UI.Objects;
 using UniRx;
 
 namespace Blessings

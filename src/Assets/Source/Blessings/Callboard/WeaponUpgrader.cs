@@ -3,7 +3,6 @@ using Custom;
 using FunkyCode;
 using Plugins.InsaneScatterbrain.MapGraph.DataSets;
 using UI.General;
-using UI.Objects;
 using UI.Windows;
 using UnityEngine;
 using Zenject;

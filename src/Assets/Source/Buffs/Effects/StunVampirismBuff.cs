@@ -1,5 +1,4 @@
 using System;
-using Buffs.Effects;
 using Communicate;
 using Effects.Base;
 using Effects.Concrete;

@@ -1,4 +1,3 @@
-using Assets.Sources.Components.Locations;
 
 public static class EntityTypes
 {

@@ -1,6 +1,5 @@
 using System;
 using Communicate;
-using Cartridges;
 using Custom;
 using Effects.Base;
 using Extensions;

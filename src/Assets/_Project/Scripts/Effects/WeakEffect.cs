@@ -1,6 +1,5 @@
 using System;
 using Communicate;
-using Cartridges;
 using Effects.Base;
 using Custom;
 using Managers;

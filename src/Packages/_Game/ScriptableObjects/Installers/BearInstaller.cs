@@ -1,5 +1,4 @@
 using Projectiles;
-using Sounds;
 using Zenject;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Managers;
-using Themes.Netherworld;
 using UniRx;
 using UnityEngine;
 using Zenject;

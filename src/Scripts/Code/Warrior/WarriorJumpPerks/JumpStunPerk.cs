@@ -6,7 +6,6 @@ using JetBrains.Annotations;
 using Models;
 using Perks;
 using Player;
-using Projectiles.Arrows.Ultimate;
 using UniRx;
 
 namespace WarriorJumpPerks

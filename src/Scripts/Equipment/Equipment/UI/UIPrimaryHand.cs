@@ -2,7 +2,6 @@ using Models;
 using TMPro;
 using UI.General;
 using UI.PopUp;
-using UI.Scripts.General;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

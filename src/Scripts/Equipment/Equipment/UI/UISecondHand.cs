@@ -4,7 +4,6 @@ using Models;
 using TMPro;
 using UI.General;
 using UI.PopUp;
-using UI.Scripts.General;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,6 +1,5 @@
 using Models;
 using UI.General;
-using UI.Scripts.General;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using Architecture;
 using InsaneScatterbrain.ScriptGraph;
 using Managers;
 using Models;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Architecture;
-using Custom.General;
 using InsaneScatterbrain.MapGraph;
 using Managers;
 using UniRx;

@@ -1,11 +1,8 @@
 using Cinemachine;
-using Custom.Global;
 using Factories;
 using FMODUnity;
 using Installers;
-using Installers.DynamicUI;
 using Managers;
-using MapSystem;
 using Modifiers;
 using Modifiers.Runes;
 using UI.General;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Effects;
 using Effects.Concrete;
-using Map;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

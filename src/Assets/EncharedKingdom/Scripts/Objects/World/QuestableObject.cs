@@ -1,5 +1,4 @@
 using Effects.Concrete;
-using InteractableObjects;
 using Managers;
 using Models;
 using Quests;

@@ -1,7 +1,6 @@
 using System.Linq;
 using Architecture;
 using Managers;
-using UI.General.Tips.Models;
 using Models.Memento;
 using UnityEngine;
 using Zenject;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Architecture._SO.Scripts;
 using Custom.Values;
 using Managers;
 using Managers.Target;

@@ -7,6 +7,7 @@ using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
 using ScrObj.PlayerEquipments.DamagingEquipments;
+using ScrObj.PlayerEquipments.DamagingEquipments.ShootLogic;
 using States;
 using static BowView;
 

@@ -1,6 +1,5 @@
 using System;
 using Architecture;
-using Game;
 using Lean.Localization;
 using Models;
 using static UniRx.ObservableExtensions;

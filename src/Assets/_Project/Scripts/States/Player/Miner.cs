@@ -5,16 +5,15 @@ using DG.Tweening;
 using FMODUnity;
 using Models;
 using Projectiles.Arrows;
-using Projectiles.Arrows.Ultimate;
 using SolidUtilities.Extensions;
 using States.Player;
-using UIManagers;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
 using State = InsaneScatterbrain.States.State;
 using ScrObj.PlayerEquipments.DamagingEquipments;
+using ScrObj.PlayerEquipments.DamagingEquipments.ShootLogic;
 using States;
 
 public class Miner : PlayerStateBehaviour, ISecondaryCooldownable, ICooldownable

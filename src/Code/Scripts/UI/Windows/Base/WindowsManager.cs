@@ -5,7 +5,6 @@ using AlmostEngine.Preview;
 using Effects.Base;
 using Managers;
 using UI.General;
-using UI.MainMenu;
 using UniRx;
 using Zenject;
 

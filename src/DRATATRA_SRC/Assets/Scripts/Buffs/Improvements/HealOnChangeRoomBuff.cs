@@ -1,7 +1,6 @@
 using System;
 using Architecture;
 using Buffs;
-using Character.Player;
 using Communicate;
 using Effects.Base;
 using Effects.Concrete;

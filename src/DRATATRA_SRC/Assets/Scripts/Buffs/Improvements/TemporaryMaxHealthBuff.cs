@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Buffs;
-using Character.Player;
 using Communicate;
 using Custom.Values;
 using Models;

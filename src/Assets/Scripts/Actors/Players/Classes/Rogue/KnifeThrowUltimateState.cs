@@ -1,6 +1,5 @@
 using FMOD.Studio;
 using Managers;
-using Managers.Audio.FMOD;
 using Models;
 using Projectiles;
 using UnityEngine;

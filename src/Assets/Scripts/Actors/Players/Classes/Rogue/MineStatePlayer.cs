@@ -1,7 +1,5 @@
 using System;
 using Managers;
-using Managers.Audio;
-using Managers.Audio.FMOD;
 using Managers.Target;
 using Models;
 using Projectiles;

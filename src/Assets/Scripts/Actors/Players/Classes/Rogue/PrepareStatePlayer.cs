@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Managers;
-using Managers.Audio;
-using Managers.Audio.FMOD;
 using Models;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Architecture;
 using Buffs;
 using DG.Tweening;
-using Interactables;
 using JetBrains.Annotations;
 using Lean.Localization;
 using Managers;

@@ -1,5 +1,4 @@
 using System;
-using Data;
 using FMODUnity;
 using Managers;
 using Models;

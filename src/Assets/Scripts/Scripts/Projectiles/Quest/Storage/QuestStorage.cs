@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using Custom;
-using global::Quests.Models;
 using System;
 using System.Reflection;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Actors.Interactive.Damagings;
 using DG.Tweening;
 using Models;
 using Sirenix.OdinInspector;

@@ -5,7 +5,6 @@ using Custom;
 using DG.Tweening;
 using FMOD.Studio;
 using Models;
-using Sounds;
 using Zenject;
 using Managers;
 using Unity.Mathematics;

@@ -1,13 +1,8 @@
 using System;
-using AudioManager.Enums;
 using DG.Tweening;
 using Models;
 using Projectiles;
-using Projectiles.Halberds;
-using Projectiles.Halberds.ArtifactBowArrows;
-using Projectiles.Player;
 using ScrObj;
-using Services;
 using States;
 using States.Player;
 using UnityEngine;

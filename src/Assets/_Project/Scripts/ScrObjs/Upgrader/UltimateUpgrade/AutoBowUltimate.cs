@@ -3,8 +3,6 @@ using Architecture;
 using Communicate;
 using Managers;
 using Managers.Target;
-using Managers.UI;
-using Models.FloatingText;
 using Projectiles;
 using Projectiles.Arrows;
 using ScrObj.PlayerEquipments.DamagingEquipments.RotationLogic;

@@ -1,4 +1,3 @@
-using Businesses;
 using Managers.Target;
 using Models;
 using Projectiles;

@@ -1,7 +1,6 @@
 using ScrObj.PlayerEquipments.DamagingEquipments.RotationLogic;
 using System.Collections.Generic;
 using Models;
-using Models.FloatingText;
 using UnityEngine;
 using Zenject;
 
@@ -10,7 +9,7 @@ namespace ScrObj.PlayerEquipments.DamagingEquipments
     [CreateAssetMenu(fileName = "RotateUltimate0", menuName = "Weapon ultimates/Rotate")]
     public class RotateUltimate : WeaponUltimate
     {
-        [SerializeField] private RotationLogic rotationLogic;
+        [SerializeField] private RotationLogic.RotationLogic rotationLogic;
         [SerializeField] protected float rotationSpeed;
         [SerializeField] protected float duration;
         [SerializeField] protected float durationPerLevel = .5f;
@@ -24,7 +23,7 @@ namespace ScrObj.PlayerEquipments.DamagingEquipments
             new (DurationId)
         };
         
-        public RotationLogic RotationLogic => rotationLogic;
+        public RotationLogic.RotationLogic RotationLogic => rotationLogic;
         public float RotationSpeed => rotationSpeed;
         public float Duration => GetValue(DurationId);
         public float MovementSpeedIncrement => GetValue(MovementSpeedDamageId);

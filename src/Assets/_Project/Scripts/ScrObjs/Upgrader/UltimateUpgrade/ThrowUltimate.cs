@@ -3,7 +3,6 @@ using Managers.Target;
 using ScrObj.PlayerEquipments.DamagingEquipments.ThrowLogic;
 using Communicate;
 using Models;
-using Models.FloatingText;
 using UniRx;
 using UnityEngine;
 using Zenject;

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Actors.Systems;
-using Controllables.Rogue;
 using Models;
 using Projectiles;
 using States.Player;

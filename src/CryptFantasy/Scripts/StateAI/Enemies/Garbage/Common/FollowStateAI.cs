@@ -1,7 +1,6 @@
 using System;
 using FMOD.Studio;
 using FMODUnity;
-using GameScene.ViewModels;
 using Managers;
 using Models;
 using UnityEngine;

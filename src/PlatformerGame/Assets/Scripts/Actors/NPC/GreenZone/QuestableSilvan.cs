@@ -1,5 +1,4 @@
 using System.Linq;
-using Actors.NPC.Test;
 using Architecture;
 using FMODUnity;
 using InsaneScatterbrain;

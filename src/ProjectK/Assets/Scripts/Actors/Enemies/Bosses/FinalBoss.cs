@@ -6,7 +6,6 @@ using System.Linq;
 using FMODUnity;
 using Managers;
 using Models;
-using Models.Metrics;
 using UniRx;
 using UnityEngine;
 using Zenject;

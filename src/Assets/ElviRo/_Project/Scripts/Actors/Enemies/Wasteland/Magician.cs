@@ -3,7 +3,6 @@ using Actors.Enemies;
 using Communicate;
 using Cysharp.Threading.Tasks;
 using Effects;
-using Map;
 using Models;
 using NavMeshPlus.Components;
 using TypeReferences;

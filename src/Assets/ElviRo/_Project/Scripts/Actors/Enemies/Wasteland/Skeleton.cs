@@ -4,7 +4,6 @@ using Actors.Enemies;
 using Communicate;
 using Cysharp.Threading.Tasks;
 using Effects;
-using Map;
 using Models;
 using NavMeshPlus.Components;
 using TypeReferences;

@@ -1,4 +1,3 @@
-using EnhancementsShrine;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Projectiles.Arrows;
-using Projectiles.UltimateArrows;
 using Unity.Mathematics;
 using UnityEngine;
 

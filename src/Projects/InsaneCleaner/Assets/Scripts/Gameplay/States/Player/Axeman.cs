@@ -1,6 +1,5 @@
 using System;
 using Atomic.Elements;
-using Data;
 using FMODUnity;
 using Models;
 using Projectiles.AxeProjectile;
