@@ -1,7 +1,6 @@
 using ScrObj.PlayerEquipments.DamagingEquipments.RotationLogic;
 using System.Collections.Generic;
 using Models;
-using Models.FloatingText;
 using UnityEngine;
 using Zenject;
 
