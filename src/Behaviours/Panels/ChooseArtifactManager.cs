@@ -9,7 +9,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using Architecture;
 
 public class ChooseArtifactManager : MonoBehaviour
 {

@@ -38,7 +38,6 @@ using UnityEngine.Serialization;
 using Hub;
 using UnityEngine.VFX;
 using Zenject;
-using Managers.Target;
 
 public abstract class PlayerStateBehaviour : StateBehaviour,
     IPlayerStatsValidator
