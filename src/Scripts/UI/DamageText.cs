@@ -16,8 +16,8 @@ public class DamageText : MonoBehaviour, IPoolable<DamageText.Settings>
         public float PositionMultiplier;
         public float LifeTime;
 
-        public Settings(Vector3 position, string text, Vector3 direction, Color color, bool isCritical,
-            float positionMultiplier, float lifeTime = 0.5f)
+        public Settings(Vector3 position, string text, Vector3 direction, Color color, bool isCritical = false,
+            float positionMultiplier = 6f, float lifeTime = 0.5f)
         {
             Position = position;
             Text = text;

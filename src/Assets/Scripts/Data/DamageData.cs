@@ -18,9 +18,9 @@ public class DamageData
     public object DamageSource;
     public Models.DamageSource StatDamageSource;
 
-    public DamageData(float value, float critChance, float critMultiplier, Color color, Vector2 attackPosition, bool isInterrupt, IDamagable target = null, 
+    public DamageData(float value, float critChance, float critMultiplier, Color color, Vector2 attackPosition, bool isInterrupt = true, IDamagable target = null, 
         ICommunicate owner = null, StateReactionType stateReactionType = StateReactionType.Default, Vector2 attackDirection = default, bool isBlockable = true,
-        object damageSource = null, Models.DamageSource statDamageSource = Models.DamageSource.None)
+        object damageSource = null, Models.DamageSource source = Models.DamageSource.None)
     {
         Value = value;
         RawValue = value;
@@ -35,6 +35,6 @@ public class DamageData
         AttackDirection = attackDirection;
         IsBlockable = isBlockable;
         DamageSource = damageSource;
-        StatDamageSource = statDamageSource;
+        StatDamageSource = source;
     }
 }

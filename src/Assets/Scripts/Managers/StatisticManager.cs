@@ -80,7 +80,7 @@ namespace Managers
 
 					var enemy = x.Item1.Target.GetType().ToString();
 					var enemies = CurrentStats.EnemiesStats.Value;
-					enemies.Update(enemy, x.Item1.StatDamageSource, block: enemyBlockData);
+					enemies.Update(enemy, x.Item1.StatDamageSource, blockStat: enemyBlockData);
 					CurrentStats.EnemiesStats.Value = new EnemiesData()
 					{
 						Enemies = enemies.Enemies,
@@ -96,12 +96,12 @@ namespace Managers
 					{
 						var enemy = x.Target.GetType().ToString();
 						var enemies = CurrentStats.EnemiesStats.Value;
-						enemies.Update(enemy, DamageSource.None, deathCount: 1);
+						enemies.Update(enemy, DamageSource.None, playerKillsCount: 1);
 						CurrentStats.EnemiesStats.Value = enemies;
 					}
 					
 					var location = CurrentStats.LocationStats.Value;
-					location.Update(locationManager.CurrentGenerationType, death: 1);
+					location.Update(locationManager.CurrentGenerationType, deathCount: 1);
 					CurrentStats.LocationStats.Value = location;
 				}).AddTo(disposable);
 
@@ -277,7 +277,7 @@ namespace Managers
 					};
 				}
 					
-				location.Update(generationType, enterCount, roomInfo: roomStatData);
+				location.Update(generationType, enterCount, roomStatData: roomStatData);
 				LocationStats.Value = location;
 			}
 
@@ -366,12 +366,15 @@ namespace Managers
         /// <summary>
         /// Returns new initialized DamageData.
         /// </summary>
-        public DamageData GetDamageData(Color color, Vector2 position, bool inInterrupt, IDamagable target, StateReactionType stateReactionType = StateReactionType.Default, Vector2 attackDirection = default, DamageSource damageSource = DamageSource.None)
+        public DamageData GetDamageData(Color color, Vector2 position, bool inInterrupt, IDamagable target = null, StateReactionType stateReactionType = StateReactionType.Default, Vector2 attackDirection = default, DamageSource damageSource = DamageSource.None)
         {
             return new DamageData(
                 Damage.Value, CritChance.Value, CritMultiplier.Value, color, position, inInterrupt, target, damager,
-                stateReactionType, attackDirection, damageSource:damageSource);
+                stateReactionType, attackDirection, source:damageSource);
         }
+
+        public DamageData GetDamageData(Color color, Vector2 position, IDamagable damagable, StateReactionType reactAnimationOverride = StateReactionType.Default, Vector2 hitDirection = default, DamageSource damageSource = DamageSource.None)
+            => GetDamageData(color, position, true, damagable, reactAnimationOverride, hitDirection, damageSource);
 
         /// <summary>
         /// Method, that reduce health value and trigger the corresponding actions:

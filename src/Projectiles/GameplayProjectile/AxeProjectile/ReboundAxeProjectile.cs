@@ -21,7 +21,7 @@ namespace Projectiles.AxeProjectile
         [SerializeField]
         private SpriteRenderer image;
 
-        public Weapon Weapon
+        public ScrObj.PlayerEquipments.DamagingEquipments.Weapon Weapon
         {
             set => weapon = value;
         }
@@ -30,7 +30,7 @@ namespace Projectiles.AxeProjectile
 
         private AudioContainer audioContainer;
         private StatsManager statsManager;
-        private Weapon weapon;
+        private ScrObj.PlayerEquipments.DamagingEquipments.Weapon weapon;
         private ReboundThrowUltimate throwUltimate;
         private Vector3 targetPoint;
         private ReactiveProperty<bool> isFlying = new(true);

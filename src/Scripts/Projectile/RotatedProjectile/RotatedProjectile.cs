@@ -31,7 +31,7 @@ namespace Projectiles.RotatedProjectile
         private AudioManagerFmod audioManager;
         private PlayerStateBehaviour player;
 
-        public Weapon Weapon
+        public ScrObj.PlayerEquipments.DamagingEquipments.Weapon Weapon
         {
             set => weapon = value;
         }
@@ -39,7 +39,7 @@ namespace Projectiles.RotatedProjectile
         public float DamageModifier { get; set; } = 1f;
         public StateReactionType stateReactionType = StateReactionType.NonStopping;
         private bool isPerforming = true;
-        private Weapon weapon;
+        private ScrObj.PlayerEquipments.DamagingEquipments.Weapon weapon;
 
         protected HashSet<IDamagable> ObjectsUnderAttack = new HashSet<IDamagable>();
 

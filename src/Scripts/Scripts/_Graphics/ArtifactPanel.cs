@@ -217,7 +217,7 @@ public class ArtifactPanel : MonoBehaviour
 
     public List<PopUpOpener> GetPopUpOpeners()
     {
-        return artifactsList.Select(x => x.DescriptionPopUpOpenerItem).ToList();
+        return artifactsList.Select(x => (PopUpOpener)x.DescriptionPopUpOpenerItem).ToList();
     }
 
     private ArtifactImage CreateArtifact(IArtifact artifact, RectTransform parent)

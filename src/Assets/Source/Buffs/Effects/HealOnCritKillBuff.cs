@@ -38,7 +38,7 @@ namespace Buffs
                 return;
 
             var healValue = eeu.StatsManagerPlayer.Health.MaxValue.Value * CalculateValue();
-            var effect = effectFactory.Create(typeof(HealEffect), 1, healValue, rarity: Rarity.Common, owner: eeu);
+            var effect = effectFactory.Create(typeof(HealEffect), 1, healValue, 0, 0, Rarity.Common, eeu);
             eeu.AddEffect(effect);
         }
 

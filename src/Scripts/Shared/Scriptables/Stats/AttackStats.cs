@@ -17,6 +17,6 @@ public class AttackStats
         MaxChargeDamageMultiplier = new ModifiableValue(data.maxChargeDamageMultiplier);
         PerfectTimingDuration = new ModifiableValue(data.perfectTimingDuration);
         PerfectMultiplier = new ModifiableValue(data.perfectMultiplier);
-        AttackDuration = new ModifiableValue(data.attackDuration, value: new Vector2(data.minAttackDuration, float.MaxValue));
+        AttackDuration = new ModifiableValue(data.attackDuration, minMaxValues: new Vector2(data.minAttackDuration, float.MaxValue));
     }
 }

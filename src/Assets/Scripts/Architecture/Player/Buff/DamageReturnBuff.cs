@@ -51,7 +51,7 @@ namespace Buffs
                             "SFX/Bleeding",
                             player.transform
                             );
-                        stateTarget.StateManager.Damage(data);
+                        stateTarget.StateManager.Damage(data, stateTarget.DamageStateDefault.Duration);
                     }
                 })
                 .AddTo(disposable);

@@ -36,7 +36,7 @@ public class DamageState : State
     private Material addColorMaterial;
 
     public DamageState(StateBehaviour context, FmodAudioData hitAudioData, FmodAudioData voiceAudioData, 
-        float duration, string id, Color? damageColor = null, string animatorId = null) : base(id, context)
+        float duration, string id = "Damage", Color? damageColor = null, string animatorId = null) : base(id, context)
     {
         this.hitAudioData = hitAudioData;
         this.voiceAudioData = voiceAudioData;

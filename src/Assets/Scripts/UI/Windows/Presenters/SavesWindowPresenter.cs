@@ -21,6 +21,14 @@ public class SavesWindowPresenter : WindowPresenter<SavesWindow>
     private SaveManager saveManager;
     private GameManager gameManager;
 
+    public SavesWindowPresenter(Modifiers.WindowInputManager windowInput, SavesWindow window, WindowsManager windowsManager,
+        SaveManager saveManager, GameManager gameManager) : base(windowInput, window, windowsManager)
+    {
+        this.saveManager = saveManager;
+        this.gameManager = gameManager;
+        window.OnDataChosen.Subscribe(OnDataChosen).AddTo(disposable);
+    }
+
     public override void Open()
     {
         var loadedData = saveManager.LoadData();

@@ -261,8 +261,8 @@ namespace Enemies.Bosses.SwampBoss
             
             var damageData = new DamageData(
                 damage, 
-                colorData: ColorStorage.Effects.Bleeding.Ui,
-                position: transform.position);
+                0, 0, ColorStorage.Effects.Bleeding.Ui,
+                transform.position);
             
             #region Attack
 

@@ -48,7 +48,7 @@ namespace Actors.Other
             foreach (var moveVector in moveVectors) 
             {
                 var projectile = projectileFactory.Create(transform.position + moveVector * farnessModifier);
-                projectile.SetDirection(moveVector, projectileLifeTime);
+                projectile.SetDirection(moveVector, projectileLifeTime, gameObject);
                 
                 if (randomSprites.Length > 0)
                 {

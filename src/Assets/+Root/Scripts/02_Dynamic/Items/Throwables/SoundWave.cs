@@ -73,7 +73,7 @@ namespace Custom
                 if ( player.DealDamage( new DamageData( damage, 0, 0, Color.red, player.transform.position ) )
                     .IsDamaged )
                 {
-                    player.GetBehaviorManager()?.Stun( transform, stunForce, stunDuration, stunningHitTimeoutMultiplier:20 );
+                    player.GetBehaviorManager()?.Stun( transform, stunForce, stunDuration, stunRange:20 );
                 }
             }
         }

@@ -35,7 +35,7 @@ public class ComingStateAI : State
         FmodAudioData audioData,
         Func<float> stopDistance,
         float duration,
-        string id,
+        string id = "Coming",
         string animatorId = null) :
         base(id, context)
     {

@@ -32,7 +32,7 @@ public class DeathStateAI : State
 
     public DeathStateAI(EnemyStateBehaviour context,
         FmodAudioData audioData,
-        string id,
+        string id = "Death",
         string animatorId = null) : base(id, context)
     {
         this.audioData = audioData;

@@ -62,7 +62,7 @@ public class FollowStateAI : State
         FmodAudioData stepAudioDataShot,
         Func<float> audioStep,
         Func<float> acceleration,
-        string id,
+        string id = "Walking",
         Func<Transform> target = null,
         Func<float> speed = null,
         FmodAudioData audioDataLoop = null,

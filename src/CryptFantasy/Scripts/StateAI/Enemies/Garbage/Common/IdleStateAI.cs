@@ -40,7 +40,7 @@ public class IdleStateAI : State
     public IdleStateAI(EnemyStateBehaviour context,
         FmodAudioData audioDataShot,
         Func<float> audioStep,
-        string id,
+        string id = "Idle",
         FmodAudioData audioDataLoop = null,
         string animatorId = null,
         bool needFaceToTarget = true) : base(id, context)

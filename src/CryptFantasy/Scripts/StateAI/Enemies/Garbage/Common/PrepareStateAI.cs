@@ -61,7 +61,7 @@ public class PrepareStateAI : State
         FmodAudioData audioData,
         Func<float> stopDistance,
         float duration,
-        string id,
+        string id = "Prepare",
         string animatorId = null,
         bool needAnimatorDirection = false,
         FmodAudioData audioDataLoop = null) : base(id, context)

@@ -9,7 +9,7 @@ namespace Models.Memento {
         public readonly ModifierSlotData SlotData;
         public readonly PerkData PerkData;
 
-        public EquipmentData(string id, int level, ModifierSlotData slotData, PerkData perkData) {
+        public EquipmentData(string id, int level, ModifierSlotData slotData = null, PerkData perkData = null) {
             Id = id;
             Level = level;
             SlotData = slotData;

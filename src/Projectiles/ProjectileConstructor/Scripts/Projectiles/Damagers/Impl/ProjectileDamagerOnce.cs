@@ -34,7 +34,7 @@ namespace Projectiles.ProjectileConstructor.Damagers
             this.cameraManager = cameraManager;
             this.audioContainer = audioContainer;
             projectileDamageData = statsManager.GetDamageData(ColorStorage.Effects.White, transform.position, true);
-            projectileDamageDataBossFix = new DamageData(damage: 500, color: ColorStorage.Effects.White, position: transform.position);
+            projectileDamageDataBossFix = new DamageData(500, 0, 0, ColorStorage.Effects.White, transform.position);
             projectileDamageData.Value = damageAmount;
         }
         

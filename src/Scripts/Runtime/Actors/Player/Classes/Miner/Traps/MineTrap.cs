@@ -170,7 +170,7 @@ public class MineTrap : Projectile
                 state.OnHit.OnNext(damageResponseData);
             }
         }
-        audioManager.Play(new FmodAudioData("Actors/Players/Classes/Miner/BombExplosion", transform, false));
+        audioManager.Play(new FmodAudioData("Actors/Players/Classes/Miner/BombExplosion", transform, null, 0f, false));
         splash.ShowSplash(global::SplashRadius.SplashType.Default);
         Dispose();
     }
