@@ -37,7 +37,7 @@ public sealed class Slug : EnemyStateBehaviour
             "Coming", null);
         IdleState = new IdleStateAI(this,
             new FmodAudioData("Actors/Enemies/Slug/Sliming", transform),
-            () => audioStepFollowState, id: "Idle", loopAnimation: true);
+            () => audioStepFollowState, id: "Idle");
         FollowState = new FollowStateAI(this,
             new FmodAudioData("Actors/Enemies/Slug/Sliming", transform), () => audioStepFollowState,
             () => accelerationFollowState, "Walking");

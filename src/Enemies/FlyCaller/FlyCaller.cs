@@ -83,7 +83,7 @@ public sealed class FlyCaller : EnemyStateBehaviour
                 transform), () => audioStepFollowState,
             () => accelerationFollowState, "Walking",
             () => Target.Value, null,
-            new FmodAudioData(audioPath: String.Empty, transform),
+            new FmodAudioData(path: String.Empty, transform),
             null, null);
 
         PrepareState = new PrepareStateAI(this,
@@ -92,7 +92,7 @@ public sealed class FlyCaller : EnemyStateBehaviour
 
         AttackState = new AttackStateAI(this, null,
             new FmodAudioData("Actors/Enemies/FlyCaller/Attack", transform),
-            () => PrepareState.LastDirection, forceAttackState, durationAttackState,
+            () => PrepareState.LastDirection, forceAttackState, durationAttackState, "Attack",
             forceMode: ForceMode2D.Impulse);
 
         RetreatState = new RetreatStateAI(this, null,
@@ -122,8 +122,8 @@ public sealed class FlyCaller : EnemyStateBehaviour
                 transform),
             () => audioStepFollowState, () => accelerationFollowState,
             "Walking2", () => spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)], null,
-            fmodAudioData:  new FmodAudioData(audioPath: String.Empty, transform),
-            audioPath:"Walking");
+            audioDataLoop:  new FmodAudioData(path: String.Empty, transform),
+            animatorId:"Walking");
 
         StateDefault = FollowState;
         DamageStateDefault = DamageState;

@@ -77,7 +77,7 @@ public sealed class Bird : EnemyStateBehaviour
 		AfterDamageState = new RetreatStateAI(this, new FmodAudioData("Actors/Enemies/Bird/Flapping", transform),
 											  () => audioStepAfterDamageState, () => StatsManager.Speed.Value / 2,
 											  () => durationAfterDamageState, "Retreat2",
-											  initialStateId: "Retreat");
+											  animatorId: "Retreat");
 		DeathState = new DeathStateAI(this, new FmodAudioData("Actors/Enemies/Bird/Death", transform), "Death");
 
 		StateDefault = FollowState;

@@ -69,7 +69,7 @@ public sealed class Boar : EnemyStateBehaviour
 										() => accelerationFollowState);
 		EscapeState = new FollowStateAI(this, new FmodAudioData("Actors/Enemies/Walking", transform), () => audioStepEscapeState,
 										() => accelerationEscapeState, "Walking2", () => spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)],
-										actualId: "Walking");
+										animatorId: "Walking");
 		PrepareState = new PrepareStateAI(this, new FmodAudioData("Actors/Enemies/Boar/Prepare", transform),
 										  () => stopDistancePrepareState, durationPrepareState, "Prepare");
 		AttackState = new AttackStateAI(this, null, new FmodAudioData("Actors/Enemies/Boar/Attack", transform),
@@ -85,7 +85,7 @@ public sealed class Boar : EnemyStateBehaviour
 		AfterDamageState = new RetreatStateAI(this, new FmodAudioData("Actors/Enemies/Walking", transform),
 											  () => audioStepAfterDamageState, () => StatsManager.Speed.Value / 4,
 											  () => durationAfterDamageState, "Retreat2",
-											  initialStateId: "Retreat");
+											  animatorId: "Retreat");
 		DeathState = new DeathStateAI(this, new FmodAudioData("Actors/Enemies/Boar/Death", transform),
 									  "Death");
 

@@ -179,7 +179,7 @@ public sealed class Knight : PlayerStateBehaviour
             forceDashState,
             durationDashState,
             "Dash",
-            FmodAudioDataList: new FmodAudioData("Actors/Players/Dashing", transform)
+            fmodAudioData: new FmodAudioData("Actors/Players/Dashing", transform)
         );
 
         ParryState = new ParryStatePlayer(this,new FmodAudioData("Actors/Players/Knight/ParryState", transform), () => Vector2.zero, durationParryState, "Parry");
@@ -228,9 +228,9 @@ public sealed class Knight : PlayerStateBehaviour
         DamageState = new DamageState(
             this,
             new FmodAudioData("Actors/Players/Hitting", transform),
-            fmodAudioDataList: null,
+            voiceAudioData: null,
             duration: durationDamageState,
-            sparksParticlesAnimationName: "Damage"
+            id: "Damage"
         );
         DeathState = new DeathStatePlayer(this, "Death");
 

@@ -87,7 +87,7 @@ public sealed class Prisoner : EnemyStateBehaviour
                 path: "Actors/Enemies/Walking", 
                 transform: transform), 
             () => 0.5f, () => StatsManager.Speed.Value / 2, 
-            () => durationRetreatState, "Retreat", reverse: true);
+            () => durationRetreatState, "Retreat", isFaceToTarget: true);
 
         DamageState = new DamageState(this, 
             new Models.FmodAudioData(
@@ -103,7 +103,7 @@ public sealed class Prisoner : EnemyStateBehaviour
                 path: "Actors/Enemies/Walking", 
                 transform: transform),
             () => audioStepAfterDamageState, () => StatsManager.Speed.Value / 2, 
-            () => durationAfterDamageState, "Retreat2", reverse: true, "Retreat");
+            () => durationAfterDamageState, "Retreat2", isFaceToTarget: true, "Retreat");
         
         DeathState = new DeathStateAI(this,
             new Models.FmodAudioData(

@@ -20,7 +20,7 @@ namespace States.NPC
         private float startTime;
         private Sprite deathSprite;
 
-        public DeathStateNPC(StateBehaviour context, NavMeshAgent agent, FmodAudioData audioData, string id,
+        public DeathStateNPC(StateBehaviour context, NavMeshAgent agent, FmodAudioData audioData = null, string id = "Death",
             string animatorId = null) : base(id, context)
         {
             this.agent = agent;

@@ -91,8 +91,8 @@ public sealed class PechenegRogue : EnemyStateBehaviour
             LocalizationKeys.Prepare);
         AttackState = new AttackStateAI(
             this,
-            attackStartAudioData: null,
-            attackAudioData: new FmodAudioData(SoundPath.PechenegRogue.PechenegRogueAttack, transform),
+            commonAudioData: null,
+            voiceAudioData: new FmodAudioData(SoundPath.PechenegRogue.PechenegRogueAttack, transform),
             () => PrepareState.LastDirection,
             forceAttackState,
             durationAttackState,
@@ -134,8 +134,8 @@ public sealed class PechenegRogue : EnemyStateBehaviour
             LocalizationKeys.Additional3);
         AttackState2 = new AttackStateAI(
             this,
-            attackStartAudioData: null,
-            attackAudioData: new FmodAudioData(SoundPath.PechenegRogue.PechenegRogueAttack2, transform),
+            commonAudioData: null,
+            voiceAudioData: new FmodAudioData(SoundPath.PechenegRogue.PechenegRogueAttack2, transform),
             () => PrepareState2.LastDirection,
             forceAttackState,
             durationAttackState2,

@@ -73,7 +73,7 @@ public sealed class PechenegGray : EnemyStateBehaviour
         IdleState = new IdleStateAI(this, null, () => audioStepIdleState, "Idle");
         FollowState = new FollowStateAI(this, new FmodAudioData("Actors/Enemies/Walking", transform), () => audioStepFollowState, () => accelerationFollowState, "Walking");
         PrepareState = new PrepareStateAI(this, new FmodAudioData("Actors/Enemies/PechenegGray/Prepare", transform), () => Random.Range(1f,1.3f), durationPrepareState, "Prepare");
-        AttackState = new AttackStateAI(this, null, new FmodAudioData("Actors/Enemies/PechenegGray/Attack", transform), () => PrepareState.LastDirection, forceAttackState, durationAttackState,"Attack",attackCounter:11);
+        AttackState = new AttackStateAI(this, null, new FmodAudioData("Actors/Enemies/PechenegGray/Attack", transform), () => PrepareState.LastDirection, forceAttackState, durationAttackState,"Attack",attackPointOffset:11);
         RetreatState = new RetreatStateAI(this, new FmodAudioData("Actors/Enemies/Walking", transform),  () => audioStepRetreatState, () => StatsManager.Speed.Value / speedOffsetRetreatState, () => Random.Range(0.5f, 1.5f),"Retreat", true);
         DamageState = new DamageState(this, new FmodAudioData("Actors/Enemies/Hitting", transform), new FmodAudioData("Actors/Enemies/PechenegGray/Damage", transform), durationDamageState, "Damage");
         AfterDamageState = new RetreatStateAI(this, new FmodAudioData("Actors/Enemies/Walking", transform), () => audioStepAfterDamageState, () => StatsManager.Speed.Value / speedOffsetAfterDamageState, () => durationAfterDamageState,"Retreat2", true, "Retreat");

@@ -66,7 +66,7 @@ public sealed class PechenegRed : EnemyStateBehaviour
         FollowState = new FollowStateAI(this, new FmodAudioData("Actors/Enemies/Walking", transform), () => audioStepFollowState, () => accelerationFollowState, "Walking");
         PrepareState = new PrepareStateAI(this, new FmodAudioData("Actors/Enemies/PechenegRed/Prepare", transform), () => Random.Range(1f,1.3f), durationPrepareState, "Prepare");
         PrepareDashState = new PrepareStateAI(this, null, () => stopDistancePrepareDashState, durationPrepareDashState, "Prepare2", "Damage");
-        AttackState = new AttackStateAI(this, null,new FmodAudioData("Actors/Enemies/PechenegRed/Attack", transform), () => PrepareState.LastDirection, 10, 0.32f,"Attack", attackCounter: 11);
+        AttackState = new AttackStateAI(this, null,new FmodAudioData("Actors/Enemies/PechenegRed/Attack", transform), () => PrepareState.LastDirection, 10, 0.32f,"Attack", attackPointOffset: 11);
         RetreatState = new RetreatStateAI(this, new FmodAudioData("Actors/Enemies/Walking", transform),  () => 0.5f, () => StatsManager.Speed.Value / 2, () => Random.Range(0.5f, 1.5f), "Retreat", true);
         DamageState = new DamageState(this, new FmodAudioData("Actors/Enemies/Hitting", transform), new FmodAudioData("Actors/Enemies/PechenegRed/Damage", transform), durationDamageState, "Damage");
         AfterDamageState = new RetreatStateAI(this, new FmodAudioData("Actors/Enemies/Walking", transform), () => audioStepAfterDamageState, () => StatsManager.Speed.Value / 2, () => durationAfterDamageState,"Retreat2", true, "Retreat");
