@@ -13,7 +13,7 @@ namespace TypeReferences
         [NonSerialized] private string resolvedName;
 
         public TypeReference() { }
-        public TypeReference(Type type) => Type = type;
+        public TypeReference(Type type, bool suppressLogs = false) => Type = type;
         public TypeReference(string assemblyQualifiedName) => typeNameAndAssembly = assemblyQualifiedName;
 
         public Type Type
