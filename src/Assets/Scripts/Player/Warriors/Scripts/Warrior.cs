@@ -90,16 +90,16 @@ public class Warrior : PlayerStateBehaviour
             this,
             () => Vector2.zero,
             new AudioClip[0],
-            animationPlayName: "Idle");
+            id: "Idle");
 
         PrepareJumpState = new PrepareJumpStatePlayer(
             this,
             minJumpDistance,
             maxJumpDistance,
             () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-            animationName: "AttackSkill",
-            animationName1: "AimWalking",
-            animationName2: "AimIdle"
+            id: "AttackSkill",
+            movementAnimationId: "AimWalking",
+            idleAnimationId: "AimIdle"
             );
 
         JumpState = new JumpStatePlayer(
@@ -109,16 +109,16 @@ public class Warrior : PlayerStateBehaviour
             flyDuration,
             () => PrepareJumpState.Direction,
             jumpProjectileFactory,
-            upNessJump: upNessJump,
-            scalingJump: scalingJump,
+            upNess: upNessJump,
+            scaling: scalingJump,
             bodyDirectionalTransforms: BodyDirectionalTransforms,
-            animationName: "AttackSkill");
+            id: "AttackSkill");
 
         MovementState = new MovementStatePlayer(
             this,
             new Models.FmodAudioData("Actors/Players/Walking", transform),
             () => audioStepMovementState,
-            animationPlayName: "Walking"
+            id: "Walking"
         );
 
         DashState = new DashStatePlayer(
@@ -136,9 +136,9 @@ public class Warrior : PlayerStateBehaviour
                     if(BowView != null) { BowView.AttackCharge.Reset(); BowView.IsPerfectAvailable.Value = false; }
             },
             forceDashState,
-            durationDuration: durationDashState,
-            animationPlayName: "Dash",
-            plSound: new Models.FmodAudioData("Actors/Players/Dashing", transform)
+            duration: durationDashState,
+            id: "Dash",
+            fmodAudioData: new Models.FmodAudioData("Actors/Players/Dashing", transform)
             );
 
         PrepareState = new PrepareStatePlayer(
@@ -147,9 +147,9 @@ public class Warrior : PlayerStateBehaviour
             () => playerStats.AttackData.maxChargeDamageMultiplier,
             () => playerStats.AttackData.perfectTimingDuration,
             () => playerStats.AttackData.perfectMultiplier,
-            animationPlayName: "Prepare",
-            moveSpeed: () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-            animationName2: "AimWalking"
+            id: "Prepare",
+            speed: () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
+            movementAnimationId: "AimWalking"
             );
 
         AttackState = new AttackStatePlayer(
@@ -185,29 +185,30 @@ public class Warrior : PlayerStateBehaviour
             new Models.FmodAudioData("Actors/Players/Walking", transform),
             () => audioStepReturnState,
             () => PrepareState.CurrentWeaponView,
-            animationPlayName: "Return",
-            idleAnimationName: "Idle",
-            moveAnimationName: "Walking"
+            id: "Return",
+            animatorIdleId: "Idle",
+            animatorMovementId: "Walking"
             );
 
         DamageState = new DamageState(
             this,
             new Models.FmodAudioData("Actors/Players/Hitting", transform),
-            durationDuration: durationDamageState,
-            animationPlayName: "Damage"
+            voiceAudioData: null,
+            duration: durationDamageState,
+            id: "Damage"
             );
 
         DeathState = new DeathStatePlayer(
             this,
-            animationPlayName: "Death"
+            id: "Death"
             );
 
         AimState = new States.Player.AimStatePlayer(
                 this,
                 () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-                animationPlayName: "Aim",
-                animationName2: "AimWalking",
-                animationName3: "AimIdle"
+                id: "Aim",
+                movementAnimationId: "AimWalking",
+                idleAnimationId: "AimIdle"
             );
 
         RotateState = new RotateStatePlayer(
@@ -215,9 +216,9 @@ public class Warrior : PlayerStateBehaviour
             rotatedProjectileFactory,
             () => playerStats.ShootData.shootStaminaCost,
             () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-            animationPlayName: "Attack3",
-            animationName2: "AimWalking",
-            animationName3: "AimIdle"
+            id: "Attack3",
+            movementAnimationId: "AimWalking",
+            idleAnimatorId: "AimIdle"
         );
 
         StateDefault = IdleState;
