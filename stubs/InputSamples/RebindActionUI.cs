@@ -2,8 +2,7 @@
 // plain: a button holding one binding path. Rebind(path), the stand-in's way in for a test, sets the binding as an
 // interactive rebind would and raises OnUpdate.
 using System;
-using System.Reactive;
-using System.Reactive.Subjects;
+using UniRx;
 
 namespace UnityEngine.InputSystem.Samples.RebindUI
 {

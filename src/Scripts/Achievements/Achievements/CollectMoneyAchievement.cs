@@ -21,7 +21,7 @@ public class CollectMoneyAchievement : Achievements.Achievement<CollectMoneyAchi
 
     public override int GetValueFor(Achievements.AchievementOutput output)
     {
-        return Player.StatsManagerPlayer.Score.Value;
+        return player.StatsManagerPlayer.Score.Value;
     }
 
     [Serializable]

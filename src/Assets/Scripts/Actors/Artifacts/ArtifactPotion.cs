@@ -19,7 +19,7 @@ namespace Custom
 
         public override void Apply(PlayerStateBehaviour player)
         {
-            Player = player;
+            eeu = player;
             Buffs.ForEach(buff => buff.Apply(player));
         }
 

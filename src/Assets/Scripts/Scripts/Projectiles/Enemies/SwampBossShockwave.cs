@@ -63,12 +63,12 @@ namespace Projectiles
                     DamageData damageData = new(
                         value: damage,
                         critChance: 0,
-                        currentCritChance: 0,
+                        critMultiplier: 0,
                         color: Color.white,
-                        hitPos: transform.position,
-                        doOversize: true,
-                        enemy: null,
-                        skill: null,
+                        attackPosition: transform.position,
+                        isInterrupt: true,
+                        target: null,
+                        owner: null,
                         StateReactionType.Default,
                         default,
                         true

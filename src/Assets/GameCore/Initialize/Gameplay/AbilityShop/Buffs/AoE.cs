@@ -106,7 +106,7 @@ namespace Buffs
                     .Select(collider => collider.GetComponent<EnemyStateBehaviour>()).ToArray();
             enemyBehaviourNearby.ForEach(enemyStateBehaviour =>
             {
-                Effect effect = effectFactory.Create(typeof(KnockbackEffect), priority: 1, ImprovementSettings.PushForce, 0,
+                Effect effect = effectFactory.Create(typeof(KnockbackEffect), level: 1, ImprovementSettings.PushForce, 0,
                     ImprovementSettings.EffectLifeTime, Rarity.Common, player);
                 enemyStateBehaviour.AddEffect(effect);
             });
