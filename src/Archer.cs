@@ -105,32 +105,30 @@ public sealed class Archer : PlayerStateBehaviour
     {
         IdleState = new IdleStatePlayer (
             this,
-            moveDirectionMethod:()=>Vector2.zero, 
-            sound                         : Array.Empty<AudioClip>(),
-            animationName                         : "Idle",
-            moveAnimationName                                    : null);
+            target:()=>Vector2.zero, 
+            audioClips                    : Array.Empty<AudioClip>(),
+            id                                    : "Idle");
 
         MovementState = new MovementStatePlayer(
             this,
-            moveAudioData                                  : new FmodAudioData("Actors/Players/Walking",transform),
-            audioStepGetter                                : () => audioStepMovementState,
-            animationName                                  : "Walking",
-            idleAnimationName                              : null);
+            fmodAudioData                                  : new FmodAudioData("Actors/Players/Walking",transform),
+            audioStep                                      : () => audioStepMovementState,
+            id                                             : "Walking");
 
         DashState = new DashStatePlayer
         (
             this,
             EffectManager,
-            moveDirectionMethod                 : () =>
+            direction                           : () =>
             {
                 return PlayerInputManager.Movement.Value == Vector2.zero
                     ? PlayerInputManager.LastDirection.Value
                     : PlayerInputManager.Movement.Value;
             },
-            isCanApplyForce                     : () => StateMachine.previousState.Value is PrepareStatePlayer ||
+            isPreviousStateCharging             : () => StateMachine.previousState.Value is PrepareStatePlayer ||
                                                         StateMachine.previousState.Value is ShootStatePlayer ||
                                                         StateMachine.previousState.Value is ReturnStatePlayer,
-            actionSuccess                       : () =>
+            resetCharge                         : () =>
                                                   {
                                                       if (WeaponView != null)
                                                       {
@@ -144,26 +142,25 @@ public sealed class Archer : PlayerStateBehaviour
                                                           BowView.IsPerfectAvailable.Value = false;
                                                       }
                                                   },
-            forceDashState                      : forceDashState,
-            durationDashState                   : durationDashState,
-            animationName                       : "Dash",
-            runAnimationName                    : null,
-            DashAudioData                       : new FmodAudioData("Actors/Players/Dashing",transform)
+            force                               : forceDashState,
+            duration                            : durationDashState,
+            id                                  : "Dash",
+            fmodAudioData                       : new FmodAudioData("Actors/Players/Dashing",transform)
         );
 
         AttackState =
             new BowAttackStatePlayer(
                 this, 
-                arrowPool                               : arrowFactory,
-                moveSpeedGetter                         : () => StatsManager.Speed.Value *
+                arrowFactory                            : arrowFactory,
+                speed                                   : () => StatsManager.Speed.Value *
                                                                 playerStats.ShootData.shootMoveSpeedModificator,
-                isCanChangeState                        : () => StateMachine.nextState.Value is not DashStatePlayer,
-                getPerfectTimerDuration                 : () => playerStats.ShootData.perfectTimingDuration,
-                getMaxChargeTimerDuration               : () => playerStats.ShootData.maxChargeDamageMultiplier,
-                getPerfectDamageMultiplier              : () => playerStats.ShootData.perfectMultiplier,
-                animationName                           : "Attack", 
-                runAnimationName                        : "AimWalking",
-                idleAnimationName                       : "AimIdle"
+                isAbleToShoot                           : () => StateMachine.nextState.Value is not DashStatePlayer,
+                perfectTimingDuration                   : () => playerStats.ShootData.perfectTimingDuration,
+                maxChargeDamageMultiplier               : () => playerStats.ShootData.maxChargeDamageMultiplier,
+                perfectMultiplier                       : () => playerStats.ShootData.perfectMultiplier,
+                id                                      : "Attack", 
+                movementAnimationId                     : "AimWalking",
+                idleAnimationId                         : "AimIdle"
             );
 
         ShootState = new ShootStatePlayer 
@@ -184,71 +181,72 @@ public sealed class Archer : PlayerStateBehaviour
 
         DamageState = new DamageState (
             this,
-            damageSound                             : new FmodAudioData("Actors/Players/Hitting",transform),
-            waitDuration                            : durationDamageState,
-            animationName                           : "Damage");
+            hitAudioData                            : new FmodAudioData("Actors/Players/Hitting",transform),
+            voiceAudioData                          : null,
+            duration                                : durationDamageState,
+            id                                      : "Damage");
 
         DeathState = new DeathStatePlayer (
             this,
-            animationName                           : "Death");
+            id                                      : "Death");
 
         AimState = new AimStatePlayer (
             this,
-            moveSpeedGetter                         : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-            animationName                           : "Aim",
-            runAnimationName                        : "AimWalking",
-            idleAnimationName                       : "AimIdle");
+            speed                                   : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
+            id                                      : "Aim",
+            movementAnimationId                     : "AimWalking",
+            idleAnimationId                         : "AimIdle");
 
         AutoBowState = new AutoBowStatePlayer
         (
             this,
-            pool                                    : autoBowArrowPool,
+            arrowPool                               : autoBowArrowPool,
             splashPool                              : splashPool,
-            moveSpeedGetter                         : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-            animationName                           : "AutoBowShoot",
-            runAnimationName                        : "AimWalking",
-            idleAnimationName                       : "AimIdle"
+            speed                                   : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
+            id                                      : "AutoBowShoot",
+            movementAnimationId                     : "AimWalking",
+            idleAnimationId                         : "AimIdle"
         );
 
         PowerShotState = new PowerShotStatePlayer
         (
             this,
             arrowPool                               : powerShotArrowPool,
-            animationName                           : "PowerShot",
-            runAnimationName                        : "AimWalking",
-            idleAnimationName                       : "AimIdle",
-            powerShotAudioData                      : new FmodAudioData("Actors/Players/Classes/Miner/ShootCharge", transform)
+            id                                      : "PowerShot",
+            movementAnimationId                     : "AimWalking",
+            idleAnimationId                         : "AimIdle",
+            chargeSound                             : new FmodAudioData("Actors/Players/Classes/Miner/ShootCharge", transform)
         );
         
         QueueUltimateState = new QueueUltimateStatePlayer
         (
             this,
-            arrowPool                               : arrowFactory,
-            moveSpeedGetter                         : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-            animationName                           : "QueueUltimate",
-            runAnimationName                        : "AimWalking",
-            idleAnimationName                       : "AimIdle"
+            arrowFactory                            : arrowFactory,
+            speed                                   : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
+            id                                      : "QueueUltimate",
+            movementAnimationId                     : "AimWalking",
+            idleAnimationId                         : "AimIdle"
         );
         
         AutoBowState = new AutoBowStatePlayer
         (
             this,
-            pool                                    : autoBowArrowPool,
+            arrowPool                               : autoBowArrowPool,
             splashPool                              : splashPool,
-            moveSpeedGetter                         : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-            animationName                           : "AutoBowShoot",
-            runAnimationName                        : "AimWalking",
-            idleAnimationName                       : "AimIdle"
+            speed                                   : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
+            id                                      : "AutoBowShoot",
+            movementAnimationId                     : "AimWalking",
+            idleAnimationId                         : "AimIdle"
         );
         
         ShotgunUltimateState = new ShotgunUltimateStatePlayer
         (
             this,
-            arrowPool                               : arrowFactory,
-            moveSpeedGetter                         : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-            animationName                           : "ShotgunBowShoot",
-            runAnimationName                        : "AimWalking",
-            idleAnimationName                       : "AimIdle"
+            arrowFactory                            : arrowFactory,
+            speed                                   : () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
+            id                                      : "ShotgunBowShoot",
+            movementAnimationId                     : "AimWalking",
+            idleAnimationId                         : "AimIdle"
         );
 
         StateDefault = IdleState;

@@ -87,21 +87,21 @@ namespace Actors.Enemies.Wasteland
                 durationComingState, "Coming");
 
             IdleState = new IdleStateAI(this,
-                audioData:null, 
+                audioDataShot:null, 
                 () => audioStepIdleState, 
                 "Idle", new FmodAudioData("Actors/Enemies/Magician/IdleLoop", transform, null, 0f, true, true));
 
 
-            FollowState = new FollowStateAI(this, audioData:null, 
+            FollowState = new FollowStateAI(this, stepAudioDataShot:null, 
                 () => audioStepFollowState,
                 () => accelerationFollowState,
-                "Walking", loopAudioData: new FmodAudioData("Actors/Enemies/Magician/IdleLoop", transform, null, 0f, true, true));
+                "Walking", audioDataLoop: new FmodAudioData("Actors/Enemies/Magician/IdleLoop", transform, null, 0f, true, true));
 
             RetreatState = new RetreatStateAI(this, audioData:null, 
                 () => audioStepRetreatState,
                 () => StatsManager.Speed.Value, 
                 () => durationRetreatState, 
-                "Retreat", isThereJumpFrame:true, loopAudioData: new FmodAudioData("Actors/Enemies/Magician/IdleLoop", transform, null, 0f, true, true));
+                "Retreat", audioDataLoop: new FmodAudioData("Actors/Enemies/Magician/IdleLoop", transform, null, 0f, true, true));
 
             PrepareState = new PrepareStateAI(this,
                 new FmodAudioData("Actors/Enemies/Magician/Prepare", transform, null, 0f, true, true),
@@ -126,7 +126,7 @@ namespace Actors.Enemies.Wasteland
                 () => audioStepAfterDamageState,
                 () => StatsManager.Speed.Value / speedOffsetAfterDamageState, 
                 () => durationAfterDamageState, 
-                "Retreat2", isThereJumpFrame:true, loopAnimationId: "Retreat", loopAudioData: new FmodAudioData("Actors/Enemies/Magician/IdleLoop", transform, null, 0f, true, true));
+                "Retreat2", animatorId: "Retreat", audioDataLoop: new FmodAudioData("Actors/Enemies/Magician/IdleLoop", transform, null, 0f, true, true));
 
             DeathState = new DeathStateAI(this,
                 new FmodAudioData("Actors/Enemies/Magician/Death", transform, null, 0f, true, true),

@@ -103,7 +103,7 @@ namespace Actors.Enemies.Wasteland
                 () => audioStepRetreatState,
                 () => StatsManager.Speed.Value / speedOffsetRetreatState, 
                 () => UnityEngine.Random.Range(0.5f, 1.5f), 
-                "Retreat", isThereJumpFrame:true);
+                "Retreat");
 
             DamageState = new DamageState(this, 
                 new FmodAudioData("Actors/Enemies/Hitting", transform, null, 0f, true, true), 
@@ -114,7 +114,7 @@ namespace Actors.Enemies.Wasteland
                 () => audioStepAfterDamageState,
                 () => StatsManager.Speed.Value / speedOffsetAfterDamageState, 
                 () => durationAfterDamageState, 
-                "Retreat2", isThereJumpFrame:true, loopAnimationId: "Retreat");
+                "Retreat2", animatorId: "Retreat");
 
             DeathState = new DeathStateAI(this,
                 new FmodAudioData("Actors/Enemies/Skeleton/Death", transform, null, 0f, true, true),

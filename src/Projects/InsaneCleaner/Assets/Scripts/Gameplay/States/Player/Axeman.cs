@@ -99,9 +99,9 @@ public class Axeman : PlayerStateBehaviour
 
     public override void ConfigureStates()
     {
-        IdleState = new IdleStatePlayer(this, () => Vector2.zero);
+        IdleState = new IdleStatePlayer(this, () => Vector2.zero, Array.Empty<AudioClip>(), "Idle");
         MovementState = new MovementStatePlayer(this, new FmodAudioData("Actors/Players/Walking", transform),
-            () => audioStepMovementState);
+            () => audioStepMovementState, "Walking");
 
         var effectManager = EffectManager;
         Func<Vector2> dashDirection = () => PlayerInputManager.Movement.Value == Vector2.zero
@@ -139,12 +139,12 @@ public class Axeman : PlayerStateBehaviour
         PrepareState = new PrepareStatePlayer(this, null,
             () => playerStats.AttackData.maxChargeDamageMultiplier,
             () => playerStats.AttackData.perfectTimingDuration,
-            () => playerStats.AttackData.perfectMultiplier);
+            () => playerStats.AttackData.perfectMultiplier, "Prepare");
 
         AttackState = new AttackStatePlayer(this, BodyDirectionalTransforms,
             () => StatsManagerPlayer.AttackStaminaCost.Value,
             () => PrepareState.CurrentWeaponView,
-            new FmodAudioData("Actors/Players/AttackShort", transform));
+            new FmodAudioData("Actors/Players/AttackShort", transform), "Attack");
 
         AttackStateFromShield = new AttackStatePlayer(this, BodyDirectionalTransforms,
             () => StatsManagerPlayer.AttackStaminaCost.Value *
@@ -154,18 +154,19 @@ public class Axeman : PlayerStateBehaviour
 
         ReturnState = new ReturnStatePlayer(this, BodyDirectionalTransforms, () => AttackState.Direction,
             new FmodAudioData("Actors/Players/Walking", transform), () => audioStepReturnState,
-            () => WeaponView);
+            () => WeaponView, "Return", "Idle", "Walking");
 
         DamageState = new DamageState(this, new FmodAudioData("Actors/Players/Hitting", transform), null,
             durationDamageState);
-        DeathState = new DeathStatePlayer(this);
-        AimState = new AimStatePlayer(this, () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator);
+        DeathState = new DeathStatePlayer(this, "Death");
+        AimState = new AimStatePlayer(this, () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
+            "Aim", "AimWalking", "AimIdle");
 
         UltimateThrowState = new UltimateThrowStatePlayer(this, reboundAxeProjectile,
-            () => playerStats.ShootData.shootStaminaCost);
+            () => playerStats.ShootData.shootStaminaCost, null, "Prepare2", "Attack", "Prepare");
 
         ThrowState = new AxeThrowState(this, throwUltimate, axeProjectileFactory,
-            () => playerStats.ShootData.shootStaminaCost);
+            () => playerStats.ShootData.shootStaminaCost, null, "Throw", "Attack", "Prepare");
 
         StateDefault = IdleState;
         DamageStateDefault = DamageState;
