@@ -62,28 +62,25 @@ public sealed class Mole : EnemyStateBehaviour
         ComingState = new ComingStateAI(this,
             new FmodAudioData("Actors/Enemies/Mole/Coming", transform),
             () => stopDistanceComingState, durationComingState, "Coming");
-        IdleState = new IdleStateAI(this,
+        IdleState = new IdleStateAI(this, null,
             audioStep: () => audioStepIdleState,
-            id: "Idle",
-            loopAnimation: true);
-        AfterDamageState = new IdleStateAI(this,
+            id: "Idle");
+        AfterDamageState = new IdleStateAI(this, null,
             audioStep: () => audioStepAfterDamageState,
             id: "Idle2",
-            idAnimationIn: "Idle",
-            loopAnimation: true);
-        WaitingState = new IdleStateAI(this,
+            animatorId: "Idle");
+        WaitingState = new IdleStateAI(this, null,
             audioStep: () => audioStepWaitingState,
             id: "Idle3",
-            idAnimationIn: "Idle",
-            loopAnimation: true);
+            animatorId: "Idle");
         HideState = new AdditionalStateAI(this,
-            animationIn: new FmodAudioData("Actors/Enemies/Mole/Down", transform),
-            durationAnimationIn: durationHideState, id: "Additional",
-            animationAdditional: new FmodAudioData("Actors/Enemies/Mole/GroundDown", transform));
+            audioData: new FmodAudioData("Actors/Enemies/Mole/Down", transform),
+            duration: durationHideState, id: "Additional",
+            audioData2: new FmodAudioData("Actors/Enemies/Mole/GroundDown", transform));
         AppearState = new AdditionalStateAI(this,
-            animationIn: new FmodAudioData("Actors/Enemies/Mole/Up", transform),
-            durationAnimationIn: durationAppearState, id: "Additional2",
-            animationAdditional: new FmodAudioData("Actors/Enemies/Mole/GroundUp", transform));
+            audioData: new FmodAudioData("Actors/Enemies/Mole/Up", transform),
+            duration: durationAppearState, id: "Additional2",
+            audioData2: new FmodAudioData("Actors/Enemies/Mole/GroundUp", transform));
         AfterAttackState = new AdditionalStateAI(this, new FmodAudioData("Actors/Enemies/Mole/GroundDown", transform),
             durationAfterAttackState,
             "Additional4");
@@ -93,18 +90,18 @@ public sealed class Mole : EnemyStateBehaviour
             () => audioStepFollowState, () => accelerationFollowState, "Walking");
         RetreatOrFollowState = new FollowStateAI(this, null, () => audioStepRetreatOrFollowState,
             () => accelerationRetreatOrFollowState,
-            "Walking2", idAnimationFollow: "Walking");
+            "Walking2", animatorId: "Walking");
         PreAttackState = new FollowStateAI(this,
             new FmodAudioData(new[] { "Actors/Enemies/Mole/GroundDown", "Actors/Enemies/Mole/GroundUp" }
                 .GetRandomElement(), transform), () => audioStepPreAttackState,
             () => accelerationPreAttackState, "Additional3",
-            () => StatsManager.Speed.Value * attackSpeedModifier,
-            new FmodAudioData("Actors/Enemies/Mole/PreAttack", transform));
+            speed: () => StatsManager.Speed.Value * attackSpeedModifier,
+            audioDataLoop: new FmodAudioData("Actors/Enemies/Mole/PreAttack", transform));
         EscapeState = new FollowStateAI(this,
             new FmodAudioData(new[] { "Actors/Enemies/Mole/GroundDown", "Actors/Enemies/Mole/GroundUp" }
                 .GetRandomElement(), transform), () => audioStepEscapeState,
             () => accelerationEscapeState, "Walking3", () => spawnPoints[Random.Range(0, spawnPoints.Length)],
-            idAnimationFollow: "Walking");
+            animatorId: "Walking");
         PrepareState = new PrepareStateAI(this,
             new FmodAudioData("Actors/Enemies/Mole/Prepare", transform),
             () => stopDistancePrepareState, durationPrepareState,

@@ -76,7 +76,7 @@ public sealed class Drowner : EnemyStateBehaviour
             new FmodAudioData("Actors/Enemies/Walking", transform),
             () => audioStepEscapeState,
             () => acceleration, "Walking2", () => spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)],
-            audioPath:"Walking");
+            animatorId:"Walking");
 
         PrepareState = new PrepareStateAI(this,
             new FmodAudioData("Actors/Enemies/Drowner/Prepare",
@@ -96,11 +96,11 @@ public sealed class Drowner : EnemyStateBehaviour
 
         DiveState = new AdditionalStateAI(this,
             new FmodAudioData("Actors/WaterDown", transform),
-            durationDiveState);
+            durationDiveState, "Additional");
 
         JumpBackState =
             new JumpBackStateAI(this, forceJumpBackState, durationJumpBackState,
-                forceReduceValue: forceReduceJumpBackState);
+                "Retreat", forceReduce: forceReduceJumpBackState);
         
         DeathState = new DeathStateAI(this, new FmodAudioData("Actors/Enemies/Drowner/Death", transform));
         

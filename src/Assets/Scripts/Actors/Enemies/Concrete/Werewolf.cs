@@ -87,234 +87,234 @@ public sealed class Werewolf : EnemyStateBehaviour
     public override void ConfigureStates()
     {
         ComingStayState = new ComingStateAI(
-            enemy: this,
-            comingAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Coming",
+            context: this,
+            audioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Coming",
                 transform: transform),
             stopDistance: () => stopDistanceComingStayState,
             duration: durationComingStayState
         );
 
         IdleStayState = new IdleStateAI(
-            enemy: this,
-            audioData: null,
-            stepAudio: () => audioStepIdleStayState,
-            animationName: "Idle"
+            context: this,
+            audioDataShot: null,
+            audioStep: () => audioStepIdleStayState,
+            id: "Idle"
         );
 
         GetUpState = new IdleStateAI(
-            enemy: this,
-            audioData: null,
-            stepAudio: () => audioStepGetUpState,
-            animationName: "Additional2"
+            context: this,
+            audioDataShot: null,
+            audioStep: () => audioStepGetUpState,
+            id: "Additional2"
         );
 
         PrepareStayState = new PrepareStateAI(
-            enemy: this,
-            preparationAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Prepare",
+            context: this,
+            audioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Prepare",
                 transform: transform),
             stopDistance: () => Random.Range(1.5f, 2),
             duration: durationPrepareStayState,
-            animationSuffix: "Prepare3"
+            id: "Prepare3"
         );
 
         PrepareJumpStayState = new PrepareStateAI(
-            enemy: this,
-            preparationAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Prepare",
+            context: this,
+            audioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Prepare",
                 transform: transform),
             stopDistance: () => stopDistancePrepareJumpStayState,
             duration: durationPrepareJumpStayState,
-            animationSuffix: "Prepare"
+            id: "Prepare"
         );
 
         FollowStayState = new FollowStateAI(
-            enemy: this,
-            followAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Walking",
+            context: this,
+            stepAudioDataShot: new Models.FmodAudioData(path: "Actors/Enemies/Walking",
                 transform: transform),
-            stepAudio: () => audioStepFollowStayState,
+            audioStep: () => audioStepFollowStayState,
             acceleration: () => accelerationFollowStayState,
-            animationSuffix: "Walking"
+            id: "Walking"
         );
 
         EscapeStayState = new FollowStateAI(
-            enemy: this,
-            followAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Walking",
+            context: this,
+            stepAudioDataShot: new Models.FmodAudioData(path: "Actors/Enemies/Walking",
                 transform: transform),
-            stepAudio: () => audioStepEscapeStayState,
+            audioStep: () => audioStepEscapeStayState,
             acceleration: () => accelerationEscapeStayState,
-            animationSuffix: "Walking3",
-            targetPointGenerator: () => spawnPoints[Random.Range(0, spawnPoints.Length)],
-            speedOffset: () => StatsManager.Speed.Value * speedOffsetEscapeStayState,
-            mainAnimationSuffix: "Walking2"
+            id: "Walking3",
+            target: () => spawnPoints[Random.Range(0, spawnPoints.Length)],
+            speed: () => StatsManager.Speed.Value * speedOffsetEscapeStayState,
+            animatorId: "Walking2"
         );
 
         AttackStayState = new AttackStateAI(
-            enemy: this,
-            preparationAudioData: null,
-            attackAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Attack",
+            context: this,
+            commonAudioData: null,
+            voiceAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Attack",
                 transform: transform),
-            preparationDirection: () => PrepareStayState.LastDirection,
+            direction: () => PrepareStayState.LastDirection,
             force: forceAttackStayState,
             duration: durationAttackStayState,
-            animationSuffix: "Attack3",
+            id: "Attack3",
             attackPointOffset: attackPointOffsetAttackStayState,
             forceMode: ForceMode2D.Impulse
         );
 
         AttackJumpStayState = new AttackStateAI(
-            enemy: this,
-            preparationAudioData: null,
-            attackAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Attack",
+            context: this,
+            commonAudioData: null,
+            voiceAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Attack",
                 transform: transform),
-            preparationDirection: () => PrepareJumpStayState.LastDirection,
+            direction: () => PrepareJumpStayState.LastDirection,
             force: forceAttackJumpStayState,
             duration: durationAttackJumpStayState,
-            animationSuffix: "Attack",
+            id: "Attack",
             attackPointOffset: attackPointOffsetAttackJumpStayState,
             forceMode: ForceMode2D.Force,
             forceReduce: forceReduceAttackJumpStayState
         );
 
         RetreatStayState = new RetreatStateAI(
-            enemy: this,
+            context: this,
             audioData: new Models.FmodAudioData(path: "Actors/Enemies/Walking",
                 transform: transform),
-            stepAudio: () => audioStepRetreatStayState,
+            audioStep: () => audioStepRetreatStayState,
             speed: () => speedRetreatStayState,
-            startDistance: () => Random.Range(0.5f, 1.5f),
-            animationSuffix: "Retreat"
+            duration: () => Random.Range(0.5f, 1.5f),
+            id: "Retreat"
         );
 
         DamageStayState = new DamageState(
-            enemy: this,
-            stateAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Hitting",
+            context: this,
+            hitAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Hitting",
                 transform: transform),
             voiceAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Damage",
                 transform: transform),
-            pullDuration: durationDamageStayState,
-            animationSuffix: "Damage"
+            duration: durationDamageStayState,
+            id: "Damage"
         );
 
         DeathStayState = new DeathStateAI(
-            enemy: this,
+            context: this,
             audioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Death",
                 transform: transform),
-            animationSuffix: "Death"
+            id: "Death"
         );
 
         IdleFoursState = new IdleStateAI(
-            enemy: this,
-            audioData: null,
-            stepAudio: () => 0,
-            animationName: "Idle2"
+            context: this,
+            audioDataShot: null,
+            audioStep: () => 0,
+            id: "Idle2"
         );
 
         PhaseState = new AdditionalStateAI(
-            enemy: this,
+            context: this,
             audioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Cry",
                 transform: transform),
             duration: durationPhaseState,
-            animationSuffix: "Additional3",
-            mainAnimationSuffix: "Additional"
+            id: "Additional3",
+            animatorId: "Additional"
         );
 
         CryState = new AdditionalStateAI(
-            enemy: this,
+            context: this,
             audioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Cry",
                 transform: transform),
             duration: durationCryState,
-            animationSuffix: "Additional"
+            id: "Additional"
         );
 
         FollowFoursState = new FollowStateAI(
-            enemy: this,
-            followAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Walking",
+            context: this,
+            stepAudioDataShot: new Models.FmodAudioData(path: "Actors/Enemies/Walking",
                 transform: transform),
-            stepAudio: () => audioStepFollowFoursState,
+            audioStep: () => audioStepFollowFoursState,
             acceleration: () => accelerationFollowFoursState,
-            animationSuffix: "Walking2",
-            speedOffset: () => StatsManager.Speed.Value * speedFollowFoursState
+            id: "Walking2",
+            speed: () => StatsManager.Speed.Value * speedFollowFoursState
         );
 
         EscapeFoursState = new FollowStateAI(
-            enemy: this,
-            followAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Walking",
+            context: this,
+            stepAudioDataShot: new Models.FmodAudioData(path: "Actors/Enemies/Walking",
                 transform: transform),
-            stepAudio: () => audioStepEscapeFoursState,
+            audioStep: () => audioStepEscapeFoursState,
             acceleration: () => accelerationEscapeFoursState,
-            animationSuffix: "Walking4",
-            targetPointGenerator: () => spawnPoints[Random.Range(0, spawnPoints.Length)],
-            speedOffset: () => StatsManager.Speed.Value * speedOffsetEscapeFoursState,
-            mainAnimationSuffix: "Walking2"
+            id: "Walking4",
+            target: () => spawnPoints[Random.Range(0, spawnPoints.Length)],
+            speed: () => StatsManager.Speed.Value * speedOffsetEscapeFoursState,
+            animatorId: "Walking2"
         );
 
         PrepareFoursState = new PrepareStateAI(
-            enemy: this,
-            preparationAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Prepare",
+            context: this,
+            audioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Prepare",
                 transform: transform),
             stopDistance: () => stopDistancePrepareFoursState,
             duration: durationPrepareFoursState,
-            animationSuffix: "Prepare2"
+            id: "Prepare2"
         );
 
         AfterDamageFoursState = new PrepareStateAI(
-            enemy: this,
-            preparationAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Prepare",
+            context: this,
+            audioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Prepare",
                 transform: transform),
             stopDistance: () => stopDistanceAfterDamageFoursState,
             duration: durationAfterDamageFoursState,
-            animationSuffix: "Prepare4",
-            mainAnimationSuffix: "Prepare2"
+            id: "Prepare4",
+            animatorId: "Prepare2"
         );
 
         AttackFoursState = new AttackStateAI(
-            enemy: this,
-            preparationAudioData: null,
-            attackAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Attack",
+            context: this,
+            commonAudioData: null,
+            voiceAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Attack",
                 transform: transform),
-            preparationDirection: () => PrepareFoursState.LastDirection,
+            direction: () => PrepareFoursState.LastDirection,
             force: forceAttackFoursState,
             duration: durationAttackFoursState,
-            animationSuffix: "Attack2",
+            id: "Attack2",
             forceMode: ForceMode2D.Impulse,
             attackPointOffset: 8
         );
 
         CounterAttackFoursState = new AttackStateAI(
-         enemy: this,
-         preparationAudioData: null,
-         attackAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Attack",
+         context: this,
+         commonAudioData: null,
+         voiceAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Attack",
                 transform: transform),
-         preparationDirection: () => AfterDamageFoursState.LastDirection,
+         direction: () => AfterDamageFoursState.LastDirection,
          force: forceCounterAttackFoursState,
          duration: durationCounterAttackFoursState,
-         animationSuffix: "Attack4", mainAnimationSuffix: "Attack2",
+         id: "Attack4", animatorId: "Attack2",
          attackPointOffset: attackPointOffsetCounterAttackFoursState,
          forceMode: ForceMode2D.Impulse
         );
 
         JumpBackFoursState = new JumpBackStateAI(
-            enemy: this,
+            context: this,
             force: forceJumpBackFoursState,
             duration: durationJumpBackFoursState,
-            animationSuffix: "Retreat2",
+            id: "Retreat2",
             forceReduce: forceReduceJumpBackFoursState
         );
 
         DamageFoursState = new DamageState(
-            enemy: this,
-            stateAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Hitting",
+            context: this,
+            hitAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Hitting",
                 transform: transform),
             voiceAudioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Damage",
                 transform: transform),
-            pullDuration: durationDamageFoursState,
-            animationSuffix: "Damage2"
+            duration: durationDamageFoursState,
+            id: "Damage2"
         );
 
         DeathFoursState = new DeathStateAI(
-            enemy: this,
+            context: this,
             audioData: new Models.FmodAudioData(path: "Actors/Enemies/Werewolf/Death",
                 transform: transform),
-            animationSuffix: "Death2"
+            id: "Death2"
         );
 
         StateDefault = FollowStayState;

@@ -57,8 +57,7 @@ public sealed class PechenegShield : EnemyStateBehaviour
             this,
             null,
             () => audioStepIdleState,
-            "Idle",
-            isNeedToDisableSolid: true
+            "Idle"
         );
 
         FollowState = new FollowStateAI(
@@ -94,8 +93,7 @@ public sealed class PechenegShield : EnemyStateBehaviour
             () => audioStepRetreatState,
             () => StatsManager.Speed.Value,
             () => durationRetreatState,
-            "Retreat",
-            isMovingFromTarget: true
+            "Retreat"
         );
 
         DamageState = new DamageState(

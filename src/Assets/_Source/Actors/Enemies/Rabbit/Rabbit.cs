@@ -56,8 +56,7 @@ public sealed class Rabbit : EnemyStateBehaviour
             this,
             null,
             () => audioStepIdleState,
-            "Idle",
-            isNeedToDisableSolid: true
+            "Idle"
         );
 
         FollowState = new FollowStateAI(
@@ -66,7 +65,7 @@ public sealed class Rabbit : EnemyStateBehaviour
             () => audioStepFollowState,
             () => accelerationFollowState,
             "Walking",
-            getReversedDirection: () => Target.Value
+            directionTarget: () => Target.Value
         );
 
         PrepareState = new PrepareStateAI(
@@ -74,8 +73,7 @@ public sealed class Rabbit : EnemyStateBehaviour
             new Models.FmodAudioData("Actors/Enemies/Rabbit/Prepare", transform),
             () => UnityEngine.Random.Range(1f, 1.3f),
             durationPrepareState,
-            "Prepare",
-            isFacingTarget: false
+            "Prepare"
         );
 
         AttackState = new AttackStateAI(
@@ -95,8 +93,7 @@ public sealed class Rabbit : EnemyStateBehaviour
             () => audioStepRetreatState,
             () => StatsManager.Speed.Value / speedOffsetRetreatState,
             () => UnityEngine.Random.Range(0.5f, 1.5f),
-            "Retreat",
-            isMovingFromTarget: true
+            "Retreat"
         );
 
         DamageState = new DamageState(
@@ -114,8 +111,7 @@ public sealed class Rabbit : EnemyStateBehaviour
             () => StatsManager.Speed.Value / speedOffsetAfterDamageState,
             () => durationAfterDamageState,
             "Retreat2",
-            isMovingFromTarget: true,
-            idStateSoundFmod: "Retreat"
+            animatorId: "Retreat"
         );
 
         DeathState = new DeathStateAI(

@@ -64,9 +64,7 @@ namespace Actors.Other
                 0.5f,
                 "Attack",
                 null,
-                strikeForce: 11,
-                isImmuneInTheMoment: true,
-                observable: null);
+                attackPointOffset: 11);
 
             DamageState = new DamageState(
                 this,
