@@ -61,13 +61,13 @@ public sealed class Imp : EnemyStateBehaviour
     {
         ComingState = new ComingStateAI(this, new Models.FmodAudioData("Actors/Enemies/Imp/Coming", transform), () => stopDistanceComingState, durationComingState, "Coming");
 
-        IdleState = new IdleStateAI(this, null, () => audioStepIdleState, "Idle", showHealthBarOnEntry: true);
+        IdleState = new IdleStateAI(this, null, () => audioStepIdleState, "Idle");
 
         FollowState = new FollowStateAI(this, new Models.FmodAudioData("Actors/Enemies/Walking", transform), () => audioStepFollowState, () => accelerationFollowState, "Walking", () => Target.Value);
 
-        PrepareState = new PrepareStateAI(this, new Models.FmodAudioData("Actors/Enemies/Imp/Prepare", transform), () => UnityEngine.Random.Range(1f, 1.3f), duration: durationPrepareState, animationName: "Prepare");
+        PrepareState = new PrepareStateAI(this, new Models.FmodAudioData("Actors/Enemies/Imp/Prepare", transform), () => UnityEngine.Random.Range(1f, 1.3f), duration: durationPrepareState, animatorId: "Prepare");
 
-        AttackState = new AttackStateAI(this, audioData: new Models.FmodAudioData("Actors/Enemies/Imp/Attack", transform), direction: () => PrepareState.LastDirection, forceAttack: forceAttackState, duration: durationAttackState);
+        AttackState = new AttackStateAI(this, commonAudioData: null, voiceAudioData: new Models.FmodAudioData("Actors/Enemies/Imp/Attack", transform), direction: () => PrepareState.LastDirection, force: forceAttackState, duration: durationAttackState, id: "Attack");
 
         RetreatState = new RetreatStateAI(this,
             new Models.FmodAudioData("Actors/Enemies/Walking", transform),
@@ -84,7 +84,7 @@ public sealed class Imp : EnemyStateBehaviour
             () => audioStepAfterDamageState,
             () => StatsManager.Speed.Value / speedOffsetAfterDamageState,
             () => durationAfterDamageState,
-            "Retreat2", nextStateAnimationName: "Retreat");
+            "Retreat2", animatorId: "Retreat");
 
         DeathState = new DeathStateAI(this, new Models.FmodAudioData("Actors/Enemies/Imp/Death", transform));
 

@@ -78,11 +78,11 @@ public sealed class RatCaller : EnemyStateBehaviour
     {
         ComingState = new ComingStateAI(this, new Models.FmodAudioData("Actors/Enemies/FlyCaller/Coming", transform), () => stopDistanceComingState, durationComingState, "Coming");
         
-        IdleState = new IdleStateAI(this, null, () => audioStepIdleState, "Idle", showHealthBarOnEntry: true);
+        IdleState = new IdleStateAI(this, null, () => audioStepIdleState, "Idle");
 
         FollowState = new FollowStateAI(this, new Models.FmodAudioData("Actors/Enemies/Walking", transform), () => audioStepFollowState, () => accelerationFollowState, "Walking", () => Target.Value);
 
-        CastState = new PrepareStateAI(this, distanceToStop: () => distanceForPrepare, duration: durationPrepareState, animationName: "Additional", isNeedLook: false, audioData: new Models.FmodAudioData("Actors/Enemies/RatCaller/Attack", transform));
+        CastState = new PrepareStateAI(this, stopDistance: () => distanceForPrepare, duration: durationPrepareState, animatorId: "Additional", audioData: new Models.FmodAudioData("Actors/Enemies/RatCaller/Attack", transform));
 
         RetreatState = new RetreatStateAI(this,
             new Models.FmodAudioData("Actors/Enemies/Walking", transform),
@@ -99,13 +99,13 @@ public sealed class RatCaller : EnemyStateBehaviour
             () => audioStepAfterDamageState,
             () => StatsManager.Speed.Value / speedOffsetAfterDamageState,
             () => durationAfterDamageState,
-            "Retreat2", nextStateAnimationName: "Retreat");
+            "Retreat2", animatorId: "Retreat");
         
         DeathState = new DeathStateAI(this, new Models.FmodAudioData("Actors/Enemies/RatCaller/Death", transform));
         
         EscapeState = new FollowStateAI(this,
             new Models.FmodAudioData("Actors/Enemies/Walking", transform),
-            () => audioStepFollowState, () => accelerationFollowState, "Walking2", () => spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)], currentAnimationName: "Walking");
+            () => audioStepFollowState, () => accelerationFollowState, "Walking2", () => spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)], animatorId: "Walking");
         
 
         StateDefault = FollowState;

@@ -84,29 +84,30 @@ public sealed class Ghost : EnemyStateBehaviour
 	
 	public override void ConfigureStates()
 	{
-		ComingState = new ComingStateAI(this, new FmodAudioData("Actors/Enemies/Likho/Coming", transform), coming: () => stopDistanceComingState, duration: durationComingState);
+		ComingState = new ComingStateAI(this, new FmodAudioData("Actors/Enemies/Likho/Coming", transform), stopDistance: () => stopDistanceComingState, duration: durationComingState);
 	    
-        IdleState = new IdleStateAI(this, idle: () => 0f);
+        IdleState = new IdleStateAI(this, null, audioStep: () => 0f);
 	    
         FollowState = new FollowStraightStateAI(this,
             new FmodAudioData("Actors/Enemies/Ghost/Fly", transform),
-            followStep: () => audioStepFollowState,
-            followAcceleration: () => accelerationFollowState,
-            followTerminate: () => PrepareDistance);
+            audioStep: () => audioStepFollowState,
+            acceleration: () => accelerationFollowState,
+            stopDistance: () => PrepareDistance,
+            id: "Walking");
         
         AroundState = new FollowStraightStateAI(this,
 	        new FmodAudioData("Actors/Enemies/Ghost/Fly", transform),
-	        followStep: () => audioStepFollowState,
-	        followAcceleration: () => accelerationFollowState,
-	        followTerminate: () => PrepareDistance,
+	        audioStep: () => audioStepFollowState,
+	        acceleration: () => accelerationFollowState,
+	        stopDistance: () => PrepareDistance,
 	        id: AroundStateId,
-	        followTransformFunc: () => aroundTargetTransform,
-	        animationId: "Additional");
+	        target: () => aroundTargetTransform,
+	        animatorId: "Additional");
 
         PrepareState = new PrepareStateAI(
             this, 
             new FmodAudioData("Actors/Enemies/Ghost/Prepare", transform),
-            stepPrepare: () => stopDistancePrepareState, 
+            stopDistance: () => stopDistancePrepareState, 
             duration: durationPrepareState,
             "Prepare",
             null,
@@ -116,8 +117,8 @@ public sealed class Ghost : EnemyStateBehaviour
         AttackState = new AttackStateAI(
             this,
             null,
-            fmodAudioData: new FmodAudioData("Actors/Enemies/Ghost/Attack", transform),
-            hit: () => (Target.Value.transform.position - transform.position).normalized,
+            voiceAudioData: new FmodAudioData("Actors/Enemies/Ghost/Attack", transform),
+            direction: () => (Target.Value.transform.position - transform.position).normalized,
             force: forceAttackState,
             duration: durationAttackState,
             "Attack",
@@ -130,11 +131,11 @@ public sealed class Ghost : EnemyStateBehaviour
             null);
         
         RetreatState = new RetreatStateAI(this,
-            retreatStep: () => audioStepRetreatState,
-            retreatSpeed: () => StatsManager.Speed.Value * multiplyerSpeedRetreatState,
-            retreatDuration: () => UnityEngine.Random.Range(durationRetreatStateMin, durationRetreatStateMax),
-            blockAnimation: true,
-            fmodAudioData: new FmodAudioData("Actors/Enemies/Ghost/Fly", transform));
+            audioStep: () => audioStepRetreatState,
+            speed: () => StatsManager.Speed.Value * multiplyerSpeedRetreatState,
+            duration: () => UnityEngine.Random.Range(durationRetreatStateMin, durationRetreatStateMax),
+            id: "Retreat",
+            audioData: new FmodAudioData("Actors/Enemies/Ghost/Fly", transform));
         
         DamageState = new DamageState(this, new FmodAudioData("Actors/Enemies/Hitting", transform), new FmodAudioData("Actors/Enemies/Ghost/Damage", transform), 0.3f);
         
@@ -143,12 +144,12 @@ public sealed class Ghost : EnemyStateBehaviour
         AppearState = new AdditionalStateAI(this, new FmodAudioData("Actors/Enemies/Leshy/Disappear", transform),
             duration: durationAppearState,
             id: AppearStateId,
-            animationId: "Additional2");
+            animatorId: "Additional2");
         
         DisAppearState = new AdditionalStateAI(this, new FmodAudioData("Actors/Enemies/Leshy/Disappear", transform),
             duration: durationDisAppearState,
             id: DisAppearStateId,
-            animationId: "Additional3");
+            animatorId: "Additional3");
         
         ComingStateDefault = ComingState;
         StateDefault = FollowState;

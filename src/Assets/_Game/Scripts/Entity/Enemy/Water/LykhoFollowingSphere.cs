@@ -98,15 +98,16 @@ public class LykhoFollowingSphere : EnemyStateBehaviour, IPoolable<Vector3>
 
     public override void ConfigureStates()
     {
-        ComingState = new ComingStateAI(this, coming: () => stopDistanceComingState, duration: durationComingState);
+        ComingState = new ComingStateAI(this, null, stopDistance: () => stopDistanceComingState, duration: durationComingState);
         
-        IdleState = new IdleStateAI(this, idle: () => audioStepIdleState); 
+        IdleState = new IdleStateAI(this, null, audioStep: () => audioStepIdleState); 
         
         FollowState = new FollowStateAI(
             this,
-            followStep: () => audioStepFollowState,
-            followAcceleration: () => accelerationFollowState,
-            followSpeed: () => StatsManager.Speed.Value + randomSpeedModifier * SpeedModifier);
+            stepAudioDataShot: null,
+            audioStep: () => audioStepFollowState,
+            acceleration: () => accelerationFollowState,
+            speed: () => StatsManager.Speed.Value + randomSpeedModifier * SpeedModifier);
         
         EscapeState = new FollowStateAI(
             this,
@@ -123,7 +124,7 @@ public class LykhoFollowingSphere : EnemyStateBehaviour, IPoolable<Vector3>
         PrepareState = new PrepareStateAI(
             this, 
             null,
-            stepPrepare: () => stopDistancePrepareState, 
+            stopDistance: () => stopDistancePrepareState, 
             duration: durationPrepareState,
             "Prepare",
             null,
@@ -131,15 +132,16 @@ public class LykhoFollowingSphere : EnemyStateBehaviour, IPoolable<Vector3>
             null);
         
         AttackHoldState = new AdditionalStateAI(this, 
+            audioData: null,
             duration: durationAttackHoldState,
             id: attackHoldStateId,
-            animationId: attackHoldAnimationId);
+            animatorId: attackHoldAnimationId);
      
         AttackState = new AttackStateAI(
             this,
             null,
             null,
-            hit: () => (Target.Value.transform.position - transform.position).normalized,
+            direction: () => (Target.Value.transform.position - transform.position).normalized,
             force: forceAttackState,
             duration: durationAttackState,
             "Attack",
@@ -153,6 +155,8 @@ public class LykhoFollowingSphere : EnemyStateBehaviour, IPoolable<Vector3>
 
         DamageState = new DamageState(
             this,
+            hitAudioData: null,
+            voiceAudioData: null,
             duration: durationDamageState);
         
         RetreatState = new RetreatStateAI(
@@ -166,7 +170,7 @@ public class LykhoFollowingSphere : EnemyStateBehaviour, IPoolable<Vector3>
             "Retreat",
             null);
             
-        DeathState = new DeathStateAI(this);
+        DeathState = new DeathStateAI(this, null);
             
         StateDefault = FollowState;
         DamageStateDefault = DamageState;

@@ -176,13 +176,14 @@ namespace Actors.Enemies.Bosses
                 durationComingState, "Coming");
 
             IdleState = new IdleStateAI(this,
-                audioStepGetter: () => audioStepIdleState, index: "Idle");
+                null, audioStep: () => audioStepIdleState, id: "Idle");
 
             FlyState = new FollowStateAI(this,
-                audioStepGetter: () => audioStepFlyState,
-                accelerationGetter: () => accelerationFlyState,
-                index: Fly,
-                targetGetter: () => FlyPoint);
+                stepAudioDataShot: null,
+                audioStep: () => audioStepFlyState,
+                acceleration: () => accelerationFlyState,
+                id: Fly,
+                target: () => FlyPoint);
 
             FollowState = new FollowStateAI(this,
                 new FmodAudioData("Actors/Enemies/Walking", transform),
@@ -193,30 +194,32 @@ namespace Actors.Enemies.Bosses
             );
 
             RetreatState = new RetreatStateAI(this,
-                audioStepGetter: () => audioStepRetreatState,
-                speedGetter: () => speedRetreatState,
-                durationTimerGetter: () => durationRetreatState,
-                index: Retreat,
-                activeRotation: true,
-                defaultIndex: "Walking");
+                audioData: null,
+                audioStep: () => audioStepRetreatState,
+                speed: () => speedRetreatState,
+                duration: () => durationRetreatState,
+                id: Retreat,
+                isFaceToTarget: true,
+                animatorId: "Walking");
 
             PrepareState = new PrepareStateAI(this,
                 new FmodAudioData("Actors/Enemies/FinalBoss/Prepare", transform),
                 () => stopDistancePrepareState,
-                durationPrepareState, "Prepare", prepareAnimationHash: "Prepare");
+                durationPrepareState, "Prepare", animatorId: "Prepare");
 
             CastState = new AdditionalStateAI(this,
-                durationTimer: durationAttackHoldState,
-                index: Cast,
-                animationHash: Cast,
-                activeRotation: true,
+                duration: durationAttackHoldState,
+                id: Cast,
+                animatorId: Cast,
+                needFaceToTarget: true,
                 audioData: new FmodAudioData("Actors/Enemies/FinalBoss/Cast", transform));
 
             DamageFieldState = new AdditionalStateAI(this,
-                durationTimer: durationFieldState,
-                index: DamageField,
-                animationHash: Cast,
-                activeRotation: true);
+                audioData: null,
+                duration: durationFieldState,
+                id: DamageField,
+                animatorId: Cast,
+                needFaceToTarget: true);
 
             AttackState = new AttackStateAI(this,
                 new FmodAudioData("Actors/Enemies/FinalBoss/Attack", transform),
@@ -233,29 +236,30 @@ namespace Actors.Enemies.Bosses
                 durationDamageState, $"{nameof(Enemy.Enemy.Damage)}");
 
             AfterDamageState = new RetreatStateAI(this,
-                audioStepGetter: () => audioStepAfterDamageState,
-                speedGetter: () => StatsManager.Speed.Value / speedOffsetAfterDamageState,
-                durationTimerGetter: () => durationAfterDamageState,
-                index: "Retreat2",
-                activeRotation: true,
-                defaultIndex: Retreat);
+                audioData: null,
+                audioStep: () => audioStepAfterDamageState,
+                speed: () => StatsManager.Speed.Value / speedOffsetAfterDamageState,
+                duration: () => durationAfterDamageState,
+                id: "Retreat2",
+                isFaceToTarget: true,
+                animatorId: Retreat);
 
             DeathState = new DeathStateAI(this,
                 new FmodAudioData("Actors/Enemies/FinalBoss/Death", transform),
                 $"{nameof(Enemy.Enemy.Death)}");
 
             TeleportState = new AdditionalStateAI(this,
-                durationTimer: durationOfAppearing,
-                index: Teleport,
-                animationHash: Teleport,
-                activeRotation: false,
+                duration: durationOfAppearing,
+                id: Teleport,
+                animatorId: Teleport,
+                needFaceToTarget: false,
                 audioData: new FmodAudioData("Actors/Enemies/FinalBoss/TeleportIn", transform)
             );
 
             PrepareState2 = new PrepareStateAI(this,
                 new FmodAudioData("Actors/Enemies/FinalBoss/Prepare2", transform),
                 () => stopDistancePrepareState2,
-                durationPrepareState2, "Prepare2", prepareAnimationHash: "Prepare2");
+                durationPrepareState2, "Prepare2", animatorId: "Prepare2");
 
             AttackState2 = new AttackStateAI(this,
                 new FmodAudioData("Actors/Enemies/FinalBoss/Attack2", transform),
@@ -269,7 +273,7 @@ namespace Actors.Enemies.Bosses
             PrepareState3 = new PrepareStateAI(this,
                 null,
                 () => stopDistancePrepareState3,
-                durationPrepareState3, "Prepare3", prepareAnimationHash: "Prepare3");
+                durationPrepareState3, "Prepare3", animatorId: "Prepare3");
 
             AttackState3 = new AttackStateAI(this,
                 null,
@@ -286,17 +290,18 @@ namespace Actors.Enemies.Bosses
                 durationPrepareOutState, PrepareOut, PrepareOut);
 
             FallState = new AdditionalStateAI(this,
-                durationTimer: durationStandToKneeState,
-                index: Fall,
-                animationHash: Fall,
-                activeRotation: false,
+                duration: durationStandToKneeState,
+                id: Fall,
+                animatorId: Fall,
+                needFaceToTarget: false,
                 audioData: new FmodAudioData("Actors/Enemies/FinalBoss/StandToKnee", transform)
             );
 
             TalkState = new AdditionalStateAI(this,
-                durationTimer: 9999,
-                index: Talk,
-                animationHash: Talk);
+                audioData: null,
+                duration: 9999,
+                id: Talk,
+                animatorId: Talk);
 
             StateDefault = FlyState;
             DamageStateDefault = DamageState;

@@ -132,7 +132,7 @@ namespace Actors.Enemies.Bosses
 
 
             IdleState = new IdleStateAI(this,
-                audioStepGetter: () => audioStepIdleState, index: "Idle");
+                null, audioStep: () => audioStepIdleState, id: "Idle");
 
             FollowState = new FollowStateAI(this,
                 new FmodAudioData("Actors/Enemies/Likho/MoveStep", transform),
@@ -147,7 +147,7 @@ namespace Actors.Enemies.Bosses
                 () => accelerationRetreatState,
                 "Retreat",
                 () => spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)],
-                defaultIndex: "Walking"
+                animatorId: "Walking"
             );
 
 
@@ -157,26 +157,30 @@ namespace Actors.Enemies.Bosses
                 durationPrepareState, "Prepare");
 
             CastState = new AdditionalStateAI(this,
-                durationTimer: durationAttackHoldState,
-                index: Cast,
-                animationHash: Cast);
+                audioData: null,
+                duration: durationAttackHoldState,
+                id: Cast,
+                animatorId: Cast);
 
             PreRayState = new AdditionalStateAI(this,
-                durationTimer: durationAttackHoldState,
-                index: PreRay,
-                animationHash: PreRay);
+                audioData: null,
+                duration: durationAttackHoldState,
+                id: PreRay,
+                animatorId: PreRay);
             RayState = new AdditionalStateAI(this,
-                durationTimer: durationAttackHoldState,
-                index: Ray,
-                animationHash: Ray,
-                activeRotation: true);
+                audioData: null,
+                duration: durationAttackHoldState,
+                id: Ray,
+                animatorId: Ray,
+                needFaceToTarget: true);
 
             DamageFieldState = new FollowStateAI(this,
-                audioStepGetter: () => audioStepFollowState,
-                accelerationGetter: () => accelerationFollowState,
-                index: DamageField,
-                targetGetter: () => Target.Value,
-                speedOverriderGetter: () => damageFieldWalkingSpeed);
+                stepAudioDataShot: null,
+                audioStep: () => audioStepFollowState,
+                acceleration: () => accelerationFollowState,
+                id: DamageField,
+                target: () => Target.Value,
+                speed: () => damageFieldWalkingSpeed);
 
             AttackState = new AttackStateAI(this,
                 null,
@@ -193,12 +197,13 @@ namespace Actors.Enemies.Bosses
                 durationDamageState, $"{nameof(Enemy.Enemy.Damage)}");
 
             AfterDamageState = new RetreatStateAI(this,
-                audioStepGetter: () => audioStepAfterDamageState,
-                speedGetter: () => StatsManager.Speed.Value / speedOffsetAfterDamageState,
-                durationTimerGetter: () => durationAfterDamageState,
-                index: "Retreat2",
-                activeRotation: true,
-                defaultIndex: "Retreat");
+                audioData: null,
+                audioStep: () => audioStepAfterDamageState,
+                speed: () => StatsManager.Speed.Value / speedOffsetAfterDamageState,
+                duration: () => durationAfterDamageState,
+                id: "Retreat2",
+                isFaceToTarget: true,
+                animatorId: "Retreat");
 
             DeathState = new DeathStateAI(this,
                 new FmodAudioData("Actors/Enemies/Likho/Death", transform),
