@@ -37,12 +37,14 @@ namespace Host
         /// </summary>
         public static void MakeProjectContext()
         {
-            var prefab = Prefab("ProjectContext", typeof(ProjectContext).FullName, "Custom.ProjectInstaller", "Architecture.GameManager", "FPSDisplay");
+            var prefab = Prefab("ProjectContext", typeof(ProjectContext).FullName, "Custom.ProjectInstaller", "Architecture.Common.PoolInstaller",
+                "Architecture.GameManager", "FPSDisplay");
             bool was = Engine.CreatingAssets;
             Engine.CreatingAssets = true;
             try { new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)).transform.SetParent(prefab.transform, false); }
             finally { Engine.CreatingAssets = was; }
             ProjectContext.Prefab = Engine.Load(prefab);
+            GameData(prefab);
             try { _ = ProjectContext.Instance; }
             catch (Exception e) { Debug.LogException(e); }
         }
@@ -64,6 +66,44 @@ namespace Host
             Console.WriteLine($"scene {scene}: {name} not in the build yet ({string.Join(", ", missing)})");
             return null;
         }
+
+        /// <summary>
+        /// The settings assets' references that a blank placeholder can't stand for (an abstract type): the player
+        /// prefab that the game starts with.
+        /// </summary>
+        private static void GameData(GameObject projectContext)
+        {
+            var installer = projectContext.GetComponent(GameType("Custom.ProjectInstaller"));
+            var players = installer == null ? null : Get(installer, "playersSettings");
+            var warrior = GameType("Warrior");
+            if (players == null || warrior == null) return;
+            var player = Engine.Load(Engine.Prefab("Warrior", warrior));
+            Set(players, "<DefaultPlayer>k__BackingField", player.GetComponent(warrior));
+
+            // The storages' contents, as their editor scan (a button in Unity's inspector) fills the assets from the game's classes.
+            foreach (var f in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (f.GetValue(installer) is ScriptableObject asset)
+                    asset.GetType().GetMethod("Scan", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null)?.Invoke(asset, null);
+
+            // Components that the installer's prefabs hold beside the one it names.
+            var saveManager = (Component)Get(installer, "saveManager");
+            var autoSaver = GameType("Architecture.AutoSaver");
+            if (saveManager != null && autoSaver != null) saveManager.gameObject.AddComponent(autoSaver);
+
+            // The project's pooled prefabs (PoolInstaller binds a pool for each).
+            var pools = projectContext.GetComponent(GameType("Architecture.Common.PoolInstaller"));
+            var pooled = (System.Collections.IList)Get(pools, "poolableObjects");
+            foreach (var name in PooledInProject)
+            {
+                var type = GameType(name);
+                if (type != null) pooled.Add(Engine.Load(Engine.Prefab(name, type)).GetComponent(type));
+            }
+        }
+
+        private static readonly string[] PooledInProject = { "Cutscene", "StoryDialoguesUIView", "DialogueUI", "AOEBuffsRadiusView" };
+
+        private static object Get(object target, string field) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
         /// <summary>Sets a serialized field, as the scene file would.</summary>
         private static void Set(object target, string field, object value) =>
