@@ -26,8 +26,14 @@ namespace Host
             {
                 var startGame = Root("StartGame", "StartGame", "StartGame");
                 var context = Root("StartGame", "SceneContext", typeof(SceneContext).FullName, "StartGameInstaller");
-                if (startGame != null && context != null)
-                    Set(context.GetComponent(GameType("StartGameInstaller")), "startGame", startGame.GetComponent(GameType("StartGame")));
+                var ui = Root("StartGame", "UI", typeof(Canvas).FullName);
+                var brokenSaves = Root("StartGame", "BrokenSavesWindow", "BrokenSavesWindow");
+                if (startGame == null || context == null || brokenSaves == null) return;
+                brokenSaves.transform.SetParent(ui.transform, false);
+                brokenSaves.SetActive(false);
+                var installer = context.GetComponent(GameType("StartGameInstaller"));
+                Set(installer, "startGame", startGame.GetComponent(GameType("StartGame")));
+                Set(installer, "uiParent", ui.transform);
             });
         }
 
@@ -38,7 +44,7 @@ namespace Host
         public static void MakeProjectContext()
         {
             var prefab = Prefab("ProjectContext", typeof(ProjectContext).FullName, "Custom.ProjectInstaller", "Architecture.Common.PoolInstaller",
-                "Architecture.GameManager", "FPSDisplay");
+                "Architecture.GameManager", "FPSDisplay", "SettingsManager");
             bool was = Engine.CreatingAssets;
             Engine.CreatingAssets = true;
             try { new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)).transform.SetParent(prefab.transform, false); }
