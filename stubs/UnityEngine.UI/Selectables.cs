@@ -1,5 +1,5 @@
 // Stand-in for Unity's API: UnityEngine.UI selectables — Selectable (interactable, selection, navigation), Button, Toggle,
-// Slider, Scrollbar, Dropdown. Each keeps its value and raises onValueChanged only on a change; a click or submit is
+// Slider. Each keeps its value and raises onValueChanged only on a change; a click or submit is
 // delivered by StandIn.Ui.
 using System;
 using System.Collections.Generic;
@@ -260,81 +260,6 @@ namespace UnityEngine.UI
             };
             if (sign == 0) base.OnMove(eventData);
             else Set(value + sign * stepSize);
-        }
-    }
-
-    public class Scrollbar : Selectable
-    {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-
-        [SerializeField] private float m_Value, m_Size = 0.2f;
-        [SerializeField] private int m_NumberOfSteps;
-        public ScrollEvent onValueChanged = new ScrollEvent();
-        public RectTransform handleRect { get; set; }
-        public Slider.Direction direction { get; set; }
-        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public int numberOfSteps { get => m_NumberOfSteps; set { m_NumberOfSteps = value; Set(m_Value, true); } }
-        public float value
-        {
-            get => m_NumberOfSteps > 1 ? Mathf.Round(m_Value * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1) : m_Value;
-            set => Set(value, true);
-        }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        private void Set(float input, bool sendCallback)
-        {
-            float old = value;
-            m_Value = Mathf.Clamp01(input);
-            if (old != value && sendCallback) onValueChanged.Invoke(value);
-        }
-    }
-
-    public class Dropdown : Selectable
-    {
-        [Serializable]
-        public class OptionData
-        {
-            [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
-            public OptionData() { }
-            public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
-            public string text { get => m_Text; set => m_Text = value; }
-            public Sprite image { get => m_Image; set => m_Image = value; }
-        }
-
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-
-        [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
-        [SerializeField] private int m_Value;
-        public Text captionText { get; set; }
-        public Image captionImage { get; set; }
-        public DropdownEvent onValueChanged = new DropdownEvent();
-        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
-
-        public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
-        private void Set(int input, bool sendCallback)
-        {
-            int v = m_Options.Count == 0 ? 0 : Mathf.Clamp(input, 0, m_Options.Count - 1);
-            if (m_Value == v) return;
-            m_Value = v;
-            RefreshShownValue();
-            if (sendCallback) onValueChanged.Invoke(m_Value);
-        }
-
-        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) => AddOptions(options.Select(o => new OptionData(o)).ToList());
-        public void AddOptions(List<Sprite> options) => AddOptions(options.Select(o => new OptionData(o)).ToList());
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
-
-        public void RefreshShownValue()
-        {
-            var data = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : null;
-            if (captionText != null) captionText.text = data?.text ?? "";
-            if (captionImage != null) captionImage.sprite = data?.image;
         }
     }
 }
