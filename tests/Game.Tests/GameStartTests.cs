@@ -48,3 +48,36 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    /// <summary>The saves: a game saved in its slot is on disk at the next start, and a deleted slot is gone.</summary>
+    public class SaveTests
+    {
+        [Fact]
+        public void ASavedSlotComesBackAtTheNextStartAndADeletedOneIsGone()
+        {
+            var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.IO.Path.GetRandomFileName());
+            Host.Program.Boot(data);
+            Engine.Step(2);
+            var game = new Models.Memento.GameData(2,
+                new Models.Memento.ResettableGameData(1, 0, 0, "ForestBase", false, false, null, null, null, null),
+                new Models.Memento.PermanentGameData(0, null, -1, false, false, 0, null, null, null, null, null, null, null, null, null, new Managers.StoryData()),
+                UnityEngine.Application.version);
+            ProjectContext.Instance.Container.Resolve<SaveManager>()
+                .SaveGameDataAsync(new SaveManager.SaveSettings(game, SaveManager.SaveType.Main));
+            Engine.Step(3);
+
+            Host.Program.Boot(data);
+            Engine.Step(2);
+            var saves = ProjectContext.Instance.Container.Resolve<SaveManager>();
+            var loaded = saves.LoadData();
+
+            Assert.True(loaded.isDataOk);
+            Assert.Equal("ForestBase", loaded.saveData.GameData[2].ResettableGameData.CurrentScene);
+            saves.DeleteGameData(2);
+            saves.ClearCache();
+            Assert.Null(saves.LoadData().saveData.GameData[2]);
+        }
+    }
+}
