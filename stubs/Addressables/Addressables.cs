@@ -33,8 +33,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public TObject Result { get; }
-        public bool IsDone => true;
-        public AsyncOperationStatus Status => AsyncOperationStatus.Succeeded;
 
         public TObject WaitForCompletion() => Result;
     }

@@ -34,7 +34,6 @@ namespace BehaviorDesigner.Runtime
     public abstract class Behavior : MonoBehaviour
     {
         public bool StartWhenEnabled = true;
-        public bool RestartWhenComplete;
         private readonly Dictionary<string, SharedVariable> variables = new Dictionary<string, SharedVariable>();
 
         public TaskStatus ExecutionStatus { get; private set; } = TaskStatus.Inactive;
@@ -46,19 +45,6 @@ namespace BehaviorDesigner.Runtime
         public void DisableBehavior(bool pause = false) => ExecutionStatus = TaskStatus.Inactive;
 
         public SharedVariable GetVariable(string name) => name != null && variables.TryGetValue(name, out var v) ? v : null;
-
-        public void SetVariable(string name, SharedVariable item)
-        {
-            item.Name = name;
-            variables[name] = item;
-        }
-
-        public void SetVariableValue(string name, object value)
-        {
-            var variable = GetVariable(name);
-            if (variable == null) Debug.LogError("Error: No variable exists with name " + name);
-            else variable.SetValue(value);
-        }
     }
 
     public class BehaviorTree : Behavior { }

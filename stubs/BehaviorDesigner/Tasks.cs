@@ -25,17 +25,7 @@ namespace BehaviorDesigner.Runtime.Tasks
         public virtual void OnAwake() { }
         public virtual void OnStart() { }
         public virtual TaskStatus OnUpdate() => TaskStatus.Success;
-        public virtual void OnFixedUpdate() { }
-        public virtual void OnLateUpdate() { }
-        public virtual void OnEnd() { }
-        public virtual void OnPause(bool paused) { }
-        public virtual void OnBehaviorComplete() { }
-        public virtual void OnReset() { }
-        public virtual void OnDrawGizmos() { }
         public virtual string OnDrawNodeText() => string.Empty;
-
-        protected T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
-        protected Coroutine StartCoroutine(IEnumerator routine) => owner.StartCoroutine(routine);
     }
 
     public abstract class Action : Task { }

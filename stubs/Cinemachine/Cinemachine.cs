@@ -1,4 +1,4 @@
-// Stand-in for Cinemachine (2.x): the camera rig, plain — it holds Follow, LookAt, priority, lens size, damping and
+// Stand-in for Cinemachine (2.x): the camera rig, plain — it holds its follow and look-at targets, priority, damping and
 // the noise values set on it and moves no camera. A target group keeps its members for real.
 using System;
 using System.Linq;
@@ -10,10 +10,6 @@ namespace Cinemachine
     {
         public int m_Priority = 10;
         public Transform m_Follow, m_LookAt;
-
-        public int Priority { get => m_Priority; set => m_Priority = value; }
-        public Transform Follow { get => m_Follow; set => m_Follow = value; }
-        public Transform LookAt { get => m_LookAt; set => m_LookAt = value; }
     }
 
     [Serializable]
@@ -24,8 +20,6 @@ namespace Cinemachine
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
     {
-        public LensSettings m_Lens = new LensSettings { FieldOfView = 60f, OrthographicSize = 5f, NearClipPlane = 0.1f, FarClipPlane = 5000f };
-
         /// <summary>The pipeline stage of type T. The editor's set-up of the pipeline is not held here, so a stage
         /// asked for that the camera's object does not have yet is added to it.</summary>
         public T GetCinemachineComponent<T>() where T : CinemachineComponentBase =>

@@ -1,5 +1,5 @@
-// Stand-in for FMOD's Unity integration (FMODUnity): RuntimeManager creating event instances and handing out buses and
-// VCAs by path, StudioListener as a plain component, ParamRef as a plain holder, RuntimeUtils.To3DAttributes.
+// Stand-in for FMOD's Unity integration (FMODUnity): RuntimeManager creating event instances and handing out buses by
+// path, StudioListener as a plain component, ParamRef as an empty type, RuntimeUtils.To3DAttributes.
 using System.Collections.Generic;
 using FMOD;
 using FMOD.Studio;
@@ -10,16 +10,14 @@ namespace FMODUnity
     public static class RuntimeManager
     {
         private static readonly Dictionary<string, MixerState> buses = new Dictionary<string, MixerState>();
-        private static readonly Dictionary<string, MixerState> vcas = new Dictionary<string, MixerState>();
 
-        static RuntimeManager() => StandIn.Engine.Resetting += () => { buses.Clear(); vcas.Clear(); };
+        static RuntimeManager() => StandIn.Engine.Resetting += () => buses.Clear();
 
         private static MixerState Mixer(Dictionary<string, MixerState> all, string path) =>
             all.TryGetValue(path, out var state) ? state : all[path] = new MixerState();
 
         public static EventInstance CreateInstance(string path) => new EventInstance(path);
         public static Bus GetBus(string path) => new Bus(Mixer(buses, path));
-        public static VCA GetVCA(string path) => new VCA(Mixer(vcas, path));
 
         public static void AttachInstanceToGameObject(EventInstance instance, Transform transform)
         {
@@ -46,7 +44,5 @@ namespace FMODUnity
     [System.Serializable]
     public class ParamRef
     {
-        public string Name;
-        public float Value;
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for FMOD's core and Studio API (FMOD, FMOD.Studio): a plain audio engine that plays nothing.
-// An event instance keeps its playback state, parameters, volume, paused flag and 3D attributes; a bus or VCA
-// keeps its volume and paused flag per path (RuntimeManager), so what the game sets reads back.
+// An event instance keeps its playback state, parameters, volume, paused flag and 3D attributes; a bus keeps
+// its volume and paused flag per path (RuntimeManager), so what the game sets reads back; a VCA is an empty handle.
 using System.Collections.Generic;
 
 namespace FMOD
@@ -27,7 +27,7 @@ namespace FMOD.Studio
             public string Path;
             public PLAYBACK_STATE State = PLAYBACK_STATE.STOPPED;
             public bool Paused, Released;
-            public float Volume = 1f, Pitch = 1f;
+            public float Volume = 1f;
             public ATTRIBUTES_3D Attributes;
             public UnityEngine.Transform AttachedTo;
             public readonly Dictionary<string, float> Parameters = new Dictionary<string, float>();
@@ -52,7 +52,6 @@ namespace FMOD.Studio
         public RESULT release() => Do(d => d.Released = true);
         public RESULT setPaused(bool paused) => Do(d => d.Paused = paused);
         public RESULT setVolume(float volume) => Do(d => d.Volume = volume);
-        public RESULT setPitch(float pitch) => Do(d => d.Pitch = pitch);
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes) => Do(d => d.Attributes = attributes);
         public RESULT setParameterByName(string name, float value, bool ignoreSeekSpeed = false) => Do(d => d.Parameters[name] = value);
         public RESULT setParameterByNameWithLabel(string name, string label, bool ignoreSeekSpeed = false) => Do(d => d.Labels[name] = label);
@@ -62,28 +61,9 @@ namespace FMOD.Studio
             state = State?.State ?? PLAYBACK_STATE.STOPPED;
             return State == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
-
-        public RESULT getPaused(out bool paused)
-        {
-            paused = State?.Paused ?? false;
-            return State == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume)
-        {
-            volume = State?.Volume ?? 0f;
-            return State == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
-        public RESULT getParameterByName(string name, out float value)
-        {
-            value = 0f;
-            if (State == null) return RESULT.ERR_INVALID_HANDLE;
-            return State.Parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
-        }
     }
 
-    /// <summary>A mixer bus or VCA: its volume and paused flag, kept per path by RuntimeManager.</summary>
+    /// <summary>A mixer bus: its volume and paused flag, kept per path by RuntimeManager.</summary>
     internal sealed class MixerState
     {
         public float Volume = 1f;
@@ -94,20 +74,13 @@ namespace FMOD.Studio
     {
         private readonly MixerState state;
         internal Bus(MixerState state) => this.state = state;
-        public bool isValid() => state != null;
         public RESULT setVolume(float volume) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.Volume = volume; return RESULT.OK; }
         public RESULT setPaused(bool paused) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.Paused = paused; return RESULT.OK; }
         public RESULT getVolume(out float volume) { volume = state?.Volume ?? 0f; return state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK; }
-        public RESULT getPaused(out bool paused) { paused = state?.Paused ?? false; return state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK; }
     }
 
     public struct VCA
     {
-        private readonly MixerState state;
-        internal VCA(MixerState state) => this.state = state;
-        public bool isValid() => state != null;
-        public RESULT setVolume(float volume) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.Volume = volume; return RESULT.OK; }
-        public RESULT getVolume(out float volume) { volume = state?.Volume ?? 0f; return state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK; }
     }
 }
 

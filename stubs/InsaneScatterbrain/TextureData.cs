@@ -8,13 +8,6 @@ namespace InsaneScatterbrain.MapGraph
         private readonly int width, height;
         private readonly Color32[] colors;
 
-        public TextureData(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-            colors = new Color32[width * height];
-        }
-
         public Texture2D ToTexture2D()
         {
             var texture = new Texture2D(width, height);

@@ -80,7 +80,6 @@ namespace Lean.Localization
         }
 
         public void SetCurrentLanguage(int index) => CurrentLanguage = Languages[index].Name;
-        public void SetCurrentLanguage(string name) => CurrentLanguage = name;
         public static void SetCurrentLanguageAll(string name) => CurrentLanguage = name;
 
         public static LeanTranslation GetTranslation(string name) =>
@@ -114,12 +113,6 @@ namespace Lean.Localization
     public abstract class LeanLocalizedBehaviour : MonoBehaviour
     {
         [SerializeField, LeanTranslationName] private string translationName;
-
-        public string TranslationName
-        {
-            get => translationName;
-            set { translationName = value; UpdateLocalization(); }
-        }
 
         public abstract void UpdateTranslation(LeanTranslation translation);
 

@@ -9,7 +9,6 @@ namespace SolidUtilities.SerializableCollections
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
     {
         public SerializableDictionary() { }
-        public SerializableDictionary(IDictionary<TKey, TValue> dictionary) : base(dictionary) { }
     }
 }
 

@@ -6,11 +6,6 @@ using System.Collections.Generic;
 
 namespace Steamworks
 {
-    public static class SteamAPI
-    {
-        public static bool Init() => false;
-    }
-
     public struct GameOverlayActivated_t
     {
         public byte m_bActive;
@@ -59,12 +54,6 @@ namespace Steamworks
         public static bool SetAchievement(string name)
         {
             if (SteamManager.Initialized) achievements[name] = true;
-            return SteamManager.Initialized;
-        }
-
-        public static bool ClearAchievement(string name)
-        {
-            if (SteamManager.Initialized) achievements[name] = false;
             return SteamManager.Initialized;
         }
 

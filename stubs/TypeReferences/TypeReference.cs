@@ -14,7 +14,6 @@ namespace TypeReferences
 
         public TypeReference() { }
         public TypeReference(Type type, bool suppressLogs = false) => Type = type;
-        public TypeReference(string assemblyQualifiedName) => typeNameAndAssembly = assemblyQualifiedName;
 
         public Type Type
         {
@@ -33,8 +32,6 @@ namespace TypeReferences
                 resolvedName = typeNameAndAssembly = value?.AssemblyQualifiedName;
             }
         }
-
-        public string TypeNameAndAssembly => typeNameAndAssembly;
 
         public static implicit operator Type(TypeReference reference) => reference?.Type;
         public static implicit operator TypeReference(Type type) => new TypeReference(type);

@@ -9,7 +9,6 @@ namespace Unity.Mathematics
         public float x, y;
 
         public float2(float x, float y) { this.x = x; this.y = y; }
-        public float2(float v) { x = v; y = v; }
 
         public static float2 operator +(float2 a, float2 b) => new float2(a.x + b.x, a.y + b.y);
         public static float2 operator -(float2 a, float2 b) => new float2(a.x - b.x, a.y - b.y);
