@@ -1,4 +1,4 @@
-// Stand-in for Cinemachine (2.x): the camera rig, plain — it holds its follow and look-at targets, priority, damping and
+// Stand-in for Cinemachine (2.x): the camera rig, plain — it holds the damping and
 // the noise values set on it and moves no camera. A target group keeps its members for real.
 using System;
 using System.Linq;
@@ -8,14 +8,6 @@ namespace Cinemachine
 {
     public abstract class CinemachineVirtualCameraBase : MonoBehaviour
     {
-        public int m_Priority = 10;
-        public Transform m_Follow, m_LookAt;
-    }
-
-    [Serializable]
-    public struct LensSettings
-    {
-        public float FieldOfView, OrthographicSize, NearClipPlane, FarClipPlane;
     }
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase

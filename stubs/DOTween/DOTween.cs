@@ -15,24 +15,12 @@ namespace DG.Tweening
 
         public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
             new TweenerCore<float, float, FloatOptions>(null, getter, setter, endValue, duration);
-        public static TweenerCore<int, int, NoOptions> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) =>
-            new TweenerCore<int, int, NoOptions>(null, getter, setter, endValue, duration);
-        public static TweenerCore<Vector2, Vector2, VectorOptions> To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) =>
-            new TweenerCore<Vector2, Vector2, VectorOptions>(null, getter, setter, endValue, duration);
-        public static TweenerCore<Vector3, Vector3, VectorOptions> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) =>
-            new TweenerCore<Vector3, Vector3, VectorOptions>(null, getter, setter, endValue, duration);
-        public static TweenerCore<Color, Color, ColorOptions> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) =>
-            new TweenerCore<Color, Color, ColorOptions>(null, getter, setter, endValue, duration);
 
         /// <summary>Tweens only the alpha of a color.</summary>
         public static TweenerCore<Color, Color, ColorOptions> ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration) =>
             ShortcutExtensions.Alpha(null, getter, setter, endValue, duration);
 
         public static int KillAll(bool complete = false) => Kill(t => true, complete);
-
-        /// <summary>Kills the tweens whose target or id is the one given.</summary>
-        public static int Kill(object targetOrId, bool complete = false) =>
-            targetOrId == null ? 0 : Kill(t => Equals(t.target, targetOrId) || Equals(t.id, targetOrId), complete);
 
         /// <summary>Capacity is a pool size in DOTween; nothing to do here.</summary>
         public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity) { }

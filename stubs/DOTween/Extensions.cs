@@ -10,11 +10,6 @@ namespace DG.Tweening
     {
         private static bool Ok(Tween t) => t != null && t.active;
 
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { if (Ok(t)) t.autoKill = autoKillOnCompletion; return t; }
-        public static T SetId<T>(this T t, object objectId) where T : Tween { if (Ok(t)) t.id = objectId; return t; }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { if (Ok(t)) t.target = target; return t; }
-        /// <summary>The tween is killed when the GameObject is destroyed.</summary>
-        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween { if (Ok(t)) t.link = gameObject; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { if (Ok(t)) t.loops = loops < 0 ? -1 : loops == 0 ? 1 : loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { if (Ok(t)) t.loopType = loopType; return t.SetLoops(loops); }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { if (Ok(t)) t.ease = ease; return t; }
@@ -38,16 +33,12 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onStart = action; return t; }
         public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onPlay = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onKill = action; return t; }
 
         // ---- From ------------------------------------------------------------------------------------------------
 
-        public static T From<T>(this T t) where T : Tweener => t.From(false);
         public static T From<T>(this T t, bool isRelative) where T : Tweener
         {
             if (!Ok(t)) return t;
@@ -90,48 +81,20 @@ namespace DG.Tweening
         // ---- sequences -------------------------------------------------------------------------------------------
 
         public static Sequence Append(this Sequence s, Tween t) => Ok(s) ? s.Add(s.duration, t, false) : s;
-        public static Sequence Prepend(this Sequence s, Tween t) => Ok(s) ? s.Add(0f, t, true) : s;
         /// <summary>At the time of the tween added last.</summary>
         public static Sequence Join(this Sequence s, Tween t) => Ok(s) ? s.Add(s.LastInsert, t, false) : s;
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t) => Ok(s) ? s.Add(atPosition, t, false) : s;
         public static Sequence AppendInterval(this Sequence s, float interval) { if (Ok(s) && !s.startupDone) s.duration += interval; return s; }
-        public static Sequence PrependInterval(this Sequence s, float interval) => Ok(s) ? s.Shift(interval) : s;
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback) => Ok(s) ? s.AddCallback(s.duration, callback, false) : s;
         public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback) => Ok(s) ? s.AddCallback(atPosition, callback, false) : s;
-        public static Sequence PrependCallback(this Sequence s, TweenCallback callback) => Ok(s) ? s.AddCallback(0f, callback, true) : s;
     }
 
     public static class TweenExtensions
     {
         public static T Play<T>(this T t) where T : Tween { t?.Play(); return t; }
         public static T Pause<T>(this T t) where T : Tween { if (t != null && t.active && t.parent == null) t.isPlaying = false; return t; }
-        public static void TogglePause(this Tween t) { if (t != null && t.isPlaying) t.Pause(); else t?.Play(); }
-        public static void PlayForward(this Tween t) { if (t != null && t.active && t.parent == null) { t.isBackwards = false; t.Play(); } }
-        public static void PlayBackwards(this Tween t) { if (t != null && t.active && t.parent == null) { t.isBackwards = true; t.Play(); } }
         /// <summary>Kills the tween (after completing it if asked): OnKill fires and it does no more. Nested tweens are left to their sequence.</summary>
         public static void Kill(this Tween t, bool complete = false) { if (t != null && t.parent == null) t.Kill(complete); }
-        /// <summary>Goes to the end (not for endless loops); sequence callbacks fire only if asked.</summary>
-        public static void Complete(this Tween t, bool withCallbacks = false) => t?.Complete(withCallbacks);
-        public static void Restart(this Tween t, bool includeDelay = true) => t?.Rewind(includeDelay, true);
-        public static void Rewind(this Tween t, bool includeDelay = true) => t?.Rewind(includeDelay, false);
-
-        public static void Goto(this Tween t, float to, bool andPlay = false)
-        {
-            if (t == null || !t.active || t.parent != null) return;
-            t.delayComplete = t.playedOnce = true;
-            t.Goto(to, Tween.Mode.Goto, to >= t.full);
-            if (t.active) t.isPlaying = andPlay && !t.isComplete;
-        }
 
         public static bool IsActive(this Tween t) => t != null && t.active;
-        public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
-        public static bool IsComplete(this Tween t) => t != null && t.active && t.isComplete;
-        public static float Elapsed(this Tween t, bool includeLoops = true) =>
-            t == null ? 0f : includeLoops || t.duration <= 0f ? (float)t.full : (float)(t.full - System.Math.Floor(t.full / t.duration) * t.duration);
-        public static float Duration(this Tween t, bool includeLoops = true) =>
-            t == null ? 0f : includeLoops ? (float)t.FullDuration : t.duration;
-
-        /// <summary>For coroutines: waits until the tween is complete or killed.</summary>
-        public static CustomYieldInstruction WaitForCompletion(this Tween t) => new WaitWhile(() => t != null && t.active && !t.isComplete);
     }
 }

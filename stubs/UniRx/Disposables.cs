@@ -23,9 +23,7 @@ namespace UniRx
     {
         private readonly Rx.CompositeDisposable inner;
         public CompositeDisposable() { inner = new Rx.CompositeDisposable(); }
-        public CompositeDisposable(int capacity) { inner = new Rx.CompositeDisposable(capacity); }
         public CompositeDisposable(params IDisposable[] disposables) { inner = new Rx.CompositeDisposable(disposables); }
-        public CompositeDisposable(IEnumerable<IDisposable> disposables) { inner = new Rx.CompositeDisposable(disposables); }
 
         public int Count => inner.Count;
         public bool IsReadOnly => false;
@@ -78,8 +76,5 @@ namespace UniRx
             if (gameObjectComponent == null) { disposable.Dispose(); return disposable; }
             return AddTo(disposable, gameObjectComponent.gameObject);
         }
-
-        public static T AddTo<T>(this T disposable, ICollection<IDisposable> container, GameObject gameObject) where T : IDisposable =>
-            AddTo(AddTo(disposable, container), gameObject);
     }
 }

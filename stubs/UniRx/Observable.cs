@@ -30,11 +30,8 @@ namespace UniRx
 
         // ---- factories ----------------------------------------------------------------------------------------
 
-        public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe) => RxO.Create(subscribe);
         public static IObservable<T> CreateSafe<T>(Func<IObserver<T>, IDisposable> subscribe) => RxO.Create(subscribe);
         public static IObservable<T> Empty<T>() => RxO.Empty<T>(immediate);
-        public static IObservable<T> Return<T>(T value) => RxO.Return(value, immediate);
-        public static IObservable<T> Throw<T>(Exception error) => RxO.Throw<T>(error, immediate);
         public static IObservable<T> ToObservable<T>(this IEnumerable<T> source) => RxO.ToObservable(source, CurrentThreadScheduler.Instance);
 
         public static IObservable<Unit> FromEvent(Action<Action> addHandler, Action<Action> removeHandler) =>
@@ -59,14 +56,8 @@ namespace UniRx
 
         // ---- combining ----------------------------------------------------------------------------------------
 
-        public static IObservable<T> Merge<T>(params IObservable<T>[] sources) => RxO.Merge(sources, immediate);
         public static IObservable<T> Merge<T>(this IObservable<T> first, params IObservable<T>[] seconds) => RxO.Merge(Prepend(first, seconds), immediate);
         public static IObservable<T> Merge<T>(this IEnumerable<IObservable<T>> sources) => RxO.Merge(sources, immediate);
-        public static IObservable<T> Merge<T>(this IObservable<IObservable<T>> sources) => RxO.Merge(sources);
-        public static IObservable<T> Concat<T>(params IObservable<T>[] sources) => RxO.Concat(sources);
-        public static IObservable<T> Concat<T>(this IObservable<T> first, params IObservable<T>[] seconds) => RxO.Concat(Prepend(first, seconds));
-        public static IObservable<T> Concat<T>(this IEnumerable<IObservable<T>> sources) => RxO.Concat(sources);
-        public static IObservable<T> Concat<T>(this IObservable<IObservable<T>> sources) => RxO.Concat(sources);
         public static IObservable<T> Switch<T>(this IObservable<IObservable<T>> sources) => RxO.Switch(sources);
 
         private static IObservable<T>[] Prepend<T>(IObservable<T> first, IObservable<T>[] rest)
@@ -77,17 +68,11 @@ namespace UniRx
             return all;
         }
 
-        public static IObservable<IList<T>> CombineLatest<T>(params IObservable<T>[] sources) => RxO.CombineLatest(sources);
-        public static IObservable<IList<T>> CombineLatest<T>(this IEnumerable<IObservable<T>> sources) => RxO.CombineLatest(sources);
         public static IObservable<R> CombineLatest<T1, T2, R>(this IObservable<T1> s1, IObservable<T2> s2, Func<T1, T2, R> selector) => RxO.CombineLatest(s1, s2, selector);
         public static IObservable<R> CombineLatest<T1, T2, T3, R>(this IObservable<T1> s1, IObservable<T2> s2, IObservable<T3> s3, Func<T1, T2, T3, R> selector) => RxO.CombineLatest(s1, s2, s3, selector);
         public static IObservable<R> CombineLatest<T1, T2, T3, T4, R>(this IObservable<T1> s1, IObservable<T2> s2, IObservable<T3> s3, IObservable<T4> s4, Func<T1, T2, T3, T4, R> selector) => RxO.CombineLatest(s1, s2, s3, s4, selector);
-        public static IObservable<R> CombineLatest<T1, T2, T3, T4, T5, R>(this IObservable<T1> s1, IObservable<T2> s2, IObservable<T3> s3, IObservable<T4> s4, IObservable<T5> s5, Func<T1, T2, T3, T4, T5, R> selector) => RxO.CombineLatest(s1, s2, s3, s4, s5, selector);
-        public static IObservable<R> CombineLatest<T1, T2, T3, T4, T5, T6, R>(this IObservable<T1> s1, IObservable<T2> s2, IObservable<T3> s3, IObservable<T4> s4, IObservable<T5> s5, IObservable<T6> s6, Func<T1, T2, T3, T4, T5, T6, R> selector) => RxO.CombineLatest(s1, s2, s3, s4, s5, s6, selector);
-        public static IObservable<R> CombineLatest<T1, T2, T3, T4, T5, T6, T7, R>(this IObservable<T1> s1, IObservable<T2> s2, IObservable<T3> s3, IObservable<T4> s4, IObservable<T5> s5, IObservable<T6> s6, IObservable<T7> s7, Func<T1, T2, T3, T4, T5, T6, T7, R> selector) => RxO.CombineLatest(s1, s2, s3, s4, s5, s6, s7, selector);
 
         public static IObservable<R> Zip<T1, T2, R>(this IObservable<T1> s1, IObservable<T2> s2, Func<T1, T2, R> selector) => RxO.Zip(s1, s2, selector);
-        public static IObservable<R> Zip<T1, T2, T3, R>(this IObservable<T1> s1, IObservable<T2> s2, IObservable<T3> s3, Func<T1, T2, T3, R> selector) => RxO.Zip(s1, s2, s3, selector);
         public static IObservable<R> WithLatestFrom<T1, T2, R>(this IObservable<T1> source, IObservable<T2> other, Func<T1, T2, R> selector) => RxO.WithLatestFrom(source, other, selector);
 
         /// <summary>Emits when each side has given a new value since the last emission, from the latest of each.</summary>
@@ -114,44 +99,24 @@ namespace UniRx
         // ---- filtering and projection -------------------------------------------------------------------------
 
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate) => RxO.Where(source, predicate);
-        public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, int, bool> predicate) => RxO.Where(source, predicate);
         public static IObservable<R> Select<T, R>(this IObservable<T> source, Func<T, R> selector) => RxO.Select(source, selector);
-        public static IObservable<R> Select<T, R>(this IObservable<T> source, Func<T, int, R> selector) => RxO.Select(source, selector);
         public static IObservable<R> SelectMany<T, R>(this IObservable<T> source, Func<T, IObservable<R>> selector) => RxO.SelectMany(source, selector);
         public static IObservable<R> SelectMany<T, R>(this IObservable<T> source, IObservable<R> other) => RxO.SelectMany(source, other);
-        public static IObservable<R> SelectMany<T, R>(this IObservable<T> source, Func<T, IEnumerable<R>> selector) => RxO.SelectMany(source, selector);
-        public static IObservable<R> SelectMany<T, C, R>(this IObservable<T> source, Func<T, IObservable<C>> collectionSelector, Func<T, C, R> resultSelector) => RxO.SelectMany(source, collectionSelector, resultSelector);
         public static IObservable<T> AsObservable<T>(this IObservable<T> source) => RxO.AsObservable(source);
 
         public static IObservable<T> First<T>(this IObservable<T> source) => RxO.FirstAsync(source);
-        public static IObservable<T> First<T>(this IObservable<T> source, Func<T, bool> predicate) => RxO.FirstAsync(source, predicate);
         public static IObservable<T> FirstOrDefault<T>(this IObservable<T> source) => RxO.FirstOrDefaultAsync(source);
-        public static IObservable<T> FirstOrDefault<T>(this IObservable<T> source, Func<T, bool> predicate) => RxO.FirstOrDefaultAsync(source, predicate);
-        public static IObservable<T> Last<T>(this IObservable<T> source) => RxO.LastAsync(source);
-        public static IObservable<T> Last<T>(this IObservable<T> source, Func<T, bool> predicate) => RxO.LastAsync(source, predicate);
-        public static IObservable<T> Single<T>(this IObservable<T> source) => RxO.SingleAsync(source);
-        public static IObservable<T> Single<T>(this IObservable<T> source, Func<T, bool> predicate) => RxO.SingleAsync(source, predicate);
 
         public static IObservable<T> Skip<T>(this IObservable<T> source, int count) => RxO.Skip(source, count);
-        public static IObservable<T> SkipWhile<T>(this IObservable<T> source, Func<T, bool> predicate) => RxO.SkipWhile(source, predicate);
         public static IObservable<T> Take<T>(this IObservable<T> source, int count) => RxO.Take(source, count, immediate);
         public static IObservable<T> Take<T>(this IObservable<T> source, TimeSpan duration) => RxO.Take(source, duration, Main);
         public static IObservable<T> TakeWhile<T>(this IObservable<T> source, Func<T, bool> predicate) => RxO.TakeWhile(source, predicate);
         public static IObservable<T> TakeUntil<T, TOther>(this IObservable<T> source, IObservable<TOther> other) => RxO.TakeUntil(source, other);
-        public static IObservable<T> Distinct<T>(this IObservable<T> source) => RxO.Distinct(source);
-        public static IObservable<T> Distinct<T, TKey>(this IObservable<T> source, Func<T, TKey> keySelector) => RxO.Distinct(source, keySelector);
         public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source) => RxO.DistinctUntilChanged(source);
-        public static IObservable<T> DistinctUntilChanged<T, TKey>(this IObservable<T> source, Func<T, TKey> keySelector) => RxO.DistinctUntilChanged(source, keySelector);
 
         public static IObservable<T> Scan<T>(this IObservable<T> source, Func<T, T, T> accumulator) => RxO.Scan(source, accumulator);
         public static IObservable<A> Scan<T, A>(this IObservable<T> source, A seed, Func<A, T, A> accumulator) => RxO.Scan(source, seed, accumulator);
-        public static IObservable<T> Aggregate<T>(this IObservable<T> source, Func<T, T, T> accumulator) => RxO.Aggregate(source, accumulator);
-        public static IObservable<A> Aggregate<T, A>(this IObservable<T> source, A seed, Func<A, T, A> accumulator) => RxO.Aggregate(source, seed, accumulator);
-        public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, int count) => RxO.Buffer(source, count);
-        public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, int count, int skip) => RxO.Buffer(source, count, skip);
         public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, TimeSpan timeSpan) => RxO.Buffer(source, timeSpan, Main);
-        public static IObservable<T[]> ToArray<T>(this IObservable<T> source) => RxO.ToArray(source);
-        public static IObservable<IList<T>> ToList<T>(this IObservable<T> source) => RxO.ToList(source);
 
         /// <summary>Each value with the one before it, from the second value on.</summary>
         public static IObservable<Pair<T>> Pairwise<T>(this IObservable<T> source) =>
@@ -173,9 +138,6 @@ namespace UniRx
         // ---- side effects and lifetime ------------------------------------------------------------------------
 
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext) => RxO.Do(source, onNext);
-        public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) => RxO.Do(source, onNext, onError);
-        public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) => RxO.Do(source, onNext, onCompleted);
-        public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted) => RxO.Do(source, onNext, onError, onCompleted);
         public static IObservable<T> DoOnCompleted<T>(this IObservable<T> source, Action onCompleted) => RxO.Do(source, _ => { }, onCompleted);
 
         /// <summary>Calls the action when the subscription is disposed before the source completed or failed.</summary>
@@ -196,7 +158,6 @@ namespace UniRx
         public static IObservable<T> StartWith<T>(this IObservable<T> source, params T[] values) => RxO.StartWith(source, immediate, values);
         public static IObservable<T> StartWith<T>(this IObservable<T> source, Func<T> valueFactory) =>
             RxO.Defer(() => RxO.StartWith(source, immediate, valueFactory()));
-
 
         /// <summary>Repeats the source, but stops when a round completes without a value (so it can't spin forever).</summary>
         public static IObservable<T> RepeatSafe<T>(this IObservable<T> source) => RxO.Defer(() => RxO.Concat(Rounds(source)));
@@ -222,7 +183,6 @@ namespace UniRx
         public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period) => RxO.Timer(dueTime, period, Main);
         public static IObservable<long> Interval(TimeSpan period) => RxO.Interval(period, Main);
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) => RxO.Delay(source, dueTime, Main);
-        public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime) => RxO.Timeout(source, dueTime, Main);
         /// <summary>Each value is delivered on the main loop after the next Update.</summary>
         public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source) => RxO.ObserveOn(source, Main);
 
@@ -247,8 +207,6 @@ namespace UniRx
     {
         public static IDisposable Subscribe<T>(this IObservable<T> source) => System.ObservableExtensions.Subscribe(source);
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext) => System.ObservableExtensions.Subscribe(source, onNext);
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) => System.ObservableExtensions.Subscribe(source, onNext, onError);
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) => System.ObservableExtensions.Subscribe(source, onNext, onCompleted);
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted) => System.ObservableExtensions.Subscribe(source, onNext, onError, onCompleted);
     }
 }

@@ -107,7 +107,6 @@ namespace UniRx
 
         public ReactiveCollection() { }
         public ReactiveCollection(IEnumerable<T> collection) { foreach (var item in collection) base.InsertItem(Count, item); }
-        public ReactiveCollection(List<T> list) : base(list != null ? new List<T>(list) : null) { }
 
         protected override void ClearItems()
         {
@@ -139,8 +138,6 @@ namespace UniRx
             Ch.Raise(ReplaceKind, new CollectionReplaceEvent<T>(index, old, item));
         }
 
-        public void Move(int oldIndex, int newIndex) => MoveItem(oldIndex, newIndex);
-
         protected virtual void MoveItem(int oldIndex, int newIndex)
         {
             var item = this[oldIndex];
@@ -151,9 +148,6 @@ namespace UniRx
 
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => Ch.Get<CollectionAddEvent<T>>(AddKind);
         public IObservable<CollectionRemoveEvent<T>> ObserveRemove() => Ch.Get<CollectionRemoveEvent<T>>(RemoveKind);
-        public IObservable<CollectionReplaceEvent<T>> ObserveReplace() => Ch.Get<CollectionReplaceEvent<T>>(ReplaceKind);
-        public IObservable<CollectionMoveEvent<T>> ObserveMove() => Ch.Get<CollectionMoveEvent<T>>(MoveKind);
-        public IObservable<Unit> ObserveReset() => Ch.Get<Unit>(ResetKind);
 
         public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false) =>
             notifyCurrentCount ? Ch.Get<int>(CountKind).StartWith(() => Count) : Ch.Get<int>(CountKind);
@@ -170,8 +164,6 @@ namespace UniRx
         private Channels Ch => channels ??= new Channels();
 
         public ReactiveDictionary() { inner = new Dictionary<TKey, TValue>(); }
-        public ReactiveDictionary(IEqualityComparer<TKey> comparer) { inner = new Dictionary<TKey, TValue>(comparer); }
-        public ReactiveDictionary(Dictionary<TKey, TValue> innerDictionary) { inner = innerDictionary; }
 
         public TValue this[TKey key]
         {
@@ -236,8 +228,6 @@ namespace UniRx
 
         public IObservable<DictionaryAddEvent<TKey, TValue>> ObserveAdd() => Ch.Get<DictionaryAddEvent<TKey, TValue>>(AddKind);
         public IObservable<DictionaryRemoveEvent<TKey, TValue>> ObserveRemove() => Ch.Get<DictionaryRemoveEvent<TKey, TValue>>(RemoveKind);
-        public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => Ch.Get<DictionaryReplaceEvent<TKey, TValue>>(ReplaceKind);
-        public IObservable<Unit> ObserveReset() => Ch.Get<Unit>(ResetKind);
         public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false) =>
             notifyCurrentCount ? Ch.Get<int>(CountKind).StartWith(() => Count) : Ch.Get<int>(CountKind);
 

@@ -81,7 +81,6 @@ namespace UniRx
         public ReadOnlyReactiveProperty(IObservable<T> source) : this(source, true) { }
         public ReadOnlyReactiveProperty(IObservable<T> source, bool distinctUntilChanged) : this(source, default, false, distinctUntilChanged) { }
         public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue) : this(source, initialValue, true, true) { }
-        public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue, bool distinctUntilChanged) : this(source, initialValue, true, distinctUntilChanged) { }
 
         private ReadOnlyReactiveProperty(IObservable<T> source, T initialValue, bool initial, bool distinctUntilChanged)
         {
@@ -128,8 +127,8 @@ namespace UniRx
     }
 
     [Serializable] public class IntReactiveProperty : ReactiveProperty<int> { public IntReactiveProperty() { } public IntReactiveProperty(int initialValue) : base(initialValue) { } }
-    [Serializable] public class FloatReactiveProperty : ReactiveProperty<float> { public FloatReactiveProperty() { } public FloatReactiveProperty(float initialValue) : base(initialValue) { } }
-    [Serializable] public class Vector2ReactiveProperty : ReactiveProperty<Vector2> { public Vector2ReactiveProperty() { } public Vector2ReactiveProperty(Vector2 initialValue) : base(initialValue) { } }
+    [Serializable] public class FloatReactiveProperty : ReactiveProperty<float> { public FloatReactiveProperty() { } }
+    [Serializable] public class Vector2ReactiveProperty : ReactiveProperty<Vector2> { public Vector2ReactiveProperty() { } }
 
     public static class ReactivePropertyExtensions
     {

@@ -37,7 +37,6 @@ namespace UniRx
     public sealed class Subject<T> : ISubject<T>, IDisposable
     {
         private readonly Rx.Subject<T> inner = new Rx.Subject<T>();
-        public bool HasObservers => inner.HasObservers;
         public void OnNext(T value) => inner.OnNext(value);
         public void OnError(Exception error) => inner.OnError(error ?? throw new ArgumentNullException(nameof(error)));
         public void OnCompleted() => inner.OnCompleted();
@@ -49,8 +48,6 @@ namespace UniRx
     {
         private readonly Rx.BehaviorSubject<T> inner;
         public BehaviorSubject(T defaultValue) { inner = new Rx.BehaviorSubject<T>(defaultValue); }
-        public T Value => inner.Value;
-        public bool HasObservers => inner.HasObservers;
         public void OnNext(T value) => inner.OnNext(value);
         public void OnError(Exception error) => inner.OnError(error ?? throw new ArgumentNullException(nameof(error)));
         public void OnCompleted() => inner.OnCompleted();

@@ -24,9 +24,6 @@ namespace UniRx.Triggers
         private IDisposable monitor;
         private bool activated, called;
 
-        public bool IsActivated => activated;
-        public bool IsCalledOnDestroy => called;
-
         private void Awake() { activated = true; monitor?.Dispose(); }
 
         public void AddDisposableOnDestroy(IDisposable disposable)
@@ -37,8 +34,6 @@ namespace UniRx.Triggers
             if (!activated && monitor == null)
                 monitor = MainLoop.Every(FrameCountType.EndOfFrame, () => { if (this == null) OnDestroy(); });
         }
-
-        public void ForceRaiseOnDestroy() => OnDestroy();
 
         private void OnDestroy()
         {
@@ -139,7 +134,6 @@ namespace UniRx.Triggers
         public static IObservable<Unit> UpdateAsObservable(this Component c) => On<ObservableUpdateTrigger, Unit>(c, t => t.UpdateAsObservable());
         public static IObservable<Unit> UpdateAsObservable(this GameObject g) => On<ObservableUpdateTrigger, Unit>(g, t => t.UpdateAsObservable());
         public static IObservable<Unit> OnEnableAsObservable(this Component c) => On<ObservableEnableTrigger, Unit>(c, t => t.OnEnableAsObservable());
-        public static IObservable<Unit> OnEnableAsObservable(this GameObject g) => On<ObservableEnableTrigger, Unit>(g, t => t.OnEnableAsObservable());
         public static IObservable<Unit> OnDisableAsObservable(this Component c) => On<ObservableEnableTrigger, Unit>(c, t => t.OnDisableAsObservable());
         public static IObservable<Unit> OnDisableAsObservable(this GameObject g) => On<ObservableEnableTrigger, Unit>(g, t => t.OnDisableAsObservable());
 
@@ -153,17 +147,12 @@ namespace UniRx.Triggers
         public static IObservable<Collision2D> OnCollisionEnter2DAsObservable(this Component c) => On<ObservableCollision2DTrigger, Collision2D>(c, t => t.OnCollisionEnter2DAsObservable());
         public static IObservable<Collision2D> OnCollisionEnter2DAsObservable(this GameObject g) => On<ObservableCollision2DTrigger, Collision2D>(g, t => t.OnCollisionEnter2DAsObservable());
         public static IObservable<Collision2D> OnCollisionStay2DAsObservable(this Component c) => On<ObservableCollision2DTrigger, Collision2D>(c, t => t.OnCollisionStay2DAsObservable());
-        public static IObservable<Collision2D> OnCollisionStay2DAsObservable(this GameObject g) => On<ObservableCollision2DTrigger, Collision2D>(g, t => t.OnCollisionStay2DAsObservable());
         public static IObservable<Collision2D> OnCollisionExit2DAsObservable(this Component c) => On<ObservableCollision2DTrigger, Collision2D>(c, t => t.OnCollisionExit2DAsObservable());
-        public static IObservable<Collision2D> OnCollisionExit2DAsObservable(this GameObject g) => On<ObservableCollision2DTrigger, Collision2D>(g, t => t.OnCollisionExit2DAsObservable());
 
         public static IObservable<Unit> OnBecameVisibleAsObservable(this Component c) => On<ObservableVisibleTrigger, Unit>(c, t => t.OnBecameVisibleAsObservable());
-        public static IObservable<Unit> OnBecameVisibleAsObservable(this GameObject g) => On<ObservableVisibleTrigger, Unit>(g, t => t.OnBecameVisibleAsObservable());
         public static IObservable<Unit> OnBecameInvisibleAsObservable(this Component c) => On<ObservableVisibleTrigger, Unit>(c, t => t.OnBecameInvisibleAsObservable());
-        public static IObservable<Unit> OnBecameInvisibleAsObservable(this GameObject g) => On<ObservableVisibleTrigger, Unit>(g, t => t.OnBecameInvisibleAsObservable());
 
         public static IObservable<Unit> OnTransformChildrenChangedAsObservable(this Component c) => On<ObservableTransformChangedTrigger, Unit>(c, t => t.OnTransformChildrenChangedAsObservable());
-        public static IObservable<Unit> OnTransformChildrenChangedAsObservable(this GameObject g) => On<ObservableTransformChangedTrigger, Unit>(g, t => t.OnTransformChildrenChangedAsObservable());
 
         public static IObservable<BaseEventData> OnSelectAsObservable(this UIBehaviour c) => On<ObservableSelectTrigger, BaseEventData>(c, t => t.OnSelectAsObservable());
         public static IObservable<BaseEventData> OnDeselectAsObservable(this UIBehaviour c) => On<ObservableDeselectTrigger, BaseEventData>(c, t => t.OnDeselectAsObservable());

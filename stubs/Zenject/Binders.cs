@@ -104,10 +104,8 @@ namespace Zenject
         public ConcreteIdBinder FromComponentsOn(GameObject gameObject) => Set(b => { b.Kind = From.ComponentsOn; b.On = gameObject; b.Many = true; });
         public ConcreteIdBinder FromComponentInNewPrefab(Object prefab) => Set(b => { b.Kind = From.Prefab; b.Prefab = prefab; });
         public ConcreteIdBinder UnderTransform(Transform parent) => Set(b => b.Parent = parent);
-        public ConcreteIdBinder UnderTransformGroup(string transformGroupName) => Set(b => b.Group = transformGroupName);
         public ConcreteIdBinder AsSingle() => Set(b => b.Cached = true);
         public ConcreteIdBinder AsCached() => Set(b => b.Cached = true);
-        public ConcreteIdBinder AsTransient() => Set(b => b.Cached = false);
         public ConcreteIdBinder NonLazy() => Set(b => b.NonLazy = true);
         public ConcreteIdBinder WithArguments(params object[] args) => Set(b => b.Args.AddRange(args.Select(BindInfo.Pair)));
     }
@@ -140,14 +138,10 @@ namespace Zenject
         private FactoryBinder Set(Action change) { change(); return this; }
 
         public FactoryBinder WithId(object identifier) => Set(() => factory.Id = identifier);
-        public FactoryBinder FromNew() => Set(() => product.Kind = From.New);
         public FactoryBinder FromComponentInNewPrefab(Object prefab) => Set(() => { product.Kind = From.Prefab; product.Prefab = prefab; });
-        public FactoryBinder UnderTransform(Transform parent) => Set(() => product.Parent = parent);
         public FactoryBinder UnderTransformGroup(string transformGroupName) => Set(() => product.Group = transformGroupName);
         public FactoryBinder AsSingle() => this;
-        public FactoryBinder AsCached() => this;
         public FactoryBinder AsTransient() => this;
-        public FactoryBinder NonLazy() => Set(() => factory.NonLazy = true);
 
         /// <summary>The objects are made by an instance of TSubFactory (made by the container, one per binding).</summary>
         public FactoryBinder FromFactory<TSubFactory>() where TSubFactory : IFactory => Set(() => { factory.Concrete = typeof(TSubFactory); factory.OnMade = null; });
@@ -186,14 +180,9 @@ namespace Zenject
         private MemoryPoolBinder Set(Action change) { change(); return this; }
 
         public MemoryPoolBinder WithInitialSize(int size) => Set(() => pool.InitialSize = size);
-        public MemoryPoolBinder WithId(object identifier) => Set(() => pool.Id = identifier);
-        public MemoryPoolBinder FromNew() => Set(() => item.Kind = From.New);
         public MemoryPoolBinder FromComponentInNewPrefab(Object prefab) => Set(() => { item.Kind = From.Prefab; item.Prefab = prefab; });
-        public MemoryPoolBinder UnderTransform(Transform parent) => Set(() => item.Parent = parent);
         public MemoryPoolBinder UnderTransformGroup(string transformGroupName) => Set(() => item.Group = transformGroupName);
-        public MemoryPoolBinder AsSingle() => this;
         public MemoryPoolBinder AsCached() => this;
         public MemoryPoolBinder AsTransient() => this;
-        public MemoryPoolBinder NonLazy() => Set(() => pool.NonLazy = true);
     }
 }

@@ -27,18 +27,6 @@ namespace Zenject
 
         public DiContainer Container { get; private set; }
 
-        public IEnumerable<MonoInstaller> Installers
-        {
-            get => _monoInstallers;
-            set { _monoInstallers.Clear(); _monoInstallers.AddRange(value); }
-        }
-
-        public IEnumerable<ScriptableObjectInstaller> ScriptableObjectInstallers
-        {
-            get => _scriptableObjectInstallers;
-            set { _scriptableObjectInstallers.Clear(); _scriptableObjectInstallers.AddRange(value); }
-        }
-
         public abstract IEnumerable<GameObject> GetRootGameObjects();
 
         static Context()
@@ -138,8 +126,6 @@ namespace Zenject
 
         /// <summary>Stands in for the ProjectContext prefab in Resources: the host sets it, with the project's installers on it.</summary>
         public static GameObject Prefab { get; set; }
-
-        public static bool HasInstance => instance;
 
         /// <summary>The program's one ProjectContext, made from the prefab when first asked for (again after it was destroyed).</summary>
         public static ProjectContext Instance

@@ -55,7 +55,6 @@ namespace Zenject
         }
 
         public ConcreteIdBinder Bind<TContract>() => Bind(typeof(TContract));
-        public ConcreteIdBinder Bind<TContract1, TContract2>() => Bind(typeof(TContract1), typeof(TContract2));
         public ConcreteIdBinder Bind<TContract1, TContract2, TContract3>() => Bind(typeof(TContract1), typeof(TContract2), typeof(TContract3));
         public ConcreteIdBinder Bind(params Type[] contractTypes) => new ConcreteIdBinder(AddBinding(contractTypes, null));
         public ConcreteIdBinder BindInterfacesTo<T>() => new ConcreteIdBinder(AddBinding(typeof(T).GetInterfaces(), typeof(T)));
@@ -310,10 +309,6 @@ namespace Zenject
             FactoryBinder.Make(this, typeof(TFactory), typeof(TFactory), typeof(TContract));
         public FactoryBinder BindFactory<TParam1, TContract, TFactory>() where TFactory : PlaceholderFactory<TParam1, TContract> =>
             FactoryBinder.Make(this, typeof(TFactory), typeof(TFactory), typeof(TContract), typeof(TParam1));
-        public FactoryBinder BindFactory<TParam1, TParam2, TContract, TFactory>() where TFactory : PlaceholderFactory<TParam1, TParam2, TContract> =>
-            FactoryBinder.Make(this, typeof(TFactory), typeof(TFactory), typeof(TContract), typeof(TParam1), typeof(TParam2));
-        public FactoryBinder BindFactory<TParam1, TParam2, TParam3, TContract, TFactory>() where TFactory : PlaceholderFactory<TParam1, TParam2, TParam3, TContract> =>
-            FactoryBinder.Make(this, typeof(TFactory), typeof(TFactory), typeof(TContract), typeof(TParam1), typeof(TParam2), typeof(TParam3));
         public FactoryBinder BindFactory<TParam1, TParam2, TParam3, TParam4, TContract, TFactory>() where TFactory : PlaceholderFactory<TParam1, TParam2, TParam3, TParam4, TContract> =>
             FactoryBinder.Make(this, typeof(TFactory), typeof(TFactory), typeof(TContract), typeof(TParam1), typeof(TParam2), typeof(TParam3), typeof(TParam4));
 

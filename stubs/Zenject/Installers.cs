@@ -52,14 +52,6 @@ namespace Zenject
                 new TypeValuePair(typeof(TParam4), p4));
     }
 
-    public abstract class Installer<TParam1, TParam2, TParam3, TParam4, TParam5, TDerived> : Installer
-        where TDerived : Installer<TParam1, TParam2, TParam3, TParam4, TParam5, TDerived>
-    {
-        public static void Install(DiContainer container, TParam1 p1, TParam2 p2, TParam3 p3, TParam4 p4, TParam5 p5) =>
-            Install<TDerived>(container, new TypeValuePair(typeof(TParam1), p1), new TypeValuePair(typeof(TParam2), p2), new TypeValuePair(typeof(TParam3), p3),
-                new TypeValuePair(typeof(TParam4), p4), new TypeValuePair(typeof(TParam5), p5));
-    }
-
     public abstract class Installer<TParam1, TParam2, TParam3, TParam4, TParam5, TParam6, TDerived> : Installer
         where TDerived : Installer<TParam1, TParam2, TParam3, TParam4, TParam5, TParam6, TDerived>
     {
@@ -83,7 +75,6 @@ namespace Zenject
     public class ScriptableObjectInstaller : ScriptableObject, IInstaller
     {
         [Inject] private DiContainer container;
-        protected DiContainer Container => container;
         public virtual void InstallBindings() => throw new System.NotImplementedException($"{GetType()} has no InstallBindings");
     }
 
