@@ -70,11 +70,8 @@ namespace UnityEngine.InputSystem
         public string processors { get; }
         public string expectedControlType { get; set; }
         public InputActionMap actionMap { get; internal set; }
-        public InputBinding? bindingMask { get; set; }
         public bool enabled { get; private set; }
-        public InputActionPhase phase => enabled ? currentPhase : InputActionPhase.Disabled;
         public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(bindingList.ToArray());
-        public InputControl activeControl => IsInProgress() ? control : null;
 
         /// <summary>The controls of the connected devices that the bindings' effective paths name.</summary>
         public ReadOnlyArray<InputControl> controls =>
@@ -108,13 +105,8 @@ namespace UnityEngine.InputSystem
         public void Dispose() => Disable();
 
         public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(enabled ? value : null);
-        public object ReadValueAsObject() => enabled ? value : null;
-        public bool IsPressed() => enabled && pressed;
         public bool IsInProgress() => enabled && (currentPhase == InputActionPhase.Started || currentPhase == InputActionPhase.Performed);
-        public bool WasPressedThisFrame() => enabled && pressFrame == Frame;
-        public bool WasReleasedThisFrame() => enabled && releaseFrame == Frame;
         public bool WasPerformedThisFrame() => enabled && performFrame == Frame;
-        public bool triggered => WasPerformedThisFrame();
 
         public override string ToString() => actionMap != null ? $"{actionMap.name}/{name}" : name ?? "<Unnamed>";
 
@@ -216,13 +208,8 @@ namespace UnityEngine.InputSystem
             public InputControl control { get; }
             public double time { get; }
             public double startTime { get; }
-            public double duration => time - startTime;
-            public bool started => phase == InputActionPhase.Started;
-            public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(value);
             public object ReadValueAsObject() => value;
-            public bool ReadValueAsButton() => Magnitude(value) >= PressPoint;
             public override string ToString() => $"{{ action={action} phase={phase} value={value} control={control} }}";
         }
     }
@@ -283,13 +270,10 @@ namespace UnityEngine.InputSystem
         internal readonly List<InputActionMap> maps = new List<InputActionMap>();
         internal readonly List<InputControlScheme> schemes = new List<InputControlScheme>();
 
-        public ReadOnlyArray<InputActionMap> actionMaps => new ReadOnlyArray<InputActionMap>(maps.ToArray());
         public ReadOnlyArray<InputControlScheme> controlSchemes => new ReadOnlyArray<InputControlScheme>(schemes.ToArray());
         public IEnumerable<InputBinding> bindings => maps.SelectMany(m => m.bindings);
         public InputBinding? bindingMask { get; set; }
         public ReadOnlyArray<InputDevice>? devices { get; set; }
-        public bool enabled => maps.Any(m => m.enabled);
-        public InputAction this[string actionNameOrId] => FindAction(actionNameOrId, true);
 
         public InputActionMap AddActionMap(string name)
         {
@@ -330,7 +314,6 @@ namespace UnityEngine.InputSystem
         }
 
         public int FindControlSchemeIndex(string name) => schemes.FindIndex(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
-        public InputControlScheme? FindControlScheme(string name) { int i = FindControlSchemeIndex(name); return i < 0 ? (InputControlScheme?)null : schemes[i]; }
         public bool Contains(InputAction action) => maps.Any(m => m.Contains(action));
         public void Enable() { foreach (var m in maps) m.Enable(); }
         public void Disable() { foreach (var m in maps) m.Disable(); }
@@ -380,7 +363,6 @@ namespace UnityEngine.InputSystem
     {
         [SerializeField] private InputActionAsset m_Asset;
         private InputAction m_Action;
-        public InputActionAsset asset => m_Asset;
         public InputAction action => m_Action;
         public void Set(InputAction action) { m_Action = action; m_Asset = action?.actionMap?.asset; }
         public static InputActionReference Create(InputAction action)
@@ -390,6 +372,5 @@ namespace UnityEngine.InputSystem
             return r;
         }
         public static implicit operator InputAction(InputActionReference reference) => reference?.action;
-        public InputAction ToInputAction() => action;
     }
 }

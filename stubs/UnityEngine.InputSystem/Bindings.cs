@@ -1,6 +1,6 @@
 // Stand-in for Unity's Input System: InputBinding (path, override, display string), InputControlScheme, ReadOnlyArray, and
-// InputActionRebindingExtensions (overrides applied, removed, saved and loaded as JSON; interactive rebinding that completes
-// when StandIn.Input.CompleteRebind names the control a player pressed).
+// InputActionRebindingExtensions (overrides applied, removed, saved and loaded as JSON; the RebindingOperation, which
+// StandIn.Input.CompleteRebind completes with the control a player pressed).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,8 +17,6 @@ namespace UnityEngine.InputSystem.Utilities
         public ReadOnlyArray(TValue[] array) { this.array = array; }
         public int Count => array?.Length ?? 0;
         public TValue this[int index] => array != null ? array[index] : throw new ArgumentOutOfRangeException(nameof(index));
-        public TValue[] ToArray() => array?.ToArray() ?? Array.Empty<TValue>();
-        public int IndexOf(Predicate<TValue> predicate) => array == null ? -1 : Array.FindIndex(array, predicate);
         public IEnumerator<TValue> GetEnumerator() => ((IEnumerable<TValue>)(array ?? Array.Empty<TValue>())).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public static implicit operator ReadOnlyArray<TValue>(TValue[] array) => new ReadOnlyArray<TValue>(array);
@@ -49,10 +47,8 @@ namespace UnityEngine.InputSystem
         public string action { get; set; }
         public bool isComposite { get; set; }
         public bool isPartOfComposite { get; set; }
-        public bool hasOverrides => overridePath != null;
 
         public static InputBinding MaskByGroup(string group) => new InputBinding { groups = group };
-        public static InputBinding MaskByGroups(params string[] groups) => new InputBinding { groups = string.Join(";", groups) };
 
         /// <summary>True when every field set on this mask (path, groups, action, id, name) matches the binding.</summary>
         internal bool Matches(InputBinding b) =>
@@ -122,9 +118,6 @@ namespace UnityEngine.InputSystem
         public string bindingGroup { get; set; }
         public ReadOnlyArray<DeviceRequirement> deviceRequirements => new ReadOnlyArray<DeviceRequirement>(requirements ?? Array.Empty<DeviceRequirement>());
 
-        /// <summary>True when a device of the list meets every required (not optional) device path.</summary>
-        public bool SupportsDevice(InputDevice device) => deviceRequirements.Any(r => InputSystem.Matches(device, r.controlPath));
-
         public bool Equals(InputControlScheme other) => string.Equals(name, other.name, StringComparison.OrdinalIgnoreCase);
         public override bool Equals(object obj) => obj is InputControlScheme s && Equals(s);
         public override int GetHashCode() => (name ?? "").ToLowerInvariant().GetHashCode();
@@ -136,7 +129,6 @@ namespace UnityEngine.InputSystem
             public string controlPath { get; set; }
             public bool isOptional { get; set; }
             public bool isOR { get; set; }
-            public bool isAND { get => !isOR; set => isOR = !value; }
             public override string ToString() => controlPath + (isOptional ? " (Optional)" : "");
         }
     }
@@ -156,9 +148,6 @@ namespace UnityEngine.InputSystem
 
         public static string GetBindingDisplayString(this InputAction action, InputBinding.DisplayStringOptions options = 0, string group = null) =>
             action.GetBindingDisplayString(group == null ? (InputBinding?)null : InputBinding.MaskByGroup(group), options);
-
-        public static string GetBindingDisplayString(this InputAction action, InputBinding bindingMask, InputBinding.DisplayStringOptions options = 0) =>
-            action.GetBindingDisplayString((InputBinding?)bindingMask, options);
 
         /// <summary>The display strings of the bindings (a composite's parts joined by '/'), separated by " | ".</summary>
         private static string GetBindingDisplayString(this InputAction action, InputBinding? mask, InputBinding.DisplayStringOptions options)
@@ -180,9 +169,6 @@ namespace UnityEngine.InputSystem
             return string.Join(" | ", shown.Where(s => s.Length > 0));
         }
 
-        public static string GetBindingDisplayString(this InputAction action, int bindingIndex, InputBinding.DisplayStringOptions options = 0) =>
-            action.GetBindingDisplayString(bindingIndex, out _, out _, options);
-
         public static string GetBindingDisplayString(this InputAction action, int bindingIndex, out string deviceLayoutName, out string controlPath,
             InputBinding.DisplayStringOptions options = 0)
         {
@@ -200,15 +186,6 @@ namespace UnityEngine.InputSystem
             var b = action.bindingList[bindingIndex];
             b.overridePath = path;
             action.SetBinding(bindingIndex, b);
-        }
-
-        public static void ApplyBindingOverride(this InputAction action, int bindingIndex, InputBinding bindingOverride) =>
-            action.ApplyBindingOverride(bindingIndex, bindingOverride.overridePath);
-
-        public static void ApplyBindingOverride(this InputAction action, string newPath, string group = null, string path = null)
-        {
-            int i = action.GetBindingIndex(group, path);
-            if (i >= 0) action.ApplyBindingOverride(i, newPath);
         }
 
         public static void RemoveBindingOverride(this InputAction action, int bindingIndex) => action.ApplyBindingOverride(bindingIndex, (string)null);
@@ -233,24 +210,10 @@ namespace UnityEngine.InputSystem
             return new JObject { ["bindings"] = list }.ToString(Newtonsoft.Json.Formatting.None);
         }
 
-        public static string SaveBindingOverridesAsJson(this InputAction action)
-        {
-            var list = new JArray();
-            foreach (var b in action.bindingList.Where(b => b.overridePath != null))
-                list.Add(new JObject { ["action"] = action.ToString(), ["id"] = b.id.ToString(), ["path"] = b.overridePath, ["interactions"] = "", ["processors"] = "" });
-            return new JObject { ["bindings"] = list }.ToString(Newtonsoft.Json.Formatting.None);
-        }
-
         public static void LoadBindingOverridesFromJson(this IInputActionCollection2 actions, string json, bool removeExisting = true)
         {
             if (removeExisting) actions.RemoveAllBindingOverrides();
             LoadOverrides(actions.ToList(), json);
-        }
-
-        public static void LoadBindingOverridesFromJson(this InputAction action, string json, bool removeExisting = true)
-        {
-            if (removeExisting) action.RemoveAllBindingOverrides();
-            LoadOverrides(new List<InputAction> { action }, json);
         }
 
         private static void LoadOverrides(List<InputAction> actions, string json)
@@ -265,13 +228,6 @@ namespace UnityEngine.InputSystem
                     if (i >= 0) a.ApplyBindingOverride(i, (string)e["path"]);
                 }
             }
-        }
-
-        public static RebindingOperation PerformInteractiveRebinding(this InputAction action, int bindingIndex = -1)
-        {
-            var op = new RebindingOperation().WithAction(action);
-            if (bindingIndex >= 0) op.WithTargetBinding(bindingIndex);
-            return op;
         }
 
         /// <summary>An interactive rebinding: waits, once started, until StandIn.Input.CompleteRebind names a control.</summary>
@@ -295,23 +251,6 @@ namespace UnityEngine.InputSystem
 
             public RebindingOperation WithAction(InputAction action) { this.action = action; return this; }
             public RebindingOperation WithTargetBinding(int bindingIndex) { this.bindingIndex = bindingIndex; return this; }
-            public RebindingOperation WithBindingGroup(string group) { this.group = group; return this; }
-            public RebindingOperation WithExpectedControlType(string layoutName) { expectedControlType = layoutName; return this; }
-            public RebindingOperation WithControlsExcluding(string path) { excluded.Add(path); return this; }
-            public RebindingOperation WithCancelingThrough(string binding) { cancelers.Add(binding); return this; }
-            public RebindingOperation WithTimeout(float timeInSeconds) { timeout = timeInSeconds; return this; }
-            public RebindingOperation OnMatchWaitForAnother(float seconds) => this;
-            public RebindingOperation OnComplete(Action<RebindingOperation> callback) { onComplete = callback; return this; }
-            public RebindingOperation OnCancel(Action<RebindingOperation> callback) { onCancel = callback; return this; }
-
-            public RebindingOperation Start()
-            {
-                if (started) return this;
-                started = true; completed = canceled = false;
-                startTime = Time.realtimeSinceStartup;
-                Active = this;
-                return this;
-            }
 
             public void Cancel()
             {
@@ -333,14 +272,6 @@ namespace UnityEngine.InputSystem
                 started = false; completed = true;
                 if (Active == this) Active = null;
                 onComplete?.Invoke(this);
-            }
-
-            public RebindingOperation Reset()
-            {
-                if (Active == this) Active = null;
-                started = completed = canceled = false;
-                selectedControl = null;
-                return this;
             }
 
             public void Dispose() { if (Active == this) Active = null; started = false; }

@@ -43,9 +43,6 @@ namespace UnityEngine.InputSystem
         }
 
         public int deviceId { get; internal set; }
-        public bool added => InputSystem.deviceList.Contains(this);
-        public bool enabled { get; set; } = true;
-        public double lastUpdateTime { get; internal set; }
 
         /// <summary>The control at the path below the device ("leftStick/up"), made on first use.</summary>
         public InputControl GetChildControl(string path)
@@ -62,7 +59,6 @@ namespace UnityEngine.InputSystem
         public Gamepad() : this(null) { }
         public Gamepad(string name) : base(name ?? "Gamepad") { }
         public static Gamepad current { get; set; }
-        public static IReadOnlyList<Gamepad> all => InputSystem.deviceList.OfType<Gamepad>().ToList();
         public override void MakeCurrent() => current = this;
     }
 
@@ -99,7 +95,6 @@ namespace UnityEngine.InputSystem
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
         public static ReadOnlyArray<InputDevice> devices => new ReadOnlyArray<InputDevice>(deviceList.ToArray());
         public static IObservable<InputControl> onAnyButtonPress => anyButton;
-        public static string version => "1.7.0";
 
         public static TDevice AddDevice<TDevice>(string name = null) where TDevice : InputDevice, new()
         {
@@ -125,12 +120,6 @@ namespace UnityEngine.InputSystem
             if (Mouse.current == device) Mouse.current = null;
             onDeviceChange?.Invoke(device, InputDeviceChange.Removed);
         }
-
-        /// <summary>Raises onDeviceChange as the device would (Disconnected, Reconnected, ...).</summary>
-        public static void QueueDeviceChange(InputDevice device, InputDeviceChange change) => onDeviceChange?.Invoke(device, change);
-
-        public static InputDevice GetDevice(string nameOrLayout) => deviceList.FirstOrDefault(d => Matches(d, "<" + nameOrLayout + ">"));
-        public static TDevice GetDevice<TDevice>() where TDevice : InputDevice => deviceList.OfType<TDevice>().LastOrDefault();
 
         /// <summary>True when the device is the one the path's "&lt;Layout&gt;" names: by its class (and base classes), its layout or its name.</summary>
         internal static bool Matches(InputDevice device, string path)

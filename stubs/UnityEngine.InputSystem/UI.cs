@@ -11,10 +11,6 @@ namespace UnityEngine.InputSystem.UI
         [SerializeField] private InputActionReference m_PointAction, m_MoveAction, m_SubmitAction, m_CancelAction, m_LeftClickAction,
             m_MiddleClickAction, m_RightClickAction, m_ScrollWheelAction;
 
-        public float moveRepeatDelay { get; set; } = 0.5f;
-        public float moveRepeatRate { get; set; } = 0.1f;
-        public bool deselectOnBackgroundClick { get; set; } = true;
-
         public InputActionAsset actionsAsset
         {
             get { if (m_ActionsAsset == null) AssignDefaultActions(); return m_ActionsAsset; }
@@ -26,15 +22,6 @@ namespace UnityEngine.InputSystem.UI
             if (field == null && actionsAsset.FindAction("UI/" + name) is InputAction a) field = InputActionReference.Create(a);
             return field;
         }
-
-        public InputActionReference point { get => Ref(ref m_PointAction, "Point"); set => m_PointAction = value; }
-        public InputActionReference move { get => Ref(ref m_MoveAction, "Navigate"); set => m_MoveAction = value; }
-        public InputActionReference submit { get => Ref(ref m_SubmitAction, "Submit"); set => m_SubmitAction = value; }
-        public InputActionReference cancel { get => Ref(ref m_CancelAction, "Cancel"); set => m_CancelAction = value; }
-        public InputActionReference leftClick { get => Ref(ref m_LeftClickAction, "Click"); set => m_LeftClickAction = value; }
-        public InputActionReference middleClick { get => Ref(ref m_MiddleClickAction, "MiddleClick"); set => m_MiddleClickAction = value; }
-        public InputActionReference rightClick { get => Ref(ref m_RightClickAction, "RightClick"); set => m_RightClickAction = value; }
-        public InputActionReference scrollWheel { get => Ref(ref m_ScrollWheelAction, "ScrollWheel"); set => m_ScrollWheelAction = value; }
 
         /// <summary>The default UI actions, as the Input System's DefaultInputActions asset has them.</summary>
         public void AssignDefaultActions()

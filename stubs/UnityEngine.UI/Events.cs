@@ -12,7 +12,6 @@ namespace UnityEngine.Events
         internal void Remove(Delegate d) { if (d != null) listeners?.Remove(d); }
         /// <summary>A copy, so that a listener added or removed while the event runs changes only the next run.</summary>
         internal Delegate[] Snapshot() => listeners?.ToArray() ?? Array.Empty<Delegate>();
-        public void RemoveAllListeners() => listeners?.Clear();
     }
 
     public partial class UnityEvent
@@ -29,19 +28,4 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Snapshot()) a(arg0); }
     }
 
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Snapshot()) a(arg0, arg1); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> a in Snapshot()) a(arg0, arg1, arg2); }
-    }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine
     public partial class RectTransform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_SizeDelta = new Vector2(100f, 100f);
         private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
@@ -29,40 +28,10 @@ namespace UnityEngine
             set { var r = anchorReference; localPosition = new Vector3(r.x + value.x, r.y + value.y, localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-        }
-
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
         public Vector2 anchorMin { get => m_AnchorMin; set { var a = anchoredPosition; m_AnchorMin = value; anchoredPosition = a; } }
         public Vector2 anchorMax { get => m_AnchorMax; set { var a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; } }
         public Vector2 pivot { get => m_Pivot; set { var a = anchoredPosition; m_Pivot = value; anchoredPosition = a; } }
-
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
-            set
-            {
-                var offset = value - offsetMin;
-                var a = anchoredPosition;
-                m_SizeDelta -= offset;
-                anchoredPosition = a + Vector2.Scale(offset, Vector2.one - m_Pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
-            set
-            {
-                var offset = value - offsetMax;
-                var a = anchoredPosition;
-                m_SizeDelta += offset;
-                anchoredPosition = a + Vector2.Scale(offset, m_Pivot);
-            }
-        }
 
         /// <summary>The rectangle in local space: its size from the anchors' span of the parent plus sizeDelta, placed by the pivot.</summary>
         public Rect rect
@@ -74,14 +43,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            var d = m_SizeDelta;
-            d[i] = size - parentSize[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-            m_SizeDelta = d;
-        }
-
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
             var r = rect;
@@ -91,13 +52,6 @@ namespace UnityEngine
             fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
         }
 
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-        }
-
-        public void ForceUpdateRectTransforms() { }
     }
 
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
@@ -105,17 +59,9 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public partial class Canvas
     {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public float scaleFactor { get; set; } = 1f;
-        public float planeDistance { get; set; } = 100f;
-        public bool pixelPerfect { get; set; }
-        public float referencePixelsPerUnit { get; set; } = 100f;
-        public bool isRootCanvas => rootCanvas == this;
         public Canvas rootCanvas
         {
             get
@@ -126,7 +72,6 @@ namespace UnityEngine
                 return root;
             }
         }
-        public static void ForceUpdateCanvases() { }
     }
 
     public partial class CanvasGroup
@@ -141,8 +86,6 @@ namespace UnityEngine
     public class CanvasRenderer : Component
     {
         private Color color = Color.white;
-        public bool cull { get; set; }
-        public float GetAlpha() => color.a;
         public void SetAlpha(float alpha) => color.a = alpha;
         public Color GetColor() => color;
         public void SetColor(Color value) => color = value;

@@ -20,7 +20,6 @@ namespace UnityEngine.UI
         [SerializeField] private Selectable m_SelectOnUp, m_SelectOnDown, m_SelectOnLeft, m_SelectOnRight;
 
         public Mode mode { get => m_Mode; set => m_Mode = value; }
-        public bool wrapAround { get => m_WrapAround; set => m_WrapAround = value; }
         public Selectable selectOnUp { get => m_SelectOnUp; set => m_SelectOnUp = value; }
         public Selectable selectOnDown { get => m_SelectOnDown; set => m_SelectOnDown = value; }
         public Selectable selectOnLeft { get => m_SelectOnLeft; set => m_SelectOnLeft = value; }
@@ -45,13 +44,7 @@ namespace UnityEngine.UI
         [SerializeField] private Transition m_Transition = Transition.ColorTint;
         private bool hasSelection, isPointerInside, isPointerDown;
 
-        public static Selectable[] allSelectablesArray => selectables.ToArray();
-        public static int allSelectableCount => selectables.Count;
-
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
-        public Transition transition { get => m_Transition; set => m_Transition = value; }
-        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
-        public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
 
         public bool interactable
         {
@@ -83,10 +76,6 @@ namespace UnityEngine.UI
             return true;
         }
 
-        protected SelectionState currentSelectionState =>
-            !IsInteractable() ? SelectionState.Disabled : isPointerDown ? SelectionState.Pressed : hasSelection ? SelectionState.Selected
-            : isPointerInside ? SelectionState.Highlighted : SelectionState.Normal;
-
         protected override void OnEnable() { if (!selectables.Contains(this)) selectables.Add(this); }
         protected override void OnDisable()
         {
@@ -100,10 +89,6 @@ namespace UnityEngine.UI
             if (es == null || es.alreadySelecting) return;
             es.SetSelectedGameObject(gameObject);
         }
-
-        protected virtual void DoStateTransition(SelectionState state, bool instant) { }
-        protected bool IsHighlighted() => isPointerInside && !isPointerDown && IsInteractable();
-        protected bool IsPressed() => isPointerDown && IsActive() && IsInteractable();
 
         // ---- navigation ----
 
@@ -186,12 +171,9 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
-        public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         public bool isOn { get => m_IsOn; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
         private void Set(bool value, bool notify)
         {
@@ -218,21 +200,11 @@ namespace UnityEngine.UI
         [SerializeField] private float m_MinValue, m_MaxValue = 1f, m_Value;
         [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
         public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback = true)
         {
