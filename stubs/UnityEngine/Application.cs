@@ -28,19 +28,8 @@ namespace UnityEngine
 
         public static string temporaryCachePath => Directory.CreateDirectory(Path.Combine(persistentDataPath, "cache")).FullName;
         public static string dataPath => Path.Combine(persistentDataPath, "Data");
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static string version { get; set; } = "1.0";
-        public static string productName { get; set; } = "Game";
-        public static string companyName { get; set; } = "";
-        public static string identifier { get; set; } = "";
-        public static string unityVersion => "2021.3";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static bool isConsolePlatform => false;
-        public static bool isPlaying => true;
-        public static bool isFocused => true;
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static bool isQuitting { get; private set; }

@@ -5,3 +5,4 @@ namespace UnityEngine.Animations { internal static class NamespacePlaceholder { 
 namespace UnityEngine.U2D { internal static class NamespacePlaceholder { } }
 namespace UnityEngine.VFX { internal static class NamespacePlaceholder { } }
 namespace UnityEngine.Experimental.Rendering.Universal { internal static class NamespacePlaceholder { } }
+namespace UnityEngine.Rendering.Universal { internal static class NamespacePlaceholder { } }

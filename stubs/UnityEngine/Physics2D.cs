@@ -1,6 +1,6 @@
 // Stand-in for Unity's API: 2D physics queries (Physics2D) answered from the enabled Collider2D components of active objects,
 // in world space (position + offset, rotated and scaled); circles, boxes and capsules by their shapes, polygons and edges by
-// their bounds. No simulation: Rigidbody2D holds its values, AddForce changes its velocity, MovePosition moves the transform.
+// their bounds. No simulation: Rigidbody2D holds its values.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,13 +32,10 @@ namespace UnityEngine
             return t;
         }
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
         public static int NameToLayer(string layerName) => Array.IndexOf(layers, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layers[layer] ?? "" : "";
 
         public static int GetMask(params string[] layerNames)
         {
@@ -63,8 +60,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public float fraction { get; set; }
         public Collider2D collider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -74,14 +69,8 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
         public Vector2 relativeVelocity { get; internal set; }
-        public float separation { get; internal set; }
-        public float normalImpulse { get; internal set; }
-        public float tangentImpulse { get; internal set; }
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
-        public bool enabled => true;
     }
 
     /// <summary>What a collision message carries; made by StandIn.Engine.Collision for a test or the host to send.</summary>
@@ -93,18 +82,9 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         /// <summary>The receiving object's own collider.</summary>
         public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
         public Transform transform => collider != null ? collider.transform : null;
         public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Vector2 relativeVelocity { get; internal set; }
-        public bool enabled { get; internal set; } = true;
-        public ContactPoint2D[] contacts => (ContactPoint2D[])contactPoints.Clone();
-        public int contactCount => contactPoints.Length;
-
-        public ContactPoint2D GetContact(int index) => contactPoints[index];
-        public int GetContacts(ContactPoint2D[] contacts) { int n = Math.Min(contacts.Length, contactPoints.Length); Array.Copy(contactPoints, contacts, n); return n; }
-        public int GetContacts(List<ContactPoint2D> contacts) { contacts.Clear(); contacts.AddRange(contactPoints); return contactPoints.Length; }
     }
 
     public partial class Collider2D
@@ -131,10 +111,7 @@ namespace UnityEngine
             }
         }
 
-        public bool OverlapPoint(Vector2 point) => Shape2D.Overlap(WorldShape(), Shape2D.Point(point));
         public Vector2 ClosestPoint(Vector2 position) => WorldShape().ClosestPoint(position);
-        public bool IsTouching(Collider2D collider) => collider != null && Shape2D.Overlap(WorldShape(), collider.WorldShape());
-        public bool IsTouchingLayers() => IsTouchingLayers(Physics2D.AllLayers);
         public bool IsTouchingLayers(int layerMask) => Physics2D.Overlaps(WorldShape(), layerMask).Any(c => c != this);
     }
 
@@ -153,7 +130,6 @@ namespace UnityEngine
     {
         public Vector2 size { get; set; } = Vector2.one;
         public float edgeRadius { get; set; }
-        public bool autoTiling { get; set; }
 
         internal override Shape2D WorldShape()
         {
@@ -185,10 +161,6 @@ namespace UnityEngine
         private List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
 
         public Vector2[] points { get => (Vector2[])paths[0].Clone(); set => paths[0] = (Vector2[])(value ?? new Vector2[0]).Clone(); }
-        public int pathCount { get => paths.Count; set { while (paths.Count < value) paths.Add(new Vector2[0]); if (value >= 1 && paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
-        public Vector2[] GetPath(int index) => (Vector2[])paths[index].Clone();
-        public void SetPath(int index, Vector2[] points) => paths[index] = (Vector2[])points.Clone();
-        public int GetTotalPointCount() => paths.Sum(p => p.Length);
 
         internal override Shape2D WorldShape() => Shape2D.Bounds(paths.SelectMany(p => p), this, 0f);
     }
@@ -198,8 +170,6 @@ namespace UnityEngine
         private Vector2[] edgePoints = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
 
         public Vector2[] points { get => (Vector2[])edgePoints.Clone(); set => edgePoints = (Vector2[])(value ?? new Vector2[0]).Clone(); }
-        public int pointCount => edgePoints.Length;
-        public int edgeCount => Math.Max(0, edgePoints.Length - 1);
         public float edgeRadius { get; set; }
 
         internal override Shape2D WorldShape() => Shape2D.Bounds(edgePoints, this, edgeRadius);
@@ -212,24 +182,13 @@ namespace UnityEngine
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         public RigidbodyType2D bodyType { get => type; set { type = value; if (value == RigidbodyType2D.Static) { velocity = Vector2.zero; angularVelocity = 0f; } } }
-        public bool isKinematic { get => type == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        public float gravityScale { get; set; } = 1f;
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
         public bool simulated { get; set; } = true;
         public RigidbodyConstraints2D constraints { get; set; }
-        public bool IsAwake() => !asleep;
-        public bool IsSleeping() => asleep;
-        public void Sleep() => asleep = true;
-        public void WakeUp() => asleep = false;
         private bool asleep;
 
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0f, 0f, value); }
-
-        public void MovePosition(Vector2 position) => this.position = position;
-        public void MoveRotation(float angle) => rotation = angle;
-        public void MoveRotation(Quaternion rotation) => this.rotation = rotation.eulerAngles.z;
 
         /// <summary>Impulse: v += f/m; Force: v += f/m * fixedDeltaTime. Only a dynamic, simulated body is pushed; frozen axes stay.</summary>
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
@@ -258,19 +217,6 @@ namespace UnityEngine
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesStartInColliders { get; set; } = true;
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            var key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
-            if (ignore) ignoredLayers.Add(key); else ignoredLayers.Remove(key);
-        }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers.Contains((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
-        {
-            if (ignore) { ignoredPairs.Add((collider1, collider2)); ignoredPairs.Add((collider2, collider1)); }
-            else { ignoredPairs.Remove((collider1, collider2)); ignoredPairs.Remove((collider2, collider1)); }
-        }
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => ignoredPairs.Contains((collider1, collider2));
-
         /// <summary>The colliders that queries see: enabled, on active objects, not on a body that isn't simulated, in the mask.</summary>
         internal static IEnumerable<Collider2D> Candidates(int layerMask) =>
             Engine.LiveObjects().Where(g => g.activeInHierarchy && ((1 << g.layer) & layerMask) != 0)
@@ -284,7 +230,6 @@ namespace UnityEngine
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
             Overlaps(new Shape2D(new[] { point }, radius), layerMask).ToArray();
 
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => OverlapBoxAll(point, size, angle, layerMask).FirstOrDefault();
         public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
         {
             var rot = Quaternion.Euler(0f, 0f, angle);
@@ -293,24 +238,13 @@ namespace UnityEngine
             return Overlaps(new Shape2D(corners, 0f), layerMask).ToArray();
         }
 
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => OverlapPointAll(point, layerMask).FirstOrDefault();
         public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) => Overlaps(Shape2D.Point(point), layerMask).ToArray();
 
-        public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers) => OverlapAreaAll(pointA, pointB, layerMask).FirstOrDefault();
         public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers)
         {
             Vector2 lo = Vector2.Min(pointA, pointB), hi = Vector2.Max(pointA, pointB);
             return Overlaps(new Shape2D(new[] { lo, new Vector2(hi.x, lo.y), hi, new Vector2(lo.x, hi.y) }, 0f), layerMask).ToArray();
         }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            CircleCast(origin, 0f, direction, distance, layerMask);
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            CircleCastAll(origin, 0f, direction, distance, layerMask);
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) =>
-            CircleCast(start, 0f, end - start, (end - start).magnitude, layerMask);
-        public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) =>
-            CircleCastAll(start, 0f, end - start, (end - start).magnitude, layerMask);
 
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             CircleCastAll(origin, radius, direction, distance, layerMask).FirstOrDefault();

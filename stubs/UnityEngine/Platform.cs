@@ -53,7 +53,6 @@ namespace UnityEngine
         public static float dpi { get; set; }
         public static int sleepTimeout { get; set; }
 
-        public static void SetResolution(int width, int height, bool fullscreen) => SetResolution(width, height, fullscreen, 0);
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) =>
             SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, preferredRefreshRate);
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate = 0)
@@ -68,9 +67,6 @@ namespace UnityEngine
         static QualitySettings() => Engine.Resetting += () => { vSyncCount = 1; qualityLevel = 0; };
         public static int vSyncCount { get; set; } = 1;
         public static int qualityLevel { get; set; }
-        public static string[] names => new[] { "Default" };
-        public static int GetQualityLevel() => qualityLevel;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => qualityLevel = index;
     }
 
     public static class Cursor
@@ -87,7 +83,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel => "Stand-in PC";
-        public static string deviceName => Environment.MachineName;
         public static string deviceUniqueIdentifier => "00000000000000000000000000000000";
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static string graphicsDeviceName => "Stand-in renderer";
@@ -132,14 +127,8 @@ namespace UnityEngine
             Save();
         }
 
-        public static void SetInt(string key, int value) => Set(Data.ints, key, value);
-        public static void SetFloat(string key, float value) => Set(Data.floats, key, value);
         public static void SetString(string key, string value) => Set(Data.strings, key, value ?? "");
-        public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-        public static void DeleteKey(string key) { var d = Data; if (d.ints.Remove(key) | d.floats.Remove(key) | d.strings.Remove(key)) Save(); }
         public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data, Formatting.Indented));
     }

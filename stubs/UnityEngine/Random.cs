@@ -31,12 +31,6 @@ namespace UnityEngine
             current = new State { seed = seed };
         }
 
-        public static State state
-        {
-            get => current;
-            set { InitState(value.seed); for (long i = 0; i < value.draws; i++) Next(2); }
-        }
-
         private static int Next(int bound) { current.draws++; return rng.Next(bound); }
 
         /// <summary>In [0, 1], both ends included.</summary>
@@ -70,8 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
-
         /// <summary>A uniformly distributed rotation (Shoemake's method).</summary>
         public static Quaternion rotation
         {
@@ -82,7 +74,5 @@ namespace UnityEngine
                 return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
             }
         }
-
-        public static Quaternion rotationUniform => rotation;
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine
         internal Action onActivate;
         private bool allow = true;
         public bool isDone => done;
-        public float progress => done ? 1f : allow ? 0.5f : 0.9f;
-        public int priority { get; set; }
         public bool allowSceneActivation { get => allow; set { allow = value; if (value) Engine.TryCompleteAsync(this); } }
         public event Action<AsyncOperation> completed;
         internal void Complete() { done = true; completed?.Invoke(this); }
@@ -23,27 +21,20 @@ namespace UnityEngine
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
 
     public struct LoadSceneParameters
     {
         public LoadSceneMode loadSceneMode;
-        public LoadSceneParameters(LoadSceneMode mode) { loadSceneMode = mode; }
     }
 
     public struct Scene : IEquatable<Scene>
     {
         internal int handleValue;
 
-        public int handle => handleValue;
         public string name => Engine.SceneInfo(this)?.Name;
-        public string path => name == null ? "" : "Assets/Scenes/" + name + ".unity";
         public int buildIndex => Engine.SceneInfo(this)?.BuildIndex ?? -1;
         public bool isLoaded => Engine.SceneInfo(this)?.Loaded ?? false;
-        public int rootCount => GetRootGameObjects().Length;
-        public bool IsValid() => Engine.SceneInfo(this) != null;
         public GameObject[] GetRootGameObjects() => Engine.RootsOf(this).ToArray();
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
 
         public bool Equals(Scene other) => handleValue == other.handleValue;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
@@ -59,7 +50,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount => Engine.LoadedScenes().Count();
-        public static int sceneCountInBuildSettings => Engine.SceneNames.Count;
 
         public static Scene GetActiveScene() => Engine.ActiveScene;
         public static bool SetActiveScene(Scene scene) => Engine.SetActiveScene(scene);
@@ -69,9 +59,7 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.RequestScene(sceneName, mode, null);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Engine.RequestScene(Engine.SceneNameAt(sceneBuildIndex), mode, null);
-        public static Scene LoadScene(string sceneName, LoadSceneParameters parameters) { LoadScene(sceneName, parameters.loadSceneMode); return default; }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -80,13 +68,6 @@ namespace UnityEngine.SceneManagement
             Engine.RequestScene(sceneName, mode, op);
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(Engine.SceneNameAt(sceneBuildIndex));
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(Engine.SceneNameAt(sceneBuildIndex), mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters parameters) => LoadSceneAsync(sceneName, parameters.loadSceneMode);
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => Engine.UnloadScene(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => Engine.UnloadScene(GetSceneByBuildIndex(sceneBuildIndex));
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => Engine.UnloadScene(scene);
 
         public static void MoveGameObjectToScene(GameObject go, Scene scene) => Engine.MoveToScene(go, scene);
 
@@ -102,6 +83,4 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
     public partial class AudioClip : Object { }
     public partial class AudioSource : Behaviour { }
     public partial class Camera : Behaviour { }
-    public partial class Light : Behaviour { }
     public partial class Collider2D : Behaviour { }
     public partial class Collision2D { }
     public partial class Rigidbody2D : Component { }
@@ -58,10 +57,4 @@ namespace TMPro
 {
     public partial class TMP_Text : UnityEngine.UI.MaskableGraphic { }
     public partial class TextMeshProUGUI : TMP_Text { }
-    public partial class TextMeshPro : TMP_Text { }
-}
-
-namespace UnityEngine.Rendering.Universal
-{
-    public partial class Light2D : UnityEngine.Behaviour { }
 }

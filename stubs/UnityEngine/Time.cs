@@ -12,22 +12,13 @@ namespace UnityEngine
 
         public static float time => inFixedStep ? fixedTimeValue : scaledTime;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
-        public static float smoothDeltaTime => frameDelta;
-        public static float unscaledTime => unscaledTimeValue;
         public static float unscaledDeltaTime => unscaledFrameDelta;
-        public static float fixedTime => fixedTimeValue;
-        public static float fixedUnscaledTime => unscaledTimeValue;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float realtimeSinceStartup => unscaledTimeValue;
         public static double realtimeSinceStartupAsDouble => unscaledTimeValue;
-        public static double timeAsDouble => time;
-        public static float timeSinceLevelLoad => scaledTime - levelLoadTime;
         public static int frameCount => frames;
-        public static bool inFixedTimeStep => inFixedStep;
         public static float timeScale { get => scale; set => scale = value < 0f ? 0f : value; }
-        public static int captureFramerate { get; set; }
 
         internal static void Reset()
         {
