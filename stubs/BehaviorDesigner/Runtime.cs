@@ -1,5 +1,5 @@
 // Stand-in for Behavior Designer's runtime (BehaviorDesigner.Runtime): the Behavior / BehaviorTree component, which
-// holds its shared variables by name and whether it runs, and SharedVariable<T> with the Shared* types the game names.
+// holds whether it runs, and SharedVariable<T> with the Shared* types the game names.
 using System.Collections.Generic;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
@@ -8,7 +8,6 @@ namespace BehaviorDesigner.Runtime
 {
     public abstract class SharedVariable
     {
-        public string Name { get; set; }
         public abstract object GetValue();
         public abstract void SetValue(object value);
     }
@@ -30,11 +29,10 @@ namespace BehaviorDesigner.Runtime
     public class SharedTransform : SharedVariable<Transform> { public static implicit operator SharedTransform(Transform value) => new SharedTransform { Value = value }; }
     public class SharedGameObject : SharedVariable<GameObject> { public static implicit operator SharedGameObject(GameObject value) => new SharedGameObject { Value = value }; }
 
-    /// <summary>A behaviour tree on a GameObject: runs while enabled (StartWhenEnabled) and holds its variables by name.</summary>
+    /// <summary>A behaviour tree on a GameObject: runs while enabled (StartWhenEnabled).</summary>
     public abstract class Behavior : MonoBehaviour
     {
         public bool StartWhenEnabled = true;
-        private readonly Dictionary<string, SharedVariable> variables = new Dictionary<string, SharedVariable>();
 
         public TaskStatus ExecutionStatus { get; private set; } = TaskStatus.Inactive;
 
@@ -43,8 +41,6 @@ namespace BehaviorDesigner.Runtime
 
         public void EnableBehavior() => ExecutionStatus = TaskStatus.Running;
         public void DisableBehavior(bool pause = false) => ExecutionStatus = TaskStatus.Inactive;
-
-        public SharedVariable GetVariable(string name) => name != null && variables.TryGetValue(name, out var v) ? v : null;
     }
 
     public class BehaviorTree : Behavior { }

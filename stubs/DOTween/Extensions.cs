@@ -39,22 +39,6 @@ namespace DG.Tweening
 
         // ---- From ------------------------------------------------------------------------------------------------
 
-        public static T From<T>(this T t, bool isRelative) where T : Tweener
-        {
-            if (!Ok(t)) return t;
-            switch (t)
-            {
-                case TweenerCore<float, float, FloatOptions> f: f.SetFrom(isRelative); break;
-                case TweenerCore<int, int, NoOptions> i: i.SetFrom(isRelative); break;
-                case TweenerCore<Vector2, Vector2, VectorOptions> v2: v2.SetFrom(isRelative); break;
-                case TweenerCore<Vector3, Vector3, VectorOptions> v3: v3.SetFrom(isRelative); break;
-                case TweenerCore<Color, Color, ColorOptions> c: c.SetFrom(isRelative); break;
-                case TweenerCore<Quaternion, Vector3, QuaternionOptions> q: q.SetFrom(isRelative); break;
-                case TweenerCore<string, string, StringOptions> s: s.SetFrom(isRelative); break;
-            }
-            return t;
-        }
-
         public static TweenerCore<T1, T2, TPlugOptions> From<T1, T2, TPlugOptions>(this TweenerCore<T1, T2, TPlugOptions> t, T2 fromValue,
             bool setImmediately = true, bool isRelative = false) where TPlugOptions : struct
         {

@@ -174,19 +174,6 @@ namespace DG.Tweening
             isPlaying = true;
             if (playedOnce && delayComplete) Fire(onPlay);
         }
-
-        /// <summary>Back to the start without callbacks; Restart plays on, Rewind pauses.</summary>
-        internal void Rewind(bool includeDelay, bool play)
-        {
-            if (!active || parent != null) return;
-            if (includeDelay) { elapsedDelay = 0f; delayComplete = delay <= 0f; }
-            if (startupDone) Goto(0, Mode.Silent, false);
-            full = 0;
-            isComplete = false;
-            isBackwards = false;
-            isPlaying = false;
-            if (play) Play();
-        }
     }
 
     public abstract class Tweener : Tween

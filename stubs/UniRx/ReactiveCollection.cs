@@ -138,14 +138,6 @@ namespace UniRx
             Ch.Raise(ReplaceKind, new CollectionReplaceEvent<T>(index, old, item));
         }
 
-        protected virtual void MoveItem(int oldIndex, int newIndex)
-        {
-            var item = this[oldIndex];
-            base.RemoveItem(oldIndex);
-            base.InsertItem(newIndex, item);
-            Ch.Raise(MoveKind, new CollectionMoveEvent<T>(oldIndex, newIndex, item));
-        }
-
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => Ch.Get<CollectionAddEvent<T>>(AddKind);
         public IObservable<CollectionRemoveEvent<T>> ObserveRemove() => Ch.Get<CollectionRemoveEvent<T>>(RemoveKind);
 

@@ -105,8 +105,6 @@ namespace UnityEngine.InputSystem
         public void Dispose() => Disable();
 
         public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(enabled ? value : null);
-        public bool IsInProgress() => enabled && (currentPhase == InputActionPhase.Started || currentPhase == InputActionPhase.Performed);
-        public bool WasPerformedThisFrame() => enabled && performFrame == Frame;
 
         public override string ToString() => actionMap != null ? $"{actionMap.name}/{name}" : name ?? "<Unnamed>";
 
@@ -313,7 +311,6 @@ namespace UnityEngine.InputSystem
             return -1;
         }
 
-        public int FindControlSchemeIndex(string name) => schemes.FindIndex(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
         public bool Contains(InputAction action) => maps.Any(m => m.Contains(action));
         public void Enable() { foreach (var m in maps) m.Enable(); }
         public void Disable() { foreach (var m in maps) m.Disable(); }

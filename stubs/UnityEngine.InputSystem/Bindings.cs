@@ -169,18 +169,6 @@ namespace UnityEngine.InputSystem
             return string.Join(" | ", shown.Where(s => s.Length > 0));
         }
 
-        public static string GetBindingDisplayString(this InputAction action, int bindingIndex, out string deviceLayoutName, out string controlPath,
-            InputBinding.DisplayStringOptions options = 0)
-        {
-            var b = action.bindingList[bindingIndex];
-            if (!b.isComposite) return b.ToDisplayString(out deviceLayoutName, out controlPath, options);
-            deviceLayoutName = controlPath = null;
-            var parts = new List<string>();
-            for (int j = bindingIndex + 1; j < action.bindingList.Count && action.bindingList[j].isPartOfComposite; j++)
-                parts.Add(action.bindingList[j].ToDisplayString(options));
-            return string.Join("/", parts);
-        }
-
         public static void ApplyBindingOverride(this InputAction action, int bindingIndex, string path)
         {
             var b = action.bindingList[bindingIndex];
@@ -245,12 +233,6 @@ namespace UnityEngine.InputSystem
             public bool started { get; private set; }
             public bool completed { get; private set; }
             public bool canceled { get; private set; }
-            public float timeout { get; private set; }
-            public double startTime { get; private set; }
-            public string expectedControlType { get; private set; }
-
-            public RebindingOperation WithAction(InputAction action) { this.action = action; return this; }
-            public RebindingOperation WithTargetBinding(int bindingIndex) { this.bindingIndex = bindingIndex; return this; }
 
             public void Cancel()
             {

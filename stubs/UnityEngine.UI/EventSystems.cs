@@ -40,7 +40,6 @@ namespace UnityEngine.EventSystems
         [SerializeField] private GameObject m_FirstSelected;
         public GameObject currentSelectedGameObject => selected;
         public bool alreadySelecting => selecting;
-        public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
 
         protected override void OnEnable() => current = this;
         protected override void OnDisable() => systems.Remove(this);
@@ -69,7 +68,6 @@ namespace UnityEngine.EventSystems
 
     public abstract class AbstractEventData
     {
-        protected bool m_Used;
     }
 
     public partial class BaseEventData : AbstractEventData
@@ -98,9 +96,7 @@ namespace UnityEngine.EventSystems
         public List<GameObject> hovered = new List<GameObject>();
         public bool eligibleForClick { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public int clickCount { get; set; }
-        public Vector2 scrollDelta { get; set; }
         public InputButton button { get; set; }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's API: UnityEngine.UI graphics — Graphic, Image, RawImage, Text, Outline/Shadow — holding the values
-// set on them and drawing nothing. Cross-fades apply their end value at once.
+// set on them and drawing nothing.
 using System;
 using UnityEngine.EventSystems;
 
@@ -20,15 +20,7 @@ namespace UnityEngine.UI
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
 
         public virtual void SetNativeSize() { }
-
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB)
-        {
-            var c = canvasRenderer.GetColor();
-            canvasRenderer.SetColor(new Color(useRGB ? targetColor.r : c.r, useRGB ? targetColor.g : c.g, useRGB ? targetColor.b : c.b, useAlpha ? targetColor.a : c.a));
-        }
     }
-
-    public enum CanvasUpdate { Prelayout = 0, Layout = 1, PostLayout = 2, PreRender = 3, LatePreRender = 4, MaxUpdateValue = 5 }
 
     public partial class MaskableGraphic
     {
@@ -36,9 +28,6 @@ namespace UnityEngine.UI
 
     public partial class Image
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1f;
         [NonSerialized] private Sprite m_OverrideSprite;

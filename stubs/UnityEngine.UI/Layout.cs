@@ -1,5 +1,5 @@
 // Stand-in for Unity's API: UnityEngine.UI layout and scrolling — LayoutElement, LayoutRebuilder (does nothing: there is no
-// layout pass), ScrollRect (normalized positions kept and clamped), CanvasScaler; they hold the values set on them.
+// layout pass), ScrollRect (its content), CanvasScaler; they hold the values set on them.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -19,7 +19,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] private RectTransform m_Content, m_Viewport;
@@ -27,24 +26,9 @@ namespace UnityEngine.UI
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
-        public Vector2 velocity { get; set; }
-
-        public Vector2 normalizedPosition
-        {
-            get => m_NormalizedPosition;
-            set
-            {
-                var v = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
-                if (v == m_NormalizedPosition) return;
-                m_NormalizedPosition = v;
-                m_OnValueChanged.Invoke(v);
-            }
-        }
     }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
-        public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
     }
 }

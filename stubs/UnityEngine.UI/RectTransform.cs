@@ -4,8 +4,6 @@ namespace UnityEngine
 {
     public partial class RectTransform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-
         private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_SizeDelta = new Vector2(100f, 100f);
         private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
@@ -43,18 +41,7 @@ namespace UnityEngine
             }
         }
 
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            var r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
     }
-
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
     [RequireComponent(typeof(RectTransform))]
     public partial class Canvas
@@ -62,16 +49,6 @@ namespace UnityEngine
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                for (var t = transform.parent; t != null; t = t.parent)
-                    if (t.GetComponent<Canvas>() is Canvas c && c.enabled) root = c;
-                return root;
-            }
-        }
     }
 
     public partial class CanvasGroup
@@ -86,7 +63,6 @@ namespace UnityEngine
     public class CanvasRenderer : Component
     {
         private Color color = Color.white;
-        public void SetAlpha(float alpha) => color.a = alpha;
         public Color GetColor() => color;
         public void SetColor(Color value) => color = value;
     }

@@ -33,7 +33,6 @@ namespace UnityEngine.UI
     public partial class Selectable : IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
-        protected enum SelectionState { Normal = 0, Highlighted = 1, Pressed = 2, Selected = 3, Disabled = 4 }
 
         private static readonly List<Selectable> selectables = new List<Selectable>();
         static Selectable() => Engine.Resetting += () => selectables.Clear();
@@ -167,7 +166,6 @@ namespace UnityEngine.UI
 
     public partial class Toggle : IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None = 0, Fade = 1 }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;

@@ -27,7 +27,6 @@ namespace UnityEngine
         }
 
         public static string temporaryCachePath => Directory.CreateDirectory(Path.Combine(persistentDataPath, "cache")).FullName;
-        public static string dataPath => Path.Combine(persistentDataPath, "Data");
         public static string version { get; set; } = "1.0";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;

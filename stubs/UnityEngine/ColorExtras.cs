@@ -1,4 +1,4 @@
-// Stand-in for Unity's API: Color's HSV and byte conversions, Color32 and ColorUtility's HTML strings, with the real formulas.
+// Stand-in for Unity's API: Color's byte conversions (Color32) and ColorUtility's HTML strings, with the real formulas.
 using System;
 using System.Globalization;
 
@@ -6,22 +6,6 @@ namespace UnityEngine
 {
     public partial struct Color
     {
-        public float maxColorComponent => Math.Max(Math.Max(r, g), b);
-
-        public static Color HSVToRGB(float H, float S, float V, bool hdr)
-        {
-            if (S <= 0f) return new Color(V, V, V, 1f);
-            float h = (H - (float)Math.Floor(H)) * 6f;
-            int sector = (int)Math.Floor(h) % 6;
-            float f = h - (float)Math.Floor(h), p = V * (1f - S), q = V * (1f - S * f), t = V * (1f - S * (1f - f));
-            var c = sector switch
-            {
-                0 => new Color(V, t, p), 1 => new Color(q, V, p), 2 => new Color(p, V, t),
-                3 => new Color(p, q, V), 4 => new Color(t, p, V), _ => new Color(V, p, q)
-            };
-            if (!hdr) { c.r = Mathf.Clamp01(c.r); c.g = Mathf.Clamp01(c.g); c.b = Mathf.Clamp01(c.b); }
-            return c;
-        }
     }
 
     [Serializable]

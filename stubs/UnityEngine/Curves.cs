@@ -12,8 +12,6 @@ namespace UnityEngine
         public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-
     [Serializable]
     public class AnimationCurve
     {
@@ -23,15 +21,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys { get => m_Keys.ToArray(); set => m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToList(); }
-
-        public int AddKey(Keyframe key)
-        {
-            if (m_Keys.Any(k => k.time == key.time)) return -1;
-            int i = m_Keys.FindIndex(k => k.time > key.time);
-            if (i < 0) i = m_Keys.Count;
-            m_Keys.Insert(i, key);
-            return i;
-        }
 
         /// <summary>The value at the time: linear between the two keys around it, the end key's value outside them.</summary>
         public float Evaluate(float time)
@@ -45,9 +34,6 @@ namespace UnityEngine
             }
             return m_Keys[m_Keys.Count - 1].value;
         }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
     }
 
     public enum GradientMode { Blend = 0, Fixed = 1 }

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static void LogWarning(object message) => Application.Emit(Text(message), LogType.Warning);
         public static void LogError(object message) => Application.Emit(Text(message), LogType.Error);
         public static void LogException(Exception exception) => Application.Emit(exception.ToString(), LogType.Exception, exception.StackTrace);
-        public static void LogAssertion(object message) => Application.Emit(Text(message), LogType.Assert);
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 

@@ -14,8 +14,6 @@ namespace UnityEngine
         public static Vector2Int one => new Vector2Int(1, 1);
         public static Vector2Int down => new Vector2Int(0, -1);
 
-        public float magnitude => (float)Math.Sqrt(x * x + y * y);
-
         public static Vector2Int RoundToInt(Vector2 v) => new Vector2Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y));
 
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
@@ -42,8 +40,6 @@ namespace UnityEngine
         public int x, y, z;
 
         public Vector3Int(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
-
-        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 
         public static Vector3Int operator +(Vector3Int a, Vector3Int b) => new Vector3Int(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3Int operator -(Vector3Int a, Vector3Int b) => new Vector3Int(a.x - b.x, a.y - b.y, a.z - b.z);

@@ -6,7 +6,6 @@ namespace UnityEngine
     public static partial class Mathf
     {
         public const float PI = (float)Math.PI;
-        public const float Infinity = float.PositiveInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public static readonly float Epsilon = float.Epsilon;
@@ -26,7 +25,6 @@ namespace UnityEngine
         public static float Floor(float f) => (float)Math.Floor(f);
         public static float Round(float f) => (float)Math.Round(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
@@ -41,8 +39,6 @@ namespace UnityEngine
             if (delta > 180f) delta -= 360f;
             return a + delta * Clamp01(t);
         }
-        public static float MoveTowards(float current, float target, float maxDelta) =>
-            Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
             smoothTime = Max(0.0001f, smoothTime);
@@ -73,35 +69,5 @@ namespace UnityEngine
             return delta;
         }
         public static bool Approximately(float a, float b) => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-    }
-
-    internal static class Perlin
-    {
-        private static readonly int[] p = Build();
-
-        private static int[] Build()
-        {
-            var perm = new int[512];
-            var rng = new System.Random(0);
-            var basePerm = new int[256];
-            for (int i = 0; i < 256; i++) basePerm[i] = i;
-            for (int i = 255; i > 0; i--) { int j = rng.Next(i + 1); (basePerm[i], basePerm[j]) = (basePerm[j], basePerm[i]); }
-            for (int i = 0; i < 512; i++) perm[i] = basePerm[i & 255];
-            return perm;
-        }
-
-        private static float Fade(float t) => t * t * t * (t * (t * 6 - 15) + 10);
-        private static float Grad(int hash, float x, float y) => ((hash & 1) == 0 ? x : -x) + ((hash & 2) == 0 ? y : -y);
-
-        public static float Noise(float x, float y)
-        {
-            int xi = (int)Math.Floor(x) & 255, yi = (int)Math.Floor(y) & 255;
-            float xf = x - (float)Math.Floor(x), yf = y - (float)Math.Floor(y);
-            float u = Fade(xf), v = Fade(yf);
-            int aa = p[p[xi] + yi], ab = p[p[xi] + yi + 1], ba = p[p[xi + 1] + yi], bb = p[p[xi + 1] + yi + 1];
-            float x1 = Mathf.LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1, yf), u);
-            float x2 = Mathf.LerpUnclamped(Grad(ab, xf, yf - 1), Grad(bb, xf - 1, yf - 1), u);
-            return Mathf.Clamp01((Mathf.LerpUnclamped(x1, x2, v) + 1f) / 2f);
-        }
     }
 }

@@ -11,18 +11,8 @@ namespace UnityEngine
         internal bool awoken, started, onEnableCalled;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = Messages.Find(GetType(), methodName);
-            if (m == null) { Debug.LogError($"Coroutine '{methodName}' couldn't be started!"); return null; }
-            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            var c = StartCoroutine(routine);
-            if (c != null) c.methodName = methodName;
-            return c;
-        }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.StopCoroutines(this, c => c == routine); }
-
     }
 
     public class YieldInstruction { }
@@ -91,6 +81,5 @@ namespace UnityEngine
             Engine.ScriptableObjectCreated(so);
             return so;
         }
-
     }
 }

@@ -112,7 +112,6 @@ namespace UnityEngine
         }
 
         public Vector2 ClosestPoint(Vector2 position) => WorldShape().ClosestPoint(position);
-        public bool IsTouchingLayers(int layerMask) => Physics2D.Overlaps(WorldShape(), layerMask).Any(c => c != this);
     }
 
     public partial class CircleCollider2D : Collider2D
@@ -188,7 +187,6 @@ namespace UnityEngine
         private bool asleep;
 
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0f, 0f, value); }
 
         /// <summary>Impulse: v += f/m; Force: v += f/m * fixedDeltaTime. Only a dynamic, simulated body is pushed; frozen axes stay.</summary>
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
@@ -206,7 +204,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         private static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
         private static readonly HashSet<(Collider2D, Collider2D)> ignoredPairs = new HashSet<(Collider2D, Collider2D)>();
@@ -237,17 +234,6 @@ namespace UnityEngine
             var corners = new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) }.Select(c => point + (Vector2)(rot * c)).ToArray();
             return Overlaps(new Shape2D(corners, 0f), layerMask).ToArray();
         }
-
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) => Overlaps(Shape2D.Point(point), layerMask).ToArray();
-
-        public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers)
-        {
-            Vector2 lo = Vector2.Min(pointA, pointB), hi = Vector2.Max(pointA, pointB);
-            return Overlaps(new Shape2D(new[] { lo, new Vector2(hi.x, lo.y), hi, new Vector2(lo.x, hi.y) }, 0f), layerMask).ToArray();
-        }
-
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            CircleCastAll(origin, radius, direction, distance, layerMask).FirstOrDefault();
 
         /// <summary>Sweeps a circle from the origin along the direction; the hits nearest first.</summary>
         public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)

@@ -22,11 +22,6 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
 
-    public struct LoadSceneParameters
-    {
-        public LoadSceneMode loadSceneMode;
-    }
-
     public struct Scene : IEquatable<Scene>
     {
         internal int handleValue;
@@ -54,14 +49,10 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => Engine.ActiveScene;
         public static bool SetActiveScene(Scene scene) => Engine.SetActiveScene(scene);
         public static Scene GetSceneAt(int index) => Engine.LoadedScenes().ElementAt(index);
-        public static Scene GetSceneByName(string name) => Engine.LoadedScenes().FirstOrDefault(s => s.name == name);
-        public static Scene GetSceneByBuildIndex(int buildIndex) => Engine.LoadedScenes().FirstOrDefault(s => s.buildIndex == buildIndex);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.RequestScene(sceneName, mode, null);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Engine.RequestScene(Engine.SceneNameAt(sceneBuildIndex), mode, null);
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();

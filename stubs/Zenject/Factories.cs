@@ -32,18 +32,6 @@ namespace Zenject
         public virtual TValue Create(TParam1 param) => CreateInternal(new TypeValuePair(typeof(TParam1), param));
     }
 
-    public class PlaceholderFactory<TParam1, TParam2, TValue> : PlaceholderFactoryBase<TValue>, IFactory<TParam1, TParam2, TValue>
-    {
-        public virtual TValue Create(TParam1 param1, TParam2 param2) =>
-            CreateInternal(new TypeValuePair(typeof(TParam1), param1), new TypeValuePair(typeof(TParam2), param2));
-    }
-
-    public class PlaceholderFactory<TParam1, TParam2, TParam3, TValue> : PlaceholderFactoryBase<TValue>, IFactory<TParam1, TParam2, TParam3, TValue>
-    {
-        public virtual TValue Create(TParam1 param1, TParam2 param2, TParam3 param3) =>
-            CreateInternal(new TypeValuePair(typeof(TParam1), param1), new TypeValuePair(typeof(TParam2), param2), new TypeValuePair(typeof(TParam3), param3));
-    }
-
     public class PlaceholderFactory<TParam1, TParam2, TParam3, TParam4, TValue> : PlaceholderFactoryBase<TValue>, IFactory<TParam1, TParam2, TParam3, TParam4, TValue>
     {
         public virtual TValue Create(TParam1 param1, TParam2 param2, TParam3 param3, TParam4 param4) =>
