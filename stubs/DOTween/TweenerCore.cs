@@ -48,18 +48,6 @@ namespace DG.Tweening.Core
             setter(write(getter(), v));
         }
 
-        /// <summary>From(): the end value given becomes the start and the current value the end; the target jumps to the start.</summary>
-        internal void SetFrom(bool relative)
-        {
-            if (startupDone) return;
-            T2 current = read(getter());
-            startValue = relative ? Ops<T2>.Add(current, endValue) : endValue;
-            endValue = current;
-            isRelative = false;
-            fromSet = true;
-            setter(write(getter(), startValue));
-        }
-
         /// <summary>From(value): the tween starts from the value given (or the current value plus it), at once if asked.</summary>
         internal void SetFrom(T2 value, bool setImmediately, bool relative)
         {
@@ -128,7 +116,6 @@ namespace DG.Tweening.Core
 namespace DG.Tweening.Plugins.Options
 {
     public struct FloatOptions { }
-    public struct NoOptions { }
     public struct VectorOptions { }
     public struct ColorOptions { }
     public struct QuaternionOptions { }

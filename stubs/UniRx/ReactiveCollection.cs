@@ -1,5 +1,5 @@
-// Stand-in for UniRx: ReactiveCollection<T> and ReactiveDictionary<TKey, TValue>, which report their adds, removes,
-// replaces, moves, resets and count changes as observables, and the event types those carry.
+// Stand-in for UniRx: ReactiveCollection<T> and ReactiveDictionary<TKey, TValue>, which report their adds, removes and
+// count changes as observables, and the event types those carry.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,15 +31,6 @@ namespace UniRx
         public T NewValue { get; }
         public CollectionReplaceEvent(int index, T oldValue, T newValue) { Index = index; OldValue = oldValue; NewValue = newValue; }
         public override string ToString() => $"Index:{Index} OldValue:{OldValue} NewValue:{NewValue}";
-    }
-
-    public readonly struct CollectionMoveEvent<T>
-    {
-        public int OldIndex { get; }
-        public int NewIndex { get; }
-        public T Value { get; }
-        public CollectionMoveEvent(int oldIndex, int newIndex, T value) { OldIndex = oldIndex; NewIndex = newIndex; Value = value; }
-        public override string ToString() => $"OldIndex:{OldIndex} NewIndex:{NewIndex} Value:{Value}";
     }
 
     public readonly struct DictionaryAddEvent<TKey, TValue>

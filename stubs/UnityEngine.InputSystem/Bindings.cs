@@ -66,15 +66,6 @@ namespace UnityEngine.InputSystem
             return Words(slash >= 0 ? p.Substring(slash + 1) : p.Trim('<', '>'));
         }
 
-        public string ToDisplayString(out string deviceLayoutName, out string controlPath, DisplayStringOptions options = 0)
-        {
-            var p = effectivePath ?? "";
-            int slash = p.IndexOf('/');
-            deviceLayoutName = slash > 0 ? p.Substring(0, slash).Trim('<', '>') : null;
-            controlPath = slash >= 0 ? p.Substring(slash + 1) : p;
-            return ToDisplayString(options);
-        }
-
         internal static string Words(string control)
         {
             var sb = new StringBuilder();

@@ -17,7 +17,6 @@ namespace UnityEngine.UI
         public virtual Material defaultMaterial => null;
         public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
-        public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
 
         public virtual void SetNativeSize() { }
     }

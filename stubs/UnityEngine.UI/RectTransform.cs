@@ -40,7 +40,6 @@ namespace UnityEngine
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
         }
-
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -63,7 +62,5 @@ namespace UnityEngine
     public class CanvasRenderer : Component
     {
         private Color color = Color.white;
-        public Color GetColor() => color;
-        public void SetColor(Color value) => color = value;
     }
 }

@@ -7,8 +7,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
     public sealed partial class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -123,13 +121,6 @@ namespace UnityEngine
                 if (!includeInactive && !t.gameObject.activeInHierarchy && !t.gameObject.isAsset) continue;
                 foreach (var c in t.gameObject.GetComponents(type)) yield return c;
             }
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.Send(this, methodName, value);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            Engine.Send(this, methodName, parameter);
-            foreach (Transform child in transform.Children().ToList()) child.gameObject.BroadcastMessage(methodName, parameter, options);
         }
 
         public static GameObject Find(string name)

@@ -52,18 +52,6 @@ namespace UnityEngine
         public override string ToString() => m_Mask.ToString();
     }
 
-    public struct RaycastHit2D
-    {
-        public Vector2 centroid { get; set; }
-        public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
-        public float distance { get; set; }
-        public float fraction { get; set; }
-        public Collider2D collider { get; internal set; }
-
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
-    }
-
     public struct ContactPoint2D
     {
         public Vector2 point { get; internal set; }
@@ -234,28 +222,6 @@ namespace UnityEngine
             var corners = new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) }.Select(c => point + (Vector2)(rot * c)).ToArray();
             return Overlaps(new Shape2D(corners, 0f), layerMask).ToArray();
         }
-
-        /// <summary>Sweeps a circle from the origin along the direction; the hits nearest first.</summary>
-        public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            var dir = direction.normalized;
-            var hits = new List<RaycastHit2D>();
-            if (dir == Vector2.zero) return hits.ToArray();
-            foreach (var c in Candidates(layerMask))
-            {
-                var s = c.WorldShape();
-                var swept = new Shape2D(s.Points, s.Radius + radius);
-                if (!swept.Cast(origin, dir, out float t, out Vector2 normal) || t > distance) continue;
-                if (t == 0f && !queriesStartInColliders) continue;
-                var centroid = origin + dir * t;
-                hits.Add(new RaycastHit2D
-                {
-                    collider = c, centroid = centroid, point = t == 0f ? origin : centroid - normal * radius, normal = normal, distance = t,
-                    fraction = float.IsInfinity(distance) || distance <= 0f ? 0f : t / distance
-                });
-            }
-            return hits.OrderBy(h => h.distance).ToArray();
-        }
     }
 
     /// <summary>The stand-in's geometry: a convex outline (one point, a segment or a polygon) rounded by a radius, in world space.</summary>
@@ -339,24 +305,6 @@ namespace UnityEngine
             }
             float d = (p - best).magnitude;
             return d <= Radius ? p : best + (p - best) / d * Radius;
-        }
-
-        /// <summary>Where a ray from the origin along the unit direction first enters the shape, and the surface normal there.</summary>
-        public bool Cast(Vector2 origin, Vector2 dir, out float t, out Vector2 normal)
-        {
-            t = float.PositiveInfinity; normal = -dir;
-            if (Distance(this, Point(origin)) <= Radius) { t = 0f; return true; }
-            if (Points.Length >= 3) ConvexCast(Points, origin, dir, ref t, ref normal);
-            if (Radius > 0f)
-                foreach (var (a, b) in Edges())
-                {
-                    CircleCast(a, Radius, origin, dir, ref t, ref normal);
-                    var d = b - a;
-                    if (d.sqrMagnitude < 1e-12f) continue;
-                    var n = new Vector2(-d.y, d.x).normalized * Radius;
-                    ConvexCast(new[] { a - n, b - n, b + n, a + n }, origin, dir, ref t, ref normal);
-                }
-            return !float.IsPositiveInfinity(t);
         }
 
         private static void CircleCast(Vector2 c, float r, Vector2 o, Vector2 d, ref float best, ref Vector2 normal)

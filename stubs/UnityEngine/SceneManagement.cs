@@ -27,7 +27,6 @@ namespace UnityEngine.SceneManagement
         internal int handleValue;
 
         public string name => Engine.SceneInfo(this)?.Name;
-        public int buildIndex => Engine.SceneInfo(this)?.BuildIndex ?? -1;
         public bool isLoaded => Engine.SceneInfo(this)?.Loaded ?? false;
         public GameObject[] GetRootGameObjects() => Engine.RootsOf(this).ToArray();
 
