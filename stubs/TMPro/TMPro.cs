@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro (namespace TMPro): TMP_Text and its two components holding their text and font size,
+// Stand-in for TextMesh Pro (namespace TMPro): TMP_Text and TextMeshProUGUI holding their text and font size,
 // drawing nothing.
 using System;
 using System.Collections.Generic;
