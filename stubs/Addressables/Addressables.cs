@@ -23,8 +23,6 @@ namespace UnityEngine.AddressableAssets
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus { None, Succeeded, Failed }
-
     public struct AsyncOperationHandle<TObject>
     {
         public AsyncOperationHandle(TObject result)
@@ -33,8 +31,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public TObject Result { get; }
-        public bool IsDone => true;
-        public AsyncOperationStatus Status => AsyncOperationStatus.Succeeded;
 
         public TObject WaitForCompletion() => Result;
     }

@@ -14,7 +14,6 @@ namespace DG.Tweening.Core
     public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct
     {
         public T2 startValue, endValue;
-        public TPlugOptions plugOptions;
         public DOGetter<T1> getter;
         public DOSetter<T1> setter;
 
@@ -47,18 +46,6 @@ namespace DG.Tweening.Core
                 : loop == 0 && e == 0f ? startValue
                 : Ops<T2>.Lerp(startValue, goal, e + loop);
             setter(write(getter(), v));
-        }
-
-        /// <summary>From(): the end value given becomes the start and the current value the end; the target jumps to the start.</summary>
-        internal void SetFrom(bool relative)
-        {
-            if (startupDone) return;
-            T2 current = read(getter());
-            startValue = relative ? Ops<T2>.Add(current, endValue) : endValue;
-            endValue = current;
-            isRelative = false;
-            fromSet = true;
-            setter(write(getter(), startValue));
         }
 
         /// <summary>From(value): the tween starts from the value given (or the current value plus it), at once if asked.</summary>
@@ -129,7 +116,6 @@ namespace DG.Tweening.Core
 namespace DG.Tweening.Plugins.Options
 {
     public struct FloatOptions { }
-    public struct NoOptions { }
     public struct VectorOptions { }
     public struct ColorOptions { }
     public struct QuaternionOptions { }

@@ -1,5 +1,5 @@
-// Stand-in for UniRx: ReactiveCollection<T> and ReactiveDictionary<TKey, TValue>, which report their adds, removes,
-// replaces, moves, resets and count changes as observables, and the event types those carry.
+// Stand-in for UniRx: ReactiveCollection<T> and ReactiveDictionary<TKey, TValue>, which report their adds, removes and
+// count changes as observables, and the event types those carry.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,15 +31,6 @@ namespace UniRx
         public T NewValue { get; }
         public CollectionReplaceEvent(int index, T oldValue, T newValue) { Index = index; OldValue = oldValue; NewValue = newValue; }
         public override string ToString() => $"Index:{Index} OldValue:{OldValue} NewValue:{NewValue}";
-    }
-
-    public readonly struct CollectionMoveEvent<T>
-    {
-        public int OldIndex { get; }
-        public int NewIndex { get; }
-        public T Value { get; }
-        public CollectionMoveEvent(int oldIndex, int newIndex, T value) { OldIndex = oldIndex; NewIndex = newIndex; Value = value; }
-        public override string ToString() => $"OldIndex:{OldIndex} NewIndex:{NewIndex} Value:{Value}";
     }
 
     public readonly struct DictionaryAddEvent<TKey, TValue>
@@ -107,7 +98,6 @@ namespace UniRx
 
         public ReactiveCollection() { }
         public ReactiveCollection(IEnumerable<T> collection) { foreach (var item in collection) base.InsertItem(Count, item); }
-        public ReactiveCollection(List<T> list) : base(list != null ? new List<T>(list) : null) { }
 
         protected override void ClearItems()
         {
@@ -139,21 +129,8 @@ namespace UniRx
             Ch.Raise(ReplaceKind, new CollectionReplaceEvent<T>(index, old, item));
         }
 
-        public void Move(int oldIndex, int newIndex) => MoveItem(oldIndex, newIndex);
-
-        protected virtual void MoveItem(int oldIndex, int newIndex)
-        {
-            var item = this[oldIndex];
-            base.RemoveItem(oldIndex);
-            base.InsertItem(newIndex, item);
-            Ch.Raise(MoveKind, new CollectionMoveEvent<T>(oldIndex, newIndex, item));
-        }
-
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => Ch.Get<CollectionAddEvent<T>>(AddKind);
         public IObservable<CollectionRemoveEvent<T>> ObserveRemove() => Ch.Get<CollectionRemoveEvent<T>>(RemoveKind);
-        public IObservable<CollectionReplaceEvent<T>> ObserveReplace() => Ch.Get<CollectionReplaceEvent<T>>(ReplaceKind);
-        public IObservable<CollectionMoveEvent<T>> ObserveMove() => Ch.Get<CollectionMoveEvent<T>>(MoveKind);
-        public IObservable<Unit> ObserveReset() => Ch.Get<Unit>(ResetKind);
 
         public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false) =>
             notifyCurrentCount ? Ch.Get<int>(CountKind).StartWith(() => Count) : Ch.Get<int>(CountKind);
@@ -170,8 +147,6 @@ namespace UniRx
         private Channels Ch => channels ??= new Channels();
 
         public ReactiveDictionary() { inner = new Dictionary<TKey, TValue>(); }
-        public ReactiveDictionary(IEqualityComparer<TKey> comparer) { inner = new Dictionary<TKey, TValue>(comparer); }
-        public ReactiveDictionary(Dictionary<TKey, TValue> innerDictionary) { inner = innerDictionary; }
 
         public TValue this[TKey key]
         {
@@ -236,8 +211,6 @@ namespace UniRx
 
         public IObservable<DictionaryAddEvent<TKey, TValue>> ObserveAdd() => Ch.Get<DictionaryAddEvent<TKey, TValue>>(AddKind);
         public IObservable<DictionaryRemoveEvent<TKey, TValue>> ObserveRemove() => Ch.Get<DictionaryRemoveEvent<TKey, TValue>>(RemoveKind);
-        public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => Ch.Get<DictionaryReplaceEvent<TKey, TValue>>(ReplaceKind);
-        public IObservable<Unit> ObserveReset() => Ch.Get<Unit>(ResetKind);
         public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false) =>
             notifyCurrentCount ? Ch.Get<int>(CountKind).StartWith(() => Count) : Ch.Get<int>(CountKind);
 

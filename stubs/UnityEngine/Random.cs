@@ -31,12 +31,6 @@ namespace UnityEngine
             current = new State { seed = seed };
         }
 
-        public static State state
-        {
-            get => current;
-            set { InitState(value.seed); for (long i = 0; i < value.draws; i++) Next(2); }
-        }
-
         private static int Next(int bound) { current.draws++; return rng.Next(bound); }
 
         /// <summary>In [0, 1], both ends included.</summary>
@@ -61,28 +55,5 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f), angle = value * 2f * Mathf.PI, r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
-
-        /// <summary>A uniformly distributed rotation (Shoemake's method).</summary>
-        public static Quaternion rotation
-        {
-            get
-            {
-                float u1 = value, u2 = value * 2f * Mathf.PI, u3 = value * 2f * Mathf.PI;
-                float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
-                return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
-            }
-        }
-
-        public static Quaternion rotationUniform => rotation;
     }
 }
