@@ -77,6 +77,7 @@ namespace FMOD.Studio
         public RESULT setVolume(float volume) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.Volume = volume; return RESULT.OK; }
         public RESULT setPaused(bool paused) { if (state == null) return RESULT.ERR_INVALID_HANDLE; state.Paused = paused; return RESULT.OK; }
         public RESULT getVolume(out float volume) { volume = state?.Volume ?? 0f; return state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK; }
+        public RESULT getPaused(out bool paused) { paused = state?.Paused ?? false; return state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK; }
     }
 
     public struct VCA
