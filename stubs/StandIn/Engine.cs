@@ -22,13 +22,6 @@ namespace StandIn
             public int Handle;
         }
 
-        private sealed class Invocation
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float Due, Repeat;
-        }
-
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
         private static readonly Dictionary<int, SceneData> scenes = new Dictionary<int, SceneData>();
@@ -37,7 +30,6 @@ namespace StandIn
         private static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> pendingScenes = new List<(string, LoadSceneMode, AsyncOperation)>();
         private static readonly List<MonoBehaviour> pendingStarts = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<Invocation> invocations = new List<Invocation>();
         private static readonly List<(Object obj, float due)> destroyQueue = new List<(Object, float)>();
         private static readonly List<(AsyncOperation op, Action load)> heldOperations = new List<(AsyncOperation, Action)>();
         private static int nextSceneHandle;
@@ -71,7 +63,7 @@ namespace StandIn
             Resetting?.Invoke();
             foreach (var go in objects.ToList()) MarkDestroyed(go);
             objects.Clear(); assets.Clear(); scenes.Clear(); sceneBuilders.Clear(); sceneNames.Clear(); pendingScenes.Clear();
-            pendingStarts.Clear(); coroutines.Clear(); invocations.Clear(); destroyQueue.Clear(); heldOperations.Clear();
+            pendingStarts.Clear(); coroutines.Clear(); destroyQueue.Clear(); heldOperations.Clear();
             Exceptions.Clear();
             building = null; fixedAccumulator = 0f; QuitRequested = false; ExitCode = 0; CreatingAssets = false;
             SceneRequested = null;
@@ -306,10 +298,7 @@ namespace StandIn
                 case GameObject go:
                     if (go.activeInHierarchy) HierarchyActivationChanged(go, false);
                     foreach (var mb in Behaviours(go, false))
-                    {
                         if (mb.awoken) Messages.Call(mb, "OnDestroy");
-                        CancelInvokes(mb, null);
-                    }
                     go.transform.parentTransform?.children.Remove(go.transform);
                     MarkDestroyed(go);
                     break;
@@ -320,7 +309,6 @@ namespace StandIn
                     if (c is MonoBehaviour m)
                     {
                         StopCoroutines(m, x => true);
-                        CancelInvokes(m, null);
                         if (m.onEnableCalled) { m.onEnableCalled = false; Messages.Call(m, "OnDisable"); }
                         if (m.awoken) Messages.Call(m, "OnDestroy");
                     }
@@ -347,7 +335,7 @@ namespace StandIn
             objects.Remove(go);
         }
 
-        // ---- coroutines and Invoke ----------------------------------------------------------------------------
+        // ---- coroutines ---------------------------------------------------------------------------------------
 
         private sealed class NextFrame { public int Frame; }
 
@@ -435,27 +423,6 @@ namespace StandIn
             _ => false
         };
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat) =>
-            invocations.Add(new Invocation { Owner = owner, Method = method, Due = Time.time + time, Repeat = repeat });
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method) =>
-            invocations.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invocations.Any(i => i.Owner == (object)owner && (method == null || i.Method == method));
-
-        private static void RunInvokes()
-        {
-            foreach (var i in invocations.ToList())
-            {
-                if (!invocations.Contains(i)) continue;
-                if (!i.Owner) { invocations.Remove(i); continue; }
-                if (Time.time < i.Due) continue;
-                if (i.Repeat > 0f) i.Due += i.Repeat; else invocations.Remove(i);
-                Messages.Call(i.Owner, i.Method);
-            }
-        }
-
         // ---- the frame loop -----------------------------------------------------------------------------------
 
         /// <summary>Runs whole frames: scene loads asked for, Start, FixedUpdate, Update, coroutines, LateUpdate, destroys.</summary>
@@ -495,7 +462,6 @@ namespace StandIn
             }
 
             ForEachRunning("Update");
-            RunInvokes();
             ResumeCoroutines(ReadyAfterUpdate);
             Guard(Updated);
             ForEachRunning("LateUpdate");
