@@ -1,6 +1,5 @@
 // Stand-in for Unity's Input System: InputBinding (path, override, display string), InputControlScheme, ReadOnlyArray, and
-// InputActionRebindingExtensions (overrides applied, removed, saved and loaded as JSON; the RebindingOperation, which
-// StandIn.Input.CompleteRebind completes with the control a player pressed).
+// InputActionRebindingExtensions (overrides applied, removed, saved and loaded as JSON).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -209,45 +208,7 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        /// <summary>An interactive rebinding: waits, once started, until StandIn.Input.CompleteRebind names a control.</summary>
-        public sealed class RebindingOperation : IDisposable
-        {
-            internal static RebindingOperation Active;
-            private readonly List<string> excluded = new List<string>();
-            private readonly List<string> cancelers = new List<string>();
-            private Action<RebindingOperation> onComplete, onCancel;
-            private int bindingIndex = -1;
-            private string group;
-
-            public InputAction action { get; private set; }
-            public InputControl selectedControl { get; private set; }
-            public bool started { get; private set; }
-            public bool completed { get; private set; }
-            public bool canceled { get; private set; }
-
-            public void Cancel()
-            {
-                if (!started) return;
-                started = false; canceled = true;
-                if (Active == this) Active = null;
-                onCancel?.Invoke(this);
-            }
-
-            /// <summary>A control pressed while waiting: a canceling one cancels, an excluded one is ignored, any other becomes the binding's override.</summary>
-            internal void Receive(string controlPath)
-            {
-                if (!started) return;
-                if (cancelers.Any(c => string.Equals(c, controlPath, StringComparison.OrdinalIgnoreCase))) { Cancel(); return; }
-                if (excluded.Any(x => string.Equals(x, controlPath, StringComparison.OrdinalIgnoreCase))) return;
-                selectedControl = InputSystem.Resolve(controlPath).FirstOrDefault() ?? new InputControl(controlPath);
-                int index = bindingIndex >= 0 ? bindingIndex : group != null ? action.GetBindingIndex(group) : 0;
-                if (action != null && index >= 0 && index < action.bindingList.Count) action.ApplyBindingOverride(index, controlPath);
-                started = false; completed = true;
-                if (Active == this) Active = null;
-                onComplete?.Invoke(this);
-            }
-
-            public void Dispose() { if (Active == this) Active = null; started = false; }
-        }
+        /// <summary>An interactive rebinding; the game only holds one, and nothing here starts it.</summary>
+        public sealed class RebindingOperation { }
     }
 }

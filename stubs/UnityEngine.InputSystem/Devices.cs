@@ -89,7 +89,6 @@ namespace UnityEngine.InputSystem
             deviceList.Clear();
             onDeviceChange = null;
             Gamepad.current = null; Keyboard.current = null; Mouse.current = null;
-            InputActionRebindingExtensions.RebindingOperation.Active = null;
         };
 
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;

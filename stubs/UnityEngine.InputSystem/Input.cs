@@ -1,5 +1,5 @@
 // The Input System stand-in's driving class, outside Unity's API: what a player's device would send to the actions —
-// values, presses and releases — and the control a player presses during an interactive rebinding. For the tests and the host.
+// values, presses and releases. For the tests and the host.
 using UnityEngine;
 using UnityEngine.InputSystem;
 using System.Linq;
@@ -41,11 +41,5 @@ namespace StandIn
 
         /// <summary>Press and release in one go, as a tap.</summary>
         public static void Tap(InputAction action, string controlPath = null) { Press(action, controlPath); Release(action, controlPath); }
-
-        /// <summary>True while an interactive rebinding waits for a control.</summary>
-        public static bool Rebinding => InputActionRebindingExtensions.RebindingOperation.Active != null;
-
-        /// <summary>The control a player presses while an interactive rebinding waits ("&lt;Keyboard&gt;/space"); it completes or cancels it.</summary>
-        public static void CompleteRebind(string controlPath) => InputActionRebindingExtensions.RebindingOperation.Active?.Receive(controlPath);
     }
 }
