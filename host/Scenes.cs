@@ -34,6 +34,9 @@ namespace Host
                 var installer = context.GetComponent(GameType("StartGameInstaller"));
                 Set(installer, "startGame", startGame.GetComponent(GameType("StartGame")));
                 Set(installer, "uiParent", ui.transform);
+                var savesWindow = (Component)Get(installer, "savesWindow");
+                Set(savesWindow, "slotUI", SaveSlot());
+                Set(savesWindow, "slotsParent", savesWindow.transform);
             });
         }
 
@@ -91,10 +94,17 @@ namespace Host
                 if (f.GetValue(installer) is ScriptableObject asset)
                     asset.GetType().GetMethod("Scan", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null)?.Invoke(asset, null);
 
-            // Components that the installer's prefabs hold beside the one it names.
+            // Components that the installer's prefabs hold beside the one it names (the auto-save intervals are a guess: 1, 5, 15 minutes).
             var saveManager = (Component)Get(installer, "saveManager");
             var autoSaver = GameType("Architecture.AutoSaver");
-            if (saveManager != null && autoSaver != null) saveManager.gameObject.AddComponent(autoSaver);
+            if (saveManager != null && autoSaver != null)
+            {
+                var saver = saveManager.gameObject.AddComponent(autoSaver);
+                Set(saver, "saveManager", saveManager);
+                Set(saver, "autoSaveIntervalShortest", 60);
+                Set(saver, "autoSaveIntervalMid", 300);
+                Set(saver, "autoSaveIntervalLongest", 900);
+            }
 
             // The project's pooled prefabs (PoolInstaller binds a pool for each).
             var pools = projectContext.GetComponent(GameType("Architecture.Common.PoolInstaller"));
@@ -107,6 +117,18 @@ namespace Host
         }
 
         private static readonly string[] PooledInProject = { "Cutscene", "StoryDialoguesUIView", "DialogueUI", "AOEBuffsRadiusView" };
+
+        /// <summary>The save slot prefab: the slot and the button a player clicks to choose it.</summary>
+        private static Component SaveSlot()
+        {
+            var type = GameType("SaveSlotUI");
+            var slot = Engine.Prefab("SaveSlot", type);
+            bool was = Engine.CreatingAssets;
+            Engine.CreatingAssets = true;
+            try { new GameObject("Button", typeof(UnityEngine.UI.Button)).transform.SetParent(slot.transform, false); }
+            finally { Engine.CreatingAssets = was; }
+            return Engine.Load(slot).GetComponent(type);
+        }
 
         private static object Get(object target, string field) =>
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);

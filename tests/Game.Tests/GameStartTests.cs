@@ -1,76 +1,74 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Architecture;
 using FMODUnity;
+using Models.Memento;
 using StandIn;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 
 namespace Game.Tests
 {
-    /// <summary>The game as the host starts it: the project context's installer, then the StartGame scene's menu; settings kept between starts.</summary>
+    /// <summary>
+    /// The game as the host starts it: the project context's installer, then the StartGame scene's menu; the settings and
+    /// the saves kept between starts; a save slot chosen in the menu starts the game.
+    /// </summary>
     public class GameStartTests
     {
-        private static string NewDataFolder()
+        private static void Start(string dataFolder = null)
         {
-            var dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
-            return dir;
+            Host.Program.Boot(dataFolder ?? NewDataFolder());
+            Engine.Step(2);
         }
+
+        private static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+
+        private static T Project<T>() => ProjectContext.Instance.Container.Resolve<T>();
 
         [Fact]
         public void TheGameBootsThroughItsProjectContextIntoTheStartGameMenu()
         {
-            Host.Program.Boot(NewDataFolder());
-            Engine.Step(3);
+            Start();
+            Engine.Step();
 
             Assert.Equal("StartGame", SceneManager.GetActiveScene().name);
             Assert.Empty(Engine.Exceptions);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<StartGame>());
-            Assert.NotNull(ProjectContext.Instance.Container.Resolve<GameManager>().GameData);
+            Assert.NotNull(Object.FindObjectOfType<StartGame>());
+            Assert.NotNull(Project<GameManager>().GameData);
         }
 
         [Fact]
         public void SavedSettingsComeBackAtTheNextStartAndReachTheMusicBus()
         {
             var data = NewDataFolder();
-            Host.Program.Boot(data);
-            Engine.Step(2);
+            Start(data);
             SettingsManager.Instance.MusicVolume.Value = 0.25f;
-            ProjectContext.Instance.Container.Resolve<SaveManager>().SaveSettingsData(SettingsManager.Instance.GetSettingsData());
+            Project<SaveManager>().SaveSettingsData(SettingsManager.Instance.GetSettingsData());
 
-            Host.Program.Boot(data);
-            Engine.Step(2);
+            Start(data);
 
             Assert.Equal(0.25f, SettingsManager.Instance.MusicVolume.Value);
             RuntimeManager.GetBus("bus:/MUSIC").getVolume(out var volume);
             Assert.Equal(0.25f, volume);
         }
-    }
-}
 
-namespace Game.Tests
-{
-    /// <summary>The saves: a game saved in its slot is on disk at the next start, and a deleted slot is gone.</summary>
-    public class SaveTests
-    {
         [Fact]
         public void ASavedSlotComesBackAtTheNextStartAndADeletedOneIsGone()
         {
-            var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.IO.Path.GetRandomFileName());
-            Host.Program.Boot(data);
-            Engine.Step(2);
-            var game = new Models.Memento.GameData(2,
-                new Models.Memento.ResettableGameData(1, 0, 0, "ForestBase", false, false, null, null, null, null),
-                new Models.Memento.PermanentGameData(0, null, -1, false, false, 0, null, null, null, null, null, null, null, null, null, new Managers.StoryData()),
-                UnityEngine.Application.version);
-            ProjectContext.Instance.Container.Resolve<SaveManager>()
-                .SaveGameDataAsync(new SaveManager.SaveSettings(game, SaveManager.SaveType.Main));
+            var data = NewDataFolder();
+            Start(data);
+            var game = new GameData(2,
+                new ResettableGameData(1, 0, 0, "ForestBase", false, false, null, null, null, null),
+                new PermanentGameData(0, null, -1, false, false, 0, null, null, null, null, null, null, null, null, null, new Managers.StoryData()),
+                Application.version);
+            Project<SaveManager>().SaveGameDataAsync(new SaveManager.SaveSettings(game, SaveManager.SaveType.Main));
             Engine.Step(3);
 
-            Host.Program.Boot(data);
-            Engine.Step(2);
-            var saves = ProjectContext.Instance.Container.Resolve<SaveManager>();
+            Start(data);
+            var saves = Project<SaveManager>();
             var loaded = saves.LoadData();
 
             Assert.True(loaded.isDataOk);
@@ -78,6 +76,24 @@ namespace Game.Tests
             saves.DeleteGameData(2);
             saves.ClearCache();
             Assert.Null(saves.LoadData().saveData.GameData[2]);
+        }
+
+        [Fact]
+        public void ChoosingAnEmptySlotStartsANewGameOnTheBeach()
+        {
+            var requested = new List<string>();
+            Start();
+            Engine.SceneRequested += (name, mode) => requested.Add(name);
+            Object.FindObjectOfType<SceneContext>().Container.Resolve<SavesWindowPresenter>().Open();
+            var slots = Object.FindObjectsOfType<SaveSlotUI>();
+
+            Ui.Click(slots.Single(s => s.SlotId == 2).Button.gameObject);
+            Engine.Step(5);
+
+            Assert.Equal(4, slots.Length);
+            Assert.Equal(2, Project<SaveManager>().SaveSlot);
+            Assert.Equal(new[] { "BeachLocation" }, requested);
+            Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
         }
     }
 }

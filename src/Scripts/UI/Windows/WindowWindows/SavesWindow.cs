@@ -33,6 +33,23 @@ public class SavesWindow : Window
         this.instantiator = instantiator;
     }
 
+    public override void Awake()
+    {
+        base.Awake();
+
+        for (int i = 0; i < SaveManager.MaxSaveSlots; i++)
+        {
+            var slot = instantiator.InstantiatePrefabForComponent<SaveSlotUI>(slotUI, slotsParent);
+            slot.OnChooseData.Subscribe(OnDataChosen).AddTo(this);
+            slot.OnSelectData.Subscribe(data =>
+            {
+                selectedSlot = data == null ? null : slot;
+                OnDataSelected.OnNext(data);
+            }).AddTo(this);
+            slotPanels.Add(slot);
+        }
+    }
+
     public override void Open()
     {
         base.Open();
