@@ -591,9 +591,15 @@ namespace StandIn
         public static T Load<T>(T root) where T : Object
         {
             var go = root as GameObject ?? (root as Component)?.gameObject;
-            if (go != null)
-                foreach (var c in go.GetComponentsInChildren<Component>(true)) Fill(c, 0);
-            else Fill(root, 0);
+            bool was = CreatingAssets;
+            CreatingAssets = go == null || go.isAsset; // a placeholder made for an asset (a prefab, a ScriptableObject) is an asset too
+            try
+            {
+                if (go != null)
+                    foreach (var c in go.GetComponentsInChildren<Component>(true)) Fill(c, 0);
+                else Fill(root, 0);
+            }
+            finally { CreatingAssets = was; }
             return root;
         }
 
@@ -632,7 +638,7 @@ namespace StandIn
                 if (value == null)
                 {
                     try { value = Activator.CreateInstance(t, true); }
-                    catch (MissingMethodException) { continue; }
+                    catch (MissingMethodException) { value = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t); } // as Unity's serializer, without a constructor
                     f.SetValue(target, value);
                 }
                 Fill(value, depth + 1);
@@ -654,7 +660,10 @@ namespace StandIn
             {
                 var so = ScriptableObject.CreateInstance(t);
                 so.name = fieldName;
-                Fill(so, depth + 1);
+                bool was = CreatingAssets;
+                CreatingAssets = true;
+                try { Fill(so, depth + 1); }
+                finally { CreatingAssets = was; }
                 return so;
             }
             try

@@ -104,13 +104,14 @@ namespace UnityEngine
         public T GetComponentInParent<T>(bool includeInactive) => (T)(object)ComponentsInParent(typeof(T), includeInactive).FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive) => ComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
 
-        internal IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive)
+        // As Unity: the object asked is searched whatever its own state (Zenject injects a clone held inactive); below it,
+        // without includeInactive, an inactive child and its children are passed over.
+        internal IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive, bool root = true)
         {
-            if (!includeInactive && !activeInHierarchy && !isAsset) yield break;
-            if (isAsset && !includeInactive && !selfActive) yield break;
+            if (!includeInactive && !root && !selfActive) yield break;
             foreach (var c in GetComponents(type)) yield return c;
             foreach (Transform child in transform.Children())
-                foreach (var c in child.gameObject.ComponentsInChildren(type, includeInactive))
+                foreach (var c in child.gameObject.ComponentsInChildren(type, includeInactive, false))
                     yield return c;
         }
 
