@@ -1,0 +1,46 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Managers;
+using UI.Windows;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Zenject;
+
+namespace Host
+{
+    /// <summary>
+    /// The host's screen: one line of what the screen would show, read from the game's objects: the active scene, the open
+    /// windows, the player's class, state, position, health, stamina and coins, and the living enemies (class, state, health).
+    /// <c>[f 600] scene=BeachLocation windows=[] player=Warrior state=Idle pos=(1.0,2.0) hp=100/100 st=3/3 coins=0 enemies=[Boar Walking 30/30]</c>
+    /// </summary>
+    public static class Screen
+    {
+        /// <summary>Prints the line when the frame count is a multiple of every (0: never).</summary>
+        public static void Show(int every)
+        {
+            if (every > 0 && Time.frameCount % every == 0) Console.WriteLine(Line());
+        }
+
+        public static string Line()
+        {
+            var windows = UnityEngine.Object.FindObjectsOfType<Window>().Where(w => w.IsOpened).Select(w => w.GetType().Name);
+            var enemies = UnityEngine.Object.FindObjectsOfType<EnemyStateBehaviour>()
+                .Where(e => !(e.CurrentState?.Value is DeathStateAI) && e.StatsManager != null && e.StatsManager.Health.Value > 0)
+                .Select(e => $"{e.GetType().Name} {e.CurrentState?.Value?.Id ?? "-"} {N(e.StatsManager.Health.Value)}/{N(e.StatsManager.Health.MaxValue.Value)}");
+            return $"[f {Time.frameCount}] scene={SceneManager.GetActiveScene().name} windows=[{string.Join(", ", windows)}] {Player()} enemies=[{string.Join(", ", enemies)}]";
+        }
+
+        private static string Player()
+        {
+            var player = ProjectContext.Instance.Container.Resolve<PlayersManager>().Player;
+            if (player == null || player.StatsManagerPlayer == null) return "player=-";
+            var stats = player.StatsManagerPlayer;
+            var pos = player.transform.position;
+            return $"player={player.GetType().Name} state={player.CurrentState?.Value?.Id ?? "-"} pos=({pos.x.ToString("0.0", CultureInfo.InvariantCulture)},{pos.y.ToString("0.0", CultureInfo.InvariantCulture)}) " +
+                   $"hp={N(stats.Health.Value)}/{N(stats.Health.MaxValue.Value)} st={N(stats.Stamina.Value)}/{N(stats.Stamina.MaxValue.Value)} coins={stats.Score.Value}";
+        }
+
+        private static string N(float v) => v.ToString("0.#", CultureInfo.InvariantCulture);
+    }
+}
