@@ -38,6 +38,96 @@ namespace Host
                 Set(savesWindow, "slotUI", SaveSlot());
                 Set(savesWindow, "slotsParent", savesWindow.transform);
             });
+            Engine.RegisterScene("BeachLocation", () => Hub("BeachLocation", false));
+        }
+
+        /// <summary>
+        /// The hub (BeachLocation) and the bases: the scene context with the hub's installers, the UI, the camera rig, and the
+        /// hub's managers. In the hub the player is placed by the characters' camp, so HubManager doesn't move one.
+        /// </summary>
+        private static void Hub(string scene, bool isBase)
+        {
+            var context = Root(scene, "SceneContext", typeof(SceneContext).FullName, "Hub.HubInstaller", "Architecture.Common.PoolInstaller");
+            var ui = Ui(scene);
+            var camera = CameraRig(scene);
+            var hub = Root(scene, "HubManager", "Hub.HubManager", isBase ? "Hub.HubManager" : "Custom.BeachLocation", "Hub.HubCharactersCamp");
+            Root(scene, "SpawnPoints", "SpawnPointsContainer");
+            Root(scene, "Weather", "WeatherManager", "RainController", "SnowController");
+            if (context == null || ui == null || hub == null) return;
+            ScenePools(context);
+            Set(hub.GetComponent(GameType("Hub.HubManager")), "isSetPosition", isBase);
+            var installer = context.GetComponent(GameType("Hub.HubInstaller"));
+            ClosedWindows(installer);
+            Set(installer, "windowsParent", ui.transform);
+            Set(installer, "demoWindowParent", ui.transform);
+            Set(installer, "targetGroup", camera.GetComponentInChildren(typeof(Cinemachine.CinemachineTargetGroup), true));
+        }
+
+        /// <summary>The windows' prefabs that an installer names: each saved closed (inactive) until its presenter opens it.</summary>
+        private static void ClosedWindows(Component installer)
+        {
+            foreach (var f in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+            {
+                if (!GameType("UI.Windows.Window").IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
+                var window = Engine.Prefab(f.Name, f.FieldType);
+                window.SetActive(false);
+                f.SetValue(installer, Engine.Load(window).GetComponent(f.FieldType));
+            }
+        }
+
+        /// <summary>The UI canvas of a location: UIManager with the children it finds by name, the stick and the health bar.</summary>
+        private static GameObject Ui(string scene)
+        {
+            var ui = Root(scene, "UI", typeof(Canvas).FullName, typeof(AudioSource).FullName, "UIManager");
+            if (ui == null) return null;
+            Child(ui, "Overlap Panel", typeof(UnityEngine.UI.Image));
+            Child(ui, "Overlap Panel/[PANELS]");
+            Child(ui, "Overlap Panel/[NAVIGATION]");
+            Child(ui, "Artifact Action Image", typeof(UnityEngine.UI.Image));
+            Child(ui, "Artifact Action Image/Background", typeof(UnityEngine.UI.Image));
+            Child(ui, "Interaction Button", typeof(UnityEngine.UI.Button));
+            Child(ui, "Skip Button", typeof(UnityEngine.UI.Button));
+            Child(ui, "Left Stick", GameType("LeftStick"));
+            Child(ui, "Left Stick/Back Stick", typeof(UnityEngine.UI.Image));
+            Child(ui, "Left Stick/Front Stick", typeof(UnityEngine.UI.Image));
+            Child(ui, "Health Slider", typeof(UnityEngine.UI.Slider), GameType("HealthSlider"));
+            Child(ui, "Primary Hand", GameType("Equipment.UIPrimaryHand"));
+            var panel = Child(ui, "Artifact Panel", GameType("ArtifactPanel")).GetComponent(GameType("ArtifactPanel"));
+            Set(ui.GetComponent(GameType("UIManager")), "artifactPanel", panel);
+            Engine.Load(ui);
+            AddTo(Get(panel, "showMoreButton"), GameType("UISelectionImage"));
+            return ui;
+        }
+
+        /// <summary>Adds components to the object that a serialized reference points at, as the prefab holds them.</summary>
+        private static void AddTo(object reference, params Type[] components)
+        {
+            var go = ((Component)reference).gameObject;
+            foreach (var c in components) if (go.GetComponent(c) == null) Engine.Load(go.AddComponent(c));
+        }
+
+        /// <summary>The camera rig: the virtual camera that CameraManager drives, its confiner's shape and the target group.</summary>
+        private static GameObject CameraRig(string scene)
+        {
+            var rig = Root(scene, "Camera", typeof(Camera).FullName, typeof(Cinemachine.CinemachineVirtualCamera).FullName,
+                typeof(Cinemachine.CinemachineConfiner).FullName, "CameraManager");
+            Child(rig, "Bounding Shape", GameType("BoundingShapeContainer"), typeof(PolygonCollider2D));
+            Child(rig, "Target Group", typeof(Cinemachine.CinemachineTargetGroup));
+            return Engine.Load(rig);
+        }
+
+        /// <summary>Makes the named child (and the path's missing parents) with the components given.</summary>
+        private static GameObject Child(GameObject parent, string path, params Type[] components)
+        {
+            var t = parent.transform;
+            foreach (var part in path.Split('/'))
+            {
+                var next = t.Find(part);
+                if (next == null) (next = new GameObject(part).transform).SetParent(t, false);
+                t = next;
+            }
+            foreach (var c in components) if (c != null && t.gameObject.GetComponent(c) == null) t.gameObject.AddComponent(c);
+            return t.gameObject;
         }
 
         /// <summary>
@@ -115,6 +205,19 @@ namespace Host
                 if (type != null) pooled.Add(Engine.Load(Engine.Prefab(name, type)).GetComponent(type));
             }
         }
+
+        /// <summary>A location's pooled prefabs: every game class with a nested pool that the project context doesn't pool.</summary>
+        private static void ScenePools(GameObject context)
+        {
+            var pooled = (System.Collections.IList)Get(context.GetComponent(GameType("Architecture.Common.PoolInstaller")), "poolableObjects");
+            foreach (var type in PooledTypes.Value.Where(t => !PooledInProject.Contains(t.FullName)))
+                pooled.Add(Engine.Load(Engine.Prefab(type.Name, type)).GetComponent(type));
+        }
+
+        private static readonly Lazy<Type[]> PooledTypes = new Lazy<Type[]>(() => typeof(Startup).Assembly.GetTypes()
+            .Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters &&
+                        t.GetNestedTypes().Any(n => typeof(IMemoryPool).IsAssignableFrom(n)))
+            .OrderBy(t => t.FullName).ToArray());
 
         private static readonly string[] PooledInProject = { "Cutscene", "StoryDialoguesUIView", "DialogueUI", "AOEBuffsRadiusView" };
 

@@ -586,7 +586,7 @@ namespace StandIn
 
         /// <summary>
         /// Loads an object as Unity loads it from a scene or a prefab: each serialized field of a UnityEngine.Object type that is
-        /// still null gets a blank placeholder of its type, each [Serializable] plain field a new instance, to a depth of three.
+        /// still null gets a blank placeholder of its type, each [Serializable] plain field a new instance, to a depth of five.
         /// </summary>
         public static T Load<T>(T root) where T : Object
         {
@@ -605,7 +605,7 @@ namespace StandIn
 
         private static void Fill(object target, int depth)
         {
-            if (target == null || depth >= 3) return;
+            if (target == null || depth >= 5) return;
             foreach (var f in Cloner.SerializedFields(target.GetType()))
             {
                 if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;

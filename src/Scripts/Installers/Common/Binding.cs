@@ -11,7 +11,7 @@ namespace Utils
         public static void BindWindow<TWindow>(this DiContainer container, TWindow window, Transform parent)
             where TWindow : Window
         {
-            container.Bind<TWindow>().FromComponentInNewPrefab(window).UnderTransform(parent).AsSingle().NonLazy();
+            container.Bind<TWindow>().FromComponentInNewPrefab(window).UnderTransform(parent).AsSingle();
         }
 
         public static void BindFactory<TValue, TFactory>(DiContainer container, TValue prefab)
