@@ -370,7 +370,7 @@ namespace Managers
         {
             return new DamageData(
                 Damage.Value, CritChance.Value, CritMultiplier.Value, color, position, inInterrupt, target, damager,
-                stateReactionType, attackDirection, source:damageSource);
+                stateReactionType, attackDirection, damageSource:damageSource);
         }
 
         public DamageData GetDamageData(Color color, Vector2 position, IDamagable damagable, StateReactionType reactAnimationOverride = StateReactionType.Default, Vector2 hitDirection = default, DamageSource damageSource = DamageSource.None)

@@ -63,7 +63,7 @@ public class TotemFire : MonoBehaviour, IPoolable<Vector3, Vector3, PlayerStateB
                 }
                 
                 var damageData = new DamageData(damage, 0, 2, ColorStorage.Effects.Fire.Ui, transform.position, 
-                        true, damagable, owner, StateReactionType.Default, Vector2.zero, true, source: DamageSource.ActiveItem);
+                        true, damagable, owner, StateReactionType.Default, Vector2.zero, true, damageSource: DamageSource.ActiveItem);
 
                 
                 damagable.DealDamage(damageData);

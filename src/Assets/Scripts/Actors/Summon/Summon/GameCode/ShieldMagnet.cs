@@ -116,7 +116,7 @@ public class ShieldMagnet : MonoBehaviour, IPoolable<PlayerStateBehaviour, float
                     {
                         var data = new DamageData(player.UltimateManager.WeaponUltimate.Damage, 0, 0, Color.white,
                             player.transform.position, false, x,
-                            player, StateReactionType.Empty, Vector2.zero, true, source: DamageSource.Ultimate);
+                            player, StateReactionType.Empty, Vector2.zero, true, damageSource: DamageSource.Ultimate);
                         if (player != null)
                             player.OnPreHit.OnNext(data);
                         var result = x.DealDamage(data);
