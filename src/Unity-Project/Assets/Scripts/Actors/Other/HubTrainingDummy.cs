@@ -63,8 +63,7 @@ namespace Actors.Other
                 0f,
                 0.5f,
                 "Attack",
-                null,
-                attackPointOffset: 11);
+                null);
 
             DamageState = new DamageState(
                 this,
