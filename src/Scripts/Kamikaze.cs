@@ -125,13 +125,13 @@ public sealed class Kamikaze : EnemyStateBehaviour
       .Where(health => health <= 0)
       .Delay(TimeSpan.FromMilliseconds(100))
       .Subscribe(_ => StateMachine.SetState(PrepareExplode))
-      .AddTo(Disposables);
+      .AddTo(disposable);
 
     CurrentState
       .Where(x => x != null)
       .Where(x => x.GetType() == typeof(DeathStateAI))
       .Subscribe(_ => OnDied.OnNext(LastDamageData.Value))
-      .AddTo(Disposables);
+      .AddTo(disposable);
     
     AddTransition(ComingState, IdleState, () => !ComingState.IsPerforming);
     AddTransition(IdleState, FollowState, () => Target.Value != null);

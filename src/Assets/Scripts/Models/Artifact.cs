@@ -59,7 +59,7 @@ public class Artifact : Player.Improvement<ArtifactSettings, ArtifactData>, IEqu
 
 	public override void Cancel()
 	{
-		Buffs.ForEach(buff => eeu.BuffManager.Remove(buff.GetType()));
+		Buffs.ForEach(buff => player.BuffManager.Remove(buff.GetType()));
 	}
 
 	public override void Dispose()

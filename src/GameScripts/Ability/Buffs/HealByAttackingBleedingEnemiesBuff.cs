@@ -50,9 +50,9 @@ namespace Buffs
         {
             int percentOfHeal = ImprovementSettings.HealPercent * ImprovementSavableData.Count;
 
-            float healthToHeal = eeu.StatsManagerPlayer.Health.MaxValue.Value * percentOfHeal / 100;
-            Effect effect = effectFactory.Create(typeof(HealEffect), 1, Mathf.Round(healthToHeal), 0, 0, Rarity.Common, eeu);
-            eeu.AddEffect(effect);
+            float healthToHeal = player.StatsManagerPlayer.Health.MaxValue.Value * percentOfHeal / 100;
+            Effect effect = effectFactory.Create(typeof(HealEffect), 1, Mathf.Round(healthToHeal), 0, 0, Rarity.Common, player);
+            player.AddEffect(effect);
         }
 
         protected override void CountChanged()

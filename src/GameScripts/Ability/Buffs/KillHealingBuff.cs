@@ -43,11 +43,11 @@ namespace Buffs
         private void Heal()
         {
             float healthToHeal = Mathf.Max(
-                eeu.StatsManagerPlayer.Health.MaxValue.Value * ImprovementSettings.HealPercent * ImprovementSavableData.Count / 100,
+                player.StatsManagerPlayer.Health.MaxValue.Value * ImprovementSettings.HealPercent * ImprovementSavableData.Count / 100,
                 1);
             Effect.Data healSettings = effectsSettings.GetSettings(typeof(HealEffect));
-            Effect effect = effectFactory.Create(typeof(HealEffect), 1, healthToHeal, 0, healSettings.LifeTime, Rarity.Common, eeu);
-            eeu.AddEffect(effect);
+            Effect effect = effectFactory.Create(typeof(HealEffect), 1, healthToHeal, 0, healSettings.LifeTime, Rarity.Common, player);
+            player.AddEffect(effect);
         }
 
         protected override void CountChanged()

@@ -33,7 +33,7 @@ public class QuestableSirinWasteland : QuestableObject
         {
             Destroy(sirin);
         }).AddTo(this);
-        arl.CurrentQuest.Where(quest => quest != null).SelectManyLatest(quest => Observable.Merge(quest.OnCompleted, quest.OnFailed)).Subscribe(_ =>
+        questManager.CurrentQuest.Where(quest => quest != null).SelectManyLatest(quest => Observable.Merge(quest.OnCompleted, quest.OnFailed)).Subscribe(_ =>
         {
             isNeedDestroy = true;
         }).AddTo(this);

@@ -13,6 +13,6 @@ public class QuestableLever : QuestableObject
 
         spriteRenderer.sprite = spriteUsed;
         
-        ark.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Viy/LeverSound", transform));
+        audioManager.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Viy/LeverSound", transform));
     }
 }

@@ -20,7 +20,7 @@ public class QuestableTugarin : QuestableObject
             Destroy(gameObject);
         }).AddTo(this);
         
-        arl.CurrentQuest.Where(quest => quest != null).SelectManyLatest(quest => Observable.Merge(quest.OnCompleted, quest.OnFailed)).Subscribe(_ =>
+        questManager.CurrentQuest.Where(quest => quest != null).SelectManyLatest(quest => Observable.Merge(quest.OnCompleted, quest.OnFailed)).Subscribe(_ =>
         {
             isNeedDestroy = true;
         }).AddTo(this);
@@ -33,11 +33,11 @@ public class QuestableTugarin : QuestableObject
     public override void Use(PlayerStateBehaviour playerStateBehaviour)
     {
         base.Use(playerStateBehaviour);
-        ark.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Tugarin/Act", transform));
+        audioManager.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Tugarin/Act", transform));
     }
 
     public void PlayCompleteSound()
     {
-        ark.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Tugarin/QuestComplete", transform));
+        audioManager.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Tugarin/QuestComplete", transform));
     }
 }

@@ -107,13 +107,13 @@ public sealed class Imp : EnemyStateBehaviour
             {
                 StateMachine.SetState(DeathState);
             })
-            .AddTo(_compositeDisposable);
+            .AddTo(disposable);
 
 
         CurrentState.Where(state => state == TeleportStateOut).Subscribe(a =>
         {
             transform.position = (MyVector.ToVector2(Target.Value.transform.position) + UnityEngine.Random.insideUnitCircle.normalized * teleportRadiusDistance);
-        }).AddTo(_compositeDisposable);
+        }).AddTo(disposable);
 
         // переходит в следующее состояние после окончании времени выполнения текущего состояния
         AddTransition(

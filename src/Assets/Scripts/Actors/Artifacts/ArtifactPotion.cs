@@ -19,7 +19,7 @@ namespace Custom
 
         public override void Apply(PlayerStateBehaviour player)
         {
-            eeu = player;
+            this.player = player;
             Buffs.ForEach(buff => buff.Apply(player));
         }
 

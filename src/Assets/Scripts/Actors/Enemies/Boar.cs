@@ -102,7 +102,7 @@ public sealed class Boar : EnemyStateBehaviour
 				.Where(health => health <= 0)
 				.Delay(TimeSpan.FromMilliseconds(100))
 				.Subscribe(_ => StateMachine.SetState(DeathState))
-				.AddTo(_disposables);
+				.AddTo(disposable);
 
 		AddTransition(ComingState, IdleState, () => !ComingState.IsPerforming);
 		AddTransition(IdleState, FollowState,

@@ -133,7 +133,7 @@ public sealed class PechenegArcher : EnemyStateBehaviour
 				.Where(health => health <= 0)
 				.Delay(TimeSpan.FromMilliseconds(100))
 				.Subscribe(_ => StateMachine.SetState(DeathState))
-				.AddTo(_disposables);
+				.AddTo(disposable);
 
 		CurrentState
 				.Where(x => x == AttackState)
@@ -148,7 +148,7 @@ public sealed class PechenegArcher : EnemyStateBehaviour
 							   arrowPool.Spawn(AttackPoint.position, direction,
 											   gameObject);
 						   })
-				.AddTo(_disposables);
+				.AddTo(disposable);
 
 		AddTransition(IdleState, FollowState,
 					  isNotIdlingStay());

@@ -23,7 +23,7 @@ public class QuestableViy : QuestableObject
             Destroy(gameObject);
         }).AddTo(this);
         
-        arl.CurrentQuest.Where(quest => quest != null).SelectManyLatest(quest => Observable.Merge(quest.OnCompleted, quest.OnFailed)).Subscribe(_ =>
+        questManager.CurrentQuest.Where(quest => quest != null).SelectManyLatest(quest => Observable.Merge(quest.OnCompleted, quest.OnFailed)).Subscribe(_ =>
         {
             isNeedDestroy = true;
         }).AddTo(this);
@@ -40,7 +40,7 @@ public class QuestableViy : QuestableObject
 
         base.Use(playerStateBehaviour);
 
-        ark.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Viy/Act", transform));
+        audioManager.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Viy/Act", transform));
 
         used = true;
     }
@@ -48,6 +48,6 @@ public class QuestableViy : QuestableObject
     public void PullLever()
     {
         animator.Play("LeverAction");
-        ark.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Viy/LeverSound", transform));
+        audioManager.Play(new Models.FmodAudioData("Actors/NPC/WastelandGeneration/Viy/LeverSound", transform));
     }
 }

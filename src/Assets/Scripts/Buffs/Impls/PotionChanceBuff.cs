@@ -37,7 +37,7 @@ namespace Buffs
         public override void Cancel()
         {
             base.Cancel();
-            eeu.StatsManagerPlayer.KnownPotionChence.DeleteModifier(modifiableValueData);
+            player.StatsManagerPlayer.KnownPotionChence.DeleteModifier(modifiableValueData);
         }
         
         private void SetModifier()

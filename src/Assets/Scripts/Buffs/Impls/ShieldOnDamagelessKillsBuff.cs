@@ -48,7 +48,7 @@ namespace Buffs
         private void OnKillEnemy(DamageResponseData response)
         {
             var shieldTypeName = typeof(ShieldEffect).ToString();
-            if (!eeu.EffectManager.EffectDict.ContainsKey(shieldTypeName))
+            if (!player.EffectManager.EffectDict.ContainsKey(shieldTypeName))
             {
                 ImprovementSavableData.KilledCount++;
             }
@@ -75,16 +75,16 @@ namespace Buffs
         private void ApplyShield()
         {
             var shieldTypeName = typeof(ShieldEffect).ToString();
-            if (!eeu.EffectManager.EffectDict.ContainsKey(shieldTypeName))
+            if (!player.EffectManager.EffectDict.ContainsKey(shieldTypeName))
             {
                 var shieldEffect = (ShieldEffect)effectFactory.Create(
                     typeof(ShieldEffect),
                     1,
-                    eeu);
+                    player);
                 
                 shieldEffect.ShieldData.Value = ImprovementSettings.ShieldValue * ImprovementSavableData.Count;
                 
-                eeu.AddEffect(shieldEffect);
+                player.AddEffect(shieldEffect);
             }
         }
 

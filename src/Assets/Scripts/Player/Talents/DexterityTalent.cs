@@ -39,7 +39,7 @@ namespace Talents
         public override void Cancel()
         {
             base.Cancel();
-            eeu.StatsManagerPlayer.DodgePercent.DeleteModifier(DexterityData);
+            player.StatsManagerPlayer.DodgePercent.DeleteModifier(DexterityData);
         }
 
 

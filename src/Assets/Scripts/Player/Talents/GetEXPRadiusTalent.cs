@@ -39,7 +39,7 @@ namespace Talents
         public override void Cancel()
         {
             base.Cancel();
-            eeu.StatsManagerPlayer.ExpMagnetRadius.DeleteModifier(radiusData);
+            player.StatsManagerPlayer.ExpMagnetRadius.DeleteModifier(radiusData);
         }
 
         private readonly ModifiableValueData radiusData;

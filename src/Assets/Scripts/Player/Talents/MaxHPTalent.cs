@@ -43,8 +43,8 @@ namespace Talents
         public override void Cancel()
         {
             base.Cancel();
-            eeu.StatsManagerPlayer.Health.MaxValue.DeleteModifier(hpData);
-            eeu.StatsManagerPlayer.Health.ChangeTo(eeu.StatsManagerPlayer.Health.MaxValue.Value);
+            player.StatsManagerPlayer.Health.MaxValue.DeleteModifier(hpData);
+            player.StatsManagerPlayer.Health.ChangeTo(player.StatsManagerPlayer.Health.MaxValue.Value);
         }
         
         private readonly ModifiableValueData hpData;

@@ -39,7 +39,7 @@ namespace Talents
 
         public override void Cancel()
         {
-            eeu.StatsManagerPlayer.Stamina.MaxValue.DeleteModifier(MaxStaminaData);
+            player.StatsManagerPlayer.Stamina.MaxValue.DeleteModifier(MaxStaminaData);
             base.Cancel();
         }
 

@@ -39,7 +39,7 @@ namespace Talents
 
         public override void Cancel()
         {
-            eeu.StatsManagerPlayer.RewardMultiplier.DeleteModifier(moneyData);
+            player.StatsManagerPlayer.RewardMultiplier.DeleteModifier(moneyData);
             base.Cancel();
         }
 

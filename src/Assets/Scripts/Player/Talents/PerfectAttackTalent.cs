@@ -49,8 +49,8 @@ namespace Talents
         public override void Cancel()
         {
             base.Cancel();
-            eeu.StatsManagerPlayer.AttackStats.PerfectMultiplier.DeleteModifier(perfectAttackData);
-            eeu.StatsManagerPlayer.ShootStats.PerfectMultiplier.DeleteModifier(perfectShootData);
+            player.StatsManagerPlayer.AttackStats.PerfectMultiplier.DeleteModifier(perfectAttackData);
+            player.StatsManagerPlayer.ShootStats.PerfectMultiplier.DeleteModifier(perfectShootData);
         }
 
         private readonly ModifiableValueData perfectAttackData;

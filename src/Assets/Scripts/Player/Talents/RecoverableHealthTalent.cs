@@ -39,7 +39,7 @@ namespace Talents
         public override void Cancel()
         {
             base.Cancel();
-            eeu.StatsManagerPlayer.Health.DeleteModifier(healthData);
+            player.StatsManagerPlayer.Health.DeleteModifier(healthData);
         }
 
         private readonly ModifiableValueData healthData;

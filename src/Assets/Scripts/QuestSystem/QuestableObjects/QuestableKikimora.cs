@@ -25,7 +25,7 @@ public class QuestableKikimora : QuestableObject
                 Destroy(gameObject);
             }).AddTo(this);
 
-        arl.CurrentQuest
+        questManager.CurrentQuest
             .Where(quest => quest != null)
             .SelectManyLatest(quest => quest.OnCompleted.Merge(quest.OnFailed))
             .Subscribe(_ =>
@@ -33,11 +33,11 @@ public class QuestableKikimora : QuestableObject
                 isNeedDestroy = true;
             }).AddTo(this);
 
-        if (arl.CurrentQuest.Value is ExchangeWithKikimoraQuest exchangeWithKikimoraQuest)
+        if (questManager.CurrentQuest.Value is ExchangeWithKikimoraQuest exchangeWithKikimoraQuest)
         {
             exchangeWithKikimoraQuest.OnCompleted.First().Subscribe(_ =>
             {
-                ark.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Kikimora/QuestComplete", transform));
+                audioManager.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Kikimora/QuestComplete", transform));
             }).AddTo(this);
         }
     }
@@ -45,6 +45,6 @@ public class QuestableKikimora : QuestableObject
     public override void Use(PlayerStateBehaviour player)
     {
         base.Use(player);
-        ark.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Kikimora/Act", transform));
+        audioManager.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Kikimora/Act", transform));
     }
 }

@@ -25,7 +25,7 @@ public class QuestableMermaid : QuestableObject
                 Destroy(gameObject);
             }).AddTo(this);
 
-        arl.CurrentQuest
+        questManager.CurrentQuest
             .Where(quest => quest != null)
             .SelectManyLatest(quest => quest.OnCompleted.Merge(quest.OnFailed))
             .Subscribe(_ =>
@@ -33,17 +33,17 @@ public class QuestableMermaid : QuestableObject
                 isNeedDestroy = true;
             }).AddTo(this);
 
-        if (arl.CurrentQuest.Value is MermaidHolyWaterQuest mermaidHolyWater)
+        if (questManager.CurrentQuest.Value is MermaidHolyWaterQuest mermaidHolyWater)
         {
             mermaidHolyWater.OnCompleted.First().Subscribe(_ =>
             {
-                ark.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Mermaid/QuestComplete", transform));
+                audioManager.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Mermaid/QuestComplete", transform));
             }).AddTo(this);
         }
     }
     public override void Use(PlayerStateBehaviour player)
     {
         base.Use(player);
-        ark.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Mermaid/Act", transform));
+        audioManager.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Mermaid/Act", transform));
     }
 }

@@ -30,7 +30,7 @@ public class QuestablePolkan : QuestableObject
                 Destroy(polkan);
             }).AddTo(this);
 
-        arl.CurrentQuest
+        questManager.CurrentQuest
             .Where(quest => quest != null)
             .SelectManyLatest(quest => quest.OnCompleted.Merge(quest.OnFailed))
             .Subscribe(_ =>
@@ -38,12 +38,12 @@ public class QuestablePolkan : QuestableObject
                 isNeedDestroy = true;
             }).AddTo(this);
 
-        RescuePolkan(arl.QuestIsCompleted(QuestType));
-        if (arl.CurrentQuest.Value is DefendPolkanQuest polkanQuest)
+        RescuePolkan(questManager.QuestIsCompleted(QuestType));
+        if (questManager.CurrentQuest.Value is DefendPolkanQuest polkanQuest)
         {
             polkanQuest.OnCompleted.First().Subscribe(_ =>
             {
-                ark.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Polkan/QuestComplete", transform));
+                audioManager.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Polkan/QuestComplete", transform));
             }).AddTo(this);
         }
     }
@@ -52,7 +52,7 @@ public class QuestablePolkan : QuestableObject
     {
         base.Use(playerStateBehaviour);
 
-        ark.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Polkan/Act", transform));
+        audioManager.Play(new FmodAudioData("Actors/NPC/SwampGeneration/Polkan/Act", transform));
     }
 
     public void RescuePolkan(bool status)

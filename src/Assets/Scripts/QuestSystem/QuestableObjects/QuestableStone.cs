@@ -62,7 +62,7 @@ public class QuestableStone : QuestableObject, IDamagable
             .Subscribe(_ =>
             {
                 var path = isBurn ? "SFX/FireStart" : "SFX/ShieldBlock";
-                ark.Play(new FmodAudioData(path, transform));
+                audioManager.Play(new FmodAudioData(path, transform));
                 if (isBurn)
                     isSoundPlayed = true;
             }).AddTo(this);

@@ -37,13 +37,13 @@ public class QuestableYaga : QuestableObject
             var questData = questFactory.GetResettableQuestData(yaga.QuestType);
             var quest = questFactory.Create(questData);
             questManager.CurrentQuest.Value = quest;
-            questManager.CurrentQuest.Value.Apply(arj);
+            questManager.CurrentQuest.Value.Apply(playersManager);
 
             if (questManager.CurrentQuest.Value is YagaHealthQuest yagaQuest)
             {
                 yagaQuest.OnCompleted.Subscribe(_ =>
                 {
-                    ark.Play(new FmodAudioData("SFX/Swamp_Hub/YagaApplyed", transform));
+                    audioManager.Play(new FmodAudioData("SFX/Swamp_Hub/YagaApplyed", transform));
                     yaga.enabled = true;
                     enabled = false;
                     disposable.Clear();
@@ -69,6 +69,6 @@ public class QuestableYaga : QuestableObject
     public override void Use(PlayerStateBehaviour player)
     {
         base.Use(player);
-        ark.Play(new FmodAudioData("Actors/NPC/SwampBase/BabaYaga/Act", transform));
+        audioManager.Play(new FmodAudioData("Actors/NPC/SwampBase/BabaYaga/Act", transform));
     }
 }

@@ -31,7 +31,7 @@ public class SirinGate : QuestableObject
                 Destroy(gameObject);
             }).AddTo(this);
 
-        arl.CurrentQuest
+        questManager.CurrentQuest
             .Where(quest => quest != null)
             .SelectManyLatest(quest => quest.OnCompleted.Merge(quest.OnFailed))
             .Subscribe(_ =>
@@ -43,18 +43,18 @@ public class SirinGate : QuestableObject
     public override void Use(PlayerStateBehaviour playerStateBehaviour)
     {
         base.Use(playerStateBehaviour);
-        if (ignoreQuest || arl.CurrentQuest.Value is RescueSirinQuest rescueSirinQuest && rescueSirinQuest.AllKeysFound)
+        if (ignoreQuest || questManager.CurrentQuest.Value is RescueSirinQuest rescueSirinQuest && rescueSirinQuest.AllKeysFound)
         {
             foreach (var sprite in gateSprites)
             {
                 sprite.DOFade(0, 1).OnComplete(() => sprite.gameObject.SetActive(false));
             }
             EnableInterface(false, "Talk");
-            ark.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Sirin/CageOut", transform));
+            audioManager.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Sirin/CageOut", transform));
         }
         else
         {
-            ark.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Sirin/SirinAct", transform));
+            audioManager.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Sirin/SirinAct", transform));
 
         }
     }

@@ -37,9 +37,9 @@ namespace Buffs
             if (!response.IsCritical)
                 return;
 
-            var healValue = eeu.StatsManagerPlayer.Health.MaxValue.Value * CalculateValue();
-            var effect = effectFactory.Create(typeof(HealEffect), 1, healValue, 0, 0, Rarity.Common, eeu);
-            eeu.AddEffect(effect);
+            var healValue = player.StatsManagerPlayer.Health.MaxValue.Value * CalculateValue();
+            var effect = effectFactory.Create(typeof(HealEffect), 1, healValue, 0, 0, Rarity.Common, player);
+            player.AddEffect(effect);
         }
 
         private float CalculateValue()

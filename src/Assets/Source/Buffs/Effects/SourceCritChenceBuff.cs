@@ -52,7 +52,7 @@ namespace Buffs
 
         public override void Cancel()
         {
-            eeu.StatsManagerPlayer.CritChance.DeleteModifier(statModel);
+            player.StatsManagerPlayer.CritChance.DeleteModifier(statModel);
         }
 
         protected override void CountChanged()

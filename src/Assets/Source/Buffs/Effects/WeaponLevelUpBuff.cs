@@ -30,13 +30,13 @@ namespace Buffs
         {
             if (ImprovementSavableData.Count > preLevel)
             {
-                TryLevelUp(eeu.Inventory.PrimaryWeaponView.Value);
-                TryLevelUp(eeu.Inventory.SecondaryWeaponView.Value);
+                TryLevelUp(player.Inventory.PrimaryWeaponView.Value);
+                TryLevelUp(player.Inventory.SecondaryWeaponView.Value);
             }
             else
             {
-                TryLevelDown(eeu.Inventory.PrimaryWeaponView.Value);
-                TryLevelDown(eeu.Inventory.SecondaryWeaponView.Value);
+                TryLevelDown(player.Inventory.PrimaryWeaponView.Value);
+                TryLevelDown(player.Inventory.SecondaryWeaponView.Value);
             }
 
             preLevel = ImprovementSavableData.Count;
@@ -57,8 +57,8 @@ namespace Buffs
             base.Cancel();
             for (int i = 0; i < ImprovementSavableData.Count; i++)
             {
-                TryLevelDown(eeu.Inventory.PrimaryWeaponView.Value);
-                TryLevelDown(eeu.Inventory.SecondaryWeaponView.Value);
+                TryLevelDown(player.Inventory.PrimaryWeaponView.Value);
+                TryLevelDown(player.Inventory.SecondaryWeaponView.Value);
             }
         }
 

@@ -34,7 +34,7 @@ public class DashStaminaBuff : Buff<DashStaminaBuff.Settings, DashStaminaBuff.Da
     {
         base.Cancel();
 
-        this.eeu.StatsManagerPlayer.DashStaminaCost.DeleteModifier(this.modifiableValueData);
+        this.player.StatsManagerPlayer.DashStaminaCost.DeleteModifier(this.modifiableValueData);
     }
 
     [Serializable]

@@ -40,7 +40,7 @@ namespace WarriorJumpPerks
         public override void Cancel()
         {
             base.Cancel();
-            if (eeu is Warrior warrior)
+            if (player is Warrior warrior)
             {
                 warrior.StunDuration.DeleteModifier(modifiableData);
             }

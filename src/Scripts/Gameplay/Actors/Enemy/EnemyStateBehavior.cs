@@ -25,14 +25,7 @@ public abstract class EnemyStateBehaviour : StateBehaviour, IDisposable
     protected CameraManager cameraManager;
     protected LayerMask attackLayer;
     protected CompositeDisposable targetDisposable = new CompositeDisposable();
-    protected CompositeDisposable aqm = new CompositeDisposable();
-    protected CompositeDisposable disposable => aqm;
-    protected CompositeDisposable disposables => aqm;
-    protected CompositeDisposable Disposables => aqm;
-    protected CompositeDisposable _disposables => aqm;
-    protected CompositeDisposable compositeDisposable => aqm;
-    protected CompositeDisposable _compositeDisposable => aqm;
-    protected CompositeDisposable _subscriptions => aqm;
+    protected CompositeDisposable disposable = new CompositeDisposable();
     public NavMeshAgent Agent;
 
     [SerializeField] protected bool autoSearchTarget = true;
@@ -87,7 +80,7 @@ public abstract class EnemyStateBehaviour : StateBehaviour, IDisposable
                 .Subscribe(_ =>
                 {
                     overlapRadius = 25f;
-                }).AddTo(aqm);
+                }).AddTo(disposable);
         }
             
         spawnPoints = spawnPointsContainer.SpawnPoints;
@@ -195,8 +188,8 @@ public abstract class EnemyStateBehaviour : StateBehaviour, IDisposable
                 position.z = -1;
                 SpriteRenderer.transform.position = position;
                 targetDisposable.Clear();
-                aqm.Clear();
-            }).AddTo(aqm);
+                disposable.Clear();
+            }).AddTo(disposable);
     }
 
     public override DamageResponseData DealDamage(DamageData damageData)
@@ -205,7 +198,7 @@ public abstract class EnemyStateBehaviour : StateBehaviour, IDisposable
 
         if (damageData.Owner is PlayerStateBehaviour player)
         {
-            arr.OnEnemyPreHitEvent.OnNext(damageData);
+            globalEventManager.OnEnemyPreHitEvent.OnNext(damageData);
 
             string weaponName = player.WeaponView != null ? player.WeaponView.Weapon.NameKey : player.BowView.Bow.NameKey;
             
@@ -223,7 +216,7 @@ public abstract class EnemyStateBehaviour : StateBehaviour, IDisposable
         }
 
         if (response.IsKilled)
-            arr.OnEnemyDiedEvent.OnNext(damageData);
+            globalEventManager.OnEnemyDiedEvent.OnNext(damageData);
 
         return response;
     }
@@ -253,7 +246,7 @@ public abstract class EnemyStateBehaviour : StateBehaviour, IDisposable
 
     public void Dispose()
     {
-        aqm?.Dispose();
+        disposable?.Dispose();
         targetDisposable?.Dispose();
     }
 

@@ -13,9 +13,7 @@ namespace Player {
         public TSettings ImprovementSettings { get; }
         public TData ImprovementSavableData { get; protected set; }
         protected CompositeDisposable disposable = new CompositeDisposable();
-        protected PlayerStateBehaviour eeu;
-        protected PlayerStateBehaviour PlayerOwner => eeu;
-        protected PlayerStateBehaviour player => eeu;
+        protected PlayerStateBehaviour player;
         
         public Improvement(TSettings improvementSettings, TData improvementSavableData) {
             ImprovementSettings    = improvementSettings;
@@ -23,7 +21,7 @@ namespace Player {
         }
         
         public virtual void Apply(PlayerStateBehaviour player) {
-            eeu = player;
+            this.player = player;
         }
         
         public virtual void Cancel() {

@@ -99,7 +99,6 @@ public abstract class StateBehaviour : MonoBehaviour, IStatsValidator, ICommunic
     protected bool canWaterHandling;
 
     protected GlobalEventManager globalEventManager;
-    protected GlobalEventManager arr => globalEventManager;
 
     [Inject]
     public void Init(StatsManager statsManager, AudioManagerFmod audioManager, Managers.ResourcesManager resourcesManager,

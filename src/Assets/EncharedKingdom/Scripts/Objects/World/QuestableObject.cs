@@ -19,9 +19,6 @@ public abstract class QuestableObject : MonoBehaviour, IActionable
     protected PlayersManager playersManager;
     protected AudioManagerFmod audioManager;
     protected QuestManager questManager;
-    protected PlayersManager arj => playersManager;
-    protected AudioManagerFmod ark => audioManager;
-    protected QuestManager arl => questManager;
 
     protected abstract bool isNeedSeenSound { get; }
     protected virtual string seeSound => null;

@@ -325,12 +325,12 @@ public sealed class Werewolf : EnemyStateBehaviour
 
         // Сбрасываем счетчик побегов
         StateMachine.currentState.Where(state => state == EscapeStayState || state == EscapeFoursState)
-            .Subscribe(_ => escapeCounter = 0).AddTo(compositeDisposable);
+            .Subscribe(_ => escapeCounter = 0).AddTo(disposable);
 
         // После каждой атаки и после получения урона на первой фазе пробуем убежать
         StateMachine.currentState.Where(state => escapeCounter < maxEscapeCounter && (state == AttackStayState
             || state == AttackJumpStayState || state == DamageStayState))
-            .Subscribe(_ => escapeCounter++).AddTo(compositeDisposable);
+            .Subscribe(_ => escapeCounter++).AddTo(disposable);
 
         // Оборотень издал вой - наложил баф
         StateMachine.currentState.Where(state => state == CryState)
@@ -338,16 +338,16 @@ public sealed class Werewolf : EnemyStateBehaviour
             {
                 AddWerewolfBufEffect();
                 cryCounter = 0;
-            }).AddTo(compositeDisposable);
+            }).AddTo(disposable);
 
         // После Каждого побега на второй фазе пробуем завыть
         StateMachine.currentState.Where(state => cryCounter < maxCryCounter && state == EscapeFoursState)
-            .Subscribe(_ => cryCounter++).AddTo(compositeDisposable);
+            .Subscribe(_ => cryCounter++).AddTo(disposable);
 
         // Смерть
         StatsManager.Health.ObservableValue.Skip(1).Where(health => health <= 0)
         .Delay(TimeSpan.FromMilliseconds(100)).Select(a => phase.Value == 0 ? DeathStayState : DeathFoursState)
-        .Subscribe(state => StateMachine.SetState(state)).AddTo(compositeDisposable);
+        .Subscribe(state => StateMachine.SetState(state)).AddTo(disposable);
 
         // Переход на вторую фазу
         StatsManager.Health.ObservableValue.Skip(1)
@@ -361,7 +361,7 @@ public sealed class Werewolf : EnemyStateBehaviour
                 RetreatStateDefault = JumpBackFoursState;
                 IdleStateDefault = IdleFoursState;
                 StateMachine.SetState(IdleFoursState);
-            }).AddTo(compositeDisposable);
+            }).AddTo(disposable);
 
         //Первая фаза
         AddTransition(ComingStayState, IdleStayState, () => !ComingStayState.IsPerforming && phase.Value == 0);

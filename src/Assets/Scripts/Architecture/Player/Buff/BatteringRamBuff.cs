@@ -159,10 +159,10 @@ namespace Buffs
         private void EnablePlayer(bool status)
         {
             playerViews.ForEach(x => x.SetActive(status));
-            eeu.gameObject.layer = status ? playerLayer : batteringRamLayer;
-            eeu.DamageImmunity = !status;
+            player.gameObject.layer = status ? playerLayer : batteringRamLayer;
+            player.DamageImmunity = !status;
             isAction = !status;
-            eeu.ArtifactManager.ActionableInProgress.SetValueAndForceNotify(!status);
+            player.ArtifactManager.ActionableInProgress.SetValueAndForceNotify(!status);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Buffs
             // Обновление после того, как буфф был взят изнутри интерфейса прокачки.
             disposable.Dispose();
             disposable = new CompositeDisposable();
-            Apply(eeu);
+            Apply(player);
         }
 
         public override void Apply(PlayerStateBehaviour player)

@@ -54,7 +54,7 @@ namespace Buffs
         {
             base.Cancel();
             
-            eeu.StatsManagerPlayer.Damage.DeleteModifier(modifiableValueData);
+            player.StatsManagerPlayer.Damage.DeleteModifier(modifiableValueData);
         }
     }
 }

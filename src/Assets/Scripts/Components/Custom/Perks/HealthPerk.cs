@@ -40,7 +40,7 @@ namespace Perks
         {
             base.Cancel();
             
-            PlayerOwner.StatsManagerPlayer.Health.MaxValue.DeleteModifier(maxHealthModifier);
+            player.StatsManagerPlayer.Health.MaxValue.DeleteModifier(maxHealthModifier);
         }
 
         protected override void OnUpgrade()

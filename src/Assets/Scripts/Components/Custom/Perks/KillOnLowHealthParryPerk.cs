@@ -42,11 +42,11 @@ namespace Perks
             {
                 var damageData = new DamageData(
                     stats.Health.Value,
-                    PlayerOwner.StatsManagerPlayer.CritChance.Value,
-                    PlayerOwner.StatsManagerPlayer.CritMultiplier.Value,
-                    Color.white, ((Component)PlayerOwner).transform.position,
+                    player.StatsManagerPlayer.CritChance.Value,
+                    player.StatsManagerPlayer.CritMultiplier.Value,
+                    Color.white, ((Component)player).transform.position,
                     true,
-                    damagableBehavior, PlayerOwner, StateReactionType.Default, default(Vector2), true, null,
+                    damagableBehavior, player, StateReactionType.Default, default(Vector2), true, null,
                     DamageSource.SecondarySkill);
                 
                 damagableBehavior.DealDamage(damageData);

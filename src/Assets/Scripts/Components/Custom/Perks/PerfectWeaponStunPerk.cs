@@ -36,11 +36,11 @@ namespace Perks
         {
             if (response.RawData.Target is ICommunicate communicate)
             {
-                communicate.GetBehaviorManager()?.Stun(((Component)PlayerOwner).transform, stunForce, CalculateValue(),
+                communicate.GetBehaviorManager()?.Stun(((Component)player).transform, stunForce, CalculateValue(),
                     new FmodAudioData[]
                     {
-                        new FmodAudioData("SFX/ShieldBlock", ((Component)PlayerOwner).transform),
-                        new FmodAudioData("SFX/ShieldStun", ((Component)PlayerOwner).transform)
+                        new FmodAudioData("SFX/ShieldBlock", ((Component)player).transform),
+                        new FmodAudioData("SFX/ShieldStun", ((Component)player).transform)
                     },
                     20f
                 );

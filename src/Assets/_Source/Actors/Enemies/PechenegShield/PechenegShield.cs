@@ -144,7 +144,7 @@ public sealed class PechenegShield : EnemyStateBehaviour
                     .Where(health => health <= 0)
                     .Delay(TimeSpan.FromMilliseconds(100))
                     .Subscribe(_ => StateMachine.SetState(DeathState))
-                    .AddTo(_disposables);
+                    .AddTo(disposable);
 
         Observable.EveryUpdate()
                   .Where(_ => CurrentState.Value == AttackSkillState)
@@ -155,7 +155,7 @@ public sealed class PechenegShield : EnemyStateBehaviour
                        lastStepTime = x;
                        AudioManagerFmod.Play(new Models.FmodAudioData("Actors/Enemies/PechenegShield/ShieldStep", transform));
                    })
-                  .AddTo(_disposables);
+                  .AddTo(disposable);
         
         AddTransition(
             IdleState,

@@ -132,7 +132,7 @@ public sealed class Rabbit : EnemyStateBehaviour
                     .Where(health => health <= 0)
                     .Delay(TimeSpan.FromMilliseconds(100))
                     .Subscribe(_ => StateMachine.SetState(DeathState))
-                    .AddTo(_disposables);
+                    .AddTo(disposable);
         
         AddTransition(
             ComingState,

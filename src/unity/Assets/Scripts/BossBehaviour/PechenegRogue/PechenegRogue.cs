@@ -172,7 +172,7 @@ public sealed class PechenegRogue : EnemyStateBehaviour
                     .Subscribe(_ =>
                     {
                         StateMachine.SetState(DeathState);
-                    }).AddTo(aqm);
+                    }).AddTo(disposable);
       
         CurrentState.Where(x => x != null && x == ThrowState).Subscribe(currentState =>
         {
@@ -189,7 +189,7 @@ public sealed class PechenegRogue : EnemyStateBehaviour
                 Vector3 direction = new Vector3(Mathf.Sin(angleInRad), -Mathf.Cos(angleInRad));
                 knifePool.Spawn(transform.position, direction, gameObject);
             }
-        }).AddTo(aqm);
+        }).AddTo(disposable);
 
         AddTransition(IdleState, FollowState, isNotIdlingStay());
         AddTransition(DashState, FollowState, IsNotDashing());

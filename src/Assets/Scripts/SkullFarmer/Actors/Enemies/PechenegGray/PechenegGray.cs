@@ -102,7 +102,7 @@ public sealed class PechenegGray : EnemyStateBehaviour
             .Subscribe(_ =>
             {
                 StateMachine.SetState(DeathState);
-            }).AddTo(_subscriptions);
+            }).AddTo(disposable);
         
         AddTransition(IdleState, FollowState, isNotIdlingStay());
         AddTransition(DashState, FollowState, IsNotDashing());

@@ -98,7 +98,7 @@ public sealed class PechenegRed : EnemyStateBehaviour
             .Subscribe(_ =>
             {
                 StateMachine.SetState(DeathState);
-            }).AddTo(_subscriptions);
+            }).AddTo(disposable);
         
         AddTransition(IdleState, FollowState, isNotIdlingStay());
         AddTransition(FollowState, PrepareDashState, IsPreparingDash());

@@ -216,7 +216,7 @@ public sealed class Leshy : EnemyStateBehaviour
         Target.Subscribe(x =>
         {
             targetStateBehaviour = x == null ? null : x.GetComponent<StateBehaviour>();
-        }).AddTo(disposables);
+        }).AddTo(disposable);
         CurrentState.Where(x => x != null).Subscribe(currentState =>
         {
             IsTargetable = !isImmunity;
@@ -224,8 +224,8 @@ public sealed class Leshy : EnemyStateBehaviour
             UiActorManager.SetHealthSliderVisibility(!isImmunity);
 
             gameObject.layer = isImmunity ? LayerMask.NameToLayer("Default") : LayerMask.NameToLayer("Enemy");
-        }).AddTo(disposables);
-        StatsManager.Health.ObservableValue.Skip(1).Where(health => health <= 0).Delay(TimeSpan.FromMilliseconds(100)).Subscribe(_ => StateMachine.SetState(DeathState)).AddTo(disposables);
+        }).AddTo(disposable);
+        StatsManager.Health.ObservableValue.Skip(1).Where(health => health <= 0).Delay(TimeSpan.FromMilliseconds(100)).Subscribe(_ => StateMachine.SetState(DeathState)).AddTo(disposable);
 
         AddTransition(
             ComingState,

@@ -70,7 +70,7 @@ public class QuestableBrownie : QuestableObject
             {
                 isGotchas = true;
                 timerText.gameObject.SetActive(false);
-                ark.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Brownies/Caught", transform));
+                audioManager.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Brownies/Caught", transform));
                 Use(player);
             }).AddTo(this);
 
@@ -80,15 +80,15 @@ public class QuestableBrownie : QuestableObject
             {
                 isStarted = true;
 
-                ark.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Brownies/Seen", transform));
-                ark.Play(new FmodAudioData("Actors/Players/Walking", transform));
+                audioManager.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Brownies/Seen", transform));
+                audioManager.Play(new FmodAudioData("Actors/Players/Walking", transform));
 
                 dialogueController.StartDialogue(browniesQuest.CreateDialogue(), transform.position, player, () => { });
                 dialogueController.SetParent(transform);
 
                 Observable
                     .Interval(TimeSpan.FromSeconds(stepInterval))
-                    .Subscribe(_ => ark.Play(new FmodAudioData("Actors/Players/Walking", transform)))
+                    .Subscribe(_ => audioManager.Play(new FmodAudioData("Actors/Players/Walking", transform)))
                     .AddTo(this);
             }).AddTo(this);
 

@@ -34,12 +34,12 @@ public class QuestableSilvan : QuestableObject
             .Subscribe(_ => Destroy(gameObject))
             .AddTo(this);
 
-        arl.CurrentQuest.Where(quest => quest != null)
+        questManager.CurrentQuest.Where(quest => quest != null)
             .SelectManyLatest(quest => Observable.Merge(quest.OnCompleted, quest.OnFailed))
             .Subscribe(_ => isNeedDestroy = true)
             .AddTo(this);
 
-        if (arl.CurrentQuest.Value is FindSilvanQuest quest)
+        if (questManager.CurrentQuest.Value is FindSilvanQuest quest)
         {
             SetState(quest.QuestSettings.ID);
             quest.OnCompleted.Subscribe(SetState).AddTo(this);
@@ -50,19 +50,19 @@ public class QuestableSilvan : QuestableObject
     {
         base.Use(player);
 
-        if (arl.CurrentQuest.Value is FindSilvanQuest silvanQuest)
+        if (questManager.CurrentQuest.Value is FindSilvanQuest silvanQuest)
         {
             var artifactSettings = silvanQuest.QuestSettings.ArtifactSettings;
             if (!player.BuffManager.Buffs.ContainsKey(artifactSettings.Buffs.First()))
-                ark.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Silvan/ActComplete", transform));
+                audioManager.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Silvan/ActComplete", transform));
             else
-                ark.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Silvan/ActNonComplete", transform));
+                audioManager.Play(new FmodAudioData("Actors/NPC/ForestGeneration/Silvan/ActNonComplete", transform));
         }
     }
 
     private void SetState(string id)
     {
-        var questIsEnded = arl.QuestIsCompleted(id);
+        var questIsEnded = questManager.QuestIsCompleted(id);
         
         open.SetActive(questIsEnded);
         closed.SetActive(!questIsEnded);
