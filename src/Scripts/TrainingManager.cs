@@ -5,11 +5,8 @@ public class TrainingManager : MonoBehaviour
 {
     [SerializeField] private GameObject[] trainingPanels = new GameObject[0];
 
-    public int CurrentTraining { get; private set; } = -1;
-
     public void StartTraining(int index)
     {
-        CurrentTraining = index;
         for (var i = 0; i < trainingPanels.Length; i++)
             trainingPanels[i].SetActive(i == index);
 

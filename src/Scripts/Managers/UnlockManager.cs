@@ -55,7 +55,6 @@ namespace Managers
 
             UnlockedData = new
             (
-                new Dictionary<string, GameUnlockData.PlayerUnlockData>(),
                 new List<string>(),
                 new List<string>(),
                                     defaultUnlockedPerks,

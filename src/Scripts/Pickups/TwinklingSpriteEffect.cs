@@ -12,8 +12,6 @@ public class TwinklingSpriteEffect : MonoBehaviour
     private Color[] originalColors;
     private float phase;
 
-    public float Speed => speed;
-
     private void Awake()
     {
         if (spriteRenderers == null || spriteRenderers.Length == 0)

@@ -12,7 +12,6 @@ namespace Models
         public string Path { get; }
         public Transform Transform { get; }
         public Dictionary<string, float> Parameters { get; }
-        public float OverlapDurationMin { get; }
         public bool IsNeedToAttach { get; }
         public bool IsNeedToAutoRelease { get; }
 
@@ -22,7 +21,6 @@ namespace Models
             Path = path ?? string.Empty;
             Transform = is2d ? null : transform;
             Parameters = parameters;
-            OverlapDurationMin = overlapDurationMin;
             IsNeedToAttach = isNeedToAttach;
             IsNeedToAutoRelease = isAutoRelease;
         }
