@@ -3,7 +3,7 @@ using System;
 namespace Custom
 {
     /// <summary>
-    /// Улучшение игрока (перк, талант, артефакт, благословение): применяется к игроку, отменяется и сохраняет свои данные.
+    /// An improvement of the player (perk, talent, artifact, blessing): applied to the player, cancelled, and keeps its own data.
     /// </summary>
     public interface IImprovement<TData> : IDisposable
     {

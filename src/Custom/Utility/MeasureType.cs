@@ -1,7 +1,7 @@
 namespace Custom
 {
     /// <summary>
-    /// Единица измерения значения в описаниях (см. MyMeasure.GetText).
+    /// The unit of a value in descriptions (see MyMeasure.GetText).
     /// </summary>
     public enum MeasureType
     {

@@ -3,7 +3,7 @@ using System;
 namespace Models
 {
     /// <summary>
-    /// Сохраняемые данные модификатора: эффект, состояние игрока, в котором он срабатывает, уровень, редкость и время создания.
+    /// A modifier's saved data: the effect, the player state in which it goes off, the level, the rarity and the creation time.
     /// </summary>
     [Serializable]
     public class ModifierData

@@ -1,7 +1,7 @@
 namespace KeyStorages
 {
     /// <summary>
-    /// Ключи слотов модификаторов (рун) снаряжения: по какому действию игрока срабатывает эффект слота.
+    /// The keys of the equipment's modifier (rune) slots: the player's action on which the slot's effect goes off.
     /// </summary>
     public enum ModifierSlotKeyStorage
     {

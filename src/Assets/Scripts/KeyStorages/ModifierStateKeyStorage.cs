@@ -1,5 +1,5 @@
 /// <summary>
-/// Ключи состояний игрока, в которых срабатывает модификатор (ModifierData.StateId).
+/// The keys of the player states in which a modifier goes off (ModifierData.StateId).
 /// </summary>
 public enum ModifierStateKeyStorage
 {

@@ -3,7 +3,7 @@ using Models;
 namespace Custom.Validators
 {
     /// <summary>
-    /// Валидатор характеристик игрока: к общим добавляет выносливость и её восстановление (StatsManagerPlayer).
+    /// The validator of the player's stats: adds stamina and its recharge (StatsManagerPlayer) to the common ones.
     /// </summary>
     public interface IPlayerStatsValidator : IStatsValidator
     {

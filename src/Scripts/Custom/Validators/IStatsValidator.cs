@@ -3,7 +3,7 @@ using Models;
 namespace Custom.Validators
 {
     /// <summary>
-    /// Решает, можно ли менять характеристики StatsManager (здоровье, скорость, урон...) и их модификаторы.
+    /// Decides whether StatsManager's stats (health, speed, damage...) and their modifiers may change.
     /// </summary>
     public interface IStatsValidator
     {

@@ -4,7 +4,7 @@ using Models;
 namespace Modifiers.Modifiers
 {
     /// <summary>
-    /// Модификатор игрока: эффект (EffectId), срабатывающий в состоянии игрока (StateId, см. ModifierStateKeyStorage), с уровнем.
+    /// A player's modifier: an effect (EffectId) that goes off in a player state (StateId, see ModifierStateKeyStorage), with a level.
     /// </summary>
     public class Modifier
     {

@@ -3,7 +3,7 @@ using System;
 namespace Models
 {
     /// <summary>
-    /// Модификатор значения (ModifiableValue, RechargableValue): источник, тип (сумма или множитель) и величина.
+    /// A modifier of a value (ModifiableValue, RechargableValue): its source, its type (a sum or a multiplier) and its amount.
     /// </summary>
     public class ModifiableValueData
     {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Редкость модификаторов, артефактов и эффектов (цвета и множитель силы — в RarityEx).
+/// The rarity of modifiers, artifacts and effects (their colours and power multiplier are in RarityEx).
 /// </summary>
 public enum Rarity
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Полоса характеристики игрока (здоровье, выносливость): основной Slider на том же объекте.
+/// A bar of one of the player's stats (health, stamina): the main Slider on the same object.
 /// </summary>
 public abstract class StatsSlider : MonoBehaviour
 {

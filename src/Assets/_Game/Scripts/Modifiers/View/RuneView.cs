@@ -8,8 +8,8 @@ using Zenject;
 namespace Modifiers.Runes
 {
     /// <summary>
-    /// Руна на уровне (сундук, магазин, хаб): при взаимодействии открывает окно выбора слота снаряжения
-    /// (ChooseModifierPresenter), куда ляжет её эффект; после применения сообщает OnApplyed и исчезает.
+    /// A rune on the level (chest, shop, hub): used, it opens the window for choosing the equipment slot
+    /// (ChooseModifierPresenter) that its effect goes into; once applied, it reports OnApplyed and disappears.
     /// </summary>
     public class RuneView : MonoBehaviour, IActionable
     {

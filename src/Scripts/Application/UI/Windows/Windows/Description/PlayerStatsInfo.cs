@@ -1,5 +1,5 @@
 /// <summary>
-/// Готовые к показу строки характеристик игрока для всплывающего окна PopUpPlayerStats.
+/// The player's stats as lines ready to show in the PopUpPlayerStats pop-up.
 /// </summary>
 public struct PlayerStatsInfo
 {
