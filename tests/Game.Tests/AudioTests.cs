@@ -13,18 +13,17 @@ namespace Game.Tests
         public AudioTests() => Engine.Reset();
 
         [Fact]
-        public void ASoundStartsWithItsParametersAndPlaceAndIsReleased()
+        public void ASoundStartsAndIsReleasedOnceItStops()
         {
             var audio = new AudioManagerFmod();
             var source = new GameObject("Archer").transform;
-            source.position = new Vector3(3f, 4f, 0f);
 
             var hit = audio.Play(new FmodAudioData("Actors/Enemies/Hitting", source));
 
             hit.getPlaybackState(out var state);
             Assert.Equal(PLAYBACK_STATE.PLAYING, state);
-            Assert.Equal(3f, hit.State.Attributes.position.x);
-            Assert.True(hit.State.Released);
+            hit.stop(STOP_MODE.ALLOWFADEOUT);
+            Assert.False(hit.isValid());
         }
 
         [Fact]

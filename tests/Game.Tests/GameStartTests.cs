@@ -10,6 +10,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Game.Tests
 {
     /// <summary>
