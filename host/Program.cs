@@ -37,6 +37,7 @@ namespace Host
             Engine.Reset();
             Directory.CreateDirectory(dataPath);
             Application.persistentDataPath = dataPath;
+            Analytics.Start();
             Engine.SceneRequested += (name, mode) => Console.WriteLine($"scene {name}: requested ({mode})");
             Scenes.Register();
             Engine.RunInitializeOnLoadMethods(typeof(Startup).Assembly, afterSceneLoad: false);

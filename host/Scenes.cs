@@ -47,7 +47,7 @@ namespace Host
         public static void MakeProjectContext()
         {
             var prefab = Prefab("ProjectContext", typeof(ProjectContext).FullName, "Custom.ProjectInstaller", "Architecture.Common.PoolInstaller",
-                "Architecture.GameManager", "FPSDisplay", "SettingsManager");
+                "Architecture.GameManager", "FPSDisplay", "SettingsManager", "SOLLALIO.Common.ErrorReporter");
             bool was = Engine.CreatingAssets;
             Engine.CreatingAssets = true;
             try { new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)).transform.SetParent(prefab.transform, false); }
