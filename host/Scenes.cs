@@ -48,9 +48,9 @@ namespace Host
         private static void Hub(string scene, bool isBase)
         {
             var context = Root(scene, "SceneContext", typeof(SceneContext).FullName, "Hub.HubInstaller", "Architecture.Common.PoolInstaller");
+            var hub = Root(scene, "HubManager", "Hub.HubManager", isBase ? "Hub.HubManager" : "Custom.BeachLocation", "Hub.HubCharactersCamp");
             var ui = Ui(scene);
             var camera = CameraRig(scene);
-            var hub = Root(scene, "HubManager", "Hub.HubManager", isBase ? "Hub.HubManager" : "Custom.BeachLocation", "Hub.HubCharactersCamp");
             Root(scene, "SpawnPoints", "SpawnPointsContainer");
             Root(scene, "Weather", "WeatherManager", "RainController", "SnowController");
             if (context == null || ui == null || hub == null) return;
@@ -91,7 +91,8 @@ namespace Host
             Child(ui, "Left Stick/Back Stick", typeof(UnityEngine.UI.Image));
             Child(ui, "Left Stick/Front Stick", typeof(UnityEngine.UI.Image));
             Child(ui, "Health Slider", typeof(UnityEngine.UI.Slider), GameType("HealthSlider"));
-            Child(ui, "Primary Hand", GameType("Equipment.UIPrimaryHand"));
+            Set(ui.GetComponent(GameType("UIManager")), "equipment", Child(ui, "Equipment", GameType("Equipment.UIEquipment")).GetComponent(GameType("Equipment.UIEquipment")));
+            Child(ui, "Equipment/Primary Hand", GameType("Equipment.UIPrimaryHand"));
             var panel = Child(ui, "Artifact Panel", GameType("ArtifactPanel")).GetComponent(GameType("ArtifactPanel"));
             Set(ui.GetComponent(GameType("UIManager")), "artifactPanel", panel);
             Engine.Load(ui);
