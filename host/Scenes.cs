@@ -51,6 +51,13 @@ namespace Host
             var hub = Root(scene, "HubManager", "Hub.HubManager", isBase ? "Hub.HubManager" : "Custom.BeachLocation", "Hub.HubCharactersCamp");
             var ui = Ui(scene);
             var camera = CameraRig(scene);
+            // The location choice: a spot the player walks onto and acts on (ActionedObject), which opens SelectLocationWindow.
+            var opener = Root(scene, "Location Choice", "HighlightedObject", "ActionedObject", "SelectLocationWindowOpener");
+            if (opener != null) opener.transform.position = new Vector3(3f, 0f, 0f);
+            Trigger(opener, 1f);
+            var exit = Root(scene, "Exit", "HighlightedObject", "Hub.HubExit");
+            if (exit != null) exit.transform.position = new Vector3(-3f, 0f, 0f);
+            Trigger(exit, 1f);
             Root(scene, "SpawnPoints", "SpawnPointsContainer");
             Root(scene, "Weather", "WeatherManager", "RainController", "SnowController");
             if (context == null || ui == null || hub == null) return;
@@ -58,6 +65,8 @@ namespace Host
             Set(hub.GetComponent(GameType("Hub.HubManager")), "isSetPosition", isBase);
             var installer = context.GetComponent(GameType("Hub.HubInstaller"));
             ClosedWindows(installer);
+            WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
+            if (exit != null) Set(exit.GetComponent(GameType("Hub.HubExit")), "highlightedObject", exit.GetComponent(GameType("HighlightedObject")));
             Set(installer, "windowsParent", ui.transform);
             Set(installer, "demoWindowParent", ui.transform);
             Set(installer, "targetGroup", camera.GetComponentInChildren(typeof(Cinemachine.CinemachineTargetGroup), true));
@@ -73,6 +82,32 @@ namespace Host
                 window.SetActive(false);
                 f.SetValue(installer, Engine.Load(window).GetComponent(f.FieldType));
             }
+        }
+
+        /// <summary>A window prefab's button, as its prefab file holds it: a child the window names, whose click calls the window's method.</summary>
+        private static void WindowButton(object window, string field, string method)
+        {
+            var owner = (Component)window;
+            bool was = Engine.CreatingAssets;
+            Engine.CreatingAssets = true;
+            try
+            {
+                var button = new GameObject(field, typeof(UnityEngine.UI.Button));
+                button.transform.SetParent(owner.transform, false);
+                StandIn.Ui.AddPersistentListener(button.GetComponent<UnityEngine.UI.Button>().onClick, owner, method);
+                var f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                f.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)button : button.GetComponent(f.FieldType));
+            }
+            finally { Engine.CreatingAssets = was; }
+        }
+
+        /// <summary>A trigger the player walks into: a box collider of the given size on the object.</summary>
+        private static void Trigger(GameObject go, float size)
+        {
+            if (go == null) return;
+            var box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(size, size);
         }
 
         /// <summary>The UI canvas of a location: UIManager with the children it finds by name, the stick and the health bar.</summary>

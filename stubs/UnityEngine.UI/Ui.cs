@@ -34,6 +34,10 @@ namespace StandIn
 
         private static EventSystem Current => EventSystem.current;
 
+        /// <summary>Sets a listener as a scene or prefab file holds it (the editor's persistent listener): the target's public method by name.</summary>
+        public static void AddPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Object target, string methodName) =>
+            unityEvent.AddPersistent(target, methodName);
+
         public static PointerEventData Pointer(GameObject target, PointerEventData.InputButton button = PointerEventData.InputButton.Left) =>
             new PointerEventData(Current)
             {
