@@ -71,7 +71,9 @@ namespace Zenject
                         break;
                     case From.Prefab:
                         var parent = Parent != null ? Parent : Group != null ? Container.TransformGroup(Group) : null;
-                        made = new List<object> { Container.PrefabFor(concrete, Prefab, parent, null, null, args) };
+                        made = new List<object>();
+                        // as Zenject: a single instance is known before the clone is injected, so a cycle through [Inject] methods finds it
+                        Container.PrefabFor(concrete, Prefab, parent, null, null, args, c => { made.Add(c); if (Cached) cache[concrete] = made; });
                         break;
                     default:
                         made = new List<object> { Method(args) };

@@ -242,9 +242,11 @@ namespace Zenject
         public T InstantiatePrefabForComponent<T>(Object prefab, Vector3 position, Quaternion rotation, Transform parentTransform, IEnumerable<object> extraArgs) =>
             (T)PrefabFor(typeof(T), prefab, parentTransform, position, rotation, Args(extraArgs));
 
-        internal object PrefabFor(Type component, Object prefab, Transform parent, Vector3? position, Quaternion? rotation, List<TypeValuePair> args)
+        /// <summary>found, when given, gets the component before the clone is injected (so a single instance is known first).</summary>
+        internal object PrefabFor(Type component, Object prefab, Transform parent, Vector3? position, Quaternion? rotation, List<TypeValuePair> args,
+            Action<object> found = null)
         {
-            Prefab(prefab, parent, position, rotation, component, args, out var target);
+            Prefab(prefab, parent, position, rotation, component, args, out var target, found);
             return target;
         }
 
@@ -252,7 +254,8 @@ namespace Zenject
         /// Clones the prefab while it is inactive, injects every component of the clone (the one asked for gets the extra
         /// arguments), then activates the clone as the prefab was, so that injection comes before Awake, as in Zenject.
         /// </summary>
-        private GameObject Prefab(Object prefab, Transform parent, Vector3? position, Quaternion? rotation, Type component, List<TypeValuePair> args, out object target)
+        private GameObject Prefab(Object prefab, Transform parent, Vector3? position, Quaternion? rotation, Type component, List<TypeValuePair> args, out object target,
+            Action<object> found = null)
         {
             if (!prefab) throw new ZenjectException($"Can't instantiate a null prefab{(component != null ? $" for '{component}'" : "")}");
             var src = prefab as GameObject ?? ((Component)prefab).gameObject;
@@ -276,6 +279,7 @@ namespace Zenject
             {
                 target = go.GetComponentsInChildren(component, true).FirstOrDefault();
                 if (target == null) throw new ZenjectException($"Could not find a component of type '{component}' on the prefab '{src.name}'");
+                found?.Invoke(target);
             }
             var list = new List<MonoBehaviour>();
             Context.Injectables(go, list, false);
