@@ -37,6 +37,15 @@ namespace Host
                 var savesWindow = (Component)Get(installer, "savesWindow");
                 Set(savesWindow, "slotUI", SaveSlot());
                 Set(savesWindow, "slotsParent", savesWindow.transform);
+                // These windows' prefabs are saved inactive: their presenters close and apply a window that is active when they
+                // subscribe, which these can't do before they are opened. The menu and the saves window are active (slots made at once).
+                var closed = new[] { ("settingsWindow", "SettingsWindow"), ("deleteSaveWindow", "DeleteSaveWindow"), ("exitWindow", "ExitWindow") };
+                foreach (var (field, type) in closed)
+                {
+                    var window = Engine.Prefab(type, GameType(type));
+                    window.SetActive(false);
+                    Set(installer, field, Engine.Load(window).GetComponent(GameType(type)));
+                }
             });
         }
 

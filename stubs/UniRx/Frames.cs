@@ -3,7 +3,6 @@
 // subscription is the first; EveryUpdate gives its first value (0) on the second, TimerFrame(n) fires on pass n + 1.
 using System;
 using System.Collections.Generic;
-using RxO = System.Reactive.Linq.Observable;
 
 namespace UniRx
 {
@@ -11,7 +10,7 @@ namespace UniRx
     {
         /// <summary>Runs step once a pass of the phase, from the next pass on, while it returns true.</summary>
         private static IObservable<T> Passes<T>(FrameCountType phase, Func<IObserver<T>, Func<bool>> start) =>
-            RxO.Create<T>(o =>
+            Make<T>(o =>
             {
                 var step = start(o);
                 IDisposable tick = null;
@@ -60,7 +59,7 @@ namespace UniRx
 
         /// <summary>Each value (and the completion) passed on the given number of frames later; an error at once.</summary>
         public static IObservable<T> DelayFrame<T>(this IObservable<T> source, int frameCount, FrameCountType frameCountType = FrameCountType.Update) =>
-            RxO.Create<T>(o =>
+            Make<T>(o =>
             {
                 var pending = new CompositeDisposable();
                 var phase = frameCountType;
@@ -76,7 +75,7 @@ namespace UniRx
                     });
                     pending.Add(tick);
                 }
-                var subscription = source.Subscribe(System.Reactive.Observer.Create<T>(
+                var subscription = source.SubscribeSafe(System.Reactive.Observer.Create<T>(
                     x => Later(() => o.OnNext(x)), e => { pending.Clear(); o.OnError(e); }, () => Later(o.OnCompleted)));
                 pending.Add(subscription);
                 return pending;

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reactive.Concurrency;
+using System.Runtime.ExceptionServices;
 using RxO = System.Reactive.Linq.Observable;
 using RxS = System.Reactive.Subjects;
 
@@ -23,8 +24,19 @@ namespace UniRx
         public IDisposable Subscribe(IObserver<T> observer) => inner != null ? inner.Subscribe(observer) : outer.Subscribe(observer);
     }
 
+    /// <summary>An observable from its subscribe function that hands the observer on as it is, as UniRx's operators do: a
+    /// subscriber's exception goes back to the emitter and the subscription stays (System.Reactive's Create would end it).</summary>
+    internal sealed class Anonymous<T> : IObservable<T>
+    {
+        private readonly Func<IObserver<T>, IDisposable> subscribe;
+        public Anonymous(Func<IObserver<T>, IDisposable> subscribe) { this.subscribe = subscribe; }
+        public IDisposable Subscribe(IObserver<T> observer) => subscribe(observer);
+    }
+
     public static partial class Observable
     {
+        internal static IObservable<T> Make<T>(Func<IObserver<T>, IDisposable> subscribe) => new Anonymous<T>(subscribe);
+
         private static readonly IScheduler immediate = ImmediateScheduler.Instance;
         private static IScheduler Main => FrameScheduler.MainThread;
 
@@ -35,7 +47,7 @@ namespace UniRx
         public static IObservable<T> ToObservable<T>(this IEnumerable<T> source) => RxO.ToObservable(source, CurrentThreadScheduler.Instance);
 
         public static IObservable<Unit> FromEvent(Action<Action> addHandler, Action<Action> removeHandler) =>
-            RxO.Create<Unit>(o =>
+            Make<Unit>(o =>
             {
                 Action handler = () => o.OnNext(Unit.Default);
                 addHandler(handler);
@@ -43,7 +55,7 @@ namespace UniRx
             });
 
         public static IObservable<T> FromEvent<T>(Action<Action<T>> addHandler, Action<Action<T>> removeHandler) =>
-            RxO.Create<T>(o =>
+            Make<T>(o =>
             {
                 Action<T> handler = o.OnNext;
                 addHandler(handler);
@@ -77,7 +89,7 @@ namespace UniRx
 
         /// <summary>Emits when each side has given a new value since the last emission, from the latest of each.</summary>
         public static IObservable<R> ZipLatest<T1, T2, R>(this IObservable<T1> left, IObservable<T2> right, Func<T1, T2, R> selector) =>
-            RxO.Create<R>(o =>
+            Make<R>(o =>
             {
                 T1 l = default; T2 r = default;
                 bool hasL = false, hasR = false, doneL = false, doneR = false;
@@ -92,8 +104,8 @@ namespace UniRx
                     if (doneL || doneR) o.OnCompleted();
                 }
                 return new CompositeDisposable(
-                    left.Subscribe(System.Reactive.Observer.Create<T1>(x => { l = x; hasL = true; Emit(); }, o.OnError, () => { doneL = true; if (!hasL) o.OnCompleted(); })),
-                    right.Subscribe(System.Reactive.Observer.Create<T2>(x => { r = x; hasR = true; Emit(); }, o.OnError, () => { doneR = true; if (!hasR) o.OnCompleted(); })));
+                    left.SubscribeSafe(System.Reactive.Observer.Create<T1>(x => { l = x; hasL = true; Emit(); }, o.OnError, () => { doneL = true; if (!hasL) o.OnCompleted(); })),
+                    right.SubscribeSafe(System.Reactive.Observer.Create<T2>(x => { r = x; hasR = true; Emit(); }, o.OnError, () => { doneR = true; if (!hasR) o.OnCompleted(); })));
             });
 
         // ---- filtering and projection -------------------------------------------------------------------------
@@ -120,11 +132,11 @@ namespace UniRx
 
         /// <summary>Each value with the one before it, from the second value on.</summary>
         public static IObservable<Pair<T>> Pairwise<T>(this IObservable<T> source) =>
-            RxO.Create<Pair<T>>(o =>
+            Make<Pair<T>>(o =>
             {
                 T previous = default;
                 bool has = false;
-                return source.Subscribe(System.Reactive.Observer.Create<T>(x =>
+                return source.SubscribeSafe(System.Reactive.Observer.Create<T>(x =>
                 {
                     if (has) o.OnNext(new Pair<T>(previous, x));
                     previous = x;
@@ -142,10 +154,10 @@ namespace UniRx
 
         /// <summary>Calls the action when the subscription is disposed before the source completed or failed.</summary>
         public static IObservable<T> DoOnCancel<T>(this IObservable<T> source, Action onCancel) =>
-            RxO.Create<T>(o =>
+            Make<T>(o =>
             {
                 bool ended = false;
-                var subscription = source.Subscribe(System.Reactive.Observer.Create<T>(o.OnNext,
+                var subscription = source.SubscribeSafe(System.Reactive.Observer.Create<T>(o.OnNext,
                     e => { ended = true; o.OnError(e); }, () => { ended = true; o.OnCompleted(); }));
                 return Disposable.Create(() =>
                 {
@@ -183,16 +195,30 @@ namespace UniRx
         public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period) => RxO.Timer(dueTime, period, Main);
         public static IObservable<long> Interval(TimeSpan period) => RxO.Interval(period, Main);
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) => RxO.Delay(source, dueTime, Main);
-        /// <summary>Each value is delivered on the main loop after the next Update.</summary>
-        public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source) => RxO.ObserveOn(source, Main);
+        /// <summary>Each value (and the end) is delivered on the main loop after the next Update, each on its own as UniRx posts
+        /// them: one whose subscriber throws is reported, and the later ones still come.</summary>
+        public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source) =>
+            Make<T>(o =>
+            {
+                var pending = new CompositeDisposable();
+                void Post(Action action)
+                {
+                    IDisposable item = null;
+                    item = MainLoop.At(FrameScheduler.Seconds, () => { pending.Remove(item); action(); });
+                    pending.Add(item);
+                }
+                pending.Add(source.SubscribeSafe(System.Reactive.Observer.Create<T>(
+                    x => Post(() => o.OnNext(x)), e => Post(() => o.OnError(e)), () => Post(o.OnCompleted))));
+                return pending;
+            });
 
         /// <summary>Lets the first value through, then none until the time has passed.</summary>
         public static IObservable<T> ThrottleFirst<T>(this IObservable<T> source, TimeSpan dueTime) =>
-            RxO.Create<T>(o =>
+            Make<T>(o =>
             {
                 bool open = true;
                 var gate = new SerialDisposable();
-                var subscription = source.Subscribe(System.Reactive.Observer.Create<T>(x =>
+                var subscription = source.SubscribeSafe(System.Reactive.Observer.Create<T>(x =>
                 {
                     if (!open) return;
                     open = false;
@@ -203,10 +229,14 @@ namespace UniRx
             });
     }
 
+    /// <summary>As UniRx's Subscribe: an exception of onNext (or an error with no onError) goes back to whoever emitted, or to
+    /// the caller of Subscribe when it is emitted at once, and the subscription stays; System.Reactive's Subscribe would end it
+    /// (and swallow one thrown while subscribing to a source of UniRx's).</summary>
     public static class ObservableExtensions
     {
-        public static IDisposable Subscribe<T>(this IObservable<T> source) => System.ObservableExtensions.Subscribe(source);
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext) => System.ObservableExtensions.Subscribe(source, onNext);
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) => System.ObservableExtensions.Subscribe(source, onNext, onCompleted);
+        public static IDisposable Subscribe<T>(this IObservable<T> source) => Subscribe(source, _ => { }, () => { });
+        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext) => Subscribe(source, onNext, () => { });
+        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) =>
+            source.SubscribeSafe(System.Reactive.Observer.Create(onNext, e => ExceptionDispatchInfo.Capture(e).Throw(), onCompleted));
     }
 }

@@ -87,7 +87,7 @@ namespace UniRx
             value = initialValue;
             hasValue = initial;
             distinct = distinctUntilChanged;
-            connection = source.Subscribe(System.Reactive.Observer.Create<T>(OnSourceNext, publisher.OnError, OnSourceCompleted));
+            connection = source.SubscribeSafe(System.Reactive.Observer.Create<T>(OnSourceNext, publisher.OnError, OnSourceCompleted));
         }
 
         public T Value => value;

@@ -10,7 +10,7 @@ namespace UniRx
     public static class UnityEventExtensions
     {
         public static IObservable<Unit> AsObservable(this UnityEvent unityEvent) =>
-            RxO.Create<Unit>(o =>
+            Observable.Make<Unit>(o =>
             {
                 UnityAction listener = () => o.OnNext(Unit.Default);
                 unityEvent.AddListener(listener);
@@ -18,7 +18,7 @@ namespace UniRx
             });
 
         public static IObservable<T> AsObservable<T>(this UnityEvent<T> unityEvent) =>
-            RxO.Create<T>(o =>
+            Observable.Make<T>(o =>
             {
                 UnityAction<T> listener = o.OnNext;
                 unityEvent.AddListener(listener);

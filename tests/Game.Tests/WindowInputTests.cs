@@ -4,6 +4,7 @@ using Modifiers;
 using StandIn;
 using UniRx;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using Zenject;
 
@@ -58,6 +59,27 @@ namespace Game.Tests
             StandIn.Input.Tap(input.UI.Close);
             Engine.Step();
             Assert.Equal(1, closes);
+        }
+
+        [Fact]
+        public void ApplyStillReachesTheWindowsAfterAWindowFailedToApply()
+        {
+            Object.FindObjectOfType<MenuWindow>().Exit();
+            Engine.Step(3);
+            var exit = Object.FindObjectOfType<ExitWindow>();
+            var back = EventSystem.current.currentSelectedGameObject;
+            int applied = 0;
+            exit.OnApplied.Subscribe(_ => applied++);
+
+            EventSystem.current.SetSelectedGameObject(null); // with nothing selected the exit window's Apply throws
+            StandIn.Input.Tap(input.UI.Apply);
+            Engine.Step();
+            EventSystem.current.SetSelectedGameObject(back);
+            StandIn.Input.Tap(input.UI.Apply);
+            Engine.Step();
+
+            Assert.Single(Engine.Exceptions);
+            Assert.Equal(1, applied);
         }
     }
 }
