@@ -1,8 +1,10 @@
 // Stand-in for Insane Scatterbrain's Script Graph / Map Graph (the procedural map generator), plain: its graphs are
-// editor data that this project doesn't hold, so a graph knows only the input parameter names given to it, and a run
-// generates nothing — it hands back, as its outputs, the inputs that it was given.
+// editor data that this project doesn't hold, so a graph knows only the names of the input and output parameters given
+// to it, and a run computes each declared output from the inputs that were set, in the plainest way: a room's points
+// (Players, Exits and the point sets such as Enemies or Chests) and the global map (MapData, CurrentTexture, GlobalMap.cs).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace InsaneScatterbrain.ScriptGraph
@@ -15,13 +17,15 @@ namespace InsaneScatterbrain.ScriptGraph
         private readonly HashSet<string> names = new HashSet<string>();
 
         public bool ContainsName(string name) => names.Contains(name);
-        /// <summary>Declares an input parameter (what the graph's editor data would hold).</summary>
+        /// <summary>Declares a parameter (what the graph's editor data would hold).</summary>
         public void Add(string name) => names.Add(name);
+        internal IEnumerable<string> Names => names;
     }
 
     public class ScriptGraphGraph : ScriptableObject
     {
         public ScriptGraphParameters InputParameters { get; } = new ScriptGraphParameters();
+        public ScriptGraphParameters OutputParameters { get; } = new ScriptGraphParameters();
     }
 
     public class ScriptGraphProcessor
@@ -35,6 +39,7 @@ namespace InsaneScatterbrain.ScriptGraph
     public class ScriptGraphRunner : MonoBehaviour
     {
         [SerializeField] private ScriptGraphGraph graphProgram;
+        [SerializeField] private bool runOnStart;
         [NonSerialized] private ScriptGraphProcessor processor;
         private readonly Dictionary<string, object> inputs = new Dictionary<string, object>();
 
@@ -55,8 +60,58 @@ namespace InsaneScatterbrain.ScriptGraph
             inputs[name] = value;
         }
 
-        /// <summary>Runs the graph at once: the outputs are the inputs that were set, no map is generated.</summary>
-        public void Run() => OnProcessed?.Invoke(new Dictionary<string, object>(inputs));
+        private void Start()
+        {
+            if (runOnStart) Run();
+        }
+
+        /// <summary>Runs the graph at once: each output that the graph declares, computed from the inputs.</summary>
+        public void Run() => OnProcessed?.Invoke(Graph.OutputParameters.Names.ToDictionary(name => name, Output));
+
+        private object Output(string name)
+        {
+            switch (name)
+            {
+                case "Players": return new[] { EdgePoint(((Vector2Int[])inputs["Start"])[0]) };
+                case "Exits": return ((Vector2Int[])inputs["Exits"]).Select(EdgePoint).ToArray();
+                case "MapData": return MapGraph.GlobalMap.New(inputs["MapGenerationSettings"], inputs.TryGetValue("Reverse", out var reverse) && (bool)reverse);
+                case "CurrentTexture": return MapGraph.GlobalMap.Picture(inputs["MapData"]);
+                default: return Points(name);
+            }
+        }
+
+        /// <summary>The cell on the room's edge at an exit's (side, percent): side 0 left, 1 bottom, 2 right, 3 top; the
+        /// percent runs along the side from its bottom or left end.</summary>
+        private Vector2Int EdgePoint(Vector2Int exit)
+        {
+            var size = (Vector2Int)inputs["Size"];
+            int Along(int length) => Mathf.Clamp(exit.y, 0, 100) * (length - 1) / 100;
+            switch (exit.x)
+            {
+                case 0: return new Vector2Int(0, Along(size.y));
+                case 1: return new Vector2Int(Along(size.x), 0);
+                case 2: return new Vector2Int(size.x - 1, Along(size.y));
+                default: return new Vector2Int(Along(size.x), size.y - 1);
+            }
+        }
+
+        /// <summary>Distinct random cells of the room: as many as the "name Count" input, or the "name Percent" input's share
+        /// of the room's cells; one where the graph has neither.</summary>
+        private Vector2Int[] Points(string name)
+        {
+            var size = (Vector2Int)inputs["Size"];
+            int cells = size.x * size.y;
+            int count = inputs.TryGetValue(name + " Count", out var n) ? Convert.ToInt32(n)
+                : inputs.TryGetValue(name + " Percent", out var p) ? Mathf.RoundToInt(cells * Convert.ToSingle(p) / 100f)
+                : 1;
+            var points = new List<Vector2Int>();
+            while (points.Count < Mathf.Min(count, cells))
+            {
+                var point = new Vector2Int(UnityEngine.Random.Range(0, size.x), UnityEngine.Random.Range(0, size.y));
+                if (!points.Contains(point)) points.Add(point);
+            }
+            return points.ToArray();
+        }
     }
 }
 

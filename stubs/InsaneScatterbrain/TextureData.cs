@@ -8,6 +8,8 @@ namespace InsaneScatterbrain.MapGraph
         private readonly int width, height;
         private readonly Color32[] colors;
 
+        internal TextureData(int width, int height, Color32[] colors) { this.width = width; this.height = height; this.colors = colors; }
+
         public Texture2D ToTexture2D()
         {
             var texture = new Texture2D(width, height);
