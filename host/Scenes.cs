@@ -15,7 +15,7 @@ namespace Host
     /// the serialized references between them are set as the scene would set them; every other serialized reference
     /// gets a blank placeholder (StandIn.Engine.Load). A root whose classes are not in the build yet is reported.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string First = "Startup";
 
@@ -48,6 +48,8 @@ namespace Host
                 }
             });
             Engine.RegisterScene("BeachLocation", () => Hub("BeachLocation", false));
+            foreach (var b in new[] { "ForestBase", "SwampBase", "WastelandBase" }) Engine.RegisterScene(b, () => Hub(b, true));
+            RegisterLocations();
         }
 
         /// <summary>
