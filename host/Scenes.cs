@@ -59,7 +59,8 @@ namespace Host
         private static void Hub(string scene, bool isBase)
         {
             var context = Root(scene, "SceneContext", typeof(SceneContext).FullName, "Hub.HubInstaller", "Architecture.Common.PoolInstaller");
-            var hub = Root(scene, "HubManager", "Hub.HubManager", isBase ? "Hub.HubManager" : "Custom.BeachLocation", "Hub.HubCharactersCamp");
+            var hub = isBase ? Root(scene, "HubManager", "Hub.HubManager", "Hub.HubCharactersCamp")
+                : Root(scene, "HubManager", "Hub.HubManager", "Custom.BeachLocation", "Hub.HubCharactersCamp");
             var ui = Ui(scene);
             var camera = CameraRig(scene);
             // The location choice: a spot the player walks onto and acts on (ActionedObject), which opens SelectLocationWindow.
