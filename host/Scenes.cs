@@ -59,7 +59,7 @@ namespace Host
         private static void Hub(string scene, bool isBase)
         {
             var context = Root(scene, "SceneContext", typeof(SceneContext).FullName, "Hub.HubInstaller", "Architecture.Common.PoolInstaller");
-            var hub = isBase ? Root(scene, "HubManager", "Hub.HubManager", "Hub.HubCharactersCamp")
+            var hub = isBase ? Root(scene, "HubManager", "Hub.HubManager")
                 : Root(scene, "HubManager", "Hub.HubManager", "Custom.BeachLocation", "Hub.HubCharactersCamp");
             var ui = Ui(scene);
             var camera = CameraRig(scene);
