@@ -46,6 +46,13 @@ namespace Host
                     window.SetActive(false);
                     Set(installer, field, Engine.Load(window).GetComponent(GameType(type)));
                 }
+                var menu = Get(installer, "menuWindow");
+                WindowButton(menu, "startGame", "StartGame");
+                WindowButton(menu, "settings", "Settings");
+                WindowButton(menu, "exit", "Exit");
+                WindowButton(Get(installer, "exitWindow"), "exitButton", "Exit");
+                WindowButton(Get(installer, "exitWindow"), "backButton", "Back");
+                WindowButton(Get(installer, "deleteSaveWindow"), "deleteButton", "Delete");
             });
             Engine.RegisterScene("BeachLocation", () => Hub("BeachLocation", false));
             foreach (var b in new[] { "ForestBase", "SwampBase", "WastelandBase" }) Engine.RegisterScene(b, () => Hub(b, true));
@@ -96,7 +103,8 @@ namespace Host
             }
         }
 
-        /// <summary>A window prefab's button, as its prefab file holds it: a child the window names, whose click calls the window's method.</summary>
+        /// <summary>A window prefab's button, as its prefab file holds it: a child (the field of that name points at it, where the
+        /// window has one) whose click calls the window's method.</summary>
         private static void WindowButton(object window, string field, string method)
         {
             var owner = (Component)window;
@@ -108,7 +116,7 @@ namespace Host
                 button.transform.SetParent(owner.transform, false);
                 StandIn.Ui.AddPersistentListener(button.GetComponent<UnityEngine.UI.Button>().onClick, owner, method);
                 var f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                f.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)button : button.GetComponent(f.FieldType));
+                f?.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)button : button.GetComponent(f.FieldType));
             }
             finally { Engine.CreatingAssets = was; }
         }
@@ -276,7 +284,7 @@ namespace Host
             var slot = Engine.Prefab("SaveSlot", type);
             bool was = Engine.CreatingAssets;
             Engine.CreatingAssets = true;
-            try { new GameObject("Button", typeof(UnityEngine.UI.Button)).transform.SetParent(slot.transform, false); }
+            try { new GameObject("Button", typeof(UnityEngine.UI.Button), GameType("UISelectionImage")).transform.SetParent(slot.transform, false); }
             finally { Engine.CreatingAssets = was; }
             return Engine.Load(slot).GetComponent(type);
         }
