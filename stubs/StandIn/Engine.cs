@@ -541,10 +541,13 @@ namespace StandIn
 
         // ---- what the player or the physics would send ----------------------------------------------------------
 
-        /// <summary>Sends a message (OnTriggerEnter2D, OnCollisionExit2D, OnPointerClick, ...) to every MonoBehaviour of the object.</summary>
+        /// <summary>
+        /// Sends a message (OnTriggerEnter2D, OnCollisionExit2D, ...) to every MonoBehaviour of an active object; disabled ones
+        /// get it too, as Unity sends the physics messages to them.
+        /// </summary>
         public static void Send(GameObject target, string message, object argument = null)
         {
-            if (!target) return;
+            if (!target || !target.activeInHierarchy) return;
             foreach (var c in target.components.ToArray())
                 if (c is MonoBehaviour mb && !mb.isDestroyed) Messages.Call(mb, message, argument);
         }
