@@ -456,6 +456,7 @@ namespace StandIn
                 Time.inFixedStep = true;
                 Time.fixedTimeValue += Time.fixedDeltaTime;
                 ForEachRunning("FixedUpdate");
+                Simulate(Time.fixedDeltaTime);
                 Guard(FixedUpdated);
                 Time.inFixedStep = false;
                 ResumeCoroutines(w => w is WaitForFixedUpdate);
@@ -475,6 +476,15 @@ namespace StandIn
                 destroyQueue.Remove(d);
                 DestroyNow(d.obj);
             }
+        }
+
+        /// <summary>The plain physics step after FixedUpdate: agents walk, bodies move by their velocity, touching colliders send their messages.</summary>
+        private static void Simulate(float dt)
+        {
+            var active = LiveObjects().Where(g => g.activeInHierarchy).ToList();
+            foreach (var agent in active.SelectMany(g => g.GetComponents<UnityEngine.AI.NavMeshAgent>())) agent.Move(dt);
+            foreach (var body in active.SelectMany(g => g.GetComponents<Rigidbody2D>())) body.Move(dt);
+            Physics2D.Contacts(active);
         }
 
         private static void Guard(Action hook)

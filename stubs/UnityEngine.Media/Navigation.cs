@@ -1,5 +1,7 @@
-// Stand-in for Unity's navigation API (plain): a NavMeshAgent stores its destination and settings; its path is the
-// straight line to the destination and nothing moves the agent.
+// Stand-in for Unity's navigation API: a NavMeshAgent stores its destination and settings; its path is the straight line to
+// the destination, which the frame loop's fixed step walks at the agent's speed (no NavMesh, no obstacles).
+using System;
+
 namespace UnityEngine.AI
 {
     public partial class NavMeshAgent : Behaviour
@@ -26,6 +28,23 @@ namespace UnityEngine.AI
         }
 
         public void ResetPath() => hasPath = false;
+
+        /// <summary>
+        /// The fixed step's walk: with a path and not stopped, straight toward the destination at the agent's speed until
+        /// within its stopping distance; else a velocity that the game set moves the agent for this step only.
+        /// </summary>
+        internal void Move(float dt)
+        {
+            if (!enabled) return;
+            bool walking = hasPath && !isStopped;
+            if (walking)
+            {
+                var to = target - transform.position;
+                velocity = to.magnitude > stoppingDistance ? to.normalized * Math.Min(speed, to.magnitude / dt) : Vector3.zero;
+            }
+            transform.position += velocity * dt;
+            if (!walking) velocity = Vector3.zero;
+        }
     }
 
     public sealed class NavMeshPath

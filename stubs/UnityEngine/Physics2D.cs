@@ -1,6 +1,7 @@
 // Stand-in for Unity's API: 2D physics queries (Physics2D) answered from the enabled Collider2D components of active objects,
 // in world space (position + offset, rotated and scaled); circles, boxes and capsules by their shapes, polygons and edges by
-// their bounds. No simulation: Rigidbody2D holds its values.
+// their bounds. The fixed step (StandIn.Engine) moves each body by its velocity and sends the trigger and collision messages
+// of the colliders that touch; no forces, gravity or solver.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -186,6 +187,16 @@ namespace UnityEngine
             velocity += dv;
             asleep = false;
         }
+
+        /// <summary>The fixed step's move: a dynamic or kinematic, simulated body goes by its velocity; frozen axes stay.</summary>
+        internal void Move(float dt)
+        {
+            if (type == RigidbodyType2D.Static || !simulated) return;
+            var d = velocity * dt;
+            if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) d.x = 0f;
+            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) d.y = 0f;
+            position += d;
+        }
     }
 
     public static class Physics2D
@@ -196,7 +207,10 @@ namespace UnityEngine
         private static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
         private static readonly HashSet<(Collider2D, Collider2D)> ignoredPairs = new HashSet<(Collider2D, Collider2D)>();
 
-        static Physics2D() => Engine.Resetting += () => { ignoredLayers.Clear(); ignoredPairs.Clear(); gravity = new Vector2(0f, -9.81f); queriesHitTriggers = true; queriesStartInColliders = true; };
+        /// <summary>The pairs of colliders touching at the last fixed step, each with whether it is a trigger contact.</summary>
+        private static Dictionary<(Collider2D, Collider2D), bool> touching = new Dictionary<(Collider2D, Collider2D), bool>();
+
+        static Physics2D() => Engine.Resetting += () => { ignoredLayers.Clear(); ignoredPairs.Clear(); touching.Clear(); gravity = new Vector2(0f, -9.81f); queriesHitTriggers = true; queriesStartInColliders = true; };
 
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers { get; set; } = true;
@@ -204,9 +218,57 @@ namespace UnityEngine
 
         /// <summary>The colliders that queries see: enabled, on active objects, not on a body that isn't simulated, in the mask.</summary>
         internal static IEnumerable<Collider2D> Candidates(int layerMask) =>
-            Engine.LiveObjects().Where(g => g.activeInHierarchy && ((1 << g.layer) & layerMask) != 0)
-                .SelectMany(g => g.GetComponents<Collider2D>())
-                .Where(c => c.enabled && (queriesHitTriggers || !c.isTrigger) && (c.attachedRigidbody is var rb && (rb == null || rb.simulated)));
+            Simulated(Engine.LiveObjects().Where(g => g.activeInHierarchy && ((1 << g.layer) & layerMask) != 0))
+                .Where(c => queriesHitTriggers || !c.isTrigger);
+
+        private static IEnumerable<Collider2D> Simulated(IEnumerable<GameObject> active) =>
+            active.SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.enabled && (c.attachedRigidbody is var rb && (rb == null || rb.simulated)));
+
+        /// <summary>
+        /// The fixed step's contacts among the active objects' colliders: each pair on different bodies (one at least) whose
+        /// layers collide and whose shapes overlap sends Enter, then Stay at each step, then Exit once the pair no longer
+        /// touches, to both objects and their bodies' objects: OnTrigger…2D with the other collider if either is a trigger,
+        /// else OnCollision…2D.
+        /// </summary>
+        internal static void Contacts(List<GameObject> active)
+        {
+            var colliders = Simulated(active).ToList();
+            var shapes = colliders.Select(c => c.WorldShape()).ToList();
+            var boxes = shapes.Select(s => (lo: s.Min - Vector2.one * s.Radius, hi: s.Max + Vector2.one * s.Radius)).ToList();
+            var bodies = colliders.Select(c => c.attachedRigidbody).ToList();
+            var now = new Dictionary<(Collider2D, Collider2D), bool>();
+            for (int i = 0; i < colliders.Count; i++)
+                for (int j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider2D a = colliders[i], b = colliders[j];
+                    if (boxes[i].hi.x < boxes[j].lo.x || boxes[j].hi.x < boxes[i].lo.x || boxes[i].hi.y < boxes[j].lo.y || boxes[j].hi.y < boxes[i].lo.y ||
+                        bodies[i] == bodies[j] || ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)) ||
+                        ignoredLayers.Contains((b.gameObject.layer, a.gameObject.layer)) || !Shape2D.Overlap(shapes[i], shapes[j])) continue;
+                    now[a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a)] = a.isTrigger || b.isTrigger;
+                }
+            var before = touching;
+            touching = now;
+            foreach (var pair in before)
+                if (!now.TryGetValue(pair.Key, out var trigger) || trigger != pair.Value) Send(pair.Key, pair.Value, "Exit");
+            foreach (var pair in now)
+                Send(pair.Key, pair.Value, before.TryGetValue(pair.Key, out var trigger) && trigger == pair.Value ? "Stay" : "Enter");
+        }
+
+        private static void Send((Collider2D a, Collider2D b) pair, bool trigger, string phase)
+        {
+            Send(pair.a, pair.b, trigger, phase);
+            Send(pair.b, pair.a, trigger, phase);
+        }
+
+        private static void Send(Collider2D self, Collider2D other, bool trigger, string phase)
+        {
+            if (!self.gameObject.activeInHierarchy) return;
+            string message = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
+            object argument = trigger ? (object)other : Engine.Collision(self, other);
+            Engine.Send(self.gameObject, message, argument);
+            var body = self.attachedRigidbody;
+            if (body != null && body.gameObject != self.gameObject) Engine.Send(body.gameObject, message, argument);
+        }
 
         internal static IEnumerable<Collider2D> Overlaps(Shape2D query, int layerMask) =>
             Candidates(layerMask).Where(c => Shape2D.Overlap(c.WorldShape(), query));
