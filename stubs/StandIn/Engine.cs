@@ -456,6 +456,7 @@ namespace StandIn
                 Time.inFixedStep = true;
                 Time.fixedTimeValue += Time.fixedDeltaTime;
                 ForEachRunning("FixedUpdate");
+                Simulate(Time.fixedDeltaTime);
                 Guard(FixedUpdated);
                 Time.inFixedStep = false;
                 ResumeCoroutines(w => w is WaitForFixedUpdate);
@@ -475,6 +476,15 @@ namespace StandIn
                 destroyQueue.Remove(d);
                 DestroyNow(d.obj);
             }
+        }
+
+        /// <summary>The plain physics step after FixedUpdate: agents walk, bodies move by their velocity, touching colliders send their messages.</summary>
+        private static void Simulate(float dt)
+        {
+            var active = LiveObjects().Where(g => g.activeInHierarchy).ToList();
+            foreach (var agent in active.SelectMany(g => g.GetComponents<UnityEngine.AI.NavMeshAgent>())) agent.Move(dt);
+            foreach (var body in active.SelectMany(g => g.GetComponents<Rigidbody2D>())) body.Move(dt);
+            Physics2D.Contacts(active);
         }
 
         private static void Guard(Action hook)
@@ -541,10 +551,13 @@ namespace StandIn
 
         // ---- what the player or the physics would send ----------------------------------------------------------
 
-        /// <summary>Sends a message (OnTriggerEnter2D, OnCollisionExit2D, OnPointerClick, ...) to every MonoBehaviour of the object.</summary>
+        /// <summary>
+        /// Sends a message (OnTriggerEnter2D, OnCollisionExit2D, ...) to every MonoBehaviour of an active object; disabled ones
+        /// get it too, as Unity sends the physics messages to them.
+        /// </summary>
         public static void Send(GameObject target, string message, object argument = null)
         {
-            if (!target) return;
+            if (!target || !target.activeInHierarchy) return;
             foreach (var c in target.components.ToArray())
                 if (c is MonoBehaviour mb && !mb.isDestroyed) Messages.Call(mb, message, argument);
         }
