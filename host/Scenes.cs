@@ -46,6 +46,9 @@ namespace Host
                     window.SetActive(false);
                     Set(installer, field, Engine.Load(window).GetComponent(GameType(type)));
                 }
+                // The windows that the menu opens as it closes itself are not single (the menu still counts as open then).
+                foreach (var field in new[] { "savesWindow", "settingsWindow", "exitWindow" })
+                    Set(Get(installer, field), "<IsSingle>k__BackingField", false);
                 var menu = Get(installer, "menuWindow");
                 WindowButton(menu, "startGame", "StartGame");
                 WindowButton(menu, "settings", "Settings");
@@ -289,12 +292,21 @@ namespace Host
             return Engine.Load(slot).GetComponent(type);
         }
 
-        private static object Get(object target, string field) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        private static object Get(object target, string field) => Field(target, field).GetValue(target);
 
         /// <summary>Sets a serialized field, as the scene file would.</summary>
-        private static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        private static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+        /// <summary>The serialized field of that name, the object's own or a base class's.</summary>
+        private static FieldInfo Field(object target, string field)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (f != null) return f;
+            }
+            throw new MissingFieldException(target.GetType().FullName, field);
+        }
 
         public static Type GameType(string fullName) => typeof(Startup).Assembly.GetType(fullName);
     }

@@ -9,12 +9,12 @@ namespace UI.Windows
 {
     public class MenuWindowPresenter : WindowPresenter<MenuWindow>
     {
-        private Window savesWindow;
+        private SavesWindowPresenter savesWindow;
         private SettingsWindowPresenter settingsWindow;
         private ExitWindowPresenter exitWindowPresenter;
 
         [Inject]
-        private void Init(SavesWindow savesWindow, SettingsWindowPresenter settingsWindow, ExitWindowPresenter exitWindowPresenter)
+        private void Init(SavesWindowPresenter savesWindow, SettingsWindowPresenter settingsWindow, ExitWindowPresenter exitWindowPresenter)
         {
             this.savesWindow = savesWindow;
             this.settingsWindow = settingsWindow;
@@ -35,7 +35,7 @@ namespace UI.Windows
                 .Subscribe(_ =>
                 {
                     Close();
-                    windowsManager.Open(savesWindow);
+                    savesWindow.Open();
                 })
                 .AddTo(disposable);
 
