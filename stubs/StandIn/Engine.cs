@@ -47,7 +47,6 @@ namespace StandIn
         public static int ExitCode { get; private set; }
         /// <summary>The exceptions that the game's messages threw this run (Unity logs them and goes on).</summary>
         public static List<Exception> Exceptions { get; } = new List<Exception>();
-        public static IReadOnlyList<string> SceneNames => sceneNames;
 
         /// <summary>Raised at each frame's phases, for the stand-ins that run on the main loop (UniRx, DOTween, ...); kept across Reset.</summary>
         public static event Action FixedUpdated, Updated, LateUpdated, EndOfFrame;
@@ -95,7 +94,6 @@ namespace StandIn
 
         internal static SceneData SceneInfo(Scene s) => scenes.TryGetValue(s.handleValue, out var d) ? d : null;
         internal static IEnumerable<Scene> LoadedScenes() => scenes.Values.Where(d => d.Loaded && d.Handle != dontDestroyScene.handleValue).Select(d => new Scene { handleValue = d.Handle });
-        internal static string SceneNameAt(int index) => index >= 0 && index < sceneNames.Count ? sceneNames[index] : "#" + index;
         internal static IEnumerable<GameObject> RootsOf(Scene s) => objects.Where(g => !g.isDestroyed && !g.isAsset && g.transform.parent == null && g.sceneRef == s);
         internal static int RootIndex(GameObject go) => RootsOf(go.sceneRef).ToList().IndexOf(go);
 
@@ -168,14 +166,6 @@ namespace StandIn
             foreach (var root in RootsOf(s).ToList()) DestroyNow(root);
             SceneInfo(s).Loaded = false;
             SceneManager.RaiseUnloaded(s);
-        }
-
-        internal static AsyncOperation UnloadScene(Scene s)
-        {
-            var op = new AsyncOperation();
-            if (s.isLoaded) Unload(s);
-            op.Complete();
-            return op;
         }
 
         internal static void MoveToScene(GameObject go, Scene s)

@@ -1,6 +1,6 @@
 // Stand-in for Steamworks.NET (Steamworks) and its SteamManager: a sign-in and achievements service kept in memory.
 // Steam is not running here: SteamManager.Initialized stays false unless a test sets it; while it is false the
-// stats calls fail as they do without Steam. Achievements set and stored are kept so that a test can read them.
+// stats calls fail as they do without Steam. Achievements set are kept in memory.
 using System;
 using System.Collections.Generic;
 
@@ -38,12 +38,8 @@ namespace Steamworks
     public static class SteamUserStats
     {
         private static readonly Dictionary<string, bool> achievements = new Dictionary<string, bool>();
-        private static readonly HashSet<string> stored = new HashSet<string>();
 
-        static SteamUserStats() => StandIn.Engine.Resetting += () => { achievements.Clear(); stored.Clear(); };
-
-        /// <summary>The achievements that StoreStats has sent, for a test to read.</summary>
-        public static IReadOnlyCollection<string> Stored => stored;
+        static SteamUserStats() => StandIn.Engine.Resetting += () => achievements.Clear();
 
         public static bool GetAchievement(string name, out bool achieved)
         {
@@ -57,13 +53,7 @@ namespace Steamworks
             return SteamManager.Initialized;
         }
 
-        public static bool StoreStats()
-        {
-            if (!SteamManager.Initialized) return false;
-            stored.Clear();
-            foreach (var pair in achievements) if (pair.Value) stored.Add(pair.Key);
-            return true;
-        }
+        public static bool StoreStats() => SteamManager.Initialized;
     }
 }
 

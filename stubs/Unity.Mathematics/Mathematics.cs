@@ -1,4 +1,4 @@
-// Stand-in for Unity.Mathematics: the vector types that src/ uses, with their components and arithmetic.
+// Stand-in for Unity.Mathematics: the vector types that src/ uses, with their components.
 using System;
 
 namespace Unity.Mathematics
@@ -9,12 +9,6 @@ namespace Unity.Mathematics
         public float x, y;
 
         public float2(float x, float y) { this.x = x; this.y = y; }
-
-        public static float2 operator +(float2 a, float2 b) => new float2(a.x + b.x, a.y + b.y);
-        public static float2 operator -(float2 a, float2 b) => new float2(a.x - b.x, a.y - b.y);
-        public static float2 operator *(float2 a, float b) => new float2(a.x * b, a.y * b);
-        public static implicit operator float2(UnityEngine.Vector2 v) => new float2(v.x, v.y);
-        public static implicit operator UnityEngine.Vector2(float2 v) => new UnityEngine.Vector2(v.x, v.y);
 
         public bool Equals(float2 other) => x == other.x && y == other.y;
         public override bool Equals(object o) => o is float2 f && Equals(f);

@@ -111,15 +111,6 @@ namespace UnityEngine.InputSystem
             onDeviceChange?.Invoke(device, InputDeviceChange.Added);
         }
 
-        public static void RemoveDevice(InputDevice device)
-        {
-            if (!deviceList.Remove(device)) return;
-            if (Gamepad.current == device) Gamepad.current = null;
-            if (Keyboard.current == device) Keyboard.current = null;
-            if (Mouse.current == device) Mouse.current = null;
-            onDeviceChange?.Invoke(device, InputDeviceChange.Removed);
-        }
-
         /// <summary>True when the device is the one the path's "&lt;Layout&gt;" names: by its class (and base classes), its layout or its name.</summary>
         internal static bool Matches(InputDevice device, string path)
         {

@@ -1,5 +1,5 @@
-// Stand-in for Unity's Input System UI module (UnityEngine.InputSystem.UI): a plain component holding its actions asset
-// and action references; with no asset set it takes the default UI actions (Navigate, Submit, Cancel, Point, Click, ...).
+// Stand-in for Unity's Input System UI module (UnityEngine.InputSystem.UI): a plain component holding its actions asset;
+// with no asset set it takes the default UI actions (Navigate, Submit, Cancel, Point, Click, ...).
 using System.Linq;
 using UnityEngine.EventSystems;
 
@@ -8,19 +8,11 @@ namespace UnityEngine.InputSystem.UI
     public class InputSystemUIInputModule : BaseInputModule
     {
         [SerializeField] private InputActionAsset m_ActionsAsset;
-        [SerializeField] private InputActionReference m_PointAction, m_MoveAction, m_SubmitAction, m_CancelAction, m_LeftClickAction,
-            m_MiddleClickAction, m_RightClickAction, m_ScrollWheelAction;
 
         public InputActionAsset actionsAsset
         {
             get { if (m_ActionsAsset == null) AssignDefaultActions(); return m_ActionsAsset; }
-            set { m_ActionsAsset = value; m_PointAction = m_MoveAction = m_SubmitAction = m_CancelAction = m_LeftClickAction = m_MiddleClickAction = m_RightClickAction = m_ScrollWheelAction = null; }
-        }
-
-        private InputActionReference Ref(ref InputActionReference field, string name)
-        {
-            if (field == null && actionsAsset.FindAction("UI/" + name) is InputAction a) field = InputActionReference.Create(a);
-            return field;
+            set => m_ActionsAsset = value;
         }
 
         /// <summary>The default UI actions, as the Input System's DefaultInputActions asset has them.</summary>

@@ -16,9 +16,6 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
         protected virtual void OnValidate() { }
         protected virtual void Reset() { }
-        protected virtual void OnRectTransformDimensionsChange() { }
-        protected virtual void OnTransformParentChanged() { }
-        protected virtual void OnCanvasGroupChanged() { }
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 

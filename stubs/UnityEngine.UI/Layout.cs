@@ -1,7 +1,5 @@
 // Stand-in for Unity's API: UnityEngine.UI layout and scrolling — LayoutElement, LayoutRebuilder (does nothing: there is no
 // layout pass), ScrollRect (its content), CanvasScaler; they hold the values set on them.
-using System;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -19,11 +17,7 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-
-        [SerializeField] private RectTransform m_Content, m_Viewport;
-        [SerializeField] private Vector2 m_NormalizedPosition;
-        [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        [SerializeField] private RectTransform m_Content;
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
     }

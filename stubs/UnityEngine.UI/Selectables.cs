@@ -16,7 +16,6 @@ namespace UnityEngine.UI
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
 
         [SerializeField] private Mode m_Mode;
-        [SerializeField] private bool m_WrapAround;
         [SerializeField] private Selectable m_SelectOnUp, m_SelectOnDown, m_SelectOnLeft, m_SelectOnRight;
 
         public Mode mode { get => m_Mode; set => m_Mode = value; }
@@ -32,15 +31,11 @@ namespace UnityEngine.UI
 
     public partial class Selectable : IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
-
         private static readonly List<Selectable> selectables = new List<Selectable>();
         static Selectable() => Engine.Resetting += () => selectables.Clear();
 
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private Graphic m_TargetGraphic;
-        [SerializeField] private Transition m_Transition = Transition.ColorTint;
         private bool hasSelection, isPointerInside, isPointerDown;
 
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }

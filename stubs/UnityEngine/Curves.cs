@@ -8,7 +8,7 @@ namespace UnityEngine
     [Serializable]
     public struct Keyframe
     {
-        public float time, value, inTangent, outTangent;
+        public float time, value;
     }
 
     [Serializable]

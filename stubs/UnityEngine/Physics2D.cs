@@ -173,7 +173,6 @@ namespace UnityEngine
         public float mass { get; set; } = 1f;
         public bool simulated { get; set; } = true;
         public RigidbodyConstraints2D constraints { get; set; }
-        private bool asleep;
 
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
 
@@ -185,7 +184,6 @@ namespace UnityEngine
             if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) dv.x = 0f;
             if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) dv.y = 0f;
             velocity += dv;
-            asleep = false;
         }
 
         /// <summary>The fixed step's move: a dynamic or kinematic, simulated body goes by its velocity; frozen axes stay.</summary>
@@ -204,29 +202,21 @@ namespace UnityEngine
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
-        private static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
-        private static readonly HashSet<(Collider2D, Collider2D)> ignoredPairs = new HashSet<(Collider2D, Collider2D)>();
-
         /// <summary>The pairs of colliders touching at the last fixed step, each with whether it is a trigger contact.</summary>
         private static Dictionary<(Collider2D, Collider2D), bool> touching = new Dictionary<(Collider2D, Collider2D), bool>();
 
-        static Physics2D() => Engine.Resetting += () => { ignoredLayers.Clear(); ignoredPairs.Clear(); touching.Clear(); gravity = new Vector2(0f, -9.81f); queriesHitTriggers = true; queriesStartInColliders = true; };
-
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesStartInColliders { get; set; } = true;
+        static Physics2D() => Engine.Resetting += () => touching.Clear();
 
         /// <summary>The colliders that queries see: enabled, on active objects, not on a body that isn't simulated, in the mask.</summary>
         internal static IEnumerable<Collider2D> Candidates(int layerMask) =>
-            Simulated(Engine.LiveObjects().Where(g => g.activeInHierarchy && ((1 << g.layer) & layerMask) != 0))
-                .Where(c => queriesHitTriggers || !c.isTrigger);
+            Simulated(Engine.LiveObjects().Where(g => g.activeInHierarchy && ((1 << g.layer) & layerMask) != 0));
 
         private static IEnumerable<Collider2D> Simulated(IEnumerable<GameObject> active) =>
             active.SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.enabled && (c.attachedRigidbody is var rb && (rb == null || rb.simulated)));
 
         /// <summary>
         /// The fixed step's contacts among the active objects' colliders: each pair on different bodies (one at least) whose
-        /// layers collide and whose shapes overlap sends Enter, then Stay at each step, then Exit once the pair no longer
+        /// shapes overlap sends Enter, then Stay at each step, then Exit once the pair no longer
         /// touches, to both objects and their bodies' objects: OnTrigger…2D with the other collider if either is a trigger,
         /// else OnCollision…2D.
         /// </summary>
@@ -242,8 +232,7 @@ namespace UnityEngine
                 {
                     Collider2D a = colliders[i], b = colliders[j];
                     if (boxes[i].hi.x < boxes[j].lo.x || boxes[j].hi.x < boxes[i].lo.x || boxes[i].hi.y < boxes[j].lo.y || boxes[j].hi.y < boxes[i].lo.y ||
-                        bodies[i] == bodies[j] || ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)) ||
-                        ignoredLayers.Contains((b.gameObject.layer, a.gameObject.layer)) || !Shape2D.Overlap(shapes[i], shapes[j])) continue;
+                        bodies[i] == bodies[j] || !Shape2D.Overlap(shapes[i], shapes[j])) continue;
                     now[a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a)] = a.isTrigger || b.isTrigger;
                 }
             var before = touching;
@@ -367,39 +356,6 @@ namespace UnityEngine
             }
             float d = (p - best).magnitude;
             return d <= Radius ? p : best + (p - best) / d * Radius;
-        }
-
-        private static void CircleCast(Vector2 c, float r, Vector2 o, Vector2 d, ref float best, ref Vector2 normal)
-        {
-            var m = o - c;
-            float b = Vector2.Dot(m, d), q = m.sqrMagnitude - r * r, disc = b * b - q;
-            if (q > 0f && b > 0f || disc < 0f) return;
-            float t = Math.Max(0f, -b - (float)Math.Sqrt(disc));
-            if (t >= best) return;
-            best = t;
-            normal = (o + d * t - c).normalized;
-        }
-
-        /// <summary>Cyrus-Beck clipping of the ray against a convex polygon.</summary>
-        private static void ConvexCast(Vector2[] poly, Vector2 o, Vector2 d, ref float best, ref Vector2 normal)
-        {
-            float area = 0f;
-            for (int i = 0; i < poly.Length; i++) { var p = poly[i]; var q = poly[(i + 1) % poly.Length]; area += p.x * q.y - q.x * p.y; }
-            float enter = 0f, exit = float.PositiveInfinity;
-            Vector2 enterNormal = -d;
-            for (int i = 0; i < poly.Length; i++)
-            {
-                Vector2 a = poly[i], e = poly[(i + 1) % poly.Length] - a;
-                if (e.sqrMagnitude < 1e-12f) continue;
-                var n = (area >= 0f ? new Vector2(e.y, -e.x) : new Vector2(-e.y, e.x)).normalized;
-                float num = Vector2.Dot(n, o - a), den = Vector2.Dot(n, d);
-                if (Math.Abs(den) < 1e-9f) { if (num > 0f) return; continue; }
-                float t = -num / den;
-                if (den < 0f) { if (t > enter) { enter = t; enterNormal = n; } }
-                else exit = Math.Min(exit, t);
-                if (enter > exit) return;
-            }
-            if (enter < best) { best = enter; normal = enterNormal; }
         }
     }
 }

@@ -88,13 +88,11 @@ namespace UnityEngine
         public static string graphicsDeviceName => "Stand-in renderer";
     }
 
-    /// <summary>Keys and their int, float or string values, in PlayerPrefs.json under persistentDataPath; written through on each change.</summary>
+    /// <summary>Keys and their string values, in PlayerPrefs.json under persistentDataPath; written through on each change.</summary>
     public static class PlayerPrefs
     {
         private sealed class Store
         {
-            public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
             public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
 
@@ -119,15 +117,7 @@ namespace UnityEngine
             }
         }
 
-        private static void Set<T>(Dictionary<string, T> target, string key, T value)
-        {
-            var d = Data;
-            d.ints.Remove(key); d.floats.Remove(key); d.strings.Remove(key);
-            target[key] = value;
-            Save();
-        }
-
-        public static void SetString(string key, string value) => Set(Data.strings, key, value ?? "");
+        public static void SetString(string key, string value) { Data.strings[key] = value ?? ""; Save(); }
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data, Formatting.Indented));
