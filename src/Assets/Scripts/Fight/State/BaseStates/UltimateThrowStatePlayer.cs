@@ -8,14 +8,14 @@ using UnityEngine;
 using Zenject;
 
 /// <summary>
-/// The rebound-throw ultimate (<see cref="ReboundThrowUltimate"/>): while the button is held the primary weapon charges;
-/// on leaving the state with a full charge and the ultimate ready, the weapon is thrown through the ultimate's throw logic
-/// (it flies from target to target and comes back), the stamina is paid and the ultimate goes on cooldown.
+/// The rebound-throw ultimate (<see cref="ReboundThrowUltimate"/>): while the button is held the primary weapon is shown
+/// and the throw charges on the bow view's AttackCharge (as AxeThrowState's); on leaving the state with a full charge
+/// and the ultimate ready, the weapon is thrown through the ultimate's throw logic (it flies from target to target and comes back), the stamina is paid and the ultimate goes on cooldown.
 /// </summary>
 public class UltimateThrowStatePlayer : State
 {
     public override string Id { get; }
-    public bool IsPerforming => weaponView != null && weaponView.AttackCharge.Value >= weaponView.MinChargeSeconds;
+    public override bool IsPerforming => bowView != null && bowView.AttackCharge.Value >= bowView.MinChargeSeconds;
     public bool IsFlying => isStartFlying || projectile != null && projectile.IsFlying != null && projectile.IsFlying.Value;
     public float StaminaCost => staminaCost();
 
@@ -60,11 +60,13 @@ public class UltimateThrowStatePlayer : State
             playerContext.AudioManagerFmod.Play(audioData);
 
         if (bowView != null)
+        {
+            bowView.AttackCharge.Reset();
             bowView.Hide(true);
+        }
 
         if (weaponView != null)
         {
-            weaponView.AttackCharge.Reset();
             weaponView.Show();
             weaponView.PrepareFirstTime(direction);
         }
@@ -73,18 +75,18 @@ public class UltimateThrowStatePlayer : State
     public override void Tick()
     {
         animator.SetFloat("directionY", MyNumber.ToNearestOne(direction.y));
-        if (weaponView == null) return;
+        if (bowView == null) return;
 
-        weaponView.AttackCharge.ChangeAt(Time.deltaTime, false);
-        isStartFlying = weaponView.AttackCharge.IsMaxValue;
+        bowView.AttackCharge.ChangeAt(Time.deltaTime, false);
+        isStartFlying = bowView.AttackCharge.IsMaxValue;
     }
 
     public override void OnExit()
     {
         ultimateManager.UltimateInProgress.SetValueAndForceNotify(false);
-        if (weaponView == null) return;
+        if (weaponView == null || bowView == null) return;
 
-        if (weaponView.AttackCharge.IsMaxValue && ultimateManager.WeaponUltimate is ReboundThrowUltimate ultimate &&
+        if (bowView.AttackCharge.IsMaxValue && ultimateManager.WeaponUltimate is ReboundThrowUltimate ultimate &&
             ultimateManager.IsAvailable)
         {
             Throw(ultimate);
@@ -94,7 +96,7 @@ public class UltimateThrowStatePlayer : State
             weaponView.Show();
         }
 
-        weaponView.AttackCharge.Reset();
+        bowView.AttackCharge.Reset();
         isStartFlying = false;
     }
 
