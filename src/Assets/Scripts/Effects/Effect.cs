@@ -129,8 +129,10 @@ namespace Effects.Base
         public virtual bool IsRunning => BaseData.LifeTime <= 0 || BaseData.ElapsedTime <= BaseData.LifeTime;
 
         protected internal CompositeDisposable Disposable { get; } = new CompositeDisposable();
-        /// <summary>Ticks once a second while the effect runs.</summary>
-        protected System.IObservable<long> OnActionInterval => Observable.Interval(System.TimeSpan.FromSeconds(1));
+        /// <summary>The seconds between two ticks of OnActionInterval: the effect's own interval.</summary>
+        protected virtual float ActionInterval => 1f;
+        /// <summary>Ticks once every ActionInterval while the effect runs.</summary>
+        protected System.IObservable<long> OnActionInterval => Observable.Interval(System.TimeSpan.FromSeconds(ActionInterval));
 
         protected EffectFactory effectFactory => eur;
         protected EffectFactory Factory => eur;

@@ -119,6 +119,46 @@ namespace Effects.Concrete
 
         public override ColorStorage.Effects.EffectColors AssociatedColors => ColorStorage.Effects.Fire;
 
+        protected override float ActionInterval => data.DamageInterval;
+
+        public override void OnEnter(ICommunicate target)
+        {
+            base.OnEnter(target);
+            if (target == null)
+                return;
+
+            resourcesManager.Materials.TryGetValue(effectKey, out var material);
+            if (material != null)
+            {
+                if (ApplyedObject is PlayerStateBehaviour player)
+                    player.SpriteRenderers.Where(x => x != null).ForEach(x => AppendMaterials(material, x));
+                else if (ApplyedObject.SpriteRenderer != null)
+                    AppendMaterials(material, ApplyedObject.SpriteRenderer);
+            }
+
+            stackedDamage = data.Value;
+            OnActionInterval.Subscribe(_ => Burn()).AddTo(Disposable);
+        }
+
+        private void Burn()
+        {
+            if (ApplyedObject.GameObject == null || ApplyedObject.GetStats().Health.Value <= 0)
+                return;
+
+            var damage = stackedDamage;
+            if (NeedReduceFireDamageForPlayer && ApplyedObject is PlayerStateBehaviour)
+                damage *= data.DamageModifierForPlayer;
+
+            fireDamageData = Utils.GetDamage(damage, AssociatedColors.Ui, ApplyedObject, DamageSource.FireEffect);
+            ApplyedObject.DealDamage(fireDamageData);
+
+            if (Utils.RandomChance(data.SpawnFireSphereChance))
+            {
+                var spark = effectSparkPool.Spawn(ApplyedObject.GameObject.transform.position, null, this);
+                onProjectileSpawned.OnNext(spark.AssignedSphere);
+            }
+        }
+
         public override float GetExtensionValue(string extensionName, int level)
         {
             var count = ExtensionsCount(Type.GetType(extensionName), level);

@@ -127,6 +127,38 @@ namespace Effects.Concrete
             }
         }
 
+        protected override float ActionInterval => actionInterval;
+
+        public override void OnEnter(ICommunicate target)
+        {
+            base.OnEnter(target);
+            if (target == null)
+                return;
+
+            resourcesManager.Materials.TryGetValue(effectKey, out var material);
+            if (material != null)
+            {
+                if (ApplyedObject is PlayerStateBehaviour player)
+                    player.SpriteRenderers.ForEach(x => x.materials = x.materials.Append(material).ToArray());
+                else if (ApplyedObject.SpriteRenderer != null)
+                    ApplyedObject.SpriteRenderer.materials = ApplyedObject.SpriteRenderer.materials.Append(material).ToArray();
+            }
+
+            // Each active stack bleeds its value every actionInterval
+            Observable.EveryUpdate().Subscribe(_ =>
+            {
+                counter += Time.deltaTime;
+                if (counter < actionInterval || ApplyedObject.GameObject == null || ApplyedObject.GetStats().Health.Value <= 0)
+                    return;
+
+                counter = 0;
+                var damage = Stacks.ActiveStacks.Sum(x => x.BaseData.Value);
+                if (ApplyedObject is PlayerStateBehaviour)
+                    damage *= data.DamageModifierForPlayer;
+                ApplyedObject.DealDamage(Utils.GetDamage(damage, AssociatedColors.Ui, ApplyedObject, DamageSource.BleedingEffect));
+            }).AddTo(Disposable);
+        }
+
         public override float GetExtensionValue(string extensionName, int level)
         {
             int stacks;
