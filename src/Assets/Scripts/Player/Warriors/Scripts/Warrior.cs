@@ -97,7 +97,7 @@ public class Warrior : PlayerStateBehaviour
             minJumpDistance,
             maxJumpDistance,
             () => StatsManager.Speed.Value * playerStats.ShootData.shootMoveSpeedModificator,
-            id: "AttackSkill",
+            id: "PrepareJump",
             movementAnimationId: "AimWalking",
             idleAnimationId: "AimIdle"
             );
@@ -112,7 +112,7 @@ public class Warrior : PlayerStateBehaviour
             upNess: upNessJump,
             scaling: scalingJump,
             bodyDirectionalTransforms: BodyDirectionalTransforms,
-            id: "AttackSkill");
+            id: "Jump");
 
         MovementState = new MovementStatePlayer(
             this,
