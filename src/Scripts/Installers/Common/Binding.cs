@@ -18,7 +18,7 @@ namespace Utils
             where TValue : Object
             where TFactory : PlaceholderFactory<TValue>
         {
-            container.BindFactory<TValue, TFactory>().FromComponentInNewPrefab(prefab).AsSingle();
+            container.BindFactory<TValue, TFactory>().FromComponentInNewPrefab(prefab);
         }
     }
 }
