@@ -13,10 +13,13 @@ public abstract class State
     private Color stateColor = DefaultColor;
 
     /// <param name="id">the state's key</param>
-    /// <param name="context">the behaviour whose machine runs the state (the subclasses keep what they need of it)</param>
+    /// <param name="context">the behaviour whose machine runs the state; the state registers in its <see cref="StateBehaviour.States"/>
+    /// under its id, where the behaviour trees find it (the subclasses keep what else they need of it)</param>
     protected State(string id, StateBehaviour context)
     {
         this.id = id;
+        if (context != null)
+            context.States[id] = this;
     }
 
     /// <summary>The key of the state's transitions in the machine.</summary>
