@@ -65,5 +65,20 @@ namespace Game.Tests
             Assert.Equal(TaskStatus.Failure, IsPerforming(animal, "Damage"));
             Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
         }
+
+        [Fact]
+        public void AStunnedActorsStunPerformsForItsDurationThroughTheTree()
+        {
+            var animal = Spawn();
+
+            animal.StateManager.Stun(new GameObject("Hitter").transform, 0f, 0.5f, new Models.FmodAudioData[0], 0f);
+
+            Assert.IsType<StunState>(animal.CurrentState.Value);
+            Assert.Equal(TaskStatus.Success, IsPerforming(animal, "Stun"));
+            Engine.Advance(1f);
+            Assert.Equal(TaskStatus.Failure, IsPerforming(animal, "Stun"));
+            Assert.Equal(animal.StateDefault, animal.CurrentState.Value);
+            Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+        }
     }
 }

@@ -8,7 +8,7 @@ public class StunState : State
 {
     public override string Id { get; }
     public override Color StateColor => Color.grey;
-    public bool IsPerforming => Time.time <= startTime + duration();
+    public override bool IsPerforming => Time.time <= startTime + duration();
     private const float throttleAudioTime = 0.2f;
 
     private readonly Animator animator;

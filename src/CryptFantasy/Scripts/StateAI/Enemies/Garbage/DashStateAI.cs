@@ -29,7 +29,7 @@ public class DashStateAI : State
 
     public override string Id { get; }
     
-    public bool IsPerforming => Time.time <= startTime + duration;
+    public override bool IsPerforming => Time.time <= startTime + duration;
 
     public DashStateAI(EnemyStateBehaviour context,
         FmodAudioData audioData,

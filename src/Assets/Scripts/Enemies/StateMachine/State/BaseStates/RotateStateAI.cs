@@ -9,7 +9,7 @@ using UnityEngine.AI;
 public class RotateStateAI : State
 {
     public override string Id { get; }
-    public bool IsPerforming => Time.time <= startTime + duration.Invoke();
+    public override bool IsPerforming => Time.time <= startTime + duration.Invoke();
     public bool IsTargetReached;
     public bool HasPath;
 

@@ -56,7 +56,7 @@ public class BearPhaseStateAI : State
 
     public override string Id { get; }
 
-    public bool IsPerforming => Time.time <= StartTime + duration;
+    public override bool IsPerforming => Time.time <= StartTime + duration;
 
     public BearPhaseStateAI(StateBehaviour context,
         Animator animator,
