@@ -29,7 +29,7 @@ namespace States
             
                 if (!stateBehaviour.ChangeState(idleState)) return;
                 
-                var previousState = stateBehaviour.CurrentState?.Value;
+                var previousState = stateBehaviour.StateMachine.previousState.Value;
                 
                 stateBehaviour.TrySetActiveTree(false);
                 ChangeStateWithDelay(duration, idleState, previousState);
@@ -42,7 +42,7 @@ namespace States
                 
             if (!stateBehaviour.ChangeState(knockbackState)) return;
                 
-            var previousState = stateBehaviour.CurrentState?.Value;
+            var previousState = stateBehaviour.StateMachine.previousState.Value;
                 
             stateBehaviour.TrySetActiveTree(false);
             ChangeStateWithDelay(duration, knockbackState, previousState);
@@ -54,7 +54,7 @@ namespace States
                 
             if (!stateBehaviour.ChangeState(stunState)) return;
             
-            var previousState = stateBehaviour.CurrentState?.Value;
+            var previousState = stateBehaviour.StateMachine.previousState.Value;
                 
             stateBehaviour.TrySetActiveTree(false);
             ChangeStateWithDelay(stunDuration, stunState, previousState);
@@ -69,7 +69,7 @@ namespace States
                 
             if (!stateBehaviour.ChangeState(damageState)) return;
             
-            var previousState = stateBehaviour.CurrentState?.Value;
+            var previousState = stateBehaviour.StateMachine.previousState.Value;
                 
             stateBehaviour.TrySetActiveTree(false);
             ChangeStateWithDelay(duration, damageState, previousState, needRetreat);
