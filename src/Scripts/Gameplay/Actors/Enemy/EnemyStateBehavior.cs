@@ -168,7 +168,7 @@ public abstract class EnemyStateBehaviour : StateBehaviour, IDisposable
                 // Обычный враг убит - начислить очки опыта и сгенерировать награды
                 if (this is not Rat)
                 {
-                    uiManager.CurrentExperiencePoints.Value += (100 * StatsManager.StartLevel);
+                    uiManager.CurrentExperiencePoints.Value += (100 * StatsManager.Level.Value);
                     scoreLootPool.Spawn(transform);
                     if (UnityEngine.Random.Range(0, 100) < playersManager.Player.BlessingsManager.HealDropChence.Value)
                         healthLootPool.Spawn(transform);
