@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Storages;
 using UnityEngine;
 
@@ -19,6 +21,35 @@ namespace Achievements
         [field: SerializeField] public int RoomVisitRewardCount { get; private set; } = 1;
         /// <summary>Reputation for entering a new location once every room of the map was visited.</summary>
         [field: SerializeField] public int AllRoomVisitRewardCount { get; private set; } = 10;
+
+        /// <summary>Adds an entry for each achievement class that has none yet: its nested settings and data types, or the base ones.</summary>
+        private void Scan()
+        {
+            foreach (var type in Assembly.GetExecutingAssembly().GetTypes().Where(t => !t.IsAbstract && IsAchievement(t)))
+            {
+                var key = type.ToString();
+                if (Settings.ContainsKey(key))
+                    continue;
+
+                Settings.Add(key, (AchievementSettings)Activator.CreateInstance(FindTypeIn<AchievementSettings>(type)));
+                ResetableDatas[key] = (AchievementResetableData)Activator.CreateInstance(FindTypeIn<AchievementResetableData>(type));
+                PermanentDatas[key] = (AchievementPermanentData)Activator.CreateInstance(FindTypeIn<AchievementPermanentData>(type));
+                ResetableDatas[key].Type = key;
+                PermanentDatas[key].Type = key;
+            }
+        }
+
+        private static bool IsAchievement(Type type)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Achievement<,,>))
+                    return true;
+            return false;
+        }
+
+        /// <summary>The type's nested class deriving from T, or T itself.</summary>
+        private static Type FindTypeIn<T>(Type type) =>
+            type.GetNestedTypes().LastOrDefault(t => t.IsSubclassOf(typeof(T))) ?? typeof(T);
 
         public AchievementSettings GetSettings(Type type) => GetSettings(type.ToString());
 
