@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 using Achievements;
+using Blessings;
+using Player;
 using StandIn;
 using UniRx;
 using Xunit;
@@ -32,6 +34,33 @@ namespace Game.Tests
             Assert.Equal(classes, Project<AchievementStorage>().Settings.Count);
             Assert.Equal(classes, manager.Achievements.Count(a => a != null));
             Assert.False(closed);
+        }
+
+        [Fact]
+        public void EachDropChanceBlessingRaisesItsOwnChance()
+        {
+            Start();
+            var project = ProjectContext.Instance.Container;
+            // The player as its installer joins it: its blessings manager, which the blessings read from the player.
+            var player = Project<PlayersSettings>().DefaultPlayer;
+            var scope = new DiContainer(project);
+            scope.Bind<PlayerStateBehaviour>().FromInstance(player);
+            var blessings = scope.Instantiate<BlessingsManager>();
+            typeof(PlayerStateBehaviour).GetProperty(nameof(PlayerStateBehaviour.BlessingsManager)).SetValue(player, blessings);
+            var storage = Project<BlessingStorage>();
+            ((HealDropChenceBlessing.Settings)storage.GetSettings(typeof(HealDropChenceBlessing))).DropChence = 5;
+            ((ArtifactFromMonsterChenceBlessing.Settings)storage.GetSettings(typeof(ArtifactFromMonsterChenceBlessing))).DropChence = 5;
+            ((DoubleArtifactChenceBlessing.Settings)storage.GetSettings(typeof(DoubleArtifactChenceBlessing))).DropChence = 5;
+            ((DoubleMoneyDropChenceBlessing.Settings)storage.GetSettings(typeof(DoubleMoneyDropChenceBlessing))).DropChence = 5;
+
+            foreach (var type in new[] { typeof(HealDropChenceBlessing), typeof(ArtifactFromMonsterChenceBlessing), typeof(DoubleArtifactChenceBlessing), typeof(DoubleMoneyDropChenceBlessing) })
+                blessings.Add(Project<BlessingFactory>().Create(type));
+
+            Assert.Equal(3, blessings.PositivePotionChence.Value);
+            Assert.Equal(13, blessings.HealDropChence.Value);
+            Assert.Equal(5, blessings.ArtifactFromMonsterChence.Value);
+            Assert.Equal(5, blessings.DoubleArtifactChence.Value);
+            Assert.Equal(5, blessings.DoubleMoneyDropChence.Value);
         }
     }
 }

@@ -35,7 +35,7 @@ public class ArtifactFromMonsterChenceBlessing : Blessing<ArtifactFromMonsterChe
 
         blessingsManager = player.BlessingsManager;
         
-        blessingsManager.PositivePotionChence.AddModifier(modifiableValueData, false);
+        blessingsManager.ArtifactFromMonsterChence.AddModifier(modifiableValueData, false);
     }
 
     public override string GetDescription()
@@ -46,6 +46,6 @@ public class ArtifactFromMonsterChenceBlessing : Blessing<ArtifactFromMonsterChe
     public override void Cancel()
     {
         base.Cancel();
-        blessingsManager.PositivePotionChence.DeleteModifier(modifiableValueData);
+        blessingsManager.ArtifactFromMonsterChence.DeleteModifier(modifiableValueData);
     }
 }

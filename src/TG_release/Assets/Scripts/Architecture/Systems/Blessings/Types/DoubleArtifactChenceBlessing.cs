@@ -36,12 +36,12 @@ public class DoubleArtifactChenceBlessing : Blessing<DoubleArtifactChenceBlessin
     public override void Apply(PlayerStateBehaviour player)
     {
         blessingsManager = player.BlessingsManager;
-        blessingsManager.PositivePotionChence.AddModifier(modifiableValueData, false);
+        blessingsManager.DoubleArtifactChence.AddModifier(modifiableValueData, false);
     }
 
     public override void Cancel()
     {
         base.Cancel();
-        blessingsManager.PositivePotionChence.DeleteModifier(modifiableValueData);
+        blessingsManager.DoubleArtifactChence.DeleteModifier(modifiableValueData);
     }
 }

@@ -38,12 +38,12 @@ public class DoubleMoneyDropChenceBlessing : Blessing<DoubleMoneyDropChenceBless
         base.Apply(player);
         
         blessingsManager = player.BlessingsManager;
-        blessingsManager.PositivePotionChence.AddModifier(modifiableValueData, false);
+        blessingsManager.DoubleMoneyDropChence.AddModifier(modifiableValueData, false);
     }
 
     public override void Cancel()
     {
         base.Cancel();
-        blessingsManager.PositivePotionChence.DeleteModifier(modifiableValueData);
+        blessingsManager.DoubleMoneyDropChence.DeleteModifier(modifiableValueData);
     }
 }

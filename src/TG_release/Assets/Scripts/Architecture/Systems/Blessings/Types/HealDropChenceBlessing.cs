@@ -37,12 +37,12 @@ public class HealDropChenceBlessing : Blessing<HealDropChenceBlessing.Settings, 
     {
         base.Apply(player);
         blessingsManager = player.BlessingsManager;
-        blessingsManager.PositivePotionChence.AddModifier(modifiableValueData, false);
+        blessingsManager.HealDropChence.AddModifier(modifiableValueData, false);
     }
 
     public override void Cancel()
     {
         base.Cancel();
-        blessingsManager.PositivePotionChence.DeleteModifier(modifiableValueData);
+        blessingsManager.HealDropChence.DeleteModifier(modifiableValueData);
     }
 }
