@@ -101,6 +101,7 @@ public class ArtifactManager : ImprovementManager<IArtifact, ArtifactSettings, A
         base.Reset();
         Actionable.Value?.Cancel();
         Actionable.Value?.Dispose();
+        Actionable.Value = null;
     }
 
     public override void Dispose()

@@ -41,6 +41,7 @@ namespace Managers {
                 buff.Value.Cancel();
                 buff.Value.Dispose();
             });
+            Buffs.Clear();
         }
     }
 }
