@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Managers;
 using ScrObj;
 using UniRx;
 using UnityEngine;
@@ -16,16 +17,21 @@ namespace Modifiers.Runes
         public class Factory : PlaceholderFactory<RuneView>
         {
             private readonly RuneSettings runeSettings;
+            private readonly UnlockManager unlockManager;
 
-            public Factory(RuneSettings runeSettings)
+            public Factory(RuneSettings runeSettings, UnlockManager unlockManager)
             {
                 this.runeSettings = runeSettings;
+                this.unlockManager = unlockManager;
             }
 
+            /// <summary>A rune of a default type or of one that an achievement unlocked.</summary>
             public override RuneView Create()
             {
-                var types = runeSettings.defaultRuneTypes;
-                return CreateConcreteRune(types[UnityEngine.Random.Range(0, types.Count)].Type);
+                var types = runeSettings.defaultRuneTypes.Select(x => x.Type)
+                    .Concat(unlockManager.UnlockedData.UnlockedRunes.Select(Type.GetType))
+                    .Distinct().ToList();
+                return CreateConcreteRune(types[UnityEngine.Random.Range(0, types.Count)]);
             }
 
             public RuneView CreateConcreteRune(Type effectType)
