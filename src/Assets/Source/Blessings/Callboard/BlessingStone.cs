@@ -7,6 +7,7 @@ namespace Blessings
 {
     public class BlessingStone : MonoBehaviour, IActionable
     {
+        [SerializeField] private BlessingSettingsAsset blessings;
         private ChooseBlessingPresenter chooseBlessingPresenter;
 
         [Inject]
@@ -18,6 +19,7 @@ namespace Blessings
         public void Act(GameObject actor)
         {
             var player = actor.GetComponent<PlayerStateBehaviour>();
+            chooseBlessingPresenter.SetBlessings(blessings);
             chooseBlessingPresenter.Open(player);
         }
     }
