@@ -1,6 +1,9 @@
 using System.IO;
 using System.Linq;
 using Achievements;
+using Architecture;
+using Managers;
+using Models.Memento;
 using Blessings;
 using Player;
 using StandIn;
@@ -61,6 +64,27 @@ namespace Game.Tests
             Assert.Equal(5, blessings.ArtifactFromMonsterChence.Value);
             Assert.Equal(5, blessings.DoubleArtifactChence.Value);
             Assert.Equal(5, blessings.DoubleMoneyDropChence.Value);
+        }
+
+        [Fact]
+        public void TheTalentsPresetsKeyedByTheirPlayerTypeSurviveASaveAndARestart()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+            Start(data);
+            var talents = Project<TalentManager>();
+            talents.SavePreset(typeof(Warrior), new[] { "AxeTalent" });
+            var game = new GameData(1,
+                new ResettableGameData(1, 0, 0, "ForestBase", false, false, null, null, null, null),
+                new PermanentGameData(0, null, -1, false, false, 0, talents.Save(), null, null, null, null, null, null, null, null, new StoryData()),
+                UnityEngine.Application.version);
+            Project<SaveManager>().SaveGameDataAsync(new SaveManager.SaveSettings(game, SaveManager.SaveType.Main));
+            Engine.Step(3);
+
+            Start(data);
+            var loaded = Project<SaveManager>().LoadData();
+
+            Assert.True(loaded.isDataOk);
+            Assert.Equal(new[] { "AxeTalent" }, loaded.saveData.GameData[1].PermanentGameData.TalentData.CharactersPresets[typeof(Warrior)]);
         }
     }
 }

@@ -196,7 +196,7 @@ namespace Architecture
             {
                 using var stream = new FileStream(path, FileMode.Create, FileAccess.Write);
 
-                var formatter = new BinaryFormatter();
+                var formatter = new BinaryFormatter { SurrogateSelector = new TypeSurrogate() };
                 formatter.Serialize(stream, data);
 
                 stream.Close();
@@ -228,7 +228,7 @@ namespace Architecture
             {
                 using var stream = new FileStream(path, FileMode.Open, FileAccess.Read);
                 
-                var formatter = new BinaryFormatter();
+                var formatter = new BinaryFormatter { SurrogateSelector = new TypeSurrogate() };
                 SettingsData data;
 
                 try
@@ -265,7 +265,7 @@ namespace Architecture
             {
                 using var stream = new FileStream(path, FileMode.Open, FileAccess.Read);
                 
-                var formatter = new BinaryFormatter();
+                var formatter = new BinaryFormatter { SurrogateSelector = new TypeSurrogate() };
                 SaveData data;
                 var isDataOk = true;
 
