@@ -232,6 +232,8 @@ namespace Host
                 if (f.GetValue(installer) is ScriptableObject asset)
                     asset.GetType().GetMethod("Scan", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null)?.Invoke(asset, null);
 
+            DayCycle(installer);
+
             // Components that the installer's prefabs hold beside the one it names (the auto-save intervals are a guess: 1, 5, 15 minutes).
             var saveManager = (Component)Get(installer, "saveManager");
             var autoSaver = GameType("Architecture.AutoSaver");

@@ -9,7 +9,7 @@ public class MapGraphForestManager : MapGraphManager
     protected override void Awake()
     {
         base.Awake();
-        if (!Instance)
+        if (!Instance || !Instance.isActiveAndEnabled)
             Instance = this;
         else
             Destroy(gameObject);

@@ -246,6 +246,8 @@ public class MapGraphManager : MonoBehaviour
 
         AsignPlayerPositions(playersPositions);
         isGenerated = true;
+        if (GameManager.StartPoint.Value == null)
+            locationManager.AddRoom(mapData.CurrentRoom);
 
         SetupLightGrids();
 
