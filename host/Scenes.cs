@@ -227,21 +227,22 @@ namespace Host
 
         /// <summary>
         /// The settings assets' references that a blank placeholder can't stand for (an abstract type): the player
-        /// prefab that the game starts with.
+        /// classes' prefabs (host/Players.cs).
         /// </summary>
         private static void GameData(GameObject projectContext)
         {
             var installer = projectContext.GetComponent(GameType("Custom.ProjectInstaller"));
             var players = installer == null ? null : Get(installer, "playersSettings");
-            var warrior = GameType("Warrior");
-            if (players == null || warrior == null) return;
-            var player = Engine.Load(Engine.Prefab("Warrior", warrior));
-            Set(players, "<DefaultPlayer>k__BackingField", player.GetComponent(warrior));
+            if (players == null) return;
+            Players.Make((Player.PlayersSettings)players, (ScrObj.ModifiersSlotsSettings)Get(installer, "modifierSlotsSettings"));
 
             // The storages' contents, as their editor scan (a button in Unity's inspector) fills the assets from the game's classes.
             foreach (var f in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
                 if (f.GetValue(installer) is ScriptableObject asset)
+                {
                     asset.GetType().GetMethod("Scan", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null)?.Invoke(asset, null);
+                    Engine.Load(asset); // the entries as the asset file holds them: their plain serialized fields made
+                }
 
             DayCycle(installer);
 

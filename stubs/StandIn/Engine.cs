@@ -613,6 +613,8 @@ namespace StandIn
             {
                 if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
                 var t = f.FieldType;
+                if (f.GetValue(target) is IDictionary entries) // a dictionary (Odin's or the game's): its entries as the file holds them
+                    foreach (var v in entries.Values) if (v != null && !(v is Object)) Fill(v, depth + 1);
                 if (!Cloner.IsSerializableType(t)) continue;
                 var value = f.GetValue(target);
                 if (t.IsArray)

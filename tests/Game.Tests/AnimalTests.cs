@@ -43,7 +43,6 @@ namespace Game.Tests
             Engine.Reset();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
             // The material the actors' damage flash copies, from the game's asset catalog.
-            AddressableCatalog.Register("materials", new Material(new GameObject().AddComponent<SpriteRenderer>().sharedMaterial) { name = "AddColor" });
             Host.Scenes.MakeProjectContext();
             var fox = Spawn(Vector2.zero, 2f);
             var boar = Spawn(new Vector2(1.5f, 0f), 0.1f);

@@ -21,7 +21,6 @@ namespace Game.Tests
         {
             Engine.Reset();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-            AddressableCatalog.Register("materials", new Material(new GameObject().AddComponent<SpriteRenderer>().sharedMaterial) { name = "AddColor" });
             Host.Scenes.MakeProjectContext();
             var prefab = Engine.Prefab("Animal", typeof(GameObjectContext), typeof(ActorInstaller), typeof(Animal), typeof(StateManager),
                 typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(NavMeshAgent));

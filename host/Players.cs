@@ -1,0 +1,236 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using FMODUnity;
+using FunkyCode;
+using InputSamples.Drawing;
+using KeyStorages;
+using Models;
+using ScrObj;
+using ScrObj.PlayerEquipments.DamagingEquipments;
+using ScrObj.PlayerEquipments.DamagingEquipments.RotationLogic;
+using ScrObj.PlayerEquipments.DamagingEquipments.ShootLogic;
+using ScrObj.PlayerEquipments.DamagingEquipments.ThrowLogic;
+using StandIn;
+using States;
+using UnityEngine;
+using Zenject;
+
+namespace Host
+{
+    /// <summary>
+    /// The player classes' prefabs and their stats, as the project's prefab and asset files hold them. Each class's root has
+    /// its GameObjectContext and PlayerInstaller, its body, collider (on the Player layer), input and listeners, and the
+    /// children that the code looks up by name or type: "Attack Point", the AudioContainer, "Pointer", "[UI]", a light, and
+    /// PlayerArms with the hands and their views. Its stats choose what it holds at the start: a weapon or a bow weapon in the
+    /// primary hand, a bow or a shield in the secondary one. The numbers that no file holds are guesses (README, "Guesses").
+    /// </summary>
+    public static class Players
+    {
+        /// <summary>Each class: its primary and secondary start equipment, its ultimate and the ultimate's logic where that is an
+        /// abstract type (the game has one kind of each).</summary>
+        private static readonly (Type player, Type primary, Type secondary, Type ultimate, Type logic)[] Classes =
+        {
+            (typeof(Warrior), typeof(Weapon), typeof(Bow), typeof(RotateUltimate), typeof(UsualRotation)),
+            (typeof(Archer), typeof(BowWeapon), typeof(Bow), typeof(PowerShotUltimate), null),
+            (typeof(Axeman), typeof(Weapon), typeof(Bow), typeof(ThrowUltimate), typeof(SingleThrow)),
+            (typeof(Rogue), typeof(Weapon), typeof(Bow), typeof(KnifeThrowUltimate), null),
+            (typeof(Miner), typeof(BowWeapon), typeof(Bow), typeof(AutoBowUltimate), null),
+            (typeof(Knight), typeof(Weapon), typeof(Shield), typeof(HummerUltimate), null),
+            (typeof(Wizard), typeof(Weapon), typeof(Shield), typeof(ReboundThrowUltimate), typeof(ReboundThrow)),
+            (typeof(Recruit), typeof(Weapon), typeof(Shield), typeof(QueueBowUltimate), null),
+            (typeof(Shieldbearer), typeof(Weapon), typeof(Shield), typeof(ShieldUltimate), null),
+        };
+
+        /// <summary>Each kind of equipment: the view that shows it and the modifier slot it allows (the one its view makes).</summary>
+        private static readonly Dictionary<Type, (Type view, ModifierSlotKeyStorage slot)> Kinds = new Dictionary<Type, (Type, ModifierSlotKeyStorage)>
+        {
+            [typeof(Weapon)] = (typeof(WeaponView), ModifierSlotKeyStorage.Attack),
+            [typeof(BowWeapon)] = (typeof(BowWeaponView), ModifierSlotKeyStorage.AltShoot),
+            [typeof(Bow)] = (typeof(BowView), ModifierSlotKeyStorage.Shoot),
+            [typeof(Shield)] = (typeof(ShieldView), ModifierSlotKeyStorage.Block),
+        };
+
+        /// <summary>Makes every class's prefab into the players' settings (the first class is the default), the equipment and the
+        /// material that Addressables loads, and the modifier slots' settings that the views and the ultimates' slots read.</summary>
+        public static void Make(Player.PlayersSettings playersSettings, ModifiersSlotsSettings modifierSlotsSettings)
+        {
+            foreach (ModifierSlotKeyStorage key in Enum.GetValues(typeof(ModifierSlotKeyStorage)))
+                modifierSlotsSettings.Settings[key] = new ModifierSettings { Key = key, Name = key.ToString(), color = Color.white, Coefficient = 1f };
+
+            // The material that a damage state tints the player with (ResourcesManager.Materials), blank as a placeholder is.
+            var addColor = (Material)Activator.CreateInstance(typeof(Material), true);
+            addColor.name = "AddColor";
+            AddressableCatalog.Register("materials", addColor);
+
+            var equipment = Kinds.Keys.ToDictionary(kind => kind, NewEquipment);
+            AddressableCatalog.Register("equipment", equipment.Values.Cast<object>().ToArray());
+            foreach (var c in Classes)
+            {
+                var player = Prefab(c.player, c.primary, equipment, Stats(c.player, equipment[c.primary], equipment[c.secondary], Ultimate(c.ultimate, c.logic)));
+                playersSettings.AvailablePlayers.Add(player);
+                if (playersSettings.DefaultPlayer == null) playersSettings.ChangeDefaultPlayer(player);
+            }
+        }
+
+        private static PlayerStateBehaviour Prefab(Type type, Type primaryKind, Dictionary<Type, PlayerEquipment> equipment, PlayerStats stats)
+        {
+            var root = Engine.Prefab(type.Name, typeof(GameObjectContext), typeof(Player.PlayerInstaller), type, typeof(Rigidbody2D),
+                typeof(CapsuleCollider2D), typeof(AudioListener), typeof(StudioListener), typeof(PlayerInputManager), typeof(PointerInputManager),
+                typeof(StateManager));
+            var player = (PlayerStateBehaviour)root.GetComponent(type);
+            bool was = Engine.CreatingAssets;
+            Engine.CreatingAssets = true;
+            try
+            {
+                root.layer = LayerMask.NameToLayer("Player");
+                var installer = root.GetComponent<Player.PlayerInstaller>();
+                Set(installer, "stats", stats);
+                Set(installer, "layer", (LayerMask)LayerMask.GetMask("Enemy"));
+
+                Set(player, "palleteRenderer", Child(root, "Body", typeof(SpriteRenderer), typeof(Animator)).GetComponent<SpriteRenderer>());
+                var attackPoint = Child(root, "Attack Point", typeof(CapsuleCollider2D));
+                attackPoint.GetComponent<CapsuleCollider2D>().isTrigger = true;
+                attackPoint.SetActive(false);
+                Set(player, "<AttackPoint>k__BackingField", attackPoint.transform);
+                Child(root, "AudioContainer", typeof(AudioContainer));
+                Set(player, "pointer", Child(root, "Pointer", typeof(LookingDirectionView)));
+                Child(root, "[UI]");
+                Child(root, "Light", typeof(Light2D));
+
+                // The hands and their views, each view hidden until its hand shows it.
+                var arms = Child(root, "Arms", typeof(Player.PlayerArms)).GetComponent<Player.PlayerArms>();
+                var primary = Child(arms.gameObject, "Primary Hand", typeof(PrimaryHandView)).GetComponent<PrimaryHandView>();
+                var secondary = Child(arms.gameObject, "Secondary Hand", typeof(SecondaryHandView)).GetComponent<SecondaryHandView>();
+                var bow = View(secondary, equipment[typeof(Bow)], primary, secondary);
+                var shield = View(secondary, equipment[typeof(Shield)], primary, secondary);
+                Set(secondary, "equipmentViews", new[] { bow, shield });
+                var view = View(primary, equipment[primaryKind], primary, secondary);
+                Set(primary, "equipmentViews", new[] { view });
+                Set(arms, "bowView", bow);
+                Set(arms, "shieldView", shield);
+                if (view is WeaponView weapon)
+                {
+                    Set(weapon, "bowView", bow);
+                    Set(arms, "weaponView", weapon);
+                    WeaponAnimation(weapon);
+                }
+            }
+            finally { Engine.CreatingAssets = was; }
+            return Engine.Load(player);
+        }
+
+        /// <summary>A hand's view of the equipment given, hidden, holding that equipment (the start equipment asks each view's
+        /// equipment for a modifier slot); a bow's or a bow weapon's with its hands and the scaling that turns it.</summary>
+        private static PlayerEquipmentView View(HandView hand, PlayerEquipment equipment, PrimaryHandView primary, SecondaryHandView secondary)
+        {
+            var kind = equipment.GetType();
+            var go = Child(hand.gameObject, kind.Name, Kinds[kind].view, typeof(SpriteRenderer));
+            go.SetActive(false);
+            var view = (PlayerEquipmentView)go.GetComponent(Kinds[kind].view);
+            Set(view, "frontImage", go.GetComponent<SpriteRenderer>());
+            Set(view, "equipment", equipment);
+            if (kind == typeof(Bow) || kind == typeof(BowWeapon))
+            {
+                Set(view, "directionalScaling", go.AddComponent<DirectionalScaling>());
+                Set(view, "primaryHandView", primary);
+                Set(view, "secondaryHandView", secondary);
+            }
+            return view;
+        }
+
+        /// <summary>A weapon's animation and its trail, the trail with the clips it reads.</summary>
+        private static void WeaponAnimation(WeaponView weapon)
+        {
+            var animation = Child(weapon.gameObject, "Animation", typeof(WeaponAnimation), typeof(Animator)).GetComponent<WeaponAnimation>();
+            var trail = Child(animation.gameObject, "Trail", typeof(WeaponTrailView), typeof(Animator), typeof(SpriteRenderer));
+            var trailView = trail.GetComponent<WeaponTrailView>();
+            trail.GetComponent<Animator>().runtimeAnimatorController = Controller("Trail", Enum.GetNames(typeof(AttackDirection)).Select(d => "Show" + d));
+            Set(trailView, "animator", trail.GetComponent<Animator>());
+            Set(trailView, "image", trail.GetComponent<SpriteRenderer>());
+            Set(animation, "animator", animation.GetComponent<Animator>());
+            Set(animation, "weaponView", weapon);
+            Set(animation, "weaponTrailView", trailView);
+            weapon.Animation = animation;
+        }
+
+        /// <summary>A start equipment asset of the kind given (the global Weapon, BowWeapon, Bow or Shield), named after it: its
+        /// damage or defence, the slot it allows, a bow's shot, a weapon's animation with the clips that WeaponAnimation reads.</summary>
+        private static PlayerEquipment NewEquipment(Type kind)
+        {
+            var asset = (PlayerEquipment)ScriptableObject.CreateInstance(kind);
+            asset.name = kind.Name;
+            Set(asset, kind == typeof(Shield) ? "defence" : "damage", kind == typeof(Shield) ? 5f : 10f);
+            Set(asset, "allowedSlots", new[] { Kinds[kind].slot });
+            if (kind == typeof(Bow) || kind == typeof(BowWeapon))
+                Set(asset, "shootLogic", Engine.Load(ScriptableObject.CreateInstance<SingleShoot>()));
+            if (kind == typeof(Weapon))
+            {
+                Set(asset, "animatorController", Controller(kind.Name, new[] { "Prepare", "PrepareFirstTime", "Attack", "Return", "ReturnFromPrepare", "Thrust", "ThrustClose" }));
+                Set(asset, "maxChargeAttackForce", 2f);
+            }
+            return Engine.Load(asset);
+        }
+
+        /// <summary>A class's stats: health, stamina, speed and damage, the start equipment (the secondary first, so that the
+        /// primary one is shown), its ultimate, one colour palette.</summary>
+        private static PlayerStats Stats(Type player, PlayerEquipment primary, PlayerEquipment secondary, WeaponUltimate ultimate)
+        {
+            var stats = ScriptableObject.CreateInstance<PlayerStats>();
+            stats.name = player.Name + "Stats";
+            foreach (var (field, value) in new (string, object)[] { ("Level", 1), ("Health", 100f), ("Speed", 3f), ("Damage", 10f), ("CritData", new CritData(2f, 5)) })
+                Set(stats, $"<{field}>k__BackingField", value);
+            stats.MaxStamina = 3f;
+            stats.StaminaRechargeCount = 1f;
+            stats.StaminaDelayTime = 1f;
+            stats.AttackStaminaCost = stats.DashStaminaCost = stats.AttackFromShieldStaminaMultiplier = stats.BlockStaminaCostMultiplier = 1f;
+            stats.StunForce = stats.StunDuration = 1f;
+            stats.ShootData = new ShootData { shootStaminaCost = 1f };
+            stats.StartEquipments = new[] { secondary, primary };
+
+            stats.EquipmentData = new PlayerEquipmentData { Ultimate = ultimate };
+
+            var palette = new ColorData.ColorPallete();
+            palette.ColorSettingses.Add(new ReplaceColorSettings());
+            stats.ColorData = new ColorData();
+            stats.ColorData.ColorPalletes.Add(palette);
+            return Engine.Load(stats);
+        }
+
+        private static WeaponUltimate Ultimate(Type type, Type logic)
+        {
+            var ultimate = (WeaponUltimate)ScriptableObject.CreateInstance(type);
+            ultimate.name = type.Name;
+            // Its upgrades' default values with the ultimate's own, as its OnValidate in the editor saves them.
+            typeof(WeaponUltimate).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ultimate, null);
+            if (logic != null) Set(ultimate, type == typeof(RotateUltimate) ? "rotationLogic" : "throwLogic", Engine.Load(ScriptableObject.CreateInstance(logic)));
+            return Engine.Load(ultimate);
+        }
+
+        private static RuntimeAnimatorController Controller(string name, IEnumerable<string> clips) => new RuntimeAnimatorController
+        {
+            name = name,
+            animationClips = clips.Select(c => new AnimationClip { name = c, length = 0.3f }).ToArray()
+        };
+
+        private static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, components) { layer = parent.layer };
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        /// <summary>Sets a serialized field (declared on the type or a base type), as the prefab or asset file would.</summary>
+        private static void Set(object target, string field, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+    }
+}
