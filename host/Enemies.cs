@@ -60,6 +60,7 @@ namespace Host
         {
             enemy.layer = LayerMask.NameToLayer("Enemy");
             enemy.GetComponent<CircleCollider2D>().radius = 0.4f;
+            enemy.GetComponent<Rigidbody2D>().drag = 10f; // a guess, as the player's: pushes and attack forces die down
             Child(enemy, "GFX", typeof(SpriteRenderer), typeof(Animator));
             var attackPoint = Child(enemy, "Attack Point", typeof(CircleCollider2D));
             attackPoint.GetComponent<CircleCollider2D>().isTrigger = true;

@@ -81,6 +81,7 @@ namespace Host
                 typeof(CapsuleCollider2D), typeof(AudioListener), typeof(StudioListener), typeof(PlayerInputManager), typeof(PointerInputManager),
                 typeof(StateManager));
             var player = (PlayerStateBehaviour)root.GetComponent(type);
+            root.GetComponent<Rigidbody2D>().drag = 10f; // a guess: the body stops soon after the walk's force stops
             bool was = Engine.CreatingAssets;
             Engine.CreatingAssets = true;
             try

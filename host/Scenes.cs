@@ -49,6 +49,9 @@ namespace Host
                 // The windows that the menu opens as it closes itself are not single (the menu still counts as open then).
                 foreach (var field in new[] { "savesWindow", "settingsWindow", "exitWindow" })
                     Set(Get(installer, field), "<IsSingle>k__BackingField", false);
+                // The menu scene's windows pause nothing (there is no play to pause; a new game leaves the menu with a slot's window open).
+                foreach (var field in new[] { "menuWindow", "savesWindow", "settingsWindow", "deleteSaveWindow", "exitWindow" })
+                    Set(Get(installer, field), "<IsPausing>k__BackingField", false);
                 var menu = Get(installer, "menuWindow");
                 WindowButton(menu, "startGame", "StartGame");
                 WindowButton(menu, "settings", "Settings");

@@ -171,6 +171,8 @@ namespace UnityEngine
         public float angularVelocity { get; set; }
         public RigidbodyType2D bodyType { get => type; set { type = value; if (value == RigidbodyType2D.Static) { velocity = Vector2.zero; angularVelocity = 0f; } } }
         public float mass { get; set; } = 1f;
+        /// <summary>Linear drag, as the prefab sets it: each fixed step the velocity is scaled by 1 / (1 + dt * drag).</summary>
+        public float drag { get; set; }
         public bool simulated { get; set; } = true;
         public RigidbodyConstraints2D constraints { get; set; }
 
@@ -190,6 +192,7 @@ namespace UnityEngine
         internal void Move(float dt)
         {
             if (type == RigidbodyType2D.Static || !simulated) return;
+            if (type == RigidbodyType2D.Dynamic && drag > 0f) velocity *= 1f / (1f + dt * drag);
             var d = velocity * dt;
             if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) d.x = 0f;
             if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) d.y = 0f;
