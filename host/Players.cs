@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -35,12 +34,12 @@ namespace Host
         {
             (typeof(Warrior), typeof(Weapon), typeof(Bow), typeof(RotateUltimate), typeof(UsualRotation)),
             (typeof(Archer), typeof(BowWeapon), typeof(Bow), typeof(PowerShotUltimate), null),
-            (typeof(Axeman), typeof(Weapon), typeof(Bow), typeof(ThrowUltimate), typeof(SingleThrow)),
+            (typeof(Axeman), typeof(Weapon), typeof(Bow), typeof(ReboundThrowUltimate), typeof(ReboundThrow)),
             (typeof(Rogue), typeof(Weapon), typeof(Bow), typeof(KnifeThrowUltimate), null),
-            (typeof(Miner), typeof(BowWeapon), typeof(Bow), typeof(AutoBowUltimate), null),
+            (typeof(Miner), typeof(BowWeapon), typeof(Bow), typeof(QueueBowUltimate), null),
             (typeof(Knight), typeof(Weapon), typeof(Shield), typeof(HummerUltimate), null),
-            (typeof(Wizard), typeof(Weapon), typeof(Shield), typeof(ReboundThrowUltimate), typeof(ReboundThrow)),
-            (typeof(Recruit), typeof(Weapon), typeof(Shield), typeof(QueueBowUltimate), null),
+            (typeof(Wizard), typeof(Weapon), typeof(Shield), typeof(RotateUltimate), typeof(UsualRotation)),
+            (typeof(Recruit), typeof(Weapon), typeof(Bow), typeof(AutoBowUltimate), null),
             (typeof(Shieldbearer), typeof(Weapon), typeof(Shield), typeof(ShieldUltimate), null),
         };
 
@@ -118,9 +117,41 @@ namespace Host
                     Set(arms, "weaponView", weapon);
                     WeaponAnimation(weapon);
                 }
+                ClassData(player);
             }
             finally { Engine.CreatingAssets = was; }
             return Engine.Load(player);
+        }
+
+        /// <summary>A class's own numbers and assets that a blank placeholder leaves at zero or can't make (an abstract type): the
+        /// Warrior's jump, the Axeman's axe throw, the Rogue's charged attacks and knives, the Miner's mines.</summary>
+        private static void ClassData(PlayerStateBehaviour player)
+        {
+            switch (player)
+            {
+                case Warrior _:
+                    Set(player, "minJumpDistance", 1f);
+                    Set(player, "maxJumpDistance", 4f);
+                    break;
+                case Axeman _:
+                    Set(player, "throwUltimate", Ultimate(typeof(ThrowUltimate), typeof(SingleThrow)));
+                    break;
+                case Rogue _:
+                    Set(player, "chargedAttackCooldownInterval", 3f);
+                    Set(player, "chargedAttackMaxCount", 2);
+                    Set(player, "throwKnifeLogic", Logic<ThrowKnife>(("interval", 3f), ("maxKnifeCount", 3)));
+                    break;
+                case Miner _:
+                    Set(player, "mineLogic", Logic<MineLogic>(("interval", 3f), ("maxMineCount", 3), ("diameter", 2f)));
+                    break;
+            }
+        }
+
+        private static T Logic<T>(params (string field, object value)[] values) where T : ScriptableObject
+        {
+            var logic = ScriptableObject.CreateInstance<T>();
+            foreach (var (field, value) in values) Set(logic, field, value);
+            return Engine.Load(logic);
         }
 
         /// <summary>A hand's view of the equipment given, hidden, holding that equipment (the start equipment asks each view's
@@ -190,7 +221,6 @@ namespace Host
             stats.StunForce = stats.StunDuration = 1f;
             stats.ShootData = new ShootData { shootStaminaCost = 1f };
             stats.StartEquipments = new[] { secondary, primary };
-
             stats.EquipmentData = new PlayerEquipmentData { Ultimate = ultimate };
 
             var palette = new ColorData.ColorPallete();
@@ -207,6 +237,11 @@ namespace Host
             // Its upgrades' default values with the ultimate's own, as its OnValidate in the editor saves them.
             typeof(WeaponUltimate).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ultimate, null);
             if (logic != null) Set(ultimate, type == typeof(RotateUltimate) ? "rotationLogic" : "throwLogic", Engine.Load(ScriptableObject.CreateInstance(logic)));
+            if (type == typeof(ThrowUltimate) || type == typeof(ReboundThrowUltimate))
+            {
+                Set(ultimate, "rotationSpeed", 2f); // the thrown axe turns once in 1 / rotationSpeed seconds
+                Set(ultimate, "movementDuration", 0.5f);
+            }
             return Engine.Load(ultimate);
         }
 
