@@ -90,7 +90,8 @@ namespace Host
                 Set(installer, "stats", stats);
                 Set(installer, "layer", (LayerMask)LayerMask.GetMask("Enemy"));
 
-                Set(player, "palleteRenderer", Child(root, "Body", typeof(SpriteRenderer), typeof(Animator)).GetComponent<SpriteRenderer>());
+                Child(root, "AdaptiveGfx", typeof(Animator));
+                Set(player, "palleteRenderer", Child(root, "AdaptiveGfx/Body", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
                 var attackPoint = Child(root, "Attack Point", typeof(CapsuleCollider2D));
                 attackPoint.GetComponent<CapsuleCollider2D>().isTrigger = true;
                 attackPoint.SetActive(false);

@@ -33,7 +33,8 @@ namespace Host
 
         private static string Player()
         {
-            var player = ProjectContext.Instance.Container.Resolve<PlayersManager>().Player;
+            // Between a restart's old and new project context there is no player (asking for Instance would make the new one too early).
+            var player = ProjectContext.HasInstance ? ProjectContext.Instance.Container.Resolve<PlayersManager>().Player : null;
             if (player == null || player.StatsManagerPlayer == null) return "player=-";
             var stats = player.StatsManagerPlayer;
             var pos = player.transform.position;

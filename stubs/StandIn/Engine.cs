@@ -634,6 +634,7 @@ namespace StandIn
                     if (made != null) f.SetValue(target, made);
                     continue;
                 }
+                if (t == typeof(string) && value == null) f.SetValue(target, ""); // Unity's serializer gives a string "", never null
                 if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType) continue;
                 if (Cloner.IsSerializedDictionary(t))
                 {

@@ -137,6 +137,9 @@ namespace Zenject
             }
         }
 
+        /// <summary>Whether the program's ProjectContext is alive now (asking for Instance would make one).</summary>
+        public static bool HasInstance => instance;
+
         public override IEnumerable<GameObject> GetRootGameObjects() => new[] { gameObject };
 
         private static void Make()
@@ -181,6 +184,7 @@ namespace Zenject
     [DefaultExecutionOrder(-9999)]
     public class GameObjectContext : Context
     {
+
         public override IEnumerable<GameObject> GetRootGameObjects() => new[] { gameObject };
 
         [Inject]
