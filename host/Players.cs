@@ -86,6 +86,7 @@ namespace Host
             try
             {
                 root.layer = LayerMask.NameToLayer("Player");
+                root.tag = "Player";
                 var installer = root.GetComponent<Player.PlayerInstaller>();
                 Set(installer, "stats", stats);
                 Set(installer, "layer", (LayerMask)LayerMask.GetMask("Enemy"));

@@ -74,6 +74,7 @@ namespace Host
             var context = Root(scene, "SceneContext", typeof(SceneContext).FullName, "Hub.HubInstaller", "Architecture.Common.PoolInstaller");
             var hub = isBase ? Root(scene, "HubManager", "Hub.HubManager")
                 : Root(scene, "HubManager", "Hub.HubManager", "Custom.BeachLocation", "Hub.HubCharactersCamp");
+            if (!isBase) Root(scene, "Slot Count Cutscene", "SlotCountCutsceneStarter"); // the camp asks it whether its cutscene runs
             var ui = Ui(scene);
             var camera = CameraRig(scene);
             // The location choice: a spot the player walks onto and acts on (ActionedObject), which opens SelectLocationWindow.
