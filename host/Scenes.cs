@@ -206,9 +206,7 @@ namespace Host
             try { new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)).transform.SetParent(prefab.transform, false); }
             finally { Engine.CreatingAssets = was; }
             ProjectContext.Prefab = Engine.Load(prefab);
-            GameData(prefab);
-            try { _ = ProjectContext.Instance; }
-            catch (Exception e) { Debug.LogException(e); }
+            GameData(prefab); // the instance is made when the first scene context asks for it (StartGame's), as in the player
         }
 
         private static GameObject Root(string scene, string name, params string[] componentTypes)
