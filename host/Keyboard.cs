@@ -37,7 +37,7 @@ namespace Host
                 var parts = text.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
                 if (parts.Length == 0 || parts[0].StartsWith("#")) continue;
                 if (parts.Length < 3 || !int.TryParse(parts[0], out var frame))
-                    throw new FormatException($"{source}:{n}: expected 'FRAME Map/Action VALUE' or 'FRAME click PATH', got '{text}'");
+                    throw new FormatException($"{source}:{n}: expected 'FRAME Map/Action VALUE', 'FRAME click|select PATH' or 'FRAME move DIRECTION', got '{text}'");
                 lines.Add((frame, n, parts[1], parts[2].Trim()));
             }
             return new Keyboard(lines.OrderBy(l => l.Item1).ToList());
@@ -51,11 +51,18 @@ namespace Host
             for (; next < lines.Count && lines[next].frame <= frame; next++)
             {
                 var (_, line, what, value) = lines[next];
-                if (what == "click")
+                if (what == "click" || what == "select")
                 {
                     var target = Find(value);
                     if (target == null) Console.WriteLine($"input {line}: no live object {value}");
-                    else Ui.Click(target);
+                    else if (what == "click") Ui.Click(target);
+                    else Ui.Select(target);
+                    continue;
+                }
+                if (what == "move") // an arrow key on the UI: a navigation move from the selected object
+                {
+                    if (Enum.TryParse<UnityEngine.EventSystems.MoveDirection>(value, true, out var direction)) Ui.Move(direction);
+                    else Console.WriteLine($"input {line}: no direction {value}");
                     continue;
                 }
                 var action = ProjectContext.Instance.Container.Resolve<PlayerInput>().FindAction(what);

@@ -59,6 +59,7 @@ namespace Host
                 WindowButton(Get(installer, "exitWindow"), "exitButton", "Exit");
                 WindowButton(Get(installer, "exitWindow"), "backButton", "Back");
                 WindowButton(Get(installer, "deleteSaveWindow"), "deleteButton", "Delete");
+                SettingsControls(Get(installer, "settingsWindow"));
             });
             Engine.RegisterScene("BeachLocation", () => Hub("BeachLocation", false));
             foreach (var b in new[] { "ForestBase", "SwampBase", "WastelandBase" }) Engine.RegisterScene(b, () => Hub(b, true));
@@ -92,6 +93,7 @@ namespace Host
             var installer = context.GetComponent(GameType("Hub.HubInstaller"));
             ClosedWindows(installer);
             WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
+            SettingsControls(Get(installer, "settingsWindow"));
             if (exit != null) Set(exit.GetComponent(GameType("Hub.HubExit")), "highlightedObject", exit.GetComponent(GameType("HighlightedObject")));
             Set(installer, "windowsParent", ui.transform);
             Set(installer, "demoWindowParent", ui.transform);
@@ -115,17 +117,38 @@ namespace Host
         private static void WindowButton(object window, string field, string method)
         {
             var owner = (Component)window;
+            var button = WindowPart(window, field, typeof(UnityEngine.UI.Button));
+            if (method != null) StandIn.Ui.AddPersistentListener(button.GetComponent<UnityEngine.UI.Button>().onClick, owner, method);
+        }
+
+        /// <summary>A window prefab's part (a slider, a toggle, a button) as a child the window's field of that name points at.</summary>
+        private static GameObject WindowPart(object window, string field, Type component)
+        {
+            var owner = (Component)window;
             bool was = Engine.CreatingAssets;
             Engine.CreatingAssets = true;
             try
             {
-                var button = new GameObject(field, typeof(UnityEngine.UI.Button));
-                button.transform.SetParent(owner.transform, false);
-                StandIn.Ui.AddPersistentListener(button.GetComponent<UnityEngine.UI.Button>().onClick, owner, method);
+                var part = new GameObject(field, component);
+                part.transform.SetParent(owner.transform, false);
                 var f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                f?.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)button : button.GetComponent(f.FieldType));
+                f?.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)part : part.GetComponent(f.FieldType));
+                return Engine.Load(part);
             }
             finally { Engine.CreatingAssets = was; }
+        }
+
+        /// <summary>The settings window's controls: the volumes' sliders in 20 steps of 5 %, the auto-aim toggle, the back button.</summary>
+        private static void SettingsControls(object window)
+        {
+            foreach (var slider in new[] { "soundsSlider", "musicSlider" })
+            {
+                var s = WindowPart(window, slider, typeof(UnityEngine.UI.Slider)).GetComponent<UnityEngine.UI.Slider>();
+                s.wholeNumbers = true;
+                s.maxValue = 20;
+            }
+            WindowPart(window, "autoAimToggle", typeof(UnityEngine.UI.Toggle));
+            WindowButton(window, "backButton", null);
         }
 
         /// <summary>A trigger the player walks into: a box collider of the given size on the object.</summary>

@@ -196,6 +196,7 @@ namespace UnityEngine.UI
         public Direction direction { get; set; }
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public bool wholeNumbers { get => m_WholeNumbers; set => m_WholeNumbers = value; }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
         public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
 
