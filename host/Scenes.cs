@@ -90,6 +90,7 @@ namespace Host
             Set(hub.GetComponent(GameType("Hub.HubManager")), "isSetPosition", isBase);
             var installer = context.GetComponent(GameType("Hub.HubInstaller"));
             ClosedWindows(installer);
+            Economy.Items(installer, ui);
             WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
             if (exit != null) Set(exit.GetComponent(GameType("Hub.HubExit")), "highlightedObject", exit.GetComponent(GameType("HighlightedObject")));
             Set(installer, "windowsParent", ui.transform);
@@ -248,6 +249,7 @@ namespace Host
                 }
 
             DayCycle(installer);
+            Economy.Make(installer);
 
             // Components that the installer's prefabs hold beside the one it names (the auto-save intervals are a guess: 1, 5, 15 minutes).
             var saveManager = (Component)Get(installer, "saveManager");

@@ -1,0 +1,55 @@
+using System.IO;
+using System.Linq;
+using Managers;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>Issue 14's jobs played in the hub as the host starts it: items picked up, bought and achievements completed.</summary>
+    public class EconomyPlay
+    {
+        /// <summary>A new game in save slot 1, in the hub: the hub's scene container.</summary>
+        private static DiContainer Hub()
+        {
+            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+            Engine.Step(2);
+            Object.FindObjectOfType<SceneContext>().Container.Resolve<SavesWindowPresenter>().Open();
+            Engine.Step(3);
+            Ui.Click(Object.FindObjectsOfType<SaveSlotUI>().Single(s => s.SlotId == 1).Button.gameObject);
+            Engine.Step(200);
+            return Object.FindObjectOfType<SceneContext>().Container;
+        }
+
+        private static PlayerStateBehaviour Player => ProjectContext.Instance.Container.Resolve<PlayersManager>().Player;
+
+        /// <summary>The player acts on what it stands on, as a press of the action button does.</summary>
+        private static void ActOn(Component item)
+        {
+            item.transform.position = Player.transform.position;
+            Engine.Step(3);
+            var action = ProjectContext.Instance.Container.Resolve<global::PlayerInput>().FindAction("Player/Action");
+            StandIn.Input.Press(action);
+            Engine.Step();
+            StandIn.Input.Release(action);
+            Engine.Step(2);
+        }
+
+        [Fact]
+        public void AnArtifactPickedUpChangesItsStat()
+        {
+            var hub = Hub();
+            var settings = ProjectContext.Instance.Container.Resolve<ResourcesManager>().Artifacts[nameof(Buffs.DamageByMaxHealthBuff)];
+            var damage = Player.StatsManagerPlayer.Damage.Value;
+
+            var item = hub.Resolve<ArtifactItem.Factory>().Create(settings);
+            ActOn(item);
+
+            Assert.True(item == null, string.Join("\n", Engine.Exceptions));
+            Assert.Contains(Player.ArtifactManager.Improvements, a => a.ResourceId == nameof(Buffs.DamageByMaxHealthBuff));
+            Assert.Equal(damage * 1.2f, Player.StatsManagerPlayer.Damage.Value, 3);
+        }
+    }
+}
