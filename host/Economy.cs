@@ -27,6 +27,34 @@ namespace Host
                 return (object)Artifact(buff.Name, action ? ArtifactItem.ItemRarity.Active : rarities[passive++ % rarities.Length], action, buff);
             }).ToArray();
             AddressableCatalog.Register("artifacts", artifacts);
+
+            // Each achievement's outputs: named after its class (a number after the first), reached once (where the asset left
+            // the goal at 0), each giving 10 reputation.
+            var storage = (Achievements.AchievementStorage)Get(projectInstaller, "achievementStorage");
+            foreach (var settings in storage.Settings.Values)
+            {
+                var outputs = new System.Collections.Generic.List<Achievements.AchievementOutput>();
+                Outputs(settings, outputs, 0);
+                for (int i = 0; i < outputs.Count; i++)
+                {
+                    Set(outputs[i], "<Id>k__BackingField", settings.GetType().DeclaringType.Name + (i == 0 ? "" : (i + 1).ToString()));
+                    if (outputs[i].MaxValue == 0) Set(outputs[i], "<MaxValue>k__BackingField", 1);
+                    outputs[i].Rewards = new[] { new Achievements.IAchievement.Reward { RewardType = Achievements.IAchievement.RewardType.Reputation, ReputationCount = 10 } };
+                }
+            }
+        }
+
+        /// <summary>The achievement outputs that a settings object holds, in its fields, lists and nested settings.</summary>
+        private static void Outputs(object value, System.Collections.Generic.List<Achievements.AchievementOutput> found, int depth)
+        {
+            if (value == null || depth > 4) return;
+            if (value is Achievements.AchievementOutput output) { if (!found.Contains(output)) found.Add(output); return; }
+            if (value is System.Collections.IEnumerable list && !(value is string)) { foreach (var item in list) Outputs(item, found, depth + 1); return; }
+            var type = value.GetType();
+            if (type.IsPrimitive || type.IsEnum || value is UnityEngine.Object || !type.IsSerializable) return;
+            for (; type != null && type != typeof(object); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    Outputs(f.GetValue(value), found, depth + 1);
         }
 
         /// <summary>A location's item prefabs that its installer names (the hub's artifact item; a room's artifact item and
@@ -45,6 +73,11 @@ namespace Host
             }
             Set(panel, "shovedPanelLength", 5);
             var image = ((Component)Get(panel, "artifactImagePrefab")).gameObject;
+            // The achievements' popups, shown in the UI (in the hub too).
+            var completion = new GameObject("Achievements Completion", typeof(RectTransform), typeof(UI.PopUp.UIAchievementsCompletion));
+            completion.transform.SetParent(ui.transform, false);
+            Set(completion.GetComponent<UI.PopUp.UIAchievementsCompletion>(), "container", completion.transform);
+            Set(completion.GetComponent<UI.PopUp.UIAchievementsCompletion>(), "isHub", sceneInstaller is Hub.HubInstaller);
             bool was = Engine.CreatingAssets;
             Engine.CreatingAssets = true;
             try { if (image.GetComponent<UI.Custom.CustomSelectable>() == null) Engine.Load(image.AddComponent<UI.Custom.CustomSelectable>()); }

@@ -51,5 +51,21 @@ namespace Game.Tests
             Assert.Contains(Player.ArtifactManager.Improvements, a => a.ResourceId == nameof(Buffs.DamageByMaxHealthBuff));
             Assert.Equal(damage * 1.2f, Player.StatsManagerPlayer.Damage.Value, 3);
         }
+    
+
+        [Fact]
+        public void AnAchievementCompletedShowsItsPopupAndGivesItsReward()
+        {
+            var hub = Hub();
+            var game = ProjectContext.Instance.Container.Resolve<Architecture.GameManager>();
+            var reputation = game.Exp.Value;
+
+            ActOn(hub.Resolve<ArtifactItem.Factory>().Create(ProjectContext.Instance.Container.Resolve<ResourcesManager>().Artifacts[nameof(Buffs.DamageByMaxHealthBuff)]));
+            Engine.Step(30);
+
+            var popup = Object.FindObjectsOfType<UI.Elements.UIAchievementPopup>().Single(p => p.gameObject.activeInHierarchy);
+            Assert.Equal(nameof(Achievements.ArtifactAchievement), popup.Output.Id);
+            Assert.Equal(reputation + 10, game.Exp.Value);
+        }
     }
 }
