@@ -93,9 +93,40 @@ namespace Host
                 box.size = Vector2.one;
                 var item = (ArtifactItem)prefab.GetComponent(f.FieldType);
                 Set(item, "spriteRenderer", prefab.GetComponent<SpriteRenderer>());
+                var label = new GameObject("UI", typeof(ArtifactItemUI));
+                label.transform.SetParent(prefab.transform, false);
+                Set(item, "artifactItemUI", label.GetComponent<ArtifactItemUI>());
                 if (buff != null) item.SetSettings(Artifact(buff.Name, ArtifactItem.ItemRarity.Common, false, buff));
                 f.SetValue(sceneInstaller, Engine.Load(prefab).GetComponent(f.FieldType));
             }
+        }
+
+        /// <summary>A trader's slot prefab (an artifact for sale), as a room's shop holds it; its locker reads the player when it is
+        /// injected, so it is made once the player is there.</summary>
+        public static GameObject Trader()
+        {
+            bool was = Engine.CreatingAssets;
+            Engine.CreatingAssets = true;
+            try { return Engine.Load(TraderSlot()); }
+            finally { Engine.CreatingAssets = was; }
+        }
+
+        private static GameObject TraderSlot()
+        {
+            var trader = new GameObject("Trader", typeof(Assets.Scripts.Shop.ShopSlotArtifact), typeof(Assets.Scripts.Shop.ShopSlotLocker), typeof(BoxCollider2D));
+            var box = trader.GetComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = Vector2.one;
+            var locker = trader.GetComponent<Assets.Scripts.Shop.ShopSlotLocker>();
+            Set(locker, "shopSlot", trader.GetComponent<Assets.Scripts.Shop.ShopSlotArtifact>());
+            var tag = new GameObject("UI");
+            tag.transform.SetParent(trader.transform, false);
+            tag.SetActive(false);
+            Set(locker, "ui", tag);
+            var price = new GameObject("Price", typeof(ShopSlotPrice));
+            price.transform.SetParent(tag.transform, false);
+            Set(locker, "priceText", price.GetComponent<ShopSlotPrice>());
+            return trader;
         }
 
         private static Models.ArtifactSettings Artifact(string id, ArtifactItem.ItemRarity rarity, bool action, Type buff)

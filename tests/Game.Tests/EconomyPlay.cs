@@ -67,5 +67,26 @@ namespace Game.Tests
             Assert.Equal(nameof(Achievements.ArtifactAchievement), popup.Output.Id);
             Assert.Equal(reputation + 10, game.Exp.Value);
         }
+    
+
+        [Fact]
+        public void AnItemIsBoughtFromTheTraderForCoinsAndRefusedWithoutEnough()
+        {
+            var slot = Hub().InstantiatePrefab(Host.Economy.Trader()).GetComponent<Assets.Scripts.Shop.ShopSlotArtifact>();
+            Engine.Step(2);
+            var coins = Player.StatsManagerPlayer.Score;
+            var price = slot.GetComponent<Assets.Scripts.Shop.ShopSlotLocker>().Price; // a new game's difficulty and stage add nothing
+
+            ActOn(slot);
+            Assert.Empty(Player.ArtifactManager.Improvements);
+            Assert.False(slot.Purchased);
+
+            coins.Value = 1000;
+            ActOn(slot);
+
+            Assert.True(slot.Purchased, string.Join("\n", Engine.Exceptions));
+            Assert.Equal(1000 - price, coins.Value);
+            Assert.Single(Player.ArtifactManager.Improvements);
+        }
     }
 }
