@@ -1,0 +1,178 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Buffs;
+using StandIn;
+using TypeReferences;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Issue 14's game data, as the project's asset and prefab files hold it: the artifacts that Addressables loads, the
+    /// scenes' artifact and potion prefabs (an item the player walks onto and acts on). The numbers and choices that no
+    /// file holds are guesses (README, "Guesses").
+    /// </summary>
+    public static class Economy
+    {
+        /// <summary>The project's data: one artifact asset for each buff class that isn't a potion's (its id the buff's name;
+        /// an actionable buff's artifact is an active one, the others Common, Rare and Epic in turn), none needing an unlock.</summary>
+        public static void Make(Component projectInstaller)
+        {
+            var rarities = new[] { ArtifactItem.ItemRarity.Common, ArtifactItem.ItemRarity.Rare, ArtifactItem.ItemRarity.Epic };
+            var passive = 0;
+            var artifacts = BuffTypes.Value.Where(t => !Potions.Contains(t)).Select(buff =>
+            {
+                var action = typeof(IActionableBuff).IsAssignableFrom(buff);
+                return (object)Artifact(buff.Name, action ? ArtifactItem.ItemRarity.Active : rarities[passive++ % rarities.Length], action, buff);
+            }).ToArray();
+            AddressableCatalog.Register("artifacts", artifacts);
+
+            // Each achievement's outputs: named after its class (a number after the first), reached once (where the asset left
+            // the goal at 0), each giving 10 reputation.
+            var storage = (Achievements.AchievementStorage)Get(projectInstaller, "achievementStorage");
+            foreach (var settings in storage.Settings.Values)
+            {
+                var outputs = new System.Collections.Generic.List<Achievements.AchievementOutput>();
+                Outputs(settings, outputs, 0);
+                for (int i = 0; i < outputs.Count; i++)
+                {
+                    Set(outputs[i], "<Id>k__BackingField", settings.GetType().DeclaringType.Name + (i == 0 ? "" : (i + 1).ToString()));
+                    if (outputs[i].MaxValue == 0) Set(outputs[i], "<MaxValue>k__BackingField", 1);
+                    outputs[i].Rewards = new[] { new Achievements.IAchievement.Reward { RewardType = Achievements.IAchievement.RewardType.Reputation, ReputationCount = 10 } };
+                }
+            }
+        }
+
+        /// <summary>The achievement outputs that a settings object holds, in its fields, lists and nested settings.</summary>
+        private static void Outputs(object value, System.Collections.Generic.List<Achievements.AchievementOutput> found, int depth)
+        {
+            if (value == null || depth > 4) return;
+            if (value is Achievements.AchievementOutput output) { if (!found.Contains(output)) found.Add(output); return; }
+            if (value is System.Collections.IEnumerable list && !(value is string)) { foreach (var item in list) Outputs(item, found, depth + 1); return; }
+            var type = value.GetType();
+            if (type.IsPrimitive || type.IsEnum || value is UnityEngine.Object || !type.IsSerializable) return;
+            for (; type != null && type != typeof(object); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    Outputs(f.GetValue(value), found, depth + 1);
+        }
+
+        /// <summary>A location's item prefabs that its installer names (the hub's artifact item; a room's artifact item and
+        /// potions): a trigger the player walks into and acts on; a potion's asset holds its buff (a positive potion's the
+        /// positive one).</summary>
+        public static void Items(Component sceneInstaller, GameObject ui)
+        {
+            // The artifact panel's rows (children of the panel, the shown row holding five images: a guess) and its image prefab: a
+            // selectable that the panel joins to its neighbours.
+            var panel = ui.GetComponentInChildren(Scenes.GameType("ArtifactPanel"), true);
+            foreach (var row in new[] { "shovedArtifactsPanel", "hidenContainer", "hidenArtifactsPanel", "showMoreButtonContainer" })
+            {
+                var go = new GameObject(row, typeof(RectTransform));
+                go.transform.SetParent(panel.transform, false);
+                Set(panel, row, go.GetComponent<RectTransform>());
+            }
+            Set(panel, "shovedPanelLength", 5);
+            var image = ((Component)Get(panel, "artifactImagePrefab")).gameObject;
+            // The achievements' popups, shown in the UI (in the hub too).
+            var completion = new GameObject("Achievements Completion", typeof(RectTransform), typeof(UI.PopUp.UIAchievementsCompletion));
+            completion.transform.SetParent(ui.transform, false);
+            Set(completion.GetComponent<UI.PopUp.UIAchievementsCompletion>(), "container", completion.transform);
+            Set(completion.GetComponent<UI.PopUp.UIAchievementsCompletion>(), "isHub", sceneInstaller is Hub.HubInstaller);
+            bool was = Engine.CreatingAssets;
+            Engine.CreatingAssets = true;
+            try { if (image.GetComponent<UI.Custom.CustomSelectable>() == null) Engine.Load(image.AddComponent<UI.Custom.CustomSelectable>()); }
+            finally { Engine.CreatingAssets = was; }
+
+            foreach (var (field, buff) in new[] { ("artifactItem", (Type)null), ("potion", typeof(RandomChangeValueBuff)), ("positivePotion", typeof(PositiveChangeValueBuff)) })
+            {
+                var f = sceneInstaller.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (f == null) continue;
+                var prefab = Engine.Prefab(f.FieldType.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), f.FieldType, typeof(BoxCollider2D));
+                var box = prefab.GetComponent<BoxCollider2D>();
+                box.isTrigger = true;
+                box.size = Vector2.one;
+                var item = (ArtifactItem)prefab.GetComponent(f.FieldType);
+                Set(item, "spriteRenderer", prefab.GetComponent<SpriteRenderer>());
+                var label = new GameObject("UI", typeof(ArtifactItemUI));
+                label.transform.SetParent(prefab.transform, false);
+                Set(item, "artifactItemUI", label.GetComponent<ArtifactItemUI>());
+                if (buff != null) item.SetSettings(Artifact(buff.Name, ArtifactItem.ItemRarity.Common, false, buff));
+                f.SetValue(sceneInstaller, Engine.Load(prefab).GetComponent(f.FieldType));
+            }
+        }
+
+        /// <summary>A trader's slot prefab (an artifact for sale), as a room's shop holds it; its locker reads the player when it is
+        /// injected, so it is made once the player is there.</summary>
+        public static GameObject Trader()
+        {
+            bool was = Engine.CreatingAssets;
+            Engine.CreatingAssets = true;
+            try { return Engine.Load(TraderSlot()); }
+            finally { Engine.CreatingAssets = was; }
+        }
+
+        private static GameObject TraderSlot()
+        {
+            var trader = new GameObject("Trader", typeof(Assets.Scripts.Shop.ShopSlotArtifact), typeof(Assets.Scripts.Shop.ShopSlotLocker), typeof(BoxCollider2D));
+            var box = trader.GetComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = Vector2.one;
+            var locker = trader.GetComponent<Assets.Scripts.Shop.ShopSlotLocker>();
+            Set(locker, "shopSlot", trader.GetComponent<Assets.Scripts.Shop.ShopSlotArtifact>());
+            var tag = new GameObject("UI");
+            tag.transform.SetParent(trader.transform, false);
+            tag.SetActive(false);
+            Set(locker, "ui", tag);
+            var price = new GameObject("Price", typeof(ShopSlotPrice));
+            price.transform.SetParent(tag.transform, false);
+            Set(locker, "priceText", price.GetComponent<ShopSlotPrice>());
+            return trader;
+        }
+
+        private static Models.ArtifactSettings Artifact(string id, ArtifactItem.ItemRarity rarity, bool action, Type buff)
+        {
+            var settings = ScriptableObject.CreateInstance<Models.ArtifactSettings>();
+            settings.name = id;
+            Set(settings, "id", id);
+            Set(settings, "nameKey", id);
+            Set(settings, "rarity", rarity);
+            Set(settings, "isAction", action);
+            Set(settings, "buffs", new[] { new TypeReference(buff) });
+            return Engine.Load(settings);
+        }
+
+        private static readonly Type[] Potions = { typeof(RandomChangeValueBuff), typeof(PositiveChangeValueBuff) };
+
+        /// <summary>The game's buff classes (each a Buff&lt;,&gt;), as the buff storage's scan finds them.</summary>
+        private static readonly Lazy<Type[]> BuffTypes = new Lazy<Type[]>(() => typeof(Startup).Assembly.GetTypes()
+            .Where(t => !t.IsAbstract && !t.ContainsGenericParameters && IsBuff(t)).OrderBy(t => t.FullName).ToArray());
+
+        private static bool IsBuff(Type t)
+        {
+            for (; t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Buff<,>)) return true;
+            return false;
+        }
+
+        private static object Get(object target, string field)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (f != null) return f.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        /// <summary>Sets a serialized field (declared on the type or a base type), as the asset or prefab file would.</summary>
+        private static void Set(object target, string field, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+    }
+}
