@@ -27,8 +27,7 @@ namespace Game.Tests
             Engine.SceneRequested += (name, mode) => requested.Add(name);
             int closes = 0;
             ProjectContext.Instance.Container.Resolve<WindowInputManager>().Close.Where(x => x).Subscribe(_ => closes++);
-            Object.FindObjectOfType<SceneContext>().Container.Resolve<SavesWindowPresenter>().Open(); // as the menu's start button does
-            var keys = Keyboard.Parse(new[] { "# the saves window", "3 UI/Close press", "6 click savesWindow/SaveSlot[2]/Button" });
+            var keys = Keyboard.Parse(new[] { "# the menu's start, then the saves window", "2 click menuWindow/startGame", "8 click savesWindow/SaveSlot[2]/Button", "10 UI/Close press" });
 
             for (int i = 0; i < 12; i++) { keys.Act(Time.frameCount + 1); Engine.Step(); }
 
