@@ -67,6 +67,9 @@ namespace Host
             attackPoint.GetComponent<CircleCollider2D>().radius = 0.5f;
             attackPoint.SetActive(false);
             Set(enemy.GetComponent(GameType("Enemies.EnemyInstaller")), "stats", Stats(name));
+            // The references the prefab sets on the class itself: its own agent and attack point (the states take them when configured).
+            Set(enemy.GetComponent(GameType(name)), "Agent", enemy.GetComponent<NavMeshAgent>());
+            Set(enemy.GetComponent(GameType(name)), "<AttackPoint>k__BackingField", attackPoint.transform);
             if (OwnPools.TryGetValue(name, out var pooled))
                 Set(enemy.AddComponent(GameType("Architecture.Common.PoolInstaller")), "poolableObjects",
                     pooled.Select(p => (MonoBehaviour)Engine.Load(Engine.Prefab(p, GameType(p))).GetComponent(GameType(p))).ToList());

@@ -19,6 +19,8 @@ namespace Host
             Engine.RegisterScene("CastleGeneration", () => Generation("CastleGeneration", "MapGraphForestManager", CastleEnemies));
             foreach (var (region, enemies) in new[] { ("Forest", ForestEnemies), ("Swamp", SwampEnemies), ("Wasteland", WastelandEnemies), ("Castle", CastleEnemies) })
                 Engine.RegisterScene(region + "EliteLocation", () => Elite(region + "EliteLocation", enemies[0].classes));
+            // The splash that an actor drowning in water makes (ResourcesManager.Effects, Addressables' "effects" label).
+            AddressableCatalog.Register("effects", Engine.Load(Engine.Prefab("Water Splash")));
             Engine.RegisterScene("ForestBossLocation", ForestBoss);
             Engine.RegisterScene("SwampBossLocation", SwampBoss);
             Engine.RegisterScene("WastelandBossLocation", () => Boss("WastelandBossLocation", "Actors.Enemies.Bosses.Lykho"));
@@ -213,7 +215,7 @@ namespace Host
         }
 
         /// <summary>The pooled prefabs that an enemy's death spawns, as their prefab files hold them: the loot's body, trigger and
-        /// light, the blood's sprite child.</summary>
+        /// light, the blood's sprite child, the flying text's RectTransform.</summary>
         private static void DeathPools(GameObject context)
         {
             foreach (Component prefab in (System.Collections.IList)Get(context.GetComponent(GameType("Architecture.Common.PoolInstaller")), "poolableObjects"))
@@ -226,6 +228,7 @@ namespace Host
                     Trigger(prefab.gameObject, 0.5f);
                 }
                 if (name == "EnemyBlood") Engine.Load(Child(prefab.gameObject, "GFX", typeof(SpriteRenderer)));
+                if (name == "FlyingNotificationText") prefab.gameObject.AddComponent<RectTransform>(); // a UI text: it moves its RectTransform
             }
         }
 
@@ -255,13 +258,14 @@ namespace Host
             ground.layer = LayerMask.NameToLayer("Environment");
             var box = ground.GetComponent<BoxCollider2D>();
             box.isTrigger = true;
-            box.size = new Vector2(RoomExtent, RoomExtent);
+            // The room's walls stop no push here (no solver), so the ground reaches past them: a knocked-back actor stays on land.
+            box.size = new Vector2(RoomExtent + 2f * WallMargin, RoomExtent + 2f * WallMargin);
             box.offset = new Vector2(RoomExtent / 2f, RoomExtent / 2f);
             Set(ground.GetComponent(GameType("ChangeGroundedIndex")), "groundedIndex", 1);
         }
 
         /// <summary>The ground's side: the largest room of the map (four slots of 20 units) and its walls.</summary>
-        private const float RoomExtent = 100f;
+        private const float RoomExtent = 100f, WallMargin = 10f;
 
         /// <summary>The exit prefab: for each side of a room an exit side (saved inactive) and a fog group named after the side.</summary>
         private static Component ExitPrefab()
