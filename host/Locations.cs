@@ -214,8 +214,8 @@ namespace Host
             return map;
         }
 
-        /// <summary>The pooled prefabs that an enemy's death spawns, as their prefab files hold them: the loot's body, trigger and
-        /// light, the blood's sprite child, the flying text's RectTransform.</summary>
+        /// <summary>The pooled prefabs that an enemy's death spawns, as their prefab files hold them: the loot's body (linear drag 5),
+        /// trigger and light, the blood's sprite child, the flying text's RectTransform.</summary>
         private static void DeathPools(GameObject context)
         {
             foreach (Component prefab in (System.Collections.IList)Get(context.GetComponent(GameType("Architecture.Common.PoolInstaller")), "poolableObjects"))
@@ -225,6 +225,7 @@ namespace Host
                 {
                     Engine.Load(Child(prefab.gameObject, "Light", typeof(FunkyCode.LightSprite2D)));
                     AddTo(prefab, typeof(Rigidbody2D), GameType("Light2dSinAlpha"));
+                    prefab.GetComponent<Rigidbody2D>().drag = 5f; // a guess: the push that spawns it dies down within half a unit
                     Trigger(prefab.gameObject, 0.5f);
                 }
                 if (name == "EnemyBlood") Engine.Load(Child(prefab.gameObject, "GFX", typeof(SpriteRenderer)));
