@@ -89,6 +89,8 @@ namespace Host
             Trigger(trigger, 6f);
             var start = trigger.GetComponent(GameType("Actors.Enemies.Bosses.StartBattleTrigger"));
             Set(start, "boss", bear);
+            AddTo(bear, GameType("Actors.Enemies.Bosses.BossDialogueStarter")); // the bear's line as the battle starts
+            Set(start, "dialogueStarter", bear.gameObject.GetComponent(GameType("Actors.Enemies.Bosses.BossDialogueStarter")));
             Set(start, "targetGroup", UnityEngine.Object.FindObjectsOfType<Cinemachine.CinemachineTargetGroup>(true).First(g => g.gameObject.scene == trigger.scene));
             Engine.Load(trigger);
         }
