@@ -19,6 +19,8 @@ namespace Host
             Engine.RegisterScene("CastleGeneration", () => Generation("CastleGeneration", "MapGraphForestManager", CastleEnemies));
             foreach (var (region, enemies) in new[] { ("Forest", ForestEnemies), ("Swamp", SwampEnemies), ("Wasteland", WastelandEnemies), ("Castle", CastleEnemies) })
                 Engine.RegisterScene(region + "EliteLocation", () => Elite(region + "EliteLocation", enemies[0].classes));
+            // The splash that an actor drowning in water makes (ResourcesManager.Effects, Addressables' "effects" label).
+            AddressableCatalog.Register("effects", Engine.Load(Engine.Prefab("Water Splash")));
             Engine.RegisterScene("ForestBossLocation", ForestBoss);
             Engine.RegisterScene("SwampBossLocation", SwampBoss);
             Engine.RegisterScene("WastelandBossLocation", () => Boss("WastelandBossLocation", "Actors.Enemies.Bosses.Lykho"));
@@ -87,6 +89,8 @@ namespace Host
             Trigger(trigger, 6f);
             var start = trigger.GetComponent(GameType("Actors.Enemies.Bosses.StartBattleTrigger"));
             Set(start, "boss", bear);
+            AddTo(bear, GameType("Actors.Enemies.Bosses.BossDialogueStarter")); // the bear's line as the battle starts
+            Set(start, "dialogueStarter", bear.gameObject.GetComponent(GameType("Actors.Enemies.Bosses.BossDialogueStarter")));
             Set(start, "targetGroup", UnityEngine.Object.FindObjectsOfType<Cinemachine.CinemachineTargetGroup>(true).First(g => g.gameObject.scene == trigger.scene));
             Engine.Load(trigger);
         }
@@ -213,8 +217,8 @@ namespace Host
             return map;
         }
 
-        /// <summary>The pooled prefabs that an enemy's death spawns, as their prefab files hold them: the loot's body, trigger and
-        /// light, the blood's sprite child.</summary>
+        /// <summary>The pooled prefabs that an enemy's death spawns, as their prefab files hold them: the loot's body (linear drag 5),
+        /// trigger and light, the blood's sprite child, the flying text's RectTransform.</summary>
         private static void DeathPools(GameObject context)
         {
             foreach (Component prefab in (System.Collections.IList)Get(context.GetComponent(GameType("Architecture.Common.PoolInstaller")), "poolableObjects"))
@@ -224,9 +228,11 @@ namespace Host
                 {
                     Engine.Load(Child(prefab.gameObject, "Light", typeof(FunkyCode.LightSprite2D)));
                     AddTo(prefab, typeof(Rigidbody2D), GameType("Light2dSinAlpha"));
+                    prefab.GetComponent<Rigidbody2D>().drag = 5f; // a guess: the push that spawns it dies down within half a unit
                     Trigger(prefab.gameObject, 0.5f);
                 }
                 if (name == "EnemyBlood") Engine.Load(Child(prefab.gameObject, "GFX", typeof(SpriteRenderer)));
+                if (name == "FlyingNotificationText") prefab.gameObject.AddComponent<RectTransform>(); // a UI text: it moves its RectTransform
             }
         }
 
@@ -256,13 +262,14 @@ namespace Host
             ground.layer = LayerMask.NameToLayer("Environment");
             var box = ground.GetComponent<BoxCollider2D>();
             box.isTrigger = true;
-            box.size = new Vector2(RoomExtent, RoomExtent);
+            // The room's walls stop no push here (no solver), so the ground reaches past them: a knocked-back actor stays on land.
+            box.size = new Vector2(RoomExtent + 2f * WallMargin, RoomExtent + 2f * WallMargin);
             box.offset = new Vector2(RoomExtent / 2f, RoomExtent / 2f);
             Set(ground.GetComponent(GameType("ChangeGroundedIndex")), "groundedIndex", 1);
         }
 
         /// <summary>The ground's side: the largest room of the map (four slots of 20 units) and its walls.</summary>
-        private const float RoomExtent = 100f;
+        private const float RoomExtent = 100f, WallMargin = 10f;
 
         /// <summary>The exit prefab: for each side of a room an exit side (saved inactive) and a fog group named after the side.</summary>
         private static Component ExitPrefab()
