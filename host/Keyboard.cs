@@ -15,7 +15,8 @@ namespace Host
     /// through the game's own PlayerInput actions (StandIn.Input) and UI events (StandIn.Ui):
     /// <c>120 Player/Right 1</c> (hold), <c>160 Player/Right 0</c> (release), <c>200 Player/Attack press</c> (held for one
     /// frame), <c>10 Player/Direction 1,0</c> (a vector), <c>30 click savesWindow/SaveSlot[1]/Button</c> (a live object by
-    /// the end of its hierarchy path, or by name; [i] picks the i-th of the same name). Lines starting with # are comments.
+    /// the end of its hierarchy path, or by name; [i] picks the i-th of the same name), <c>0 class Archer</c> (the class a new
+    /// game starts with, the players' settings' default). Lines starting with # are comments.
     /// </summary>
     public sealed class Keyboard
     {
@@ -56,6 +57,15 @@ namespace Host
                     var target = Find(value);
                     if (target == null) Console.WriteLine($"input {line}: no live object {value}");
                     else Ui.Click(target);
+                    continue;
+                }
+                if (what == "class")
+                {
+                    // The players' settings asset's default class, as the editor would set it before a new game starts.
+                    var settings = ProjectContext.Instance.Container.Resolve<Player.PlayersSettings>();
+                    var player = settings.AvailablePlayers.FirstOrDefault(p => p.GetType().Name == value);
+                    if (player == null) Console.WriteLine($"input {line}: no class {value}");
+                    else settings.ChangeDefaultPlayer(player);
                     continue;
                 }
                 var action = ProjectContext.Instance.Container.Resolve<PlayerInput>().FindAction(what);

@@ -66,15 +66,17 @@ namespace Host
 
             var equipment = Kinds.Keys.ToDictionary(kind => kind, NewEquipment);
             AddressableCatalog.Register("equipment", equipment.Values.Cast<object>().ToArray());
+            var projectiles = Projectiles(equipment[typeof(Bow)]);
             foreach (var c in Classes)
             {
-                var player = Prefab(c.player, c.primary, equipment, Stats(c.player, equipment[c.primary], equipment[c.secondary], Ultimate(c.ultimate, c.logic)));
+                var player = Prefab(c.player, c.primary, equipment, projectiles, Stats(c.player, equipment[c.primary], equipment[c.secondary], Ultimate(c.ultimate, c.logic)));
                 playersSettings.AvailablePlayers.Add(player);
                 if (playersSettings.DefaultPlayer == null) playersSettings.ChangeDefaultPlayer(player);
             }
         }
 
-        private static PlayerStateBehaviour Prefab(Type type, Type primaryKind, Dictionary<Type, PlayerEquipment> equipment, PlayerStats stats)
+        private static PlayerStateBehaviour Prefab(Type type, Type primaryKind, Dictionary<Type, PlayerEquipment> equipment,
+            Dictionary<string, Component> projectiles, PlayerStats stats)
         {
             var root = Engine.Prefab(type.Name, typeof(GameObjectContext), typeof(Player.PlayerInstaller), type, typeof(Rigidbody2D),
                 typeof(CapsuleCollider2D), typeof(AudioListener), typeof(StudioListener), typeof(PlayerInputManager), typeof(PointerInputManager),
@@ -89,6 +91,7 @@ namespace Host
                 var installer = root.GetComponent<Player.PlayerInstaller>();
                 Set(installer, "stats", stats);
                 Set(installer, "layer", (LayerMask)LayerMask.GetMask("Enemy"));
+                foreach (var projectile in projectiles) Set(installer, projectile.Key, projectile.Value);
 
                 Child(root, "AdaptiveGfx", typeof(Animator));
                 Set(player, "palleteRenderer", Child(root, "AdaptiveGfx/Body", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
@@ -148,6 +151,85 @@ namespace Host
             }
         }
 
+        /// <summary>The projectiles' prefabs that the player installer pools, by its field: each a trigger body with its graphics
+        /// as the first child (the code turns GetChild(0)) and an AudioContainer; the spinning weapon with its swoosh's clips, the
+        /// thrown axe with its bow and throw, the mine with its radius.</summary>
+        private static Dictionary<string, Component> Projectiles(PlayerEquipment bow)
+        {
+            var prefabs = new Dictionary<string, Component>();
+            foreach (var (field, type) in new[] { ("playerArrowPrefab", typeof(Projectiles.Arrows.PlayerArrow)),
+                         ("axeProjectilePrefab", typeof(Projectiles.AxeProjectile.AxeProjectile)), ("reboundAxeProjectile", typeof(Projectiles.AxeProjectile.ReboundAxeProjectile)),
+                         ("rotatedProjectilePrefab", typeof(Projectiles.RotatedProjectile.RotatedProjectile)), ("mineTrap", typeof(MineTrap)),
+                         ("knifeProjectile", typeof(KnifeProjectile)), ("jumpProjectile", typeof(JumpProjectile)) })
+            {
+                var go = Engine.Prefab(type.Name, type, typeof(Rigidbody2D), typeof(CircleCollider2D));
+                bool was = Engine.CreatingAssets;
+                Engine.CreatingAssets = true;
+                try
+                {
+                    go.GetComponent<CircleCollider2D>().isTrigger = true;
+                    var gfx = Child(go, "GFX", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+                    Child(go, "AudioContainer", typeof(AudioContainer));
+                    var projectile = go.GetComponent(type);
+                    Set(projectile, "<Gfx>k__BackingField", gfx);
+                    if (projectile is Projectiles.RotatedProjectile.RotatedProjectile || projectile is Projectiles.AxeProjectile.AxeProjectile ||
+                        projectile is Projectiles.AxeProjectile.ReboundAxeProjectile)
+                        Set(projectile, "image", gfx);
+                    if (projectile is Projectiles.RotatedProjectile.RotatedProjectile)
+                    {
+                        var swoosh = Child(go, "Swoosh", typeof(Animator));
+                        swoosh.GetComponent<Animator>().runtimeAnimatorController = Controller("Swoosh", new[] { "StartSpin", "EndSpin" });
+                        swoosh.SetActive(false);
+                        Set(projectile, "swooshAnimator", swoosh.GetComponent<Animator>());
+                    }
+                    if (projectile is Projectiles.AxeProjectile.AxeProjectile)
+                    {
+                        Set(projectile, "weapon", bow);
+                        Set(projectile, "throwSettings", Ultimate(typeof(ThrowUltimate), typeof(SingleThrow)));
+                    }
+                    if (projectile is MineTrap)
+                    {
+                        var radius = Child(go, "Radius", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>();
+                        radius.isTrigger = true;
+                        Set(projectile, "radiusCollider", radius);
+                    }
+                }
+                finally { Engine.CreatingAssets = was; }
+                prefabs[field] = Engine.Load(go).GetComponent(type);
+            }
+            return prefabs;
+        }
+
+        /// <summary>A scene pool's prefab dressed with what its code reads: the flying text's RectTransform; the auto-bow's and the
+        /// power shot's arrows' body, graphics ("GFX", the first child) and AudioContainer, the power shot's trigger.</summary>
+        public static void DressPooled(GameObject prefab)
+        {
+            bool was = Engine.CreatingAssets;
+            Engine.CreatingAssets = true;
+            try
+            {
+                if (prefab.GetComponent<FlyingNotificationText>() != null) prefab.AddComponent<RectTransform>();
+                var powerShot = prefab.GetComponent<Projectiles.Arrows.PowerShotArrow>();
+                if (prefab.GetComponent<AutoBowArrow>() != null || powerShot != null)
+                {
+                    prefab.AddComponent<Rigidbody2D>();
+                    Child(prefab, "GFX", typeof(SpriteRenderer));
+                    Child(prefab, "AudioContainer", typeof(AudioContainer));
+                }
+                if (powerShot != null)
+                {
+                    var collider = Child(prefab, "Collider", typeof(CircleCollider2D));
+                    collider.GetComponent<CircleCollider2D>().isTrigger = true;
+                    Set(powerShot, "collider", collider);
+                }
+            }
+            finally { Engine.CreatingAssets = was; }
+        }
+
+        /// <summary>The effects' settings as its editor OnValidate fills them: one data of each effect's own kind, with its defaults.</summary>
+        public static void Effects(EffectsSettings settings) =>
+            typeof(EffectsSettings).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(settings, null);
+
         private static T Logic<T>(params (string field, object value)[] values) where T : ScriptableObject
         {
             var logic = ScriptableObject.CreateInstance<T>();
@@ -197,6 +279,7 @@ namespace Host
             asset.name = kind.Name;
             Set(asset, kind == typeof(Shield) ? "defence" : "damage", kind == typeof(Shield) ? 5f : 10f);
             Set(asset, "allowedSlots", new[] { Kinds[kind].slot });
+            if (asset is DamagingEquipment) Set(asset, "minChargeSeconds", 0.1f); // a charge shorter than this is no shot (a guess)
             if (kind == typeof(Bow) || kind == typeof(BowWeapon))
                 Set(asset, "shootLogic", Engine.Load(ScriptableObject.CreateInstance<SingleShoot>()));
             if (kind == typeof(Weapon))

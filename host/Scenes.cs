@@ -238,6 +238,7 @@ namespace Host
             var players = installer == null ? null : Get(installer, "playersSettings");
             if (players == null) return;
             Players.Make((Player.PlayersSettings)players, (ScrObj.ModifiersSlotsSettings)Get(installer, "modifierSlotsSettings"));
+            Players.Effects((ScrObj.EffectsSettings)Get(installer, "effectsSettings"));
 
             // The storages' contents, as their editor scan (a button in Unity's inspector) fills the assets from the game's classes.
             foreach (var f in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
@@ -276,7 +277,11 @@ namespace Host
         {
             var pooled = (System.Collections.IList)Get(context.GetComponent(GameType("Architecture.Common.PoolInstaller")), "poolableObjects");
             foreach (var type in PooledTypes.Value.Where(t => !PooledInProject.Contains(t.FullName)))
-                pooled.Add(Engine.Load(Engine.Prefab(type.Name, type)).GetComponent(type));
+            {
+                var prefab = Engine.Prefab(type.Name, type);
+                Players.DressPooled(prefab);
+                pooled.Add(Engine.Load(prefab).GetComponent(type));
+            }
         }
 
         private static readonly Lazy<Type[]> PooledTypes = new Lazy<Type[]>(() => typeof(Startup).Assembly.GetTypes()
@@ -284,7 +289,9 @@ namespace Host
                         t.GetNestedTypes().Any(n => typeof(IMemoryPool).IsAssignableFrom(n)))
             .OrderBy(t => t.FullName).ToArray());
 
-        private static readonly string[] PooledInProject = { "Cutscene", "StoryDialoguesUIView", "DialogueUI", "AOEBuffsRadiusView" };
+        private static readonly string[] PooledInProject = { "Cutscene", "StoryDialoguesUIView", "DialogueUI", "AOEBuffsRadiusView",
+            // the effects' own pools: the project's EffectFactory makes the effects
+            "Effects.EffectSpark", "Effects.EffectParticle", "Custom.CurseExplosionParticles" };
 
         /// <summary>The save slot prefab: the slot and the button a player clicks to choose it.</summary>
         private static Component SaveSlot()
