@@ -1,0 +1,56 @@
+using System.IO;
+using System.Linq;
+using Managers;
+using Player;
+using StandIn;
+using UI.Windows;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>The players' tests' common path: a new game with the class given, the hub, the location choice and the forest's
+    /// first room; the keys a player holds there.</summary>
+    public static class PlayerPlay
+    {
+        public static PlayerStateBehaviour ToForest(string playerClass)
+        {
+            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+            Engine.Step(2);
+            var settings = ProjectContext.Instance.Container.Resolve<PlayersSettings>();
+            settings.ChangeDefaultPlayer(settings.AvailablePlayers.Single(p => p.GetType().Name == playerClass));
+            Object.FindObjectOfType<SceneContext>().Container.Resolve<SavesWindowPresenter>().Open();
+            Engine.Step(3);
+            Ui.Click(Object.FindObjectsOfType<SaveSlotUI>().Single(s => s.SlotId == 1).Button.gameObject);
+            Engine.Step(200);
+            Object.FindObjectOfType<SceneContext>().Container.Resolve<SelectLocationWindowPresenter>().Open();
+            Engine.Step(5);
+            Object.FindObjectOfType<SelectLocationWindow>().Play();
+            Engine.Step(200);
+            return Player;
+        }
+
+        public static PlayerStateBehaviour Player => ProjectContext.Instance.Container.Resolve<PlayersManager>().Player;
+
+        /// <summary>Holds the player's action (e.g. "Player/Attack") for the frames given, then lets it go.</summary>
+        public static void Hold(string action, int frames)
+        {
+            var key = ProjectContext.Instance.Container.Resolve<PlayerInput>().FindAction(action);
+            StandIn.Input.Press(key);
+            Engine.Step(frames);
+            StandIn.Input.Release(key);
+        }
+
+        /// <summary>The room's enemy nearest the player, brought to stand at the distance given where the player aims.</summary>
+        public static EnemyStateBehaviour EnemyAhead(float distance)
+        {
+            var player = Player.transform.position;
+            var offset = Player.TargetManager.Direction.Value.normalized * distance;
+            var enemy = Object.FindObjectsOfType<EnemyStateBehaviour>().Where(e => e.StatsManager.Health.Value > 0)
+                .OrderBy(e => Vector2.Distance(e.transform.position, player)).First();
+            enemy.transform.position = player + (Vector3)offset;
+            return enemy;
+        }
+    }
+}
