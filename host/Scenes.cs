@@ -46,8 +46,8 @@ namespace Host
                     window.SetActive(false);
                     Set(installer, field, Engine.Load(window).GetComponent(GameType(type)));
                 }
-                // The windows that the menu opens as it closes itself are not single (the menu still counts as open then).
-                foreach (var field in new[] { "savesWindow", "settingsWindow", "exitWindow" })
+                // The windows that the menu and the saves open as they close themselves are not single (the closing one still counts as open then).
+                foreach (var field in new[] { "savesWindow", "settingsWindow", "exitWindow", "deleteSaveWindow" })
                     Set(Get(installer, field), "<IsSingle>k__BackingField", false);
                 // The menu scene's windows pause nothing (there is no play to pause; a new game leaves the menu with a slot's window open).
                 foreach (var field in new[] { "menuWindow", "savesWindow", "settingsWindow", "deleteSaveWindow", "exitWindow" })
@@ -58,7 +58,8 @@ namespace Host
                 WindowButton(menu, "exit", "Exit");
                 WindowButton(Get(installer, "exitWindow"), "exitButton", "Exit");
                 WindowButton(Get(installer, "exitWindow"), "backButton", "Back");
-                WindowButton(Get(installer, "deleteSaveWindow"), "deleteButton", "Delete");
+                WindowButton(Get(installer, "deleteSaveWindow"), "deleteButton", null); // the window hands these clicks on itself
+                WindowButton(Get(installer, "deleteSaveWindow"), "cancelButton", null);
                 SettingsControls(Get(installer, "settingsWindow"));
             });
             Engine.RegisterScene("BeachLocation", () => Hub("BeachLocation", false));
@@ -326,7 +327,12 @@ namespace Host
             Engine.CreatingAssets = true;
             try { new GameObject("Button", typeof(UnityEngine.UI.Button), GameType("UISelectionImage")).transform.SetParent(slot.transform, false); }
             finally { Engine.CreatingAssets = was; }
-            return Engine.Load(slot).GetComponent(type);
+            Engine.Load(slot);
+            // The button's selection image tells the slot that it is selected or not (its events' listeners in the prefab).
+            var image = slot.GetComponentInChildren(GameType("UISelectionImage"), true);
+            StandIn.Ui.AddPersistentListener((UnityEngine.Events.UnityEventBase)Get(image, "OnImageSelect"), slot.GetComponent(type), "OnSelect");
+            StandIn.Ui.AddPersistentListener((UnityEngine.Events.UnityEventBase)Get(image, "OnImageDeselect"), slot.GetComponent(type), "OnDeSelect");
+            return slot.GetComponent(type);
         }
 
         private static object Get(object target, string field) => Field(target, field).GetValue(target);

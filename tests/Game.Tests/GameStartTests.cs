@@ -75,7 +75,9 @@ namespace Game.Tests
 
             Assert.True(loaded.isDataOk);
             Assert.Equal("ForestBase", loaded.saveData.GameData[2].ResettableGameData.CurrentScene);
-            saves.DeleteGameData(2);
+            // In the menu: the saves, the slot selected, its second action asks the delete window, whose delete button deletes it.
+            var keys = Host.Keyboard.Parse(new[] { "1 click menuWindow/startGame", "6 select savesWindow/SaveSlot[2]/Button", "8 UI/Additional press", "14 click deleteButton" });
+            for (int i = 0; i < 16; i++) { keys.Act(Time.frameCount + 1); Engine.Step(); }
             saves.ClearCache();
             Assert.Null(saves.LoadData().saveData.GameData[2]);
         }

@@ -27,6 +27,12 @@ public class SavesWindowPresenter : WindowPresenter<SavesWindow>
         this.saveManager = saveManager;
         this.gameManager = gameManager;
         window.OnDataChosen.Subscribe(OnDataChosen).AddTo(disposable);
+        windowInput.Apply2.Where(x => x && window.gameObject.activeInHierarchy && window.GetCurrentSlot() >= 0).Subscribe(_ =>
+        {
+            var slot = window.GetCurrentSlot();
+            Close();
+            deleteSaveWindowPresenter.Open(slot);
+        }).AddTo(disposable);
     }
 
     public override void Open()
