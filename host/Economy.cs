@@ -42,6 +42,10 @@ namespace Host
                     outputs[i].Rewards = new[] { new Achievements.IAchievement.Reward { RewardType = Achievements.IAchievement.RewardType.Reputation, ReputationCount = 10 } };
                 }
             }
+            // The hub stone's drop-chance blessings: each adds 5 to its chance (a percent, as the enemies' drops read it).
+            var blessings = (BlessingStorage)Get(projectInstaller, "blessingStorage");
+            foreach (var chance in blessings.Settings.Values.Where(b => b.GetType().GetField("DropChence") != null))
+                chance.GetType().GetField("DropChence").SetValue(chance, 5f);
         }
 
         /// <summary>The achievement outputs that a settings object holds, in its fields, lists and nested settings.</summary>
@@ -99,6 +103,43 @@ namespace Host
                 if (buff != null) item.SetSettings(Artifact(buff.Name, ArtifactItem.ItemRarity.Common, false, buff));
                 f.SetValue(sceneInstaller, Engine.Load(prefab).GetComponent(f.FieldType));
             }
+        }
+
+        /// <summary>The hub's interactive objects, as its scene holds them: the blessing stone (the drop-chance blessings for amber),
+        /// the upgrade tree (talents for reputation), the call board (the achievements), the hub bird (an artifact gift), each a
+        /// 1 x 1 trigger the player walks onto and acts on, and the runes' place (where the rune remover lays the runes).</summary>
+        public static void Hub(Component hubInstaller)
+        {
+            var offer = ScriptableObject.CreateInstance<BlessingSettingsAsset>();
+            offer.Blessing = new[] { typeof(HealDropChenceBlessing), typeof(ArtifactFromMonsterChenceBlessing), typeof(DoubleArtifactChenceBlessing), typeof(DoubleMoneyDropChenceBlessing) }
+                .Select(t => new TypeReference(t)).ToArray();
+            Set(Actionable("Blessing Stone", typeof(Blessings.BlessingStone), new Vector3(0f, 3f, 0f)).GetComponent<Blessings.BlessingStone>(), "blessings", Engine.Load(offer));
+            Actionable("Upgrade Tree", typeof(Custom.UpgradeTree), new Vector3(0f, -3f, 0f));
+            Actionable("Call Board", typeof(Blessings.CallBoardOpener), new Vector3(3f, 3f, 0f), typeof(UsableObject), typeof(Highlight));
+            Actionable("Hub Bird", typeof(Hub.HubBird), new Vector3(-3f, 3f, 0f));
+            // The blessing window's element prefabs, saved active (a placeholder is inactive), and their container in the window.
+            bool was = Engine.CreatingAssets;
+            Engine.CreatingAssets = true;
+            try
+            {
+                var window = Get(hubInstaller, "chooseBlessingsWindow");
+                foreach (var element in new[] { "blessingElement", "perkBlessingElement" }) ((Component)Get(window, element)).gameObject.SetActive(true);
+                var container = new GameObject("Blessings", typeof(RectTransform));
+                container.transform.SetParent(((Component)window).transform, false);
+                Set(window, "blessingsContainer", container.transform);
+            }
+            finally { Engine.CreatingAssets = was; }
+            Set(hubInstaller, "runesPlace", Engine.Load(new GameObject("Runes Place", typeof(RunesPlace))).GetComponent<RunesPlace>());
+        }
+
+        private static GameObject Actionable(string name, Type type, Vector3 position, params Type[] more)
+        {
+            var go = new GameObject(name, new[] { typeof(HighlightedObject), typeof(ActionedObject), type }.Concat(more).ToArray());
+            go.transform.position = position;
+            var box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = Vector2.one;
+            return Engine.Load(go);
         }
 
         /// <summary>A trader's slot prefab (an artifact for sale), as a room's shop holds it; its locker reads the player when it is

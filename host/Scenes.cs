@@ -93,6 +93,7 @@ namespace Host
             var installer = context.GetComponent(GameType("Hub.HubInstaller"));
             ClosedWindows(installer);
             Economy.Items(installer, ui);
+            if (!isBase) Economy.Hub(installer);
             WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
             SettingsControls(Get(installer, "settingsWindow"));
             if (exit != null) Set(exit.GetComponent(GameType("Hub.HubExit")), "highlightedObject", exit.GetComponent(GameType("HighlightedObject")));

@@ -88,5 +88,25 @@ namespace Game.Tests
             Assert.Equal(1000 - price, coins.Value);
             Assert.Single(Player.ArtifactManager.Improvements);
         }
+
+        [Fact]
+        public void ABlessingBoughtForAmberAtTheStoneRaisesItsOwnChance()
+        {
+            Hub();
+            var game = ProjectContext.Instance.Container.Resolve<Architecture.GameManager>();
+            game.Progress.Value = 1;
+            var heal = Player.BlessingsManager.HealDropChence.Value;
+
+            ActOn(Object.FindObjectOfType<Blessings.BlessingStone>());
+            var offered = Object.FindObjectsOfType<UI.Elements.UIBlessingElement>();
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(offered.First().gameObject);
+            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
+            Engine.Step(3);
+
+            Assert.Equal(4, offered.Length);
+            Assert.Equal(0, game.Progress.Value);
+            Assert.Equal(heal + 5, Player.BlessingsManager.HealDropChence.Value);
+            Assert.Equal(0, Player.BlessingsManager.DoubleMoneyDropChence.Value);
+        }
     }
 }
