@@ -127,6 +127,22 @@ namespace Host
                 var container = new GameObject("Blessings", typeof(RectTransform));
                 container.transform.SetParent(((Component)window).transform, false);
                 Set(window, "blessingsContainer", container.transform);
+                // The upgrade tree window's line prefab (its lock button, a button the window applies, and its talents' container)
+                // and talent view prefab, saved active, and the lines' container in the window.
+                var tree = (Component)Get(hubInstaller, "upgradeTreeWindow");
+                var lines = new GameObject("Lines", typeof(RectTransform));
+                lines.transform.SetParent(tree.transform, false);
+                Set(tree, "container", lines.transform);
+                var line = (Component)Get(tree, "line");
+                line.gameObject.SetActive(true);
+                ((Component)Get(tree, "view")).gameObject.SetActive(true);
+                var lockButton = new GameObject("Lock", typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(TalentLineLock));
+                lockButton.transform.SetParent(line.transform, false);
+                Set(lockButton.GetComponent<TalentLineLock>(), "line", line);
+                Set(line, "lockButton", lockButton.GetComponent<UnityEngine.UI.Button>());
+                var talents = new GameObject("Talents", typeof(RectTransform));
+                talents.transform.SetParent(line.transform, false);
+                Set(line, "talentContainer", talents.transform);
             }
             finally { Engine.CreatingAssets = was; }
             Set(hubInstaller, "runesPlace", Engine.Load(new GameObject("Runes Place", typeof(RunesPlace))).GetComponent<RunesPlace>());

@@ -455,6 +455,7 @@ namespace StandIn
             ForEachRunning("Update");
             ResumeCoroutines(ReadyAfterUpdate);
             Guard(Updated);
+            RunStarts(); // what Update enabled starts before its first LateUpdate, as in Unity
             ForEachRunning("LateUpdate");
             Guard(LateUpdated);
             ResumeCoroutines(w => w is WaitForEndOfFrame);

@@ -108,5 +108,24 @@ namespace Game.Tests
             Assert.Equal(heal + 5, Player.BlessingsManager.HealDropChence.Value);
             Assert.Equal(0, Player.BlessingsManager.DoubleMoneyDropChence.Value);
         }
+
+        [Fact]
+        public void ATalentLineIsBoughtForReputationAtTheUpgradeTree()
+        {
+            Hub();
+            var game = ProjectContext.Instance.Container.Resolve<Architecture.GameManager>();
+            var talents = ProjectContext.Instance.Container.Resolve<TalentManager>();
+            game.Exp.Value = 350;
+
+            ActOn(Object.FindObjectOfType<Custom.UpgradeTree>());
+            var line = Object.FindObjectsOfType<TalentLineLock>().First();
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(line.gameObject);
+            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
+            Engine.Step(3);
+
+            Assert.Equal(50, game.Exp.Value);
+            Assert.Equal(1, talents.Level);
+            Assert.All(line.Line.TalentsSettings, t => Assert.True(talents.HasTalent(t.Name)));
+        }
     }
 }
