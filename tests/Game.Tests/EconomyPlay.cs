@@ -12,9 +12,9 @@ namespace Game.Tests
     public class EconomyPlay
     {
         /// <summary>A new game in save slot 1, in the hub: the hub's scene container.</summary>
-        private static DiContainer Hub()
+        private static DiContainer Hub(string dataFolder = null)
         {
-            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+            Host.Program.Boot(dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
             Engine.Step(2);
             Object.FindObjectOfType<SceneContext>().Container.Resolve<SavesWindowPresenter>().Open();
             Engine.Step(3);
@@ -110,9 +110,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ATalentLineIsBoughtForReputationAtTheUpgradeTree()
+        public void ATalentLineIsBoughtForReputationAtTheUpgradeTreeAndSurvivesARestart()
         {
-            Hub();
+            var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+            Hub(data);
             var game = ProjectContext.Instance.Container.Resolve<Architecture.GameManager>();
             var talents = ProjectContext.Instance.Container.Resolve<TalentManager>();
             game.Exp.Value = 350;
@@ -125,7 +126,14 @@ namespace Game.Tests
 
             Assert.Equal(50, game.Exp.Value);
             Assert.Equal(1, talents.Level);
-            Assert.All(line.Line.TalentsSettings, t => Assert.True(talents.HasTalent(t.Name)));
+            var bought = line.Line.TalentsSettings.Select(t => t.Name).ToList();
+            Assert.All(bought, t => Assert.True(talents.HasTalent(t)));
+
+            Hub(data); // the tree saved the game; slot 1 continues it
+            talents = ProjectContext.Instance.Container.Resolve<TalentManager>();
+            Assert.Equal(50, ProjectContext.Instance.Container.Resolve<Architecture.GameManager>().Exp.Value);
+            Assert.Equal(1, talents.Level);
+            Assert.All(bought, t => Assert.True(talents.HasTalent(t)));
         }
     }
 }
