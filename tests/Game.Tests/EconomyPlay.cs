@@ -12,9 +12,9 @@ namespace Game.Tests
     public class EconomyPlay
     {
         /// <summary>A new game in save slot 1, in the hub: the hub's scene container.</summary>
-        private static DiContainer Hub()
+        private static DiContainer Hub(string dataFolder = null)
         {
-            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+            Host.Program.Boot(dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
             Engine.Step(2);
             Object.FindObjectOfType<SceneContext>().Container.Resolve<SavesWindowPresenter>().Open();
             Engine.Step(3);
@@ -87,6 +87,53 @@ namespace Game.Tests
             Assert.True(slot.Purchased, string.Join("\n", Engine.Exceptions));
             Assert.Equal(1000 - price, coins.Value);
             Assert.Single(Player.ArtifactManager.Improvements);
+        }
+
+        [Fact]
+        public void ABlessingBoughtForAmberAtTheStoneRaisesItsOwnChance()
+        {
+            Hub();
+            var game = ProjectContext.Instance.Container.Resolve<Architecture.GameManager>();
+            game.Progress.Value = 1;
+            var heal = Player.BlessingsManager.HealDropChence.Value;
+
+            ActOn(Object.FindObjectOfType<Blessings.BlessingStone>());
+            var offered = Object.FindObjectsOfType<UI.Elements.UIBlessingElement>();
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(offered.First().gameObject);
+            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
+            Engine.Step(3);
+
+            Assert.Equal(4, offered.Length);
+            Assert.Equal(0, game.Progress.Value);
+            Assert.Equal(heal + 5, Player.BlessingsManager.HealDropChence.Value);
+            Assert.Equal(0, Player.BlessingsManager.DoubleMoneyDropChence.Value);
+        }
+
+        [Fact]
+        public void ATalentLineIsBoughtForReputationAtTheUpgradeTreeAndSurvivesARestart()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+            Hub(data);
+            var game = ProjectContext.Instance.Container.Resolve<Architecture.GameManager>();
+            var talents = ProjectContext.Instance.Container.Resolve<TalentManager>();
+            game.Exp.Value = 350;
+
+            ActOn(Object.FindObjectOfType<Custom.UpgradeTree>());
+            var line = Object.FindObjectsOfType<TalentLineLock>().First();
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(line.gameObject);
+            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
+            Engine.Step(3);
+
+            Assert.Equal(50, game.Exp.Value);
+            Assert.Equal(1, talents.Level);
+            var bought = line.Line.TalentsSettings.Select(t => t.Name).ToList();
+            Assert.All(bought, t => Assert.True(talents.HasTalent(t)));
+
+            Hub(data); // the tree saved the game; slot 1 continues it
+            talents = ProjectContext.Instance.Container.Resolve<TalentManager>();
+            Assert.Equal(50, ProjectContext.Instance.Container.Resolve<Architecture.GameManager>().Exp.Value);
+            Assert.Equal(1, talents.Level);
+            Assert.All(bought, t => Assert.True(talents.HasTalent(t)));
         }
     }
 }
