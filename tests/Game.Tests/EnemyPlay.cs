@@ -39,7 +39,7 @@ namespace Game.Tests
         [Fact]
         public void AKilledEnemyGivesExperienceAndDropsItsCoins()
         {
-            var (player, boar) = ForestRoom(0.5f);
+            var (player, boar) = ForestRoom(2.5f);
             var ui = Object.FindObjectOfType<UIManager>();
             while (boar.StatsManager.Health.Value > 0)
             {
