@@ -1,5 +1,7 @@
+using Effects.Concrete;
 using UnityEngine;
 using Xunit;
+using Zenject;
 
 namespace Game.Tests
 {
@@ -42,11 +44,79 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnUltimateGoesOff()
+        public void AnUltimateGoesOffThenCoolsDown()
         {
             var player = PlayerPlay.ToForest("Knight");
             PlayerPlay.Hold("Player/Attack2", 5);
             Assert.Equal("HummerUltimate", player.CurrentState.Value.Id);
+            StandIn.Engine.Step(60);
+            Assert.NotEqual("HummerUltimate", player.CurrentState.Value.Id);
+            Assert.False(player.UltimateManager.IsAvailable); // its cooldown starts as it ends
+        }
+
+        [Fact]
+        public void ADashingPlayerTakesNoDamage()
+        {
+            var player = PlayerPlay.ToForest("Rogue");
+            var health = player.StatsManagerPlayer.Health;
+            PlayerPlay.Hold("Player/Dash", 1);
+            StandIn.Engine.Step();
+            var before = health.Value;
+            health.ChangeAt(-10);
+            Assert.Equal(before, health.Value);
+            StandIn.Engine.Step(60);
+            before = health.Value;
+            health.ChangeAt(-10);
+            Assert.Equal(before - 10, health.Value);
+        }
+
+        [Fact]
+        public void NoDashWithoutStamina()
+        {
+            var player = PlayerPlay.ToForest("Rogue");
+            var start = player.transform.position;
+            player.StatsManagerPlayer.Stamina.ChangeTo(0);
+            PlayerPlay.Hold("Player/Dash", 1);
+            StandIn.Engine.Step();
+            Assert.NotEqual("Dash", player.CurrentState.Value.Id);
+            Assert.Equal(start, player.transform.position);
+        }
+
+        [Fact]
+        public void ABurningEnemyLosesHealthEverySecond()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var enemy = PlayerPlay.EnemyAhead(8f);
+            var factory = ProjectContext.Instance.Container.Resolve<EffectFactory>();
+            enemy.AddEffect(factory.Create(typeof(FireEffect), 1, 3, 0, 5, Rarity.None, player));
+            var health = enemy.StatsManager.Health;
+            StandIn.Engine.Step(65);
+            Assert.Equal(health.MaxValue.Value - 3, health.Value);
+            StandIn.Engine.Step(60);
+            Assert.Equal(health.MaxValue.Value - 6, health.Value);
+        }
+
+        [Fact]
+        public void BleedingStacks()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var enemy = PlayerPlay.EnemyAhead(8f);
+            var factory = ProjectContext.Instance.Container.Resolve<EffectFactory>();
+            enemy.AddEffect(factory.Create(typeof(BleedingEffect), 1, 2, 0, 5, Rarity.None, player));
+            enemy.AddEffect(factory.Create(typeof(BleedingEffect), 1, 2, 0, 5, Rarity.None, player));
+            StandIn.Engine.Step(65);
+            Assert.Equal(enemy.StatsManager.Health.MaxValue.Value - 4, enemy.StatsManager.Health.Value);
+        }
+
+        [Fact]
+        public void AHealEffectHealsThePlayer()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var health = player.StatsManagerPlayer.Health;
+            health.ChangeTo(50);
+            var factory = ProjectContext.Instance.Container.Resolve<EffectFactory>();
+            player.AddEffect(factory.Create(typeof(HealEffect), 1, 20, 0, 0.1f, Rarity.None, player));
+            Assert.Equal(70, health.Value);
         }
     }
 }
