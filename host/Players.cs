@@ -322,6 +322,11 @@ namespace Host
             // Its upgrades' default values with the ultimate's own, as its OnValidate in the editor saves them.
             typeof(WeaponUltimate).GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ultimate, null);
             if (logic != null) Set(ultimate, type == typeof(RotateUltimate) ? "rotationLogic" : "throwLogic", Engine.Load(ScriptableObject.CreateInstance(logic)));
+            foreach (var upgrade in ultimate.DefaultDatas) // an upgrade's additional value (the damage that a spin or an auto-bow adds): one, 0
+            {
+                Set(upgrade, "defaultValues", new List<float> { 0f });
+                Set(upgrade, "inrementsPerLevel", new List<float> { 0f });
+            }
             if (type == typeof(ThrowUltimate) || type == typeof(ReboundThrowUltimate))
             {
                 Set(ultimate, "rotationSpeed", 2f); // the thrown axe turns once in 1 / rotationSpeed seconds
