@@ -42,6 +42,13 @@ namespace Host
                     outputs[i].Rewards = new[] { new Achievements.IAchievement.Reward { RewardType = Achievements.IAchievement.RewardType.Reputation, ReputationCount = 10 } };
                 }
             }
+            // The runes' settings: a rune of each extendable effect (its key the effect's name), each a default rune; the fire rune
+            // burns for 5 a second (2 more a level) for 3 s.
+            var runes = (ScrObj.RuneSettings)Get(projectInstaller, "runeSettings");
+            var effects = typeof(Startup).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Effects.Base.ExtendableEffect)) && !t.IsAbstract).ToList();
+            runes.runeSettings = effects.Select(t => new ScrObj.RuneSettings.RuneData { EffectType = new TypeReference(t), Key = t.Name }).ToList();
+            runes.defaultRuneTypes = effects.Select(t => new TypeReference(t)).ToList();
+            ((ScrObj.EffectsSettings)Get(projectInstaller, "effectsSettings")).Datas.OfType<Effects.Concrete.FireEffect.FireData>().Single().ChangeValuesFromFactory(5f, 2f, 3f);
             // The hub stone's drop-chance blessings: each adds 5 to its chance (a percent, as the enemies' drops read it).
             var blessings = (BlessingStorage)Get(projectInstaller, "blessingStorage");
             foreach (var chance in blessings.Settings.Values.Where(b => b.GetType().GetField("DropChence") != null))
@@ -91,10 +98,7 @@ namespace Host
             {
                 var f = sceneInstaller.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
                 if (f == null) continue;
-                var prefab = Engine.Prefab(f.FieldType.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), f.FieldType, typeof(BoxCollider2D));
-                var box = prefab.GetComponent<BoxCollider2D>();
-                box.isTrigger = true;
-                box.size = Vector2.one;
+                var prefab = Item(f.FieldType);
                 var item = (ArtifactItem)prefab.GetComponent(f.FieldType);
                 Set(item, "spriteRenderer", prefab.GetComponent<SpriteRenderer>());
                 var label = new GameObject("UI", typeof(ArtifactItemUI));
@@ -103,6 +107,22 @@ namespace Host
                 if (buff != null) item.SetSettings(Artifact(buff.Name, ArtifactItem.ItemRarity.Common, false, buff));
                 f.SetValue(sceneInstaller, Engine.Load(prefab).GetComponent(f.FieldType));
             }
+            // The rune prefab (a chest's, a shop's, the hub's runes place's), an item like the others.
+            var runeField = sceneInstaller.GetType().GetField("runeView", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (runeField == null) return;
+            var rune = Item(typeof(Modifiers.Runes.RuneView));
+            Set(rune.GetComponent<Modifiers.Runes.RuneView>(), "spriteRenderer", rune.GetComponent<SpriteRenderer>());
+            runeField.SetValue(sceneInstaller, Engine.Load(rune).GetComponent<Modifiers.Runes.RuneView>());
+        }
+
+        /// <summary>An item's prefab: a 1 x 1 trigger the player walks onto and acts on.</summary>
+        private static GameObject Item(Type type)
+        {
+            var prefab = Engine.Prefab(type.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), type, typeof(BoxCollider2D));
+            var box = prefab.GetComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = Vector2.one;
+            return prefab;
         }
 
         /// <summary>The hub's interactive objects, as its scene holds them: the blessing stone (the drop-chance blessings for amber),

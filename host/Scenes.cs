@@ -108,7 +108,7 @@ namespace Host
         {
             foreach (var f in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
             {
-                if (!GameType("UI.Windows.Window").IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
+                if (!GameType("UI.Windows.Window").IsAssignableFrom(f.FieldType) && !typeof(ProjectWindow).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
                 var window = Engine.Prefab(f.Name, f.FieldType);
                 window.SetActive(false);
                 f.SetValue(installer, Engine.Load(window).GetComponent(f.FieldType));
@@ -180,7 +180,8 @@ namespace Host
             Child(ui, "Left Stick/Front Stick", typeof(UnityEngine.UI.Image));
             Child(ui, "Health Slider", typeof(UnityEngine.UI.Slider), GameType("HealthSlider"));
             Set(ui.GetComponent(GameType("UIManager")), "equipment", Child(ui, "Equipment", GameType("Equipment.UIEquipment")).GetComponent(GameType("Equipment.UIEquipment")));
-            Child(ui, "Equipment/Primary Hand", GameType("Equipment.UIPrimaryHand"));
+            var hand = Child(ui, "Equipment/Primary Hand", GameType("Equipment.UIPrimaryHand"));
+            Set(hand.GetComponent(GameType("Equipment.UIPrimaryHand")), "equipInfo", Child(hand, "Equip Info", GameType("UI.PopUp.EquipInfoUi")).GetComponent(GameType("UI.PopUp.EquipInfoUi")));
             var panel = Child(ui, "Artifact Panel", GameType("ArtifactPanel")).GetComponent(GameType("ArtifactPanel"));
             Set(ui.GetComponent(GameType("UIManager")), "artifactPanel", panel);
             Engine.Load(ui);
@@ -264,6 +265,7 @@ namespace Host
             if (players == null) return;
             Players.Make((Player.PlayersSettings)players, (ScrObj.ModifiersSlotsSettings)Get(installer, "modifierSlotsSettings"));
             Players.Effects((ScrObj.EffectsSettings)Get(installer, "effectsSettings"));
+            ClosedWindows(installer); // the ask window
 
             // The storages' contents, as their editor scan (a button in Unity's inspector) fills the assets from the game's classes.
             foreach (var f in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))

@@ -135,5 +135,28 @@ namespace Game.Tests
             Assert.Equal(1, talents.Level);
             Assert.All(bought, t => Assert.True(talents.HasTalent(t)));
         }
-    }
+    
+        [Fact]
+        public void AFireRuneSetIntoTheWeaponBurnsTheEnemyItHits()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var rune = Object.FindObjectOfType<SceneContext>().Container.Resolve<Modifiers.Runes.RuneView.Factory>().CreateConcreteRune(typeof(Effects.Concrete.FireEffect));
+            ActOn(rune);
+            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
+            Engine.Step(3);
+
+            var weapon = player.Inventory.ActiveEquipmentViews.First(v => v is WeaponView);
+            Assert.True(rune == null, string.Join("\n", Engine.Exceptions));
+            Assert.Equal(typeof(Effects.Concrete.FireEffect), weapon.Slot.EffectKey);
+
+            var enemy = PlayerPlay.EnemyAhead(1f);
+            PlayerPlay.Hold("Player/Attack", 2);
+            Engine.Step(20);
+            var health = enemy.StatsManager.Health.Value;
+            Assert.True(health < enemy.StatsManager.Health.MaxValue.Value);
+            enemy.transform.position += Vector3.right * 20; // out of the swing's reach: only the fire hurts it now
+            Engine.Step(70);
+            Assert.True(enemy.StatsManager.Health.Value < health, string.Join("\n", Engine.Exceptions));
+        }
+}
 }
