@@ -319,7 +319,9 @@ namespace Host
 
         private static readonly string[] PooledInProject = { "Cutscene", "StoryDialoguesUIView", "DialogueUI", "AOEBuffsRadiusView",
             // the effects' own pools: the project's EffectFactory makes the effects
-            "Effects.EffectSpark", "Effects.EffectParticle", "Custom.CurseExplosionParticles" };
+            "Effects.EffectSpark", "Effects.EffectParticle", "Custom.CurseExplosionParticles", "DamageText",
+            // the potions' text: the project's BuffFactory makes the potions' buffs
+            "PotionText" };
 
         /// <summary>The save slot prefab: the slot and the button a player clicks to choose it.</summary>
         private static Component SaveSlot()

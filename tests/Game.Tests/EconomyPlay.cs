@@ -158,5 +158,22 @@ namespace Game.Tests
             Engine.Step(70);
             Assert.True(enemy.StatsManager.Health.Value < health, string.Join("\n", Engine.Exceptions));
         }
+
+        [Fact]
+        public void AHealthPotionDrunkHealsAndShowsItsText()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var potion = Object.FindObjectOfType<SceneContext>().Container.Resolve<PositivePotion.Factory>().Create();
+            var buff = potion.Artifact.Buffs.OfType<Buffs.PositiveChangeValueBuff>().Single();
+            ((Buffs.PositiveChangeValueBuff.Data)buff.SavableData).PotionType = Buffs.RandomChangeValueBuff.PotionType.Health;
+            player.StatsManagerPlayer.Health.ChangeAt(-50, true);
+            var health = player.StatsManagerPlayer.Health.Value;
+
+            ActOn(potion);
+
+            Assert.True(potion == null, string.Join("\n", Engine.Exceptions));
+            Assert.Equal(health + 15, player.StatsManagerPlayer.Health.Value); // the positive potion's 15%
+            Assert.Contains(Object.FindObjectsOfType<PotionText>(), t => t.gameObject.activeInHierarchy);
+        }
 }
 }
