@@ -118,7 +118,8 @@ namespace Host
         /// <summary>An item's prefab: a 1 x 1 trigger the player walks onto and acts on.</summary>
         private static GameObject Item(Type type)
         {
-            var prefab = Engine.Prefab(type.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), type, typeof(BoxCollider2D));
+            var prefab = Engine.Prefab(type.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), type, typeof(BoxCollider2D), typeof(Rigidbody2D));
+            prefab.GetComponent<Rigidbody2D>().drag = 5f; // as the loot's body: a dropped item slides to a stop
             var box = prefab.GetComponent<BoxCollider2D>();
             box.isTrigger = true;
             box.size = Vector2.one;

@@ -11,7 +11,7 @@ namespace Host
 {
     /// <summary>
     /// The host's screen: one line of what the screen would show, read from the game's objects: the active scene, the open
-    /// windows, the player's class, state, position, health, stamina, coins and experience, and the living enemies (class, state, health).
+    /// windows, the player's class, state, position, health, stamina, coins and experience, amber, reputation, artifacts, a shown achievement popup, and the living enemies (class, state, health).
     /// <c>[f 600] scene=BeachLocation windows=[] player=Warrior state=Idle pos=(1.0,2.0) hp=100/100 st=3/3 coins=0 xp=0 enemies=[Boar Walking 30/30]</c>
     /// </summary>
     public static class Screen
@@ -39,8 +39,11 @@ namespace Host
             var stats = player.StatsManagerPlayer;
             var pos = player.transform.position;
             return $"player={player.GetType().Name} state={player.CurrentState?.Value?.Id ?? "-"} pos=({pos.x.ToString("0.0", CultureInfo.InvariantCulture)},{pos.y.ToString("0.0", CultureInfo.InvariantCulture)}) " +
-                   $"hp={N(stats.Health.Value)}/{N(stats.Health.MaxValue.Value)} st={N(stats.Stamina.Value)}/{N(stats.Stamina.MaxValue.Value)} coins={stats.Score.Value} xp={UnityEngine.Object.FindObjectOfType<UIManager>()?.CurrentExperiencePoints.Value ?? 0}";
+                   $"hp={N(stats.Health.Value)}/{N(stats.Health.MaxValue.Value)} st={N(stats.Stamina.Value)}/{N(stats.Stamina.MaxValue.Value)} coins={stats.Score.Value} xp={UnityEngine.Object.FindObjectOfType<UIManager>()?.CurrentExperiencePoints.Value ?? 0}" + Economy(player);
         }
+
+        /// <summary>Issue 14's part: amber, reputation, the player's artifacts and a shown achievement popup.</summary>
+        private static string Economy(PlayerStateBehaviour player) => ProjectContext.Instance.Container.Resolve<Architecture.GameManager>() is var game ? $" amber={game.Progress.Value} rep={game.Exp.Value} artifacts=[{string.Join(", ", player.ArtifactManager.Improvements.Select(a => a.ResourceId))}] popup={UnityEngine.Object.FindObjectsOfType<UI.Elements.UIAchievementPopup>().FirstOrDefault(p => p.gameObject.activeInHierarchy)?.Output?.Id ?? "-"}" : "";
 
         private static string N(float v) => v.ToString("0.#", CultureInfo.InvariantCulture);
     }
