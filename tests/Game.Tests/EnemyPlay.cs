@@ -14,14 +14,30 @@ namespace Game.Tests
         /// <summary>A run's first forest room with its player; the room's first boar is put the given distance right of the player.</summary>
         private static (PlayerStateBehaviour player, Boar boar) ForestRoom(float distance)
         {
-            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
-            Engine.Step(2);
-            ProjectContext.Instance.Container.Resolve<LocationManager>().RestartTo("ForestGeneration");
-            Engine.Step(60);
-            var player = ProjectContext.Instance.Container.Resolve<PlayersManager>().Player;
+            var player = Location("ForestGeneration");
             var boar = Object.FindObjectOfType<MapGraphManager>().Enemies.OfType<Boar>().First();
             boar.transform.position = player.transform.position + Vector3.right * distance;
             return (player, boar);
+        }
+
+        /// <summary>A run that starts at the location given; its player.</summary>
+        private static PlayerStateBehaviour Location(string scene)
+        {
+            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+            Engine.Step(2);
+            ProjectContext.Instance.Container.Resolve<LocationManager>().RestartTo(scene);
+            Engine.Step(60);
+            return ProjectContext.Instance.Container.Resolve<PlayersManager>().Player;
+        }
+
+        /// <summary>The player hits the enemy until its health is down to the value given.</summary>
+        private static void Hit(PlayerStateBehaviour player, EnemyStateBehaviour enemy, float health)
+        {
+            while (enemy.StatsManager.Health.Value > health)
+            {
+                enemy.DealDamage(player.StatsManager.GetDamageData(Color.white, player.transform.position, true, enemy));
+                Engine.Step(1);
+            }
         }
 
         [Fact]
@@ -41,11 +57,7 @@ namespace Game.Tests
         {
             var (player, boar) = ForestRoom(0.5f);
             var ui = Object.FindObjectOfType<UIManager>();
-            while (boar.StatsManager.Health.Value > 0)
-            {
-                boar.DealDamage(player.StatsManager.GetDamageData(Color.white, player.transform.position, true, boar));
-                Engine.Step(1);
-            }
+            Hit(player, boar, 0f);
             Engine.Advance(1.5f);
             Assert.IsType<DeathStateAI>(boar.CurrentState.Value);
             Assert.Equal(100 * boar.StatsManager.Level.Value, ui.CurrentExperiencePoints.Value);
@@ -54,6 +66,37 @@ namespace Game.Tests
             player.transform.position = coins.transform.position; // the player walks over the coins
             Engine.Step(2);
             Assert.Equal(25, player.StatsManagerPlayer.Score.Value);
+        }
+
+        [Fact]
+        public void TheBearsFightStartsAtItsTriggerChangesPhaseAtHalfHealthAndEndsWithItsLootAndTheExitOpen()
+        {
+            var player = Location("ForestBossLocation");
+            var bear = Object.FindObjectOfType<Bear>();
+            var exit = Object.FindObjectOfType<MapGraphManager>().ExitPrefabs.Single();
+            Engine.Advance(1f);
+            Assert.Same(bear.IdleState, bear.CurrentState.Value);
+            Assert.False(exit.gameObject.activeSelf);
+
+            player.transform.position = Object.FindObjectOfType<Actors.Enemies.Bosses.StartBattleTrigger>().transform.position;
+            Engine.Advance(2f);
+            Assert.Same(player.transform, bear.Target.Value);
+            Assert.NotSame(bear.IdleState, bear.CurrentState.Value);
+
+            Hit(player, bear, bear.StatsManager.Health.MaxValue.Value / 2);
+            Engine.Step(2);
+            Assert.Same(bear.PhaseState, bear.CurrentState.Value);
+
+            Hit(player, bear, 0f);
+            Engine.Advance(1.5f);
+            Assert.Same(bear.DeathState, bear.CurrentState.Value);
+            Assert.Single(Object.FindObjectsOfType<ScoreLoot>());
+            Assert.True(exit.gameObject.activeSelf);
+            player.transform.position = exit.transform.position; // the player leaves the room by its exit
+            Engine.Advance(1.5f);
+            PlayerPlay.Hold("Player/Action", 1);
+            Engine.Step(120);
+            Assert.Equal("ForestBase", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
     }
 }
