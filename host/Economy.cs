@@ -87,7 +87,8 @@ namespace Host
             {
                 var f = sceneInstaller.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
                 if (f == null) continue;
-                var prefab = Engine.Prefab(f.FieldType.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), f.FieldType, typeof(BoxCollider2D));
+                var prefab = Engine.Prefab(f.FieldType.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), f.FieldType, typeof(BoxCollider2D), typeof(Rigidbody2D));
+                prefab.GetComponent<Rigidbody2D>().drag = 5f; // a guess, as the loot's: the push that a killed enemy's artifact gets dies down
                 var box = prefab.GetComponent<BoxCollider2D>();
                 box.isTrigger = true;
                 box.size = Vector2.one;

@@ -62,6 +62,7 @@ namespace Host
             enemy.GetComponent<CircleCollider2D>().radius = 0.4f;
             enemy.GetComponent<Rigidbody2D>().drag = 10f; // a guess, as the player's: pushes and attack forces die down
             Child(enemy, "GFX", typeof(SpriteRenderer), typeof(Animator));
+            Child(enemy, "AudioContainer", GameType("AudioContainer"));
             var attackPoint = Child(enemy, "Attack Point", typeof(CircleCollider2D));
             attackPoint.GetComponent<CircleCollider2D>().isTrigger = true;
             attackPoint.GetComponent<CircleCollider2D>().radius = 0.5f;

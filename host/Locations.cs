@@ -18,9 +18,13 @@ namespace Host
             Engine.RegisterScene("WastelandGeneration", () => Generation("WastelandGeneration", "MapGraphSwampManager", WastelandEnemies));
             Engine.RegisterScene("CastleGeneration", () => Generation("CastleGeneration", "MapGraphForestManager", CastleEnemies));
             foreach (var (region, enemies) in new[] { ("Forest", ForestEnemies), ("Swamp", SwampEnemies), ("Wasteland", WastelandEnemies), ("Castle", CastleEnemies) })
-                Engine.RegisterScene(region + "EliteLocation", () => Elite(region + "EliteLocation", enemies[0].classes));
+                Engine.RegisterScene(region + "EliteLocation", () => Elite(region + "EliteLocation", enemies[0].classes.Except(NoComingState).ToArray()));
             // The splash that an actor drowning in water makes (ResourcesManager.Effects, Addressables' "effects" label).
             AddressableCatalog.Register("effects", Engine.Load(Engine.Prefab("Water Splash")));
+            // The outline that a shield (the elite waves' enemies') draws on an enemy (ResourcesManager.Materials), blank as a placeholder is.
+            var outline = (Material)Activator.CreateInstance(typeof(Material), true);
+            outline.name = "EnemyOutlineMaterial";
+            AddressableCatalog.Register("materials", outline);
             Engine.RegisterScene("ForestBossLocation", ForestBoss);
             Engine.RegisterScene("SwampBossLocation", SwampBoss);
             Engine.RegisterScene("WastelandBossLocation", () => Boss("WastelandBossLocation", "Actors.Enemies.Bosses.Lykho"));
@@ -126,6 +130,11 @@ namespace Host
             Set(spawn, "enemyPrefabs", Enemies(SwampEnemies[0].classes));
             Set(spawn, "spawnCount", 3);
         }
+
+        /// <summary>The classes that leave ComingStateDefault null: the spawners that start their enemies coming (elite waves, the swamp
+        /// boss's) are not given them.</summary>
+        private static readonly string[] NoComingState = { "PechenegGray", "PechenegRed", "PechenegArcher", "PechenegRogue",
+            "Actors.Enemies.Wasteland.Skeleton", "Actors.Enemies.Wasteland.Magician" };
 
         /// <summary>Each generated location's enemies: the manager's prefab arrays, by the classes they hold (guesses).</summary>
         private static readonly (string field, string[] classes)[] ForestEnemies =

@@ -30,10 +30,10 @@ namespace Game.Tests
             return ProjectContext.Instance.Container.Resolve<PlayersManager>().Player;
         }
 
-        /// <summary>The player hits the enemy until its health is down to the value given.</summary>
+        /// <summary>The player hits the enemy until its health is down to the value given (a hundred hits at most).</summary>
         private static void Hit(PlayerStateBehaviour player, EnemyStateBehaviour enemy, float health)
         {
-            while (enemy.StatsManager.Health.Value > health)
+            for (int i = 0; i < 100 && enemy.StatsManager.Health.Value > health; i++)
             {
                 enemy.DealDamage(player.StatsManager.GetDamageData(Color.white, player.transform.position, true, enemy));
                 Engine.Step(1);
@@ -66,6 +66,37 @@ namespace Game.Tests
             player.transform.position = coins.transform.position; // the player walks over the coins
             Engine.Step(2);
             Assert.Equal(25, player.StatsManagerPlayer.Score.Value);
+        }
+
+        [Fact]
+        public void AKilledEnemyDropsAnArtifactAtTheBlessingsChance()
+        {
+            var (player, boar) = ForestRoom(0.5f);
+            player.BlessingsManager.ArtifactFromMonsterChence.AddModifier(new Models.ModifiableValueData(GetType(), 100f, Models.ModifiableValueData.ModifierType.Sum), false);
+            Hit(player, boar, 0f);
+            Engine.Advance(1.5f);
+            var artifact = Object.FindObjectsOfType<ArtifactItem>().Single();
+            Assert.True(Vector3.Distance(artifact.transform.position, player.transform.position) > Vector3.Distance(boar.transform.position, player.transform.position));
+            Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+        }
+
+        [Fact]
+        public void TheEliteWavesStartInTheRoomsMiddleAndEndWithTheExitOpen()
+        {
+            var player = Location("ForestEliteLocation");
+            var exit = Object.FindObjectOfType<MapGraphManager>().ExitPrefabs.Single();
+            Assert.False(exit.enabled);
+            player.transform.position = Object.FindObjectsOfType<Collider2D>().Single(c => c.name == "Start Waves Trigger").transform.position;
+            Engine.Advance(1.5f);
+            for (int wave = 0; wave <= 3; wave++) // the first wave and the three (waveCount) that the kills bring
+            {
+                var enemies = Object.FindObjectsOfType<EnemyStateBehaviour>().Where(e => e.StatsManager.Health.Value > 0).ToArray();
+                Assert.Equal(3, enemies.Length);
+                Assert.All(enemies, e => Assert.True(e.EffectManager.Contains(typeof(Effects.Concrete.ShieldEffect))));
+                foreach (var enemy in enemies) Hit(player, enemy, 0f);
+                Engine.Advance(1.5f);
+            }
+            Assert.True(exit.enabled);
         }
 
         [Fact]
