@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using StandIn;
@@ -293,18 +294,36 @@ namespace Host
             // The project's pooled prefabs (PoolInstaller binds a pool for each).
             var pools = projectContext.GetComponent(GameType("Architecture.Common.PoolInstaller"));
             var pooled = (System.Collections.IList)Get(pools, "poolableObjects");
-            foreach (var name in PooledInProject)
+            foreach (var type in ProjectPooled.Value)
             {
-                var type = GameType(name);
-                if (type != null) pooled.Add(Engine.Load(Engine.Prefab(name, type)).GetComponent(type));
+                var prefab = Engine.Prefab(type.Name, type);
+                Players.DressPooled(prefab);
+                pooled.Add(Engine.Load(prefab).GetComponent(type));
             }
         }
+
+        /// <summary>The project's pooled classes: those named below and, in turn, those whose pools they inject themselves.</summary>
+        private static readonly Lazy<HashSet<Type>> ProjectPooled = new Lazy<HashSet<Type>>(() =>
+        {
+            var set = new HashSet<Type>(PooledInProject.Select(GameType).Where(t => t != null));
+            var todo = new Queue<Type>(set);
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            while (todo.Count > 0)
+            {
+                var t = todo.Dequeue();
+                var used = t.GetFields(all).Select(f => f.FieldType)
+                    .Concat(t.GetMethods(all).Concat<MethodBase>(t.GetConstructors(all)).SelectMany(m => m.GetParameters()).Select(p => p.ParameterType));
+                foreach (var pool in used.Where(u => typeof(IMemoryPool).IsAssignableFrom(u) && u.DeclaringType != null && PooledTypes.Value.Contains(u.DeclaringType)))
+                    if (set.Add(pool.DeclaringType)) todo.Enqueue(pool.DeclaringType);
+            }
+            return set;
+        });
 
         /// <summary>A location's pooled prefabs: every game class with a nested pool that the project context doesn't pool.</summary>
         private static void ScenePools(GameObject context)
         {
             var pooled = (System.Collections.IList)Get(context.GetComponent(GameType("Architecture.Common.PoolInstaller")), "poolableObjects");
-            foreach (var type in PooledTypes.Value.Where(t => !PooledInProject.Contains(t.FullName)))
+            foreach (var type in PooledTypes.Value.Where(t => !ProjectPooled.Value.Contains(t)))
             {
                 var prefab = Engine.Prefab(type.Name, type);
                 Players.DressPooled(prefab);
@@ -320,8 +339,9 @@ namespace Host
         private static readonly string[] PooledInProject = { "Cutscene", "StoryDialoguesUIView", "DialogueUI", "AOEBuffsRadiusView",
             // the effects' own pools: the project's EffectFactory makes the effects
             "Effects.EffectSpark", "Effects.EffectParticle", "Custom.CurseExplosionParticles", "DamageText",
-            // the potions' text: the project's BuffFactory makes the potions' buffs
-            "PotionText" };
+            // the buffs' own pools (the potions' text, the artifacts' effects): the project's BuffFactory makes the buffs
+            "PotionText", "ExplosionVFX", "FireBallAxle", "GhostEffect", "InvulnerabilityVFX", "IronTrap", "KoshcheiSwordArtifactVFX",
+            "MagnetBall", "OutpostArtifact", "PlayPushVFX", "PlayStunVFX", "Projectiles.Arrows.PlayerBatteringRam", "RestoringVFX" };
 
         /// <summary>The save slot prefab: the slot and the button a player clicks to choose it.</summary>
         private static Component SaveSlot()
