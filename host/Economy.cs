@@ -91,7 +91,16 @@ namespace Host
             Set(completion.GetComponent<UI.PopUp.UIAchievementsCompletion>(), "isHub", sceneInstaller is Hub.HubInstaller);
             bool was = Engine.CreatingAssets;
             Engine.CreatingAssets = true;
-            try { if (image.GetComponent<UI.Custom.CustomSelectable>() == null) Engine.Load(image.AddComponent<UI.Custom.CustomSelectable>()); }
+            try
+            {
+                if (image.GetComponent<UI.Custom.CustomSelectable>() == null)
+                {
+                    Engine.Load(image.AddComponent<UI.Custom.CustomSelectable>());
+                    // its sounds and the child text that shows the artifact's count
+                    Set(image.GetComponent<ArtifactImage>(), "selectionSound", image.AddComponent<Custom.SelectableSounds>());
+                    new GameObject("Count", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI)).transform.SetParent(image.transform, false);
+                }
+            }
             finally { Engine.CreatingAssets = was; }
 
             foreach (var (field, buff) in new[] { ("artifactItem", (Type)null), ("potion", typeof(RandomChangeValueBuff)), ("positivePotion", typeof(PositiveChangeValueBuff)) })
@@ -116,7 +125,7 @@ namespace Host
         }
 
         /// <summary>An item's prefab: a 1 x 1 trigger the player walks onto and acts on.</summary>
-        private static GameObject Item(Type type)
+        internal static GameObject Item(Type type)
         {
             var prefab = Engine.Prefab(type.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), type, typeof(BoxCollider2D), typeof(Rigidbody2D));
             prefab.GetComponent<Rigidbody2D>().drag = 5f; // as the loot's body: a dropped item slides to a stop
@@ -207,7 +216,7 @@ namespace Host
             return trader;
         }
 
-        private static Models.ArtifactSettings Artifact(string id, ArtifactItem.ItemRarity rarity, bool action, Type buff)
+        internal static Models.ArtifactSettings Artifact(string id, ArtifactItem.ItemRarity rarity, bool action, Type buff)
         {
             var settings = ScriptableObject.CreateInstance<Models.ArtifactSettings>();
             settings.name = id;

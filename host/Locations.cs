@@ -176,6 +176,7 @@ namespace Host
             foreach (var input in new[] { "Size", "Start", "Exits", "MapData", "Enemies Percent", "Human Enemies Percent", "Chests Count" }) graph.InputParameters.Add(input);
             foreach (var output in new[] { "Players", "Exits", "Enemies", "Interests", "Chests" }) graph.OutputParameters.Add(output);
             var forest = manager == "MapGraphForestManager";
+            if (scene == "ForestGeneration") QuestPlaces(graph); // the side quest's NPC
             foreach (var output in forest ? new[] { "Camp Enemies", "Mini Bosses" } : new[] { "Human Enemies", "Ground" }) graph.OutputParameters.Add(output);
             var component = map.GetComponent(GameType(manager));
             foreach (var (field, classes) in enemies) Set(component, field, Enemies(classes));

@@ -278,6 +278,7 @@ namespace Host
 
             DayCycle(installer);
             Economy.Make(installer);
+            Quests(installer);
 
             // Components that the installer's prefabs hold beside the one it names (the auto-save intervals are a guess: 1, 5, 15 minutes).
             var saveManager = (Component)Get(installer, "saveManager");

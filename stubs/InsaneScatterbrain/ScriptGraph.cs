@@ -1,7 +1,8 @@
 // Stand-in for Insane Scatterbrain's Script Graph / Map Graph (the procedural map generator), plain: its graphs are
 // editor data that this project doesn't hold, so a graph knows only the names of the input and output parameters given
 // to it, and a run computes each declared output from the inputs that were set, in the plainest way: a room's points
-// (Players, Exits and the point sets such as Enemies or Chests) and the global map (MapData, CurrentTexture, GlobalMap.cs).
+// (Players, Exits and the point sets such as Enemies or Chests) and the global map (MapData, CurrentTexture, GlobalMap.cs);
+// a graph's prefab-placing node lays its prefab at random cells, as many as its count input says.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +27,14 @@ namespace InsaneScatterbrain.ScriptGraph
     {
         public ScriptGraphParameters InputParameters { get; } = new ScriptGraphParameters();
         public ScriptGraphParameters OutputParameters { get; } = new ScriptGraphParameters();
+        internal Dictionary<string, GameObject> Placed { get; } = new Dictionary<string, GameObject>();
+
+        /// <summary>A prefab-placing node (editor data): the graph lays the prefab as many times as the count input says.</summary>
+        public void Place(string countInput, GameObject prefab)
+        {
+            InputParameters.Add(countInput);
+            Placed[countInput] = prefab;
+        }
     }
 
     public class ScriptGraphProcessor
@@ -66,7 +75,14 @@ namespace InsaneScatterbrain.ScriptGraph
         }
 
         /// <summary>Runs the graph at once: each output that the graph declares, computed from the inputs.</summary>
-        public void Run() => OnProcessed?.Invoke(Graph.OutputParameters.Names.ToDictionary(name => name, Output));
+        public void Run()
+        {
+            foreach (var placed in Graph.Placed)
+                if (inputs.TryGetValue(placed.Key, out var count))
+                    foreach (var cell in Cells(Convert.ToInt32(count)))
+                        Instantiate(placed.Value, new Vector3(cell.x, cell.y), Quaternion.identity, transform);
+            OnProcessed?.Invoke(Graph.OutputParameters.Names.ToDictionary(name => name, Output));
+        }
 
         private object Output(string name)
         {
@@ -100,10 +116,16 @@ namespace InsaneScatterbrain.ScriptGraph
         private Vector2Int[] Points(string name)
         {
             var size = (Vector2Int)inputs["Size"];
+            return Cells(inputs.TryGetValue(name + " Count", out var n) ? Convert.ToInt32(n)
+                : inputs.TryGetValue(name + " Percent", out var p) ? Mathf.RoundToInt(size.x * size.y * Convert.ToSingle(p) / 100f)
+                : 1);
+        }
+
+        /// <summary>Distinct random cells of the room, as many as asked (at most all of them).</summary>
+        private Vector2Int[] Cells(int count)
+        {
+            var size = (Vector2Int)inputs["Size"];
             int cells = size.x * size.y;
-            int count = inputs.TryGetValue(name + " Count", out var n) ? Convert.ToInt32(n)
-                : inputs.TryGetValue(name + " Percent", out var p) ? Mathf.RoundToInt(cells * Convert.ToSingle(p) / 100f)
-                : 1;
             var points = new List<Vector2Int>();
             while (points.Count < Mathf.Min(count, cells))
             {

@@ -544,11 +544,11 @@ namespace StandIn
 
         /// <summary>
         /// Sends a message (OnTriggerEnter2D, OnCollisionExit2D, ...) to every MonoBehaviour of an active object; disabled ones
-        /// get it too, as Unity sends the physics messages to them.
+        /// get it too, as Unity sends the physics messages to them; an inactive object only when asked (a collider's exit as it is turned off).
         /// </summary>
-        public static void Send(GameObject target, string message, object argument = null)
+        public static void Send(GameObject target, string message, object argument = null, bool inactiveToo = false)
         {
-            if (!target || !target.activeInHierarchy) return;
+            if (!target || !(target.activeInHierarchy || inactiveToo)) return;
             foreach (var c in target.components.ToArray())
                 if (c is MonoBehaviour mb && !mb.isDestroyed) Messages.Call(mb, message, argument);
         }

@@ -254,12 +254,14 @@ namespace UnityEngine
 
         private static void Send(Collider2D self, Collider2D other, bool trigger, string phase)
         {
-            if (!self.gameObject.activeInHierarchy) return;
+            // As Unity's callbacksOnDisable (on by default): a collider turned off while touching still hears its exit.
+            bool exit = phase == "Exit";
+            if (!self.gameObject.activeInHierarchy && !exit) return;
             string message = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
             object argument = trigger ? (object)other : Engine.Collision(self, other);
-            Engine.Send(self.gameObject, message, argument);
+            Engine.Send(self.gameObject, message, argument, exit);
             var body = self.attachedRigidbody;
-            if (body != null && body.gameObject != self.gameObject) Engine.Send(body.gameObject, message, argument);
+            if (body != null && body.gameObject != self.gameObject) Engine.Send(body.gameObject, message, argument, exit);
         }
 
         internal static IEnumerable<Collider2D> Overlaps(Shape2D query, int layerMask) =>

@@ -36,9 +36,13 @@ namespace Game.Tests
         [Fact]
         public void AnArrowHurtsAnEnemy()
         {
-            var player = PlayerPlay.ToForest("Archer");
+            PlayerPlay.ToForest("Archer");
+            var attack = ProjectContext.Instance.Container.Resolve<PlayerInput>().FindAction("Player/Attack");
+            StandIn.Input.Press(attack);
+            StandIn.Engine.Step(2); // the bow is drawn where the mouse points
             var enemy = PlayerPlay.EnemyAhead(3f);
-            PlayerPlay.Hold("Player/Attack", 40);
+            StandIn.Engine.Step(38);
+            StandIn.Input.Release(attack);
             StandIn.Engine.Step(60);
             Assert.True(enemy.StatsManager.Health.Value < enemy.StatsManager.Health.MaxValue.Value);
         }

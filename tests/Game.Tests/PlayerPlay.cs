@@ -27,7 +27,10 @@ namespace Game.Tests
             Object.FindObjectOfType<SceneContext>().Container.Resolve<SelectLocationWindowPresenter>().Open();
             Engine.Step(5);
             Object.FindObjectOfType<SelectLocationWindow>().Play();
-            Engine.Step(200);
+            Engine.Step(5);
+            // the room is laid: only one boar stays, so that no other enemy comes at the player while a test runs
+            foreach (var enemy in Object.FindObjectsOfType<EnemyStateBehaviour>().Where(e => e != Object.FindObjectOfType<Boar>())) enemy.gameObject.SetActive(false);
+            Engine.Step(195);
             return Player;
         }
 

@@ -1,0 +1,60 @@
+using System.Linq;
+using Architecture;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>Issue 14's quests, dialogues and saves, played as the host starts the game.</summary>
+    public class QuestPlay
+    {
+        private static DiContainer Project => ProjectContext.Instance.Container;
+
+        /// <summary>The player acts on what it stands on, as a press of the action button does.</summary>
+        private static void ActOn(Component item)
+        {
+            item.transform.position = PlayerPlay.Player.transform.position;
+            Engine.Step(3);
+            PlayerPlay.Hold("Player/Action", 1);
+            Engine.Step(2);
+        }
+
+        [Fact]
+        public void ASideQuestStartsInItsRoomAndIsCompletedForAmber()
+        {
+            PlayerPlay.ToForest("Warrior");
+            var quests = Project.Resolve<Quests.QuestManager>();
+            var game = Project.Resolve<GameManager>();
+            var quest = Assert.IsType<FindSilvanQuest>(quests.CurrentQuest.Value);
+            var map = Project.Resolve<InsaneScatterbrain.MapGraph.MapData>();
+            var room = map.Rooms.Single(r => r.IsQuestRoom);
+            if (map.CurrentRoom != room)
+            {
+                // through a door into the quest's room, as a location exit takes the player (each room holds its own player)
+                game.StartPoint.Value = room.Exits.First().ExitRoom.Exits.First(e => e.ExitRoom == room);
+                map.CurrentRoom = room;
+                game.ChangeLevel(room);
+                Engine.Step(200);
+            }
+            var player = PlayerPlay.Player;
+            player.transform.position = new Vector3(10f, 10f); // off the door the player came in by
+            Assert.True(quest.ResettableQuestData.IsStarted, string.Join("\n", Engine.Exceptions));
+            var silvan = Object.FindObjectsOfType<QuestableSilvan>().Single(s => s.gameObject.activeInHierarchy);
+            var scene = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.activeInHierarchy).Container;
+
+            // Silvan asks for the artifact that the player brings, thanks and drops an amber.
+            ActOn(scene.Resolve<ArtifactItem.Factory>().Create(quest.QuestSettings.ArtifactSettings));
+            ActOn(silvan);
+            StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply);
+            Engine.Step(10 * 60); // the thanks is written (2.8 s) and read (6 s)
+
+            Assert.True(quests.QuestIsCompleted(nameof(FindSilvanQuest)), string.Join("\n", Engine.Exceptions));
+            Assert.Empty(player.ArtifactManager.Improvements);
+            var progress = game.Progress.Value;
+            ActOn(Object.FindObjectOfType<AmberObject>());
+            Assert.Equal(progress + 1, game.Progress.Value);
+        }
+    }
+}
