@@ -35,6 +35,26 @@ namespace Host
             WindowButton(ask, "agreementButton", "Agreement");
             AddTo(Get(ask, "yesButtonText"), typeof(UI.Custom.LeanLocalizedTextMeshPro));
             AddTo(Get(ask, "noButtonText"), typeof(UI.Custom.LeanLocalizedTextMeshPro));
+
+            // The story dialogues' asset: one dialogue (the hub's arrival, a guess) of two phrases.
+            var phrases = new[] { "Story/Arrival/1", "Story/Arrival/2" }.Select(key => new StoryPhrase { Name = "Story/Cat", Phrase = key }).ToList();
+            ((StoryDialoguesStorage)Get(installer, "storyDialoguesStorage")).Dialogues =
+                new System.Collections.Generic.List<StoryDialogue> { new StoryDialogue { ID = StoryDialogueId, Phrases = phrases } };
+        }
+
+        public const string StoryDialogueId = "Arrival";
+
+        /// <summary>The hub's story trigger: a 1 x 1 trigger the player walks into, whose default story element starts the
+        /// arrival dialogue through its dialogue starter.</summary>
+        private static void StoryPlace()
+        {
+            var go = new GameObject("Story Trigger", typeof(StoryElement), typeof(DialogueStarter), typeof(StoryTrigger));
+            go.transform.position = new Vector3(-3f, -3f, 0f);
+            Trigger(go, 1f);
+            Set(go.GetComponent<DialogueStarter>(), "DialogueID", StoryDialogueId);
+            Set(go.GetComponent<StoryTrigger>(), "defaultStoryElement", go.GetComponent<StoryElement>());
+            StandIn.Ui.AddPersistentListener((UnityEngine.Events.UnityEventBase)Get(go.GetComponent<StoryElement>(), "StartEvent"), go.GetComponent<DialogueStarter>(), "StartDialogue");
+            Engine.Load(go);
         }
 
         /// <summary>The forest graph's node that lays Silvan (a 1 x 1 trigger the player walks onto and acts on, injected by the

@@ -12,7 +12,7 @@ namespace Game.Tests
     public class EconomyPlay
     {
         /// <summary>A new game in save slot 1, in the hub: the hub's scene container.</summary>
-        private static DiContainer Hub(string dataFolder = null)
+        internal static DiContainer Hub(string dataFolder = null)
         {
             Host.Program.Boot(dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
             Engine.Step(2);

@@ -21,7 +21,7 @@ public class StoryTrigger : MonoBehaviour
         gameObject.OnTriggerEnter2DAsObservable()
             .Where(IsTriggeredBy)
             .Select(x => x.GetComponent<PlayerStateBehaviour>())
-            .First()
+            .Take(1) // not First: a trigger never entered completes empty as its scene unloads
             .Subscribe(player =>
             {
                 if (storyElements.FirstOrDefault(x => x.Enabled) == null)
