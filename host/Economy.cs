@@ -157,6 +157,11 @@ namespace Host
                 var container = new GameObject("Blessings", typeof(RectTransform));
                 container.transform.SetParent(((Component)window).transform, false);
                 Set(window, "blessingsContainer", container.transform);
+                // The call board window's container of achievement elements.
+                var board = (Component)Get(hubInstaller, "callboardWindow");
+                var elements = new GameObject("Achievements", typeof(RectTransform));
+                elements.transform.SetParent(board.transform, false);
+                Set(board, "elementsContainer", elements.transform);
                 // The upgrade tree window's line prefab (its lock button, a button the window applies, and its talents' container)
                 // and talent view prefab, saved active, and the lines' container in the window.
                 var tree = (Component)Get(hubInstaller, "upgradeTreeWindow");

@@ -110,6 +110,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCallBoardActedOnListsTheAchievements()
+        {
+            Hub();
+            var achievements = ProjectContext.Instance.Container.Resolve<Achievements.AchievementManager>().Achievements;
+
+            ActOn(Object.FindObjectOfType<Blessings.CallBoardOpener>());
+
+            var window = Object.FindObjectOfType<UI.Windows.CallboardWindow>();
+            Assert.True(window != null && window.gameObject.activeInHierarchy, string.Join("\n", Engine.Exceptions));
+            Assert.Equal(achievements.Sum(a => a.AchievementOutputs.Count()), window.GetComponentsInChildren<UI.Elements.UIAchievementElement>(true).Length);
+        }
+
+        [Fact]
         public void ATalentLineIsBoughtForReputationAtTheUpgradeTreeAndSurvivesARestart()
         {
             var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
