@@ -15,7 +15,7 @@ namespace Game.Tests
         internal static DiContainer Hub(string dataFolder = null)
         {
             Host.Program.Boot(dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
-            Engine.Step(2);
+            Engine.Step(90); // the menu shown a moment (1.5 s) before a slot is chosen, as a player does
             Object.FindObjectOfType<SceneContext>().Container.Resolve<SavesWindowPresenter>().Open();
             Engine.Step(3);
             Ui.Click(Object.FindObjectsOfType<SaveSlotUI>().Single(s => s.SlotId == 1).Button.gameObject);

@@ -14,9 +14,9 @@ namespace Game.Tests
     /// first room; the keys a player holds there.</summary>
     public static class PlayerPlay
     {
-        public static PlayerStateBehaviour ToForest(string playerClass)
+        public static PlayerStateBehaviour ToForest(string playerClass, string dataFolder = null)
         {
-            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+            Host.Program.Boot(dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
             Engine.Step(2);
             var settings = ProjectContext.Instance.Container.Resolve<PlayersSettings>();
             settings.ChangeDefaultPlayer(settings.AvailablePlayers.Single(p => p.GetType().Name == playerClass));

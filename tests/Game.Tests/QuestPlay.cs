@@ -82,5 +82,28 @@ namespace Game.Tests
             Engine.Step(3);
             Assert.DoesNotContain(Object.FindObjectsOfType<StoryDialoguesUIView>(), v => v.gameObject.activeInHierarchy);
         }
+
+        [Fact]
+        public void ARunsPlayerStateIsSavedAndContinuedFromTheSlotAtTheNextStart()
+        {
+            var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.IO.Path.GetRandomFileName());
+            var player = PlayerPlay.ToForest("Warrior", data);
+            var scene = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.activeInHierarchy).Container;
+            ActOn(scene.Resolve<ArtifactItem.Factory>().Create(Project.Resolve<Managers.ResourcesManager>().Artifacts[nameof(Buffs.DamageByMaxHealthBuff)]));
+            player.StatsManagerPlayer.Score.Value = 123;
+            player.StatsManagerPlayer.Health.ChangeAt(-30, true);
+            var health = player.StatsManagerPlayer.Health.Value;
+            Project.Resolve<Managers.LocationManager>().RestartTo("ForestBase"); // as a stage's end takes the run to its base
+            Engine.Step(300);
+            Project.Resolve<GameManager>().SaveAsync(); // as the auto-save does there
+            Engine.Step(5);
+
+            EconomyPlay.Hub(data); // slot 1 continues the saved run
+            player = PlayerPlay.Player;
+            Assert.Equal("ForestBase", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(123, player.StatsManagerPlayer.Score.Value);
+            Assert.Equal(health, player.StatsManagerPlayer.Health.Value);
+            Assert.Contains(player.ArtifactManager.Improvements, a => a.ResourceId == nameof(Buffs.DamageByMaxHealthBuff));
+        }
     }
 }
