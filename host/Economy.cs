@@ -9,7 +9,7 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// Issue 14's game data, as the project's asset and prefab files hold it: the artifacts that Addressables loads, the
+    /// The economy's game data, as the project's asset and prefab files hold it: the artifacts that Addressables loads, the
     /// scenes' artifact and potion prefabs (an item the player walks onto and acts on). The numbers and choices that no
     /// file holds are guesses (README, "Guesses").
     /// </summary>

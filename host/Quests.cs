@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// Issue 14's quest data, as the quest storage's asset and the scenes' prefabs hold it: each quest's settings named by its
+    /// The quests' and stories' data, as the quest storage's asset and the scenes' prefabs hold it: each quest's settings named by its
     /// class (QuestIDStorage's ids); one set of side quests, the forest's first stage's: finding Silvan, who asks for an artifact
     /// (the DamageByMaxHealthBuff's: a guess) and drops an amber when given it; the map graph lays Silvan in the quest's room.
     /// </summary>

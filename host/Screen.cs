@@ -42,7 +42,7 @@ namespace Host
                    $"hp={N(stats.Health.Value)}/{N(stats.Health.MaxValue.Value)} st={N(stats.Stamina.Value)}/{N(stats.Stamina.MaxValue.Value)} coins={stats.Score.Value} xp={UnityEngine.Object.FindObjectOfType<UIManager>()?.CurrentExperiencePoints.Value ?? 0}" + Economy(player);
         }
 
-        /// <summary>Issue 14's part: amber, reputation, the player's artifacts and a shown achievement popup.</summary>
+        /// <summary>The meta-game's part: amber, reputation, the player's artifacts and a shown achievement popup.</summary>
         private static string Economy(PlayerStateBehaviour player) => ProjectContext.Instance.Container.Resolve<Architecture.GameManager>() is var game ? $" amber={game.Progress.Value} rep={game.Exp.Value} artifacts=[{string.Join(", ", player.ArtifactManager.Improvements.Select(a => a.ResourceId))}] popup={UnityEngine.Object.FindObjectsOfType<UI.Elements.UIAchievementPopup>().FirstOrDefault(p => p.gameObject.activeInHierarchy)?.Output?.Id ?? "-"}" : "";
 
         private static string N(float v) => v.ToString("0.#", CultureInfo.InvariantCulture);
