@@ -8,7 +8,7 @@ using Zenject;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 14's jobs played in the hub as the host starts it: items picked up, bought and achievements completed.</summary>
+    /// <summary>The economy's jobs played in the hub as the host starts it: items picked up, bought and achievements completed.</summary>
     public class EconomyPlay
     {
         /// <summary>A new game in save slot 1, in the hub: the hub's scene container.</summary>

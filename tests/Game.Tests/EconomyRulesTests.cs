@@ -13,7 +13,7 @@ using Zenject;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 14's rules of improvements, economy, quests and achievements, through the booted game's classes.</summary>
+    /// <summary>The rules of improvements, economy, quests and achievements, through the booted game's classes.</summary>
     public class EconomyRulesTests
     {
         private static void Start(string dataFolder = null)

@@ -7,7 +7,7 @@ using Zenject;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 14's quests, dialogues and saves, played as the host starts the game.</summary>
+    /// <summary>The quests, dialogues and saves, played as the host starts the game.</summary>
     public class QuestPlay
     {
         private static DiContainer Project => ProjectContext.Instance.Container;
