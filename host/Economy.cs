@@ -5,6 +5,7 @@ using Buffs;
 using StandIn;
 using TypeReferences;
 using UnityEngine;
+using static Host.Scenes;
 
 namespace Host
 {
@@ -244,27 +245,6 @@ namespace Host
             for (; t != null; t = t.BaseType)
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Buff<,>)) return true;
             return false;
-        }
-
-        private static object Get(object target, string field)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (f != null) return f.GetValue(target);
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
-
-        /// <summary>Sets a serialized field (declared on the type or a base type), as the asset or prefab file would.</summary>
-        private static void Set(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
     }
 }

@@ -16,6 +16,7 @@ using StandIn;
 using States;
 using UnityEngine;
 using Zenject;
+using static Host.Scenes;
 
 namespace Host
 {
@@ -346,17 +347,6 @@ namespace Host
             var go = new GameObject(name, components) { layer = parent.layer };
             go.transform.SetParent(parent.transform, false);
             return go;
-        }
-
-        /// <summary>Sets a serialized field (declared on the type or a base type), as the prefab or asset file would.</summary>
-        private static void Set(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
     }
 }

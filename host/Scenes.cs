@@ -362,10 +362,10 @@ namespace Host
             return slot.GetComponent(type);
         }
 
-        private static object Get(object target, string field) => Field(target, field).GetValue(target);
+        internal static object Get(object target, string field) => Field(target, field).GetValue(target);
 
         /// <summary>Sets a serialized field, as the scene file would.</summary>
-        private static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+        internal static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
         /// <summary>The serialized field of that name, the object's own or a base class's.</summary>
         private static FieldInfo Field(object target, string field)
