@@ -136,6 +136,18 @@ namespace Host
             return prefab;
         }
 
+        /// <summary>A room's chest, as the castle's graph lays it: a 1 x 1 trigger the player walks onto and acts on (its sprite a
+        /// child), injected as it is laid; it drops a potion, an artifact or a rune.</summary>
+        internal static GameObject Chest()
+        {
+            var chest = Engine.Prefab("Chest", typeof(HighlightedObject), typeof(ActionedObject), typeof(Custom.ChestLoot), typeof(BoxCollider2D), typeof(Zenject.ZenAutoInjecter));
+            Child(chest, "GFX", typeof(SpriteRenderer));
+            var box = chest.GetComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = Vector2.one;
+            return Engine.Load(chest);
+        }
+
         /// <summary>The hub's interactive objects, as its scene holds them: the blessing stone (the drop-chance blessings for amber),
         /// the upgrade tree (talents for reputation), the call board (the achievements), the hub bird (an artifact gift), each a
         /// 1 x 1 trigger the player walks onto and acts on, and the runes' place (where the rune remover lays the runes).</summary>

@@ -177,6 +177,7 @@ namespace Host
             foreach (var output in new[] { "Players", "Exits", "Enemies", "Interests", "Chests" }) graph.OutputParameters.Add(output);
             var forest = manager == "MapGraphForestManager";
             if (scene == "ForestGeneration") QuestPlaces(graph); // the side quest's NPC
+            if (scene == "CastleGeneration") graph.Place("Chests Count", Economy.Chest()); // the castle's rooms without a point of interest
             foreach (var output in forest ? new[] { "Camp Enemies", "Mini Bosses" } : new[] { "Human Enemies", "Ground" }) graph.OutputParameters.Add(output);
             var component = map.GetComponent(GameType(manager));
             foreach (var (field, classes) in enemies) Set(component, field, Enemies(classes));

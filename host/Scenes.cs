@@ -209,7 +209,7 @@ namespace Host
         }
 
         /// <summary>Makes the named child (and the path's missing parents) with the components given.</summary>
-        private static GameObject Child(GameObject parent, string path, params Type[] components)
+        internal static GameObject Child(GameObject parent, string path, params Type[] components)
         {
             var t = parent.transform;
             foreach (var part in path.Split('/'))

@@ -173,6 +173,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AChestInACastleRoomActedOnOpensAndDropsAPotionAnArtifactOrARune()
+        {
+            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+            Engine.Step(2);
+            ProjectContext.Instance.Container.Resolve<LocationManager>().RestartTo("CastleGeneration");
+            Engine.Step(60);
+            var chest = Object.FindObjectsOfType<Custom.ChestLoot>().Single(); // the first room (three slots in all) has no point of interest
+            Assert.Empty(chest.GetComponentsInChildren<ArtifactItem>());
+
+            ActOn(chest);
+
+            Assert.True(chest.GetComponentsInChildren<Component>().Any(c => c is ArtifactItem || c is Modifiers.Runes.RuneView), string.Join("\n", Engine.Exceptions));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void AHealthPotionDrunkHealsAndShowsItsText()
         {
             var player = PlayerPlay.ToForest("Warrior");
