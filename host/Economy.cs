@@ -128,11 +128,9 @@ namespace Host
         /// <summary>An item's prefab: a 1 x 1 trigger the player walks onto and acts on.</summary>
         internal static GameObject Item(Type type)
         {
-            var prefab = Engine.Prefab(type.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), type, typeof(BoxCollider2D), typeof(Rigidbody2D));
+            var prefab = Engine.Prefab(type.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), type, typeof(Rigidbody2D));
             prefab.GetComponent<Rigidbody2D>().drag = 5f; // as the loot's body: a dropped item slides to a stop
-            var box = prefab.GetComponent<BoxCollider2D>();
-            box.isTrigger = true;
-            box.size = Vector2.one;
+            Trigger(prefab, 1f);
             return prefab;
         }
 
@@ -140,11 +138,9 @@ namespace Host
         /// child), injected as it is laid; it drops a potion, an artifact or a rune.</summary>
         internal static GameObject Chest()
         {
-            var chest = Engine.Prefab("Chest", typeof(HighlightedObject), typeof(ActionedObject), typeof(Custom.ChestLoot), typeof(BoxCollider2D), typeof(Zenject.ZenAutoInjecter));
+            var chest = Engine.Prefab("Chest", typeof(HighlightedObject), typeof(ActionedObject), typeof(Custom.ChestLoot), typeof(Zenject.ZenAutoInjecter));
             Child(chest, "GFX", typeof(SpriteRenderer));
-            var box = chest.GetComponent<BoxCollider2D>();
-            box.isTrigger = true;
-            box.size = Vector2.one;
+            Trigger(chest, 1f);
             return Engine.Load(chest);
         }
 
@@ -200,9 +196,7 @@ namespace Host
         {
             var go = new GameObject(name, new[] { typeof(HighlightedObject), typeof(ActionedObject), type }.Concat(more).ToArray());
             go.transform.position = position;
-            var box = go.AddComponent<BoxCollider2D>();
-            box.isTrigger = true;
-            box.size = Vector2.one;
+            Trigger(go, 1f);
             return Engine.Load(go);
         }
 
@@ -218,10 +212,8 @@ namespace Host
 
         private static GameObject TraderSlot()
         {
-            var trader = new GameObject("Trader", typeof(Assets.Scripts.Shop.ShopSlotArtifact), typeof(Assets.Scripts.Shop.ShopSlotLocker), typeof(BoxCollider2D));
-            var box = trader.GetComponent<BoxCollider2D>();
-            box.isTrigger = true;
-            box.size = Vector2.one;
+            var trader = new GameObject("Trader", typeof(Assets.Scripts.Shop.ShopSlotArtifact), typeof(Assets.Scripts.Shop.ShopSlotLocker));
+            Trigger(trader, 1f);
             var locker = trader.GetComponent<Assets.Scripts.Shop.ShopSlotLocker>();
             Set(locker, "shopSlot", trader.GetComponent<Assets.Scripts.Shop.ShopSlotArtifact>());
             var tag = new GameObject("UI");

@@ -61,10 +61,8 @@ namespace Host
         /// scene as it is laid) as many times as its input says.</summary>
         private static void QuestPlaces(InsaneScatterbrain.ScriptGraph.ScriptGraphGraph graph)
         {
-            var silvan = Engine.Prefab("Silvan", typeof(HighlightedObject), typeof(ActionedObject), typeof(QuestableSilvan), typeof(BoxCollider2D), typeof(Zenject.ZenAutoInjecter));
-            var box = silvan.GetComponent<BoxCollider2D>();
-            box.isTrigger = true;
-            box.size = Vector2.one;
+            var silvan = Engine.Prefab("Silvan", typeof(HighlightedObject), typeof(ActionedObject), typeof(QuestableSilvan), typeof(Zenject.ZenAutoInjecter));
+            Trigger(silvan, 1f);
             graph.Place("Silvan", Engine.Load(silvan));
         }
     }

@@ -157,7 +157,7 @@ namespace Host
         }
 
         /// <summary>A trigger the player walks into: a box collider of the given size on the object.</summary>
-        private static void Trigger(GameObject go, float size)
+        internal static void Trigger(GameObject go, float size)
         {
             if (go == null) return;
             var box = go.AddComponent<BoxCollider2D>();
