@@ -90,9 +90,7 @@ namespace Host
             completion.transform.SetParent(ui.transform, false);
             Set(completion.GetComponent<UI.PopUp.UIAchievementsCompletion>(), "container", completion.transform);
             Set(completion.GetComponent<UI.PopUp.UIAchievementsCompletion>(), "isHub", sceneInstaller is Hub.HubInstaller);
-            bool was = Engine.CreatingAssets;
-            Engine.CreatingAssets = true;
-            try
+            AsAsset(() =>
             {
                 if (image.GetComponent<UI.Custom.CustomSelectable>() == null)
                 {
@@ -101,8 +99,7 @@ namespace Host
                     Set(image.GetComponent<ArtifactImage>(), "selectionSound", image.AddComponent<Custom.SelectableSounds>());
                     new GameObject("Count", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI)).transform.SetParent(image.transform, false);
                 }
-            }
-            finally { Engine.CreatingAssets = was; }
+            });
 
             foreach (var (field, buff) in new[] { ("artifactItem", (Type)null), ("potion", typeof(RandomChangeValueBuff)), ("positivePotion", typeof(PositiveChangeValueBuff)) })
             {
@@ -157,9 +154,7 @@ namespace Host
             Actionable("Call Board", typeof(Blessings.CallBoardOpener), new Vector3(3f, 3f, 0f), typeof(UsableObject), typeof(Highlight));
             Actionable("Hub Bird", typeof(Hub.HubBird), new Vector3(-3f, 3f, 0f));
             // The blessing window's element prefabs, saved active (a placeholder is inactive), and their container in the window.
-            bool was = Engine.CreatingAssets;
-            Engine.CreatingAssets = true;
-            try
+            AsAsset(() =>
             {
                 var window = Get(hubInstaller, "chooseBlessingsWindow");
                 foreach (var element in new[] { "blessingElement", "perkBlessingElement" }) ((Component)Get(window, element)).gameObject.SetActive(true);
@@ -187,8 +182,7 @@ namespace Host
                 var talents = new GameObject("Talents", typeof(RectTransform));
                 talents.transform.SetParent(line.transform, false);
                 Set(line, "talentContainer", talents.transform);
-            }
-            finally { Engine.CreatingAssets = was; }
+            });
             Set(hubInstaller, "runesPlace", Engine.Load(new GameObject("Runes Place", typeof(RunesPlace))).GetComponent<RunesPlace>());
         }
 
@@ -204,10 +198,7 @@ namespace Host
         /// injected, so it is made once the player is there.</summary>
         public static GameObject Trader()
         {
-            bool was = Engine.CreatingAssets;
-            Engine.CreatingAssets = true;
-            try { return Engine.Load(TraderSlot()); }
-            finally { Engine.CreatingAssets = was; }
+            return AsAsset(() => Engine.Load(TraderSlot()));
         }
 
         private static GameObject TraderSlot()

@@ -84,9 +84,7 @@ namespace Host
                 typeof(StateManager));
             var player = (PlayerStateBehaviour)root.GetComponent(type);
             root.GetComponent<Rigidbody2D>().drag = 10f; // a guess: the body stops soon after the walk's force stops
-            bool was = Engine.CreatingAssets;
-            Engine.CreatingAssets = true;
-            try
+            AsAsset(() =>
             {
                 root.layer = LayerMask.NameToLayer("Player");
                 root.tag = "Player";
@@ -124,8 +122,7 @@ namespace Host
                     WeaponAnimation(weapon);
                 }
                 ClassData(player);
-            }
-            finally { Engine.CreatingAssets = was; }
+            });
             return Engine.Load(player);
         }
 
@@ -165,9 +162,7 @@ namespace Host
                          ("knifeProjectile", typeof(KnifeProjectile)), ("jumpProjectile", typeof(JumpProjectile)) })
             {
                 var go = Engine.Prefab(type.Name, type, typeof(Rigidbody2D), typeof(CircleCollider2D));
-                bool was = Engine.CreatingAssets;
-                Engine.CreatingAssets = true;
-                try
+                AsAsset(() =>
                 {
                     go.GetComponent<CircleCollider2D>().isTrigger = true;
                     var gfx = Child(go, "GFX", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
@@ -195,8 +190,7 @@ namespace Host
                         radius.isTrigger = true;
                         Set(projectile, "radiusCollider", radius);
                     }
-                }
-                finally { Engine.CreatingAssets = was; }
+                });
                 prefabs[field] = Engine.Load(go).GetComponent(type);
             }
             return prefabs;
@@ -206,9 +200,7 @@ namespace Host
         /// power shot's arrows' body, graphics ("GFX", the first child) and AudioContainer, the power shot's trigger.</summary>
         public static void DressPooled(GameObject prefab)
         {
-            bool was = Engine.CreatingAssets;
-            Engine.CreatingAssets = true;
-            try
+            AsAsset(() =>
             {
                 if (prefab.GetComponent<FlyingNotificationText>() != null) prefab.AddComponent<RectTransform>();
                 var powerShot = prefab.GetComponent<Projectiles.Arrows.PowerShotArrow>();
@@ -224,8 +216,7 @@ namespace Host
                     collider.GetComponent<CircleCollider2D>().isTrigger = true;
                     Set(powerShot, "collider", collider);
                 }
-            }
-            finally { Engine.CreatingAssets = was; }
+            });
         }
 
         /// <summary>The effects' settings as its editor OnValidate fills them: one data of each effect's own kind, with its defaults.</summary>

@@ -130,17 +130,14 @@ namespace Host
         private static GameObject WindowPart(object window, string field, Type component)
         {
             var owner = (Component)window;
-            bool was = Engine.CreatingAssets;
-            Engine.CreatingAssets = true;
-            try
+            return AsAsset(() =>
             {
                 var part = new GameObject(field, component);
                 part.transform.SetParent(owner.transform, false);
                 var f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
                 f?.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)part : part.GetComponent(f.FieldType));
                 return Engine.Load(part);
-            }
-            finally { Engine.CreatingAssets = was; }
+            });
         }
 
         /// <summary>The settings window's controls: the volumes' sliders in 20 steps of 5 %, the auto-aim toggle, the back button.</summary>
@@ -230,10 +227,7 @@ namespace Host
         {
             var prefab = Prefab("ProjectContext", typeof(ProjectContext).FullName, "Custom.ProjectInstaller", "Architecture.Common.PoolInstaller",
                 "Architecture.GameManager", "FPSDisplay", "SettingsManager", "SOLLALIO.Common.ErrorReporter");
-            bool was = Engine.CreatingAssets;
-            Engine.CreatingAssets = true;
-            try { new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)).transform.SetParent(prefab.transform, false); }
-            finally { Engine.CreatingAssets = was; }
+            AsAsset(() => new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)).transform.SetParent(prefab.transform, false));
             ProjectContext.Prefab = Engine.Load(prefab);
             GameData(prefab); // the instance is made when the first scene context asks for it (StartGame's), as in the player
         }
@@ -350,10 +344,7 @@ namespace Host
         {
             var type = GameType("SaveSlotUI");
             var slot = Engine.Prefab("SaveSlot", type);
-            bool was = Engine.CreatingAssets;
-            Engine.CreatingAssets = true;
-            try { new GameObject("Button", typeof(UnityEngine.UI.Button), GameType("UISelectionImage")).transform.SetParent(slot.transform, false); }
-            finally { Engine.CreatingAssets = was; }
+            AsAsset(() => new GameObject("Button", typeof(UnityEngine.UI.Button), GameType("UISelectionImage")).transform.SetParent(slot.transform, false));
             Engine.Load(slot);
             // The button's selection image tells the slot that it is selected or not (its events' listeners in the prefab).
             var image = slot.GetComponentInChildren(GameType("UISelectionImage"), true);
@@ -361,6 +352,18 @@ namespace Host
             StandIn.Ui.AddPersistentListener((UnityEngine.Events.UnityEventBase)Get(image, "OnImageDeselect"), slot.GetComponent(type), "OnDeSelect");
             return slot.GetComponent(type);
         }
+
+        /// <summary>Runs the given making of a prefab's parts: the objects made meanwhile are assets (outside every scene), as a
+        /// prefab file's are.</summary>
+        internal static T AsAsset<T>(Func<T> make)
+        {
+            bool was = Engine.CreatingAssets;
+            Engine.CreatingAssets = true;
+            try { return make(); }
+            finally { Engine.CreatingAssets = was; }
+        }
+
+        internal static void AsAsset(Action make) => AsAsset(() => { make(); return 0; });
 
         internal static object Get(object target, string field) => Field(target, field).GetValue(target);
 

@@ -1,8 +1,7 @@
 // Stand-in for Insane Scatterbrain's Script Graph / Map Graph (the procedural map generator), plain: its graphs are
 // editor data that this project doesn't hold, so a graph knows only the names of the input and output parameters given
 // to it, and a run computes each declared output from the inputs that were set, in the plainest way: a room's points
-// (Players, Exits and the point sets such as Enemies or Chests) and the global map (MapData, CurrentTexture, GlobalMap.cs);
-// a graph's prefab-placing node lays its prefab at random cells, as many as its count input says.
+// (Players, Exits and the point sets such as Enemies or Chests); a graph's prefab-placing node lays its prefab at random cells, as many as its count input says.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -90,8 +89,7 @@ namespace InsaneScatterbrain.ScriptGraph
             {
                 case "Players": return new[] { EdgePoint(((Vector2Int[])inputs["Start"])[0]) };
                 case "Exits": return ((Vector2Int[])inputs["Exits"]).Select(EdgePoint).ToArray();
-                case "MapData": return MapGraph.GlobalMap.New(inputs["MapGenerationSettings"], inputs.TryGetValue("Reverse", out var reverse) && (bool)reverse);
-                case "CurrentTexture": return MapGraph.GlobalMap.Picture(inputs["MapData"]);
+                case "MapData": case "CurrentTexture": throw new NotSupportedException($"The graph's output \"{name}\" (the global map) is not computed here.");
                 default: return Points(name);
             }
         }

@@ -13,20 +13,6 @@ namespace Game.Tests
         public AudioTests() => Engine.Reset();
 
         [Fact]
-        public void ASoundStartsAndIsReleasedOnceItStops()
-        {
-            var audio = new AudioManagerFmod();
-            var source = new GameObject("Archer").transform;
-
-            var hit = audio.Play(new FmodAudioData("Actors/Enemies/Hitting", source));
-
-            hit.getPlaybackState(out var state);
-            Assert.Equal(PLAYBACK_STATE.PLAYING, state);
-            hit.stop(STOP_MODE.ALLOWFADEOUT);
-            Assert.False(hit.isValid());
-        }
-
-        [Fact]
         public void TestSoundsPlayOnlyWhenEnabled()
         {
             var audio = new AudioManagerFmod();

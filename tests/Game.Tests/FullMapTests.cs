@@ -1,36 +1,32 @@
-using System.IO;
-using Equipment;
+using System.Reflection;
 using StandIn;
 using UI.MiniMap;
 using UI.Windows;
 using UnityEngine;
-using Utils;
+using UnityEngine.UI;
 using Xunit;
-using Zenject;
 
 namespace Game.Tests
 {
-    /// <summary>A location's description window, bound as the installers bind windows, and the full map that it makes when the
-    /// scene has a map (the map asks for the window in turn).</summary>
+    /// <summary>A room's description window, opened by the player's inventory key, and the full map it shows: the fog of war
+    /// lifted where the player has been.</summary>
     public class FullMapTests
     {
         [Fact]
-        public void WithAMapInTheSceneTheDescriptionWindowMakesItsFullMap()
+        public void TheInventoryKeyOpensTheDescriptionWindowWhoseFullMapShowsWhereThePlayerHasBeen()
         {
-            Host.Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
-            Engine.Step(2);
-            var scene = new DiContainer(ProjectContext.Instance.Container);
-            var ui = Engine.Load(Engine.Prefab("UI", typeof(UIManager))).GetComponent<UIManager>();
-            ui.ArtifactPanel.ShowMoreButton.gameObject.AddComponent<UISelectionImage>(); // as the UI prefab has it
-            scene.Bind<UIManager>().FromInstance(ui);
-            scene.Bind<MapGraphManager>().FromInstance(Engine.Load(Engine.Prefab("Map", typeof(MapGraphManager))).GetComponent<MapGraphManager>());
-            new GameObject("Primary Hand", typeof(UIPrimaryHand));
-            var window = Engine.Load(Engine.Prefab("DescriptionWindow", typeof(DescriptionWindow))).GetComponent<DescriptionWindow>();
-            scene.BindWindow(window, new GameObject("Windows").transform);
+            PlayerPlay.ToForest("Warrior");
 
-            var made = scene.Resolve<DescriptionWindow>();
+            PlayerPlay.Hold("Player/Inventory", 1);
+            Engine.Step(30);
 
-            Assert.NotNull(made.GetComponentInChildren<FullMapWidget>(true));
+            var window = Object.FindObjectOfType<DescriptionWindow>();
+            Assert.True(window.IsOpened);
+            var map = window.GetComponentInChildren<FullMapWidget>(true);
+            var fog = (Texture2D)((RawImage)typeof(FullMapWidget).GetField("fogOfWar", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map)).texture;
+            var marker = ((RectTransform)typeof(FullMapWidget).GetField("playerMarker", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(map)).anchoredPosition * 3;
+            Assert.True(fog.GetPixel((int)marker.x, (int)marker.y).a > 0f);
+            Assert.Equal(0f, fog.GetPixel(fog.width - 1, fog.height - 1).a);
         }
     }
 }

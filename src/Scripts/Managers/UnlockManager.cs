@@ -55,6 +55,7 @@ namespace Managers
 
             UnlockedData = new
             (
+                new Dictionary<string, GameUnlockData.PlayerUnlockData>(),
                 new List<string>(),
                 new List<string>(),
                                     defaultUnlockedPerks,

@@ -8,20 +8,29 @@ namespace Models
     [Serializable]
     public class GameUnlockData
     {
+        public Dictionary<string, PlayerUnlockData> PlayersData;
         public List<string> UnlockedPlayers;
         public List<string> UnlockedRunes;
         public List<string> UnlockedPerks;
         public List<string> StartedArtifactsKeys;
         public List<string> UnlockedArtifactsKeys;
 
-        public GameUnlockData(List<string> unlockedPlayers, List<string> unlockedRunes, List<string> unlockedPerks,
-            List<string> startedArtifactsKeys, List<string> unlockedArtifactsKeys)
+        public GameUnlockData(Dictionary<string, PlayerUnlockData> playersData, List<string> unlockedPlayers,
+            List<string> unlockedRunes, List<string> unlockedPerks, List<string> startedArtifactsKeys,
+            List<string> unlockedArtifactsKeys)
         {
+            PlayersData = playersData;
             UnlockedPlayers = unlockedPlayers;
             UnlockedRunes = unlockedRunes;
             UnlockedPerks = unlockedPerks;
             StartedArtifactsKeys = startedArtifactsKeys;
             UnlockedArtifactsKeys = unlockedArtifactsKeys;
+        }
+
+        /// <summary>What one player class has unlocked, by the class's type name.</summary>
+        [Serializable]
+        public class PlayerUnlockData
+        {
         }
     }
 }
