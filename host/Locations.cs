@@ -220,6 +220,7 @@ namespace Host
             DeathPools(context);
             Set(installer, "windowsParent", ui.transform);
             Set(installer, "demoWindowParent", ui.transform);
+            Missions.Panel(installer, ui);
             Set(installer, "targetGroup", camera.GetComponentInChildren(typeof(Cinemachine.CinemachineTargetGroup), true));
             var graph = map.GetComponent(GameType(manager));
             Set(graph, "mainParent", main.transform);

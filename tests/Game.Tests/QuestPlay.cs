@@ -22,6 +22,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARegionsMainQuestStartsInItsGenerationAndIsShownByTheQuestPanel()
+        {
+            PlayerPlay.ToForest("Warrior");
+            var quest = Assert.IsType<Quests.ForestQuest>(Project.Resolve<Quests.QuestManager>().MainQuest.Value);
+            Assert.True(quest.ResettableQuestData.IsStarted, string.Join("\n", Engine.Exceptions));
+            var panel = Object.FindObjectsOfType<QuestUIPanel>().Single(p => p.gameObject.activeInHierarchy);
+            var shown = Assert.Single(panel.transform.Find("Main Quest").GetComponentsInChildren<QuestUIElement>());
+            Assert.Equal(quest.QuestTitle.Value, shown.GetComponentInChildren<TMPro.TMP_Text>().text);
+        }
+
+        [Fact]
         public void ASideQuestStartsInItsRoomAndIsCompletedForAmber()
         {
             PlayerPlay.ToForest("Warrior");
