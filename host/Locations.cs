@@ -177,6 +177,7 @@ namespace Host
             foreach (var output in new[] { "Players", "Exits", "Enemies", "Interests", "Chests" }) graph.OutputParameters.Add(output);
             var forest = manager == "MapGraphForestManager";
             if (scene == "ForestGeneration") QuestPlaces(graph); // the side quest's NPC
+            SideQuestPlaces(scene, graph);
             if (scene == "CastleGeneration") graph.Place("Chests Count", Economy.Chest()); // the castle's rooms without a point of interest
             foreach (var output in forest ? new[] { "Camp Enemies", "Mini Bosses" } : new[] { "Human Enemies", "Ground" }) graph.OutputParameters.Add(output);
             var component = map.GetComponent(GameType(manager));
@@ -220,7 +221,7 @@ namespace Host
             DeathPools(context);
             Set(installer, "windowsParent", ui.transform);
             Set(installer, "demoWindowParent", ui.transform);
-            Missions.Panel(installer, ui);
+            QuestPanel(installer, ui);
             Set(installer, "targetGroup", camera.GetComponentInChildren(typeof(Cinemachine.CinemachineTargetGroup), true));
             var graph = map.GetComponent(GameType(manager));
             Set(graph, "mainParent", main.transform);

@@ -25,7 +25,8 @@ namespace Host
             forest.AvaliableGeneration = "ForestGeneration";
             forest.Quests.Add(new TypeReferences.TypeReference(typeof(FindSilvanQuest)));
             storage.QuestSettingAssets = new[] { Engine.Load(forest) };
-            Missions.MainQuests(storage);
+            SideQuests(storage);
+            MainQuests(storage);
 
             Set(installer, "amberObject", Engine.Load(Economy.Item(typeof(AmberObject))).GetComponent<AmberObject>());
             // The project's canvas that the ask window opens in: its windows' parent is a child of it.

@@ -159,6 +159,9 @@ namespace StandIn
             Activate(RootsOf(scene).ToList());
             SceneManager.RaiseLoaded(scene, mode);
             op?.Complete();
+            // a coroutine that waits on the load goes on as it completes, before the scene's objects start (Unity resumes it in its
+            // preloading step, which comes before the frame's Start calls)
+            if (op != null) ResumeCoroutines(w => w == op);
         }
 
         private static void Unload(Scene s)

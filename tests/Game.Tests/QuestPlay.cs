@@ -13,7 +13,7 @@ namespace Game.Tests
         private static DiContainer Project => ProjectContext.Instance.Container;
 
         /// <summary>The player acts on what it stands on, as a press of the action button does.</summary>
-        private static void ActOn(Component item)
+        internal static void ActOn(Component item)
         {
             item.transform.position = PlayerPlay.Player.transform.position;
             Engine.Step(3);

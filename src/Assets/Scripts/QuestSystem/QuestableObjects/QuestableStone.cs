@@ -8,7 +8,7 @@ using UniRx;
 using UnityEngine;
 using Zenject;
 
-public class QuestableStone : QuestableObject, IDamagable
+public class QuestableStone : QuestableObject, ICommunicate, IDamagable
 {
     [SerializeField] SpriteRenderer StoneSprite;
     [SerializeField] SpriteRenderer GroundSprite;

@@ -1,0 +1,106 @@
+using System.Linq;
+using Architecture;
+using InsaneScatterbrain.MapGraph;
+using Managers;
+using Quests;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>The side quests of the stages after the forest's first, each started in its rooms and completed by its own rule.</summary>
+    public class SideQuestPlay
+    {
+        private static DiContainer Project => ProjectContext.Instance.Container;
+
+        /// <summary>A run at the stage and in the generation given whose side quest is T: the stage's other quests were completed
+        /// before (the save carries them), so the quest manager offers T.</summary>
+        private static T SideQuest<T>(GameStage stage, string scene) where T : class, IMission
+        {
+            EconomyPlay.Hub();
+            var storage = Project.Resolve<QuestFactory>().Storage;
+            foreach (var other in storage.QuestSettingAssets.Single(a => a.AvaliableStages.Contains(stage)).Quests.Where(q => q.Type != typeof(T)))
+                Project.Resolve<QuestManager>().AddQuestToCompleted(storage.GetSettings(other.Type).ID);
+            Project.Resolve<GameManager>().GameStage = stage;
+            Project.Resolve<LocationManager>().RestartTo(scene); // as the hub's exit or a stage's end takes the run there
+            Engine.Step(200);
+            return Assert.IsType<T>(Project.Resolve<QuestManager>().CurrentQuest.Value);
+        }
+
+        private static MapRoom[] QuestRooms => Project.Resolve<MapData>().Rooms.Where(r => r.IsQuestRoom).ToArray();
+
+        /// <summary>The player goes into the room through a door, as a location exit takes it; the room's enemies are put away (the
+        /// quests' own stay), and the player stands off the door a second.</summary>
+        private static PlayerStateBehaviour Enter(MapRoom room)
+        {
+            var map = Project.Resolve<MapData>();
+            var game = Project.Resolve<GameManager>();
+            if (map.CurrentRoom != room)
+            {
+                game.StartPoint.Value = room.Exits.First().ExitRoom.Exits.First(e => e.ExitRoom == room);
+                map.CurrentRoom = room;
+                game.ChangeLevel(room);
+                Engine.Step(200);
+            }
+            foreach (var enemy in Object.FindObjectsOfType<EnemyStateBehaviour>().Where(e => !e.GetComponent<TugarinsPechenegGhost>()))
+                enemy.gameObject.SetActive(false);
+            PlayerPlay.Player.transform.position = new Vector3(10f, 10f);
+            Engine.Step(60); // a blow taken as the room came up wears off
+            return PlayerPlay.Player;
+        }
+
+        private static T Laid<T>() where T : Component => Object.FindObjectsOfType<T>().Single(c => c.gameObject.activeInHierarchy);
+
+        /// <summary>A fire rune picked up and set into the weapon.</summary>
+        private static void FireRune()
+        {
+            var scene = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.activeInHierarchy).Container;
+            QuestPlay.ActOn(scene.Resolve<Modifiers.Runes.RuneView.Factory>().CreateConcreteRune(typeof(Effects.Concrete.FireEffect)));
+            StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply);
+            Engine.Step(3);
+        }
+
+        private static void AssertCompletedForAmber<T>()
+        {
+            Assert.True(Project.Resolve<QuestManager>().QuestIsCompleted(typeof(T)), string.Join("\n", Engine.Exceptions));
+            Assert.NotNull(Object.FindObjectOfType<AmberObject>());
+        }
+
+        [Fact]
+        public void TheBrowniesAreCaughtOneInEachOfTheQuestsRooms()
+        {
+            var quest = SideQuest<CatchBrowniesQuest>(GameStage.Forest2, "ForestGeneration");
+            var rooms = QuestRooms;
+            for (int i = 0; i < rooms.Length; i++)
+            {
+                var player = Enter(rooms[i]);
+                var brownie = Laid<QuestableBrownie>();
+                player.transform.position = brownie.transform.position + Vector3.right * 2f; // it sees the player and runs
+                Engine.Step(20);
+                player.transform.position = brownie.transform.position;
+                Engine.Step(10 * 60); // caught: its words are written and read
+                Assert.Equal(i + 1, quest.ResettableQuestData.Progress);
+            }
+            AssertCompletedForAmber<CatchBrowniesQuest>();
+        }
+
+        [Fact]
+        public void TheForgesStonesAreLitByAFireRunesBlowInEachOfTheQuestsRooms()
+        {
+            var quest = SideQuest<IgniteForgeQuest>(GameStage.Forest2, "ForestGeneration");
+            var rooms = QuestRooms;
+            for (int i = 0; i < rooms.Length; i++)
+            {
+                var player = Enter(rooms[i]);
+                if (i == 0) FireRune();
+                Laid<QuestableStone>().transform.position = player.transform.position + (Vector3)(Vector2)player.TargetManager.Direction.Value.normalized;
+                PlayerPlay.Hold("Player/Attack", 2);
+                Engine.Step(20);
+                Assert.Equal(i + 1, quest.ResettableQuestData.Progress);
+            }
+            AssertCompletedForAmber<IgniteForgeQuest>();
+        }
+    }
+}
