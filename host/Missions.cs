@@ -57,7 +57,9 @@ namespace Host
         }
 
         /// <summary>The other stages' side quests, each in its region's generation: the forest's second stage (the first holds Silvan)
-        /// the brownies to catch and the forge's stones to light, two rooms each. A quest's map input names what its stage's graph lays.</summary>
+        /// the brownies to catch and the forge's stones to light, two rooms each; the swamp's first the mermaid, who asks for an
+        /// artifact; the wasteland's first the firebird's grains to catch, Tugarin's ghost to lay and Viy's lever to pull in time.
+        /// A quest's map input names what its stage's graph lays.</summary>
         private static void SideQuests(QuestStorage storage)
         {
             var brownies = (CatchBrowniesQuest.Settings)storage.GetSettings(typeof(CatchBrowniesQuest));
@@ -69,8 +71,22 @@ namespace Host
             forge.Requested = 2;
             var sprite = (Sprite)Activator.CreateInstance(typeof(Sprite), true); // blank, as the stones' art stands here
             forge.StoneDatas = new[] { new IgniteForgeQuest.StoneData { HeadSprite = sprite, ActiveHeadSprite = sprite, GroundSprite = sprite } };
+            var mermaid = (MermaidHolyWaterQuest.Settings)storage.GetSettings(typeof(MermaidHolyWaterQuest));
+            mermaid.MapGraphInputId = "Mermaid";
+            mermaid.Requested = 1;
+            mermaid.ArtifactSettings = Economy.Artifact(nameof(HealOnChangeRoomBuff), ArtifactItem.ItemRarity.Common, false, typeof(HealOnChangeRoomBuff));
+            var grains = (CatchGrainsQuest.Settings)storage.GetSettings(typeof(CatchGrainsQuest));
+            grains.MapGraphInputId = "Sirin";
+            grains.Requested = 3;
+            grains.MinGrainRequested = 2;
+            var tugarin = (HelpTugarinQuest.Settings)storage.GetSettings(typeof(HelpTugarinQuest));
+            tugarin.MapGraphInputId = "Tugarin";
+            tugarin.GhostCountRequested = 1;
+            ((HelpViyQuest.Settings)storage.GetSettings(typeof(HelpViyQuest))).Timer = 60;
             storage.QuestSettingAssets = storage.QuestSettingAssets
                 .Append(SideQuestSet(GameStage.Forest2, "ForestGeneration", typeof(CatchBrowniesQuest), typeof(IgniteForgeQuest)))
+                .Append(SideQuestSet(GameStage.Swamp1, "SwampGeneration", typeof(MermaidHolyWaterQuest)))
+                .Append(SideQuestSet(GameStage.Wasteland1, "WastelandGeneration", typeof(CatchGrainsQuest), typeof(HelpTugarinQuest), typeof(HelpViyQuest)))
                 .ToArray();
         }
 
@@ -92,6 +108,15 @@ namespace Host
                 {
                     graph.Place("Brownie", Brownie());
                     graph.Place("Stone", Stone());
+                }
+                if (scene == "SwampGeneration") graph.Place("Mermaid", Engine.Load(Npc("Mermaid", typeof(QuestableMermaid))));
+                if (scene == "WastelandGeneration")
+                {
+                    graph.Place("Sirin", Sirin());
+                    graph.Place("Tugarin", Engine.Load(Npc("Tugarin", typeof(QuestableTugarin))));
+                    graph.Place("Ghost", TugarinsGhost());
+                    graph.Place("Viy", Engine.Load(Npc("Viy", typeof(QuestableViy))));
+                    graph.Place("Questable Lever", Engine.Load(Npc("Lever", typeof(QuestableLever))));
                 }
             });
         }
@@ -115,12 +140,72 @@ namespace Host
             return Engine.Load(Engine.Prefab("Stone", typeof(BoxCollider2D), typeof(QuestableStone), typeof(Zenject.ZenAutoInjecter)));
         }
 
+        /// <summary>A quest's character (or thing) that the player walks onto and acts on, as many times as the quest lets it: a 1 x 1
+        /// trigger, injected as it is laid.</summary>
+        private static GameObject Npc(string name, Type questable, params Type[] more)
+        {
+            var npc = Engine.Prefab(name, new[] { typeof(HighlightedObject), typeof(ActionedObject), questable, typeof(Zenject.ZenAutoInjecter) }.Concat(more).ToArray());
+            Trigger(npc, 1f);
+            Set(npc.GetComponent<ActionedObject>(), "isOneTimeActive", false);
+            return npc;
+        }
+
+        /// <summary>The firebird (Sirin) of the wasteland: its own context (QuestableSirinInstaller) with the grains' pool, one shoot point
+        /// 2 units below it, throwing each grain 1 unit on in 1 s; a grain catches a player within 1 unit of where it lands.</summary>
+        private static GameObject Sirin()
+        {
+            var sirin = Npc("Sirin", typeof(QuestableSirinWasteland), typeof(Zenject.GameObjectContext), typeof(QuestableSirinInstaller));
+            Child(sirin, "Projectiles");
+            var point = Child(sirin, "Shoot Point");
+            point.transform.localPosition = Vector3.down * 2f;
+            var component = sirin.GetComponent<QuestableSirinWasteland>();
+            Set(component, "grainShootPoints", new[] { point.transform });
+            Set(component, "radiuses", new[] { 1f });
+            var grain = Engine.Prefab("Grain", typeof(QuestableGrain), typeof(Projectiles.ProjectileConstructor.Flyers.ThrowableProjectileFly));
+            var fly = grain.GetComponent<Projectiles.ProjectileConstructor.Flyers.ThrowableProjectileFly>();
+            Set(fly, "flyTime", 1f);
+            Set(fly, "gfx", Child(grain, "GFX", typeof(SpriteRenderer)).transform);
+            Set(fly, "shadow", Child(grain, "Shadow", typeof(SpriteRenderer)).transform);
+            Set(grain.GetComponent<QuestableGrain>(), "flyManager", fly);
+            Set(grain.GetComponent<QuestableGrain>(), "radius", 1f);
+            Set(sirin.GetComponent<QuestableSirinInstaller>(), "grainProjectile", Engine.Load(grain).GetComponent<QuestableGrain>());
+            return Engine.Load(sirin);
+        }
+
+        /// <summary>Tugarin's ghost: a Pecheneg (the gray one) that heals what it takes unless it burns, and wakes when the player comes
+        /// within 4 units; its behaviour tree (LaidEnemyTree) configures it as it comes up.</summary>
+        private static GameObject TugarinsGhost()
+        {
+            const string enemy = "Actors.Enemies.Wasteland.Skeleton";
+            var ghost = Engine.Prefab("Pecheneg Ghost", EnemyComponents(GameType(enemy)).Append(typeof(TugarinsPechenegGhost)).Append(typeof(Zenject.ZenAutoInjecter)).Append(typeof(LaidEnemyTree)).ToArray());
+            var component = ghost.GetComponent<TugarinsPechenegGhost>();
+            Set(component, "stateBehaviour", ghost.GetComponent(GameType(enemy)));
+            component.EffectKey = new TypeReferences.TypeReference(typeof(Effects.Concrete.FireEffect));
+            Set(component, "activeTrigger", CircleTrigger(ghost, "Active Trigger", 4f));
+            return Dress(ghost, enemy).gameObject;
+        }
+
         private static Collider2D CircleTrigger(GameObject parent, string name, float radius)
         {
             var trigger = Child(parent, name, typeof(CircleCollider2D)).GetComponent<CircleCollider2D>();
             trigger.isTrigger = true;
             trigger.radius = radius;
             return trigger;
+        }
+    }
+
+    /// <summary>
+    /// Stands in for the behaviour tree of an enemy that a map graph lays (the trees are editor data this project doesn't hold): as
+    /// the enemy comes up its states are configured (the tree's ConfigureStates task) and it stands idle, as the enemy factory does
+    /// for the enemies it makes.
+    /// </summary>
+    internal class LaidEnemyTree : MonoBehaviour
+    {
+        private void Awake()
+        {
+            var enemy = GetComponent<EnemyStateBehaviour>();
+            enemy.ConfigureStates();
+            enemy.StateMachine.SetState(enemy.IdleStateDefault);
         }
     }
 }

@@ -59,13 +59,10 @@ namespace Host
             Engine.Load(go);
         }
 
-        /// <summary>The forest graph's node that lays Silvan (a 1 x 1 trigger the player walks onto and acts on, injected by the
-        /// scene as it is laid) as many times as its input says.</summary>
+        /// <summary>The forest graph's node that lays Silvan (a quest's character: host/Missions.cs) as many times as its input says.</summary>
         private static void QuestPlaces(InsaneScatterbrain.ScriptGraph.ScriptGraphGraph graph)
         {
-            var silvan = Engine.Prefab("Silvan", typeof(HighlightedObject), typeof(ActionedObject), typeof(QuestableSilvan), typeof(Zenject.ZenAutoInjecter));
-            Trigger(silvan, 1f);
-            graph.Place("Silvan", Engine.Load(silvan));
+            graph.Place("Silvan", Engine.Load(Npc("Silvan", typeof(QuestableSilvan))));
         }
     }
 }

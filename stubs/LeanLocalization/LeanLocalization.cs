@@ -1,7 +1,8 @@
 // Stand-in for Lean Localization (Lean.Localization): a small working replacement. Languages and phrases are held in
 // memory (a test or the host registers them with AddLanguage / AddPhrase); CurrentLanguage picks the translations,
 // GetTranslationText answers the phrase in the current language or the fallback, and a language change raises
-// OnLocalizationChanged, which every enabled LeanLocalizedBehaviour answers with UpdateTranslation.
+// OnLocalizationChanged, which every enabled LeanLocalizedBehaviour answers with UpdateTranslation. An instance enabled (its
+// scene shown again) compiles the translations again at its next update, as the library's delayed update does.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -43,6 +44,7 @@ namespace Lean.Localization
         // phrase name -> language name -> data
         private static readonly Dictionary<string, Dictionary<string, object>> phrases = new Dictionary<string, Dictionary<string, object>>();
         private static string currentLanguage;
+        private static bool pendingUpdate;
 
         public List<LeanLanguage> Languages = new List<LeanLanguage>();
         public string DefaultLanguage;
@@ -50,7 +52,7 @@ namespace Lean.Localization
         static LeanLocalization() => StandIn.Engine.Resetting += () =>
         {
             Instances.Clear(); CurrentTranslations.Clear(); phrases.Clear();
-            currentLanguage = null; OnLocalizationChanged = null;
+            currentLanguage = null; OnLocalizationChanged = null; pendingUpdate = false;
         };
 
         public static string CurrentLanguage
@@ -91,6 +93,7 @@ namespace Lean.Localization
         /// <summary>Compiles every phrase for the current language and tells the listeners.</summary>
         public static void UpdateTranslations()
         {
+            pendingUpdate = false;
             CurrentTranslations.Clear();
             if (currentLanguage != null)
                 foreach (var phrase in phrases)
@@ -102,8 +105,14 @@ namespace Lean.Localization
         protected virtual void OnEnable()
         {
             Instances.Add(this);
+            pendingUpdate = true;
             if (currentLanguage == null && Languages.Count > 0)
                 CurrentLanguage = string.IsNullOrEmpty(DefaultLanguage) ? Languages[0].Name : DefaultLanguage;
+        }
+
+        protected virtual void Update()
+        {
+            if (pendingUpdate) UpdateTranslations();
         }
 
         protected virtual void OnDisable() => Instances.Remove(this);

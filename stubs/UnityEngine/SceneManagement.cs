@@ -28,7 +28,9 @@ namespace UnityEngine.SceneManagement
 
         public string name => Engine.SceneInfo(this)?.Name;
         public bool isLoaded => Engine.SceneInfo(this)?.Loaded ?? false;
-        public GameObject[] GetRootGameObjects() => Engine.RootsOf(this).ToArray();
+        /// <summary>The scene's roots; a blank placeholder is not among them (it stands for an object that a scene file would hold in
+        /// some hierarchy, with its own active state: a game's code that turns a scene's roots on or off leaves it as it is).</summary>
+        public GameObject[] GetRootGameObjects() => Engine.RootsOf(this).Where(g => !g.isPlaceholder).ToArray();
 
         public bool Equals(Scene other) => handleValue == other.handleValue;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);

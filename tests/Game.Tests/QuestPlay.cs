@@ -64,6 +64,8 @@ namespace Game.Tests
             Assert.True(quests.QuestIsCompleted(nameof(FindSilvanQuest)), string.Join("\n", Engine.Exceptions));
             Assert.Empty(player.ArtifactManager.Improvements);
             var progress = game.Progress.Value;
+            player.transform.position += Vector3.right * 3f; // off Silvan, who can still be spoken to
+            Engine.Step(3);
             ActOn(Object.FindObjectOfType<AmberObject>());
             Assert.Equal(progress + 1, game.Progress.Value);
         }

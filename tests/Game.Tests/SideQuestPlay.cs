@@ -102,5 +102,60 @@ namespace Game.Tests
             }
             AssertCompletedForAmber<IgniteForgeQuest>();
         }
+
+        [Fact]
+        public void TheFirebirdsGrainsAreCaughtWhereTheyLand()
+        {
+            var quest = SideQuest<CatchGrainsQuest>(GameStage.Wasteland1, "WastelandGeneration");
+            var player = Enter(QuestRooms.Single());
+            QuestPlay.ActOn(Laid<QuestableSirinWasteland>());
+            Engine.Step(9 * 60); // its words are written and read: it throws the first grain
+            for (int grain = 0; grain < 3; grain++)
+            {
+                player.transform.position = Laid<QuestableGrain>().TargetPosition;
+                Engine.Step(10 * 60); // the grain lands in 1 s, the bird's words on the catch
+            }
+            Assert.Equal(3, quest.ResettableQuestData.Progress);
+            Engine.Step(10 * 60); // its thanks
+            AssertCompletedForAmber<CatchGrainsQuest>();
+        }
+
+        [Fact]
+        public void ViysLeverIsPulledInTheNextQuestRoomBeforeHisTimeRunsOut()
+        {
+            SideQuest<HelpViyQuest>(GameStage.Wasteland1, "WastelandGeneration");
+            var rooms = QuestRooms;
+            Enter(rooms[0]);
+            QuestPlay.ActOn(Laid<QuestableViy>());
+            Engine.Step(9 * 60); // his words: the time starts
+            Enter(rooms[1]);
+            QuestPlay.ActOn(Laid<QuestableLever>());
+            Engine.Step(10 * 60);
+            AssertCompletedForAmber<HelpViyQuest>();
+        }
+
+        [Fact]
+        public void TugarinsGhostBurntAndKilledAndTugarinToldInHisRoom()
+        {
+            var quest = SideQuest<HelpTugarinQuest>(GameStage.Wasteland1, "WastelandGeneration");
+            var rooms = QuestRooms;
+            Enter(rooms[0]);
+            FireRune();
+            QuestPlay.ActOn(Laid<QuestableTugarin>());
+            Engine.Step(9 * 60); // his words
+            var player = Enter(rooms[1]);
+            var ghost = Laid<TugarinsPechenegGhost>();
+            for (int blow = 0; blow < 10 && quest.ResettableQuestData.GhostCount == 0; blow++)
+            {
+                ghost.transform.position = player.transform.position + (Vector3)(Vector2)player.TargetManager.Direction.Value.normalized * 0.5f;
+                PlayerPlay.Hold("Player/Attack", 2);
+                Engine.Step(60); // the blow lights it; it burns
+            }
+            Assert.Equal(1, quest.ResettableQuestData.GhostCount);
+            Enter(rooms[0]); // back to him
+            QuestPlay.ActOn(Laid<QuestableTugarin>());
+            Engine.Step(10 * 60); // his thanks
+            AssertCompletedForAmber<HelpTugarinQuest>();
+        }
     }
 }
