@@ -17,7 +17,8 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>The main quests' asset: the three regions' quests, each started in its region's generation and completed as the
-        /// run reaches the region's base, and the two kill quests (no IMainQuest, so never started by the quest manager).</summary>
+        /// run reaches the region's base, and the two kill quests (no IMainQuest, so never started by the quest manager); every
+        /// quest's title key.</summary>
         private static void MainQuests(QuestStorage storage)
         {
             var forest = (ForestQuest.Settings)storage.GetSettings(typeof(ForestQuest));
@@ -31,10 +32,8 @@ namespace Host
             wasteland.CompleteScene = "WastelandBase";
             var main = ScriptableObject.CreateInstance<QuestSettingAsset>();
             foreach (var type in new[] { typeof(ForestQuest), typeof(SwampQuest), typeof(WastelandQuest), typeof(QuestKillBear), typeof(QuestKillBeast) })
-            {
-                ((Quests.Settings)storage.GetSettings(type)).LocalizatonKeyName = type.Name + "/Title";
                 main.Quests.Add(new TypeReferences.TypeReference(type));
-            }
+            foreach (var settings in storage.Settings.Values.OfType<Quests.Settings>()) settings.LocalizatonKeyName = settings.ID + "/Title";
             storage.MainQuestSettingAsset = Engine.Load(main);
         }
 
@@ -134,7 +133,7 @@ namespace Host
             return Engine.Load(brownie);
         }
 
-        /// <summary>A forge's stone: a 1 x 1 body that the player's blows hit (a fire rune's blow lights it).</summary>
+        /// <summary>A forge's stone: a 1 x 1 collider that the player's blows hit (a fire rune's blow lights it).</summary>
         private static GameObject Stone()
         {
             return Engine.Load(Engine.Prefab("Stone", typeof(BoxCollider2D), typeof(QuestableStone), typeof(Zenject.ZenAutoInjecter)));
@@ -172,8 +171,8 @@ namespace Host
             return Engine.Load(sirin);
         }
 
-        /// <summary>Tugarin's ghost: a Pecheneg (the gray one) that heals what it takes unless it burns, and wakes when the player comes
-        /// within 4 units; its behaviour tree (LaidEnemyTree) configures it as it comes up.</summary>
+        /// <summary>Tugarin's ghost: an enemy (the wasteland's skeleton) that heals what it takes unless it burns, and wakes when the
+        /// player comes within 4 units; its behaviour tree (LaidEnemyTree) configures it as it comes up.</summary>
         private static GameObject TugarinsGhost()
         {
             const string enemy = "Actors.Enemies.Wasteland.Skeleton";

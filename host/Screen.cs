@@ -11,7 +11,7 @@ namespace Host
 {
     /// <summary>
     /// The host's screen: one line of what the screen would show, read from the game's objects: the active scene, the open
-    /// windows, the player's class, state, position, health, stamina, coins and experience, amber, reputation, artifacts, a shown achievement popup, and the living enemies (class, state, health).
+    /// windows, the player's class, state, position, health, stamina, coins and experience, amber, reputation, artifacts, a shown achievement popup, the living enemies (class, state, health) and the quests shown.
     /// <c>[f 600] scene=BeachLocation windows=[] player=Warrior state=Idle pos=(1.0,2.0) hp=100/100 st=3/3 coins=0 xp=0 enemies=[Boar Walking 30/30]</c>
     /// </summary>
     public static class Screen
@@ -28,7 +28,7 @@ namespace Host
             var enemies = UnityEngine.Object.FindObjectsOfType<EnemyStateBehaviour>()
                 .Where(e => !(e.CurrentState?.Value is DeathStateAI) && e.StatsManager != null && e.StatsManager.Health.Value > 0)
                 .Select(e => $"{e.GetType().Name} {e.CurrentState?.Value?.Id ?? "-"} {N(e.StatsManager.Health.Value)}/{N(e.StatsManager.Health.MaxValue.Value)}");
-            return $"[f {Time.frameCount}] scene={SceneManager.GetActiveScene().name} windows=[{string.Join(", ", windows)}] {Player()} enemies=[{string.Join(", ", enemies)}]";
+            return $"[f {Time.frameCount}] scene={SceneManager.GetActiveScene().name} windows=[{string.Join(", ", windows)}] {Player()} enemies=[{string.Join(", ", enemies)}]{Quests()}";
         }
 
         private static string Player()
@@ -44,6 +44,14 @@ namespace Host
 
         /// <summary>The meta-game's part: amber, reputation, the player's artifacts and a shown achievement popup.</summary>
         private static string Economy(PlayerStateBehaviour player) => ProjectContext.Instance.Container.Resolve<Architecture.GameManager>() is var game ? $" amber={game.Progress.Value} rep={game.Exp.Value} artifacts=[{string.Join(", ", player.ArtifactManager.Improvements.Select(a => a.ResourceId))}] popup={UnityEngine.Object.FindObjectsOfType<UI.Elements.UIAchievementPopup>().FirstOrDefault(p => p.gameObject.activeInHierarchy)?.Output?.Id ?? "-"}" : "";
+
+        /// <summary>The quest panel's shown quests (the main one first), by their titles.</summary>
+        private static string Quests()
+        {
+            var shown = UnityEngine.Object.FindObjectsOfType<QuestUIElement>().Where(q => q.gameObject.activeInHierarchy)
+                .OrderBy(q => q.transform.parent.name).Select(q => q.GetComponentInChildren<TMPro.TMP_Text>().text);
+            return $" quests=[{string.Join(", ", shown)}]";
+        }
 
         private static string N(float v) => v.ToString("0.#", CultureInfo.InvariantCulture);
     }
