@@ -182,8 +182,27 @@ namespace Host
                 var talents = new GameObject("Talents", typeof(RectTransform));
                 talents.transform.SetParent(line.transform, false);
                 Set(line, "talentContainer", talents.transform);
+                UpgradeTreeParts(tree, line);
             });
             Set(hubInstaller, "runesPlace", Engine.Load(new GameObject("Runes Place", typeof(RunesPlace))).GetComponent<RunesPlace>());
+        }
+
+        /// <summary>The upgrade tree window's description widget (a part of the window, injected with it), and its line prefab's
+        /// ornament (a child holding one ornament for each side: first, middle, last) and its header's lock and select sprites
+        /// for those sides.</summary>
+        private static void UpgradeTreeParts(Component tree, Component line)
+        {
+            var description = new GameObject("Description", typeof(RectTransform), typeof(UI.Upgrades.UpgradeTreeDescriptionWidget));
+            description.transform.SetParent(tree.transform, false);
+            Set(tree, "descriptionWidget", Engine.Load(description).GetComponent<UI.Upgrades.UpgradeTreeDescriptionWidget>());
+            var ornament = new GameObject("Ornament", typeof(RectTransform), typeof(TalentLineOrnament));
+            ornament.transform.SetParent(line.transform, false);
+            Set(ornament.GetComponent<TalentLineOrnament>(), "ornaments", Enum.GetNames(typeof(TalentLineOrnament.Side))
+                .Select(side => Child(ornament, side)).ToArray());
+            Set(line, "ornament", ornament.GetComponent<TalentLineOrnament>());
+            var header = Get(line, "header");
+            foreach (var sprites in new[] { "lockSprites", "selectSprites" })
+                Set(header, sprites, Enum.GetNames(typeof(TalentLineOrnament.Side)).Select(side => new Sprite { name = side }).ToArray());
         }
 
         private static GameObject Actionable(string name, Type type, Vector3 position, params Type[] more)

@@ -123,30 +123,48 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ATalentLineIsBoughtForReputationAtTheUpgradeTreeAndSurvivesARestart()
+        public void ATalentAndALineAreBoughtForReputationAtTheUpgradeTreeAndSurviveARestart()
         {
             var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
             Hub(data);
             var game = ProjectContext.Instance.Container.Resolve<Architecture.GameManager>();
             var talents = ProjectContext.Instance.Container.Resolve<TalentManager>();
-            game.Exp.Value = 350;
+            var ui = ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI;
+            game.Exp.Value = 50;
 
+            // The window selects its first talent (a new game holds the first line's at level 0); its first level costs 100.
             ActOn(Object.FindObjectOfType<Custom.UpgradeTree>());
-            var line = Object.FindObjectsOfType<TalentLineLock>().First();
+            var talent = talents.AllTalents.Keys.First().Name;
+            StandIn.Input.Tap(ui.Additional);
+            Engine.Step(3);
+            Assert.Equal(50, game.Exp.Value);
+            Assert.Equal(0, talents.GetTalent(talent).GetTalentData().Level);
+
+            game.Exp.Value = 750;
+            StandIn.Input.Tap(ui.Additional);
+            Engine.Step(3);
+            Assert.Equal(650, game.Exp.Value);
+            Assert.Equal(1, talents.GetTalent(talent).GetTalentData().Level);
+
+            // The next line, still locked, costs 600.
+            var line = Object.FindObjectsOfType<TalentLineLock>().Single(l => l.Line.Level == 2);
+            var bought = line.Line.TalentsSettings.Select(t => t.Name).ToList();
+            Assert.DoesNotContain(bought, talents.HasTalent);
             UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(line.gameObject);
-            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
+            StandIn.Input.Tap(ui.Apply);
             Engine.Step(3);
 
             Assert.Equal(50, game.Exp.Value);
-            Assert.Equal(1, talents.Level);
-            var bought = line.Line.TalentsSettings.Select(t => t.Name).ToList();
+            Assert.Equal(2, talents.Level);
             Assert.All(bought, t => Assert.True(talents.HasTalent(t)));
+            Assert.Empty(Engine.Exceptions);
 
             Hub(data); // the tree saved the game; slot 1 continues it
             talents = ProjectContext.Instance.Container.Resolve<TalentManager>();
             Assert.Equal(50, ProjectContext.Instance.Container.Resolve<Architecture.GameManager>().Exp.Value);
-            Assert.Equal(1, talents.Level);
+            Assert.Equal(2, talents.Level);
             Assert.All(bought, t => Assert.True(talents.HasTalent(t)));
+            Assert.Equal(1, talents.GetTalent(talent).GetTalentData().Level);
         }
     
         [Fact]
