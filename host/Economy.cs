@@ -236,6 +236,65 @@ namespace Host
             return trader;
         }
 
+        /// <summary>A blacksmith's prefab at a room's point of interest (a <see cref="Blessings.WeaponUpgrader"/> or an
+        /// <see cref="Blessings.UltimateUpgrader"/>, which open their windows, or a <see cref="Assets.Scripts.Shop.HandUpgrager"/>,
+        /// which upgrades the primary hand for 100 coins a level and can be used again): a 1 x 1 trigger the player walks onto
+        /// and acts on, its references to its own parts.</summary>
+        public static GameObject Upgrader(Type type)
+        {
+            return AsAsset(() =>
+            {
+                var go = Engine.Prefab(type.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), type);
+                Trigger(go, 1f);
+                var upgrader = go.GetComponent(type);
+                if (type == typeof(Assets.Scripts.Shop.HandUpgrager))
+                {
+                    Set(upgrader, "isPrimary", true);
+                    Set(upgrader, "pricePerLevel", 100);
+                    Set(go.GetComponent<ActionedObject>(), "isOneTimeActive", false);
+                    Set(upgrader, "ui", Child(go, "UI", typeof(Assets.Scripts.Shop.HandUpgraderUi)).GetComponent<Assets.Scripts.Shop.HandUpgraderUi>());
+                }
+                else
+                {
+                    Set(upgrader, "actionedObject", go.GetComponent<ActionedObject>());
+                    Set(upgrader, "triggeredObject", go.GetComponent<HighlightedObject>());
+                    Set(upgrader, "blacksmithSpriteRenderer", go.GetComponent<SpriteRenderer>());
+                }
+                return Engine.Load(go);
+            });
+        }
+
+        /// <summary>The upgrade windows that a room's installer names, as their prefabs hold them: the weapon window's panel for
+        /// each hand (its settings list: the primary hand's, then the secondary's), a child holding the parts the panel's settings
+        /// name; the ultimate window's container of elements, and its element prefab's selection image as the element's child
+        /// (the window finds the chosen element as the selected image's parent).</summary>
+        public static void UpgradeWindows(Component sceneInstaller)
+        {
+            AsAsset(() =>
+            {
+                var weapon = (Component)Get(sceneInstaller, "upgradeWeaponWindow");
+                var hands = (System.Collections.IList)Get(weapon, "weaponSettings");
+                var type = hands.GetType().GetGenericArguments()[0];
+                foreach (var hand in new[] { "Primary Hand", "Secondary Hand" })
+                {
+                    var panel = Child(weapon.gameObject, hand);
+                    var settings = Activator.CreateInstance(type);
+                    foreach (var f in type.GetFields())
+                        f.SetValue(settings, f.Name == "parentObject" ? panel
+                            : f.FieldType == typeof(GameObject) ? Child(panel, f.Name)
+                            : f.FieldType == typeof(System.Collections.Generic.List<UnityEngine.UI.Image>)
+                                ? new System.Collections.Generic.List<UnityEngine.UI.Image> { Child(panel, f.Name, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>() }
+                            : Child(panel, f.Name, f.FieldType).GetComponent(f.FieldType));
+                    hands.Add(settings);
+                    Engine.Load(panel);
+                }
+                var ultimate = (Component)Get(sceneInstaller, "upgradeUltimateWindow");
+                Set(ultimate, "container", Child(ultimate.gameObject, "Elements").transform);
+                var element = (Component)Get(ultimate, "elementPrefab");
+                Set(element, "selectionImage", Engine.Load(Child(element.gameObject, "Selection", typeof(UISelectionImage))).GetComponent<UISelectionImage>());
+            });
+        }
+
         internal static Models.ArtifactSettings Artifact(string id, ArtifactItem.ItemRarity rarity, bool action, Type buff)
         {
             var settings = ScriptableObject.CreateInstance<Models.ArtifactSettings>();

@@ -89,6 +89,84 @@ namespace Game.Tests
             Assert.Single(Player.ArtifactManager.Improvements);
         }
 
+        /// <summary>A blacksmith's prefab laid in the forest's first room, as a point of interest lays it.</summary>
+        private static T Blacksmith<T>() where T : Component =>
+            Object.FindObjectOfType<SceneContext>().Container.InstantiatePrefab(Host.Economy.Upgrader(typeof(T))).GetComponent<T>();
+
+        private static void Apply()
+        {
+            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
+            Engine.Step(3);
+        }
+
+        [Fact]
+        public void AWeaponIsUpgradedForCoinsAtTheBlacksmithsWindowAndRefusedWithoutEnough()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var weapon = player.Inventory.PrimaryWeaponView.Value;
+            var coins = player.StatsManagerPlayer.Score;
+            coins.Value = 50;
+
+            ActOn(Blacksmith<Blessings.WeaponUpgrader>()); // the window opens on the primary hand; its level 2 costs 100
+            var window = Object.FindObjectOfType<UI.Windows.UpgradeWeaponWindow>();
+            Apply();
+            Assert.True(window.IsOpened, string.Join("\n", Engine.Exceptions));
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(1, weapon.Level);
+
+            coins.Value = 150;
+            Apply();
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(2, weapon.Level);
+            Assert.False(window.IsOpened);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AnUltimateIsUpgradedForCoinsAtTheBlacksmithsWindowAndRefusedWithoutEnough()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var coins = player.StatsManagerPlayer.Score;
+            coins.Value = 50;
+
+            ActOn(Blacksmith<Blessings.UltimateUpgrader>()); // the window offers upgrades of the ultimate's values; level 2 costs 100
+            var window = Object.FindObjectOfType<UI.Windows.UpgradeUltimateWindow>();
+            Apply();
+            Assert.True(window.IsOpened, string.Join("\n", Engine.Exceptions));
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(1, player.UltimateManager.Level);
+
+            coins.Value = 150;
+            Apply();
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(2, player.UltimateManager.Level);
+            Assert.False(window.IsOpened);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AHandIsUpgradedForCoinsAtTheHandUpgraderAgainAndAgainAndRefusedWithoutEnough()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var weapon = player.Inventory.PrimaryWeaponView.Value;
+            var coins = player.StatsManagerPlayer.Score;
+            // Only the player's own context binds the inventory that the upgrader asks for, so that context makes it, in the room.
+            var upgrader = player.GetComponent<GameObjectContext>().Container.InstantiatePrefab(Host.Economy.Upgrader(typeof(Assets.Scripts.Shop.HandUpgrager)),
+                GameObject.Find("Main").transform).GetComponent<Assets.Scripts.Shop.HandUpgrager>();
+            coins.Value = 50;
+
+            ActOn(upgrader); // 100 a level: level 2 costs 100, level 3 costs 200
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(1, weapon.Level);
+
+            coins.Value = 350;
+            ActOn(upgrader);
+            ActOn(upgrader);
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(3, weapon.Level);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void ABlessingBoughtForAmberAtTheStoneRaisesItsOwnChance()
         {
