@@ -89,6 +89,84 @@ namespace Game.Tests
             Assert.Single(Player.ArtifactManager.Improvements);
         }
 
+        /// <summary>A blacksmith's prefab laid in the forest's first room, as a point of interest lays it.</summary>
+        private static T Blacksmith<T>() where T : Component =>
+            Object.FindObjectOfType<SceneContext>().Container.InstantiatePrefab(Host.Economy.Upgrader(typeof(T))).GetComponent<T>();
+
+        private static void Apply()
+        {
+            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
+            Engine.Step(3);
+        }
+
+        [Fact]
+        public void AWeaponIsUpgradedForCoinsAtTheBlacksmithsWindowAndRefusedWithoutEnough()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var weapon = player.Inventory.PrimaryWeaponView.Value;
+            var coins = player.StatsManagerPlayer.Score;
+            coins.Value = 50;
+
+            ActOn(Blacksmith<Blessings.WeaponUpgrader>()); // the window opens on the primary hand; its level 2 costs 100
+            var window = Object.FindObjectOfType<UI.Windows.UpgradeWeaponWindow>();
+            Apply();
+            Assert.True(window.IsOpened, string.Join("\n", Engine.Exceptions));
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(1, weapon.Level);
+
+            coins.Value = 150;
+            Apply();
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(2, weapon.Level);
+            Assert.False(window.IsOpened);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AnUltimateIsUpgradedForCoinsAtTheBlacksmithsWindowAndRefusedWithoutEnough()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var coins = player.StatsManagerPlayer.Score;
+            coins.Value = 50;
+
+            ActOn(Blacksmith<Blessings.UltimateUpgrader>()); // the window offers upgrades of the ultimate's values; level 2 costs 100
+            var window = Object.FindObjectOfType<UI.Windows.UpgradeUltimateWindow>();
+            Apply();
+            Assert.True(window.IsOpened, string.Join("\n", Engine.Exceptions));
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(1, player.UltimateManager.Level);
+
+            coins.Value = 150;
+            Apply();
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(2, player.UltimateManager.Level);
+            Assert.False(window.IsOpened);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AHandIsUpgradedForCoinsAtTheHandUpgraderAgainAndAgainAndRefusedWithoutEnough()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var weapon = player.Inventory.PrimaryWeaponView.Value;
+            var coins = player.StatsManagerPlayer.Score;
+            // Only the player's own context binds the inventory that the upgrader asks for, so that context makes it, in the room.
+            var upgrader = player.GetComponent<GameObjectContext>().Container.InstantiatePrefab(Host.Economy.Upgrader(typeof(Assets.Scripts.Shop.HandUpgrager)),
+                GameObject.Find("Main").transform).GetComponent<Assets.Scripts.Shop.HandUpgrager>();
+            coins.Value = 50;
+
+            ActOn(upgrader); // 100 a level: level 2 costs 100, level 3 costs 200
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(1, weapon.Level);
+
+            coins.Value = 350;
+            ActOn(upgrader);
+            ActOn(upgrader);
+            Assert.Equal(50, coins.Value);
+            Assert.Equal(3, weapon.Level);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void ABlessingBoughtForAmberAtTheStoneRaisesItsOwnChance()
         {
@@ -123,30 +201,48 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ATalentLineIsBoughtForReputationAtTheUpgradeTreeAndSurvivesARestart()
+        public void ATalentAndALineAreBoughtForReputationAtTheUpgradeTreeAndSurviveARestart()
         {
             var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
             Hub(data);
             var game = ProjectContext.Instance.Container.Resolve<Architecture.GameManager>();
             var talents = ProjectContext.Instance.Container.Resolve<TalentManager>();
-            game.Exp.Value = 350;
+            var ui = ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI;
+            game.Exp.Value = 50;
 
+            // The window selects its first talent (a new game holds the first line's at level 0); its first level costs 100.
             ActOn(Object.FindObjectOfType<Custom.UpgradeTree>());
-            var line = Object.FindObjectsOfType<TalentLineLock>().First();
+            var talent = talents.AllTalents.Keys.First().Name;
+            StandIn.Input.Tap(ui.Additional);
+            Engine.Step(3);
+            Assert.Equal(50, game.Exp.Value);
+            Assert.Equal(0, talents.GetTalent(talent).GetTalentData().Level);
+
+            game.Exp.Value = 750;
+            StandIn.Input.Tap(ui.Additional);
+            Engine.Step(3);
+            Assert.Equal(650, game.Exp.Value);
+            Assert.Equal(1, talents.GetTalent(talent).GetTalentData().Level);
+
+            // The next line, still locked, costs 600.
+            var line = Object.FindObjectsOfType<TalentLineLock>().Single(l => l.Line.Level == 2);
+            var bought = line.Line.TalentsSettings.Select(t => t.Name).ToList();
+            Assert.DoesNotContain(bought, talents.HasTalent);
             UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(line.gameObject);
-            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
+            StandIn.Input.Tap(ui.Apply);
             Engine.Step(3);
 
             Assert.Equal(50, game.Exp.Value);
-            Assert.Equal(1, talents.Level);
-            var bought = line.Line.TalentsSettings.Select(t => t.Name).ToList();
+            Assert.Equal(2, talents.Level);
             Assert.All(bought, t => Assert.True(talents.HasTalent(t)));
+            Assert.Empty(Engine.Exceptions);
 
             Hub(data); // the tree saved the game; slot 1 continues it
             talents = ProjectContext.Instance.Container.Resolve<TalentManager>();
             Assert.Equal(50, ProjectContext.Instance.Container.Resolve<Architecture.GameManager>().Exp.Value);
-            Assert.Equal(1, talents.Level);
+            Assert.Equal(2, talents.Level);
             Assert.All(bought, t => Assert.True(talents.HasTalent(t)));
+            Assert.Equal(1, talents.GetTalent(talent).GetTalentData().Level);
         }
     
         [Fact]
