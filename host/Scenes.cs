@@ -97,6 +97,7 @@ namespace Host
             Economy.Items(installer, ui);
             if (!isBase) Economy.Hub(installer);
             if (!isBase) StoryPlace();
+            if (!isBase) TrainingCorner(scene, context, opener, installer);
             WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
             SettingsControls(Get(installer, "settingsWindow"));
             if (exit != null) Set(exit.GetComponent(GameType("Hub.HubExit")), "highlightedObject", exit.GetComponent(GameType("HighlightedObject")));
@@ -274,6 +275,7 @@ namespace Host
             DayCycle(installer);
             Economy.Make(installer);
             Quests(installer);
+            Hints((ScrObj.HintsSettings)Get(installer, "hintsSettings"));
 
             // Components that the installer's prefabs hold beside the one it names (the auto-save intervals are a guess: 1, 5, 15 minutes).
             var saveManager = (Component)Get(installer, "saveManager");

@@ -11,7 +11,7 @@ namespace Host
 {
     /// <summary>
     /// The host's screen: one line of what the screen would show, read from the game's objects: the active scene, the open
-    /// windows, the player's class, state, position, health, stamina, coins and experience, amber, reputation, artifacts, a shown achievement popup, and the living enemies (class, state, health).
+    /// windows, the player's class, state, position, health, stamina, coins and experience, amber, reputation, artifacts, a shown achievement popup, the living enemies (class, state, health) and a shown dialogue's phrase.
     /// <c>[f 600] scene=BeachLocation windows=[] player=Warrior state=Idle pos=(1.0,2.0) hp=100/100 st=3/3 coins=0 xp=0 enemies=[Boar Walking 30/30]</c>
     /// </summary>
     public static class Screen
@@ -28,7 +28,15 @@ namespace Host
             var enemies = UnityEngine.Object.FindObjectsOfType<EnemyStateBehaviour>()
                 .Where(e => !(e.CurrentState?.Value is DeathStateAI) && e.StatsManager != null && e.StatsManager.Health.Value > 0)
                 .Select(e => $"{e.GetType().Name} {e.CurrentState?.Value?.Id ?? "-"} {N(e.StatsManager.Health.Value)}/{N(e.StatsManager.Health.MaxValue.Value)}");
-            return $"[f {Time.frameCount}] scene={SceneManager.GetActiveScene().name} windows=[{string.Join(", ", windows)}] {Player()} enemies=[{string.Join(", ", enemies)}]";
+            return $"[f {Time.frameCount}] scene={SceneManager.GetActiveScene().name} windows=[{string.Join(", ", windows)}] {Player()} enemies=[{string.Join(", ", enemies)}]{Dialogue()}";
+        }
+
+        /// <summary>The phrase that a shown dialogue bubble (a character's, the trainer's) writes, when one is shown.</summary>
+        private static string Dialogue()
+        {
+            var shown = UnityEngine.Object.FindObjectsOfType<DialogueUI>().Where(d => d.gameObject.activeInHierarchy)
+                .Select(d => ((TMPro.TMP_Text)Scenes.Get(d, "phraseField")).text.Replace("\n", " / ")).ToList();
+            return shown.Count == 0 ? "" : $" dialogue=[{string.Join(", ", shown)}]";
         }
 
         private static string Player()
