@@ -77,7 +77,7 @@ namespace Host
             var context = Root(scene, "SceneContext", typeof(SceneContext).FullName, "Hub.HubInstaller", "Architecture.Common.PoolInstaller");
             var hub = isBase ? Root(scene, "HubManager", "Hub.HubManager")
                 : Root(scene, "HubManager", "Hub.HubManager", "Custom.BeachLocation", "Hub.HubCharactersCamp");
-            if (!isBase) Root(scene, "Slot Count Cutscene", "SlotCountCutsceneStarter"); // the camp asks it whether its cutscene runs
+            if (!isBase) SlotCutscene(hub, Root(scene, "Slot Count Cutscene", "SlotCountCutsceneStarter")); // the camp asks it whether its cutscene runs
             var ui = Ui(scene);
             var camera = CameraRig(scene);
             // The location choice: a spot the player walks onto and acts on (ActionedObject), which opens SelectLocationWindow.
@@ -229,6 +229,7 @@ namespace Host
             var prefab = Prefab("ProjectContext", typeof(ProjectContext).FullName, "Custom.ProjectInstaller", "Architecture.Common.PoolInstaller",
                 "Architecture.GameManager", "FPSDisplay", "SettingsManager", "SOLLALIO.Common.ErrorReporter");
             AsAsset(() => new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)).transform.SetParent(prefab.transform, false));
+            Languages(prefab);
             ProjectContext.Prefab = Engine.Load(prefab);
             GameData(prefab); // the instance is made when the first scene context asks for it (StartGame's), as in the player
         }
@@ -276,6 +277,7 @@ namespace Host
             Economy.Make(installer);
             Quests(installer);
             Hints((ScrObj.HintsSettings)Get(installer, "hintsSettings"));
+            Cutscenes((CutscenesStorage)Get(installer, "cutscenesStorage"));
 
             // Components that the installer's prefabs hold beside the one it names (the auto-save intervals are a guess: 1, 5, 15 minutes).
             var saveManager = (Component)Get(installer, "saveManager");

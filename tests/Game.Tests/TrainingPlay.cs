@@ -9,7 +9,7 @@ using Zenject;
 
 namespace Game.Tests
 {
-    /// <summary>The hub's training corner, played as the host starts the game.</summary>
+    /// <summary>The hub's training corner and the cutscenes, played as the host starts the game.</summary>
     public class TrainingPlay
     {
         private static DiContainer Project => ProjectContext.Instance.Container;
@@ -64,6 +64,35 @@ namespace Game.Tests
             var elements = window.GetComponentsInChildren<UI.Elements.UIFoundedItemElement>();
             Assert.Equal(resources.Artifacts.Count, elements.Length);
             Assert.Equal(new[] { nameof(Buffs.DamageByMaxHealthBuff) }, elements.Where(e => e.IsFounded).Select(e => e.Id));
+        }
+
+        [Fact]
+        public void ASlotsCutsceneIsShownOnceAndNotAgainAfterASaveAndARestart()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+            EconomyPlay.Hub(data);
+            var game = Project.Resolve<GameManager>();
+            game.CurrentPlayerSlots.Value += 1; // a character slot, as an achievement's slot reward adds it
+            game.SaveAsync();
+            Engine.Step(5);
+
+            EconomyPlay.Hub(data); // slot 1 continues the saved game: the first slot's cutscene plays
+            var cutscene = Object.FindObjectsOfType<Cutscene>().SingleOrDefault(c => c.gameObject.activeInHierarchy);
+            Assert.True(cutscene != null, string.Join("\n", Engine.Exceptions));
+            Assert.True(Project.Resolve<CutsceneManager>().CutsceneWasShowed(StoryKeyStorage.VideoKeys.FirstSlot));
+            var apply = Project.Resolve<global::PlayerInput>().UI.Apply;
+            StandIn.Input.Tap(apply); // any button: the skip is offered
+            Engine.Step(60);
+            StandIn.Input.Tap(apply); // skipped
+            Engine.Step(120);
+            Assert.False(cutscene.gameObject.activeInHierarchy);
+            StandIn.Input.Tap(apply); // the camp's character chosen
+            Engine.Step(3);
+            Project.Resolve<GameManager>().SaveAsync();
+            Engine.Step(5);
+
+            EconomyPlay.Hub(data);
+            Assert.DoesNotContain(Object.FindObjectsOfType<Cutscene>(), c => c.gameObject.activeInHierarchy);
         }
     }
 }
