@@ -77,7 +77,7 @@ namespace Host
             var context = Root(scene, "SceneContext", typeof(SceneContext).FullName, "Hub.HubInstaller", "Architecture.Common.PoolInstaller");
             var hub = isBase ? Root(scene, "HubManager", "Hub.HubManager")
                 : Root(scene, "HubManager", "Hub.HubManager", "Custom.BeachLocation", "Hub.HubCharactersCamp");
-            if (!isBase) Root(scene, "Slot Count Cutscene", "SlotCountCutsceneStarter"); // the camp asks it whether its cutscene runs
+            if (!isBase) SlotCutscene(hub, Root(scene, "Slot Count Cutscene", "SlotCountCutsceneStarter")); // the camp asks it whether its cutscene runs
             var ui = Ui(scene);
             var camera = CameraRig(scene);
             // The location choice: a spot the player walks onto and acts on (ActionedObject), which opens SelectLocationWindow.
@@ -97,6 +97,7 @@ namespace Host
             Economy.Items(installer, ui);
             if (!isBase) Economy.Hub(installer);
             if (!isBase) StoryPlace();
+            if (!isBase) TrainingCorner(scene, context, opener, installer);
             WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
             SettingsControls(Get(installer, "settingsWindow"));
             if (exit != null) Set(exit.GetComponent(GameType("Hub.HubExit")), "highlightedObject", exit.GetComponent(GameType("HighlightedObject")));
@@ -228,6 +229,7 @@ namespace Host
             var prefab = Prefab("ProjectContext", typeof(ProjectContext).FullName, "Custom.ProjectInstaller", "Architecture.Common.PoolInstaller",
                 "Architecture.GameManager", "FPSDisplay", "SettingsManager", "SOLLALIO.Common.ErrorReporter");
             AsAsset(() => new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)).transform.SetParent(prefab.transform, false));
+            Languages(prefab);
             ProjectContext.Prefab = Engine.Load(prefab);
             GameData(prefab); // the instance is made when the first scene context asks for it (StartGame's), as in the player
         }
@@ -274,6 +276,8 @@ namespace Host
             DayCycle(installer);
             Economy.Make(installer);
             Quests(installer);
+            Hints((ScrObj.HintsSettings)Get(installer, "hintsSettings"));
+            Cutscenes((CutscenesStorage)Get(installer, "cutscenesStorage"));
 
             // Components that the installer's prefabs hold beside the one it names (the auto-save intervals are a guess: 1, 5, 15 minutes).
             var saveManager = (Component)Get(installer, "saveManager");
