@@ -153,14 +153,9 @@ namespace Host
             Actionable("Upgrade Tree", typeof(Custom.UpgradeTree), new Vector3(0f, -3f, 0f));
             Actionable("Call Board", typeof(Blessings.CallBoardOpener), new Vector3(3f, 3f, 0f), typeof(UsableObject), typeof(Highlight));
             Actionable("Hub Bird", typeof(Hub.HubBird), new Vector3(-3f, 3f, 0f));
-            // The blessing window's element prefabs, saved active (a placeholder is inactive), and their container in the window.
+            BlessingWindow(hubInstaller);
             AsAsset(() =>
             {
-                var window = Get(hubInstaller, "chooseBlessingsWindow");
-                foreach (var element in new[] { "blessingElement", "perkBlessingElement" }) ((Component)Get(window, element)).gameObject.SetActive(true);
-                var container = new GameObject("Blessings", typeof(RectTransform));
-                container.transform.SetParent(((Component)window).transform, false);
-                Set(window, "blessingsContainer", container.transform);
                 // The call board window's container of achievement elements.
                 var board = (Component)Get(hubInstaller, "callboardWindow");
                 var elements = new GameObject("Achievements", typeof(RectTransform));
@@ -186,7 +181,17 @@ namespace Host
             Set(hubInstaller, "runesPlace", Engine.Load(new GameObject("Runes Place", typeof(RunesPlace))).GetComponent<RunesPlace>());
         }
 
-        private static GameObject Actionable(string name, Type type, Vector3 position, params Type[] more)
+        /// <summary>The blessing window's element prefabs, saved active (a placeholder is inactive), and their container in the window.</summary>
+        internal static void BlessingWindow(Component hubInstaller) => AsAsset(() =>
+        {
+            var window = Get(hubInstaller, "chooseBlessingsWindow");
+            foreach (var element in new[] { "blessingElement", "perkBlessingElement" }) ((Component)Get(window, element)).gameObject.SetActive(true);
+            var container = new GameObject("Blessings", typeof(RectTransform));
+            container.transform.SetParent(((Component)window).transform, false);
+            Set(window, "blessingsContainer", container.transform);
+        });
+
+        internal static GameObject Actionable(string name, Type type, Vector3 position, params Type[] more)
         {
             var go = new GameObject(name, new[] { typeof(HighlightedObject), typeof(ActionedObject), type }.Concat(more).ToArray());
             go.transform.position = position;

@@ -96,6 +96,7 @@ namespace Host
             ClosedWindows(installer);
             Economy.Items(installer, ui);
             if (!isBase) Economy.Hub(installer);
+            if (isBase) Base(scene, installer);
             if (!isBase) StoryPlace();
             WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
             SettingsControls(Get(installer, "settingsWindow"));

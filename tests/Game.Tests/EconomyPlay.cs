@@ -26,7 +26,7 @@ namespace Game.Tests
         private static PlayerStateBehaviour Player => ProjectContext.Instance.Container.Resolve<PlayersManager>().Player;
 
         /// <summary>The player acts on what it stands on, as a press of the action button does.</summary>
-        private static void ActOn(Component item)
+        internal static void ActOn(Component item)
         {
             item.transform.position = Player.transform.position;
             Engine.Step(3);

@@ -21,7 +21,44 @@ public class UsableObject : Usable
     public Subject<PlayerStateBehaviour> OnUse = new Subject<PlayerStateBehaviour>();
 
     protected ReactiveProperty<PlayerStateBehaviour> player = new ReactiveProperty<PlayerStateBehaviour>();
-    
+
+    protected virtual void Awake()
+    {
+        gameObject
+            .OnTriggerStay2DAsObservable()
+            .Where(IsTriggeredBy)
+            .Select(collider => collider.GetComponent<PlayerStateBehaviour>())
+            .Where(player =>
+                player.TouchedUsableObject == null || player.TouchedUsableObject.enabled == false ||
+                player.TouchedUsableObject.gameObject.activeInHierarchy == false)
+            .Subscribe(player =>
+            {
+                player.TouchedUsableObject = this;
+                this.player.Value = player;
+                OnTriggered.OnNext(player);
+            })
+            .AddTo(this);
+
+        gameObject
+            .OnTriggerExit2DAsObservable()
+            .Where(IsTriggeredBy)
+            .Select(collider => collider.GetComponent<PlayerStateBehaviour>())
+            .Subscribe(player =>
+            {
+                player.TouchedUsableObject = null;
+                this.player.Value = null;
+                OnTriggerExit.OnNext(player);
+            })
+            .AddTo(this);
+
+        // the player's action pressed while it stands here uses the object
+        player.SelectManyLatest(x => x == null
+                ? Observable.Empty<PlayerStateBehaviour>()
+                : x.PlayerInputManager.Action.Skip(1).Where(b => b).Select(_ => x))
+            .Subscribe(OnUse.OnNext)
+            .AddTo(this);
+    }
+
     private bool IsTriggeredBy(Collider2D collider)
     {
         return enabled && triggerTypes.Any(type => collider.TryGetComponent(type.Type, out _));
