@@ -32,6 +32,8 @@ namespace Host
                 if (startGame == null || context == null || brokenSaves == null) return;
                 brokenSaves.transform.SetParent(ui.transform, false);
                 brokenSaves.SetActive(false);
+                foreach (var button in new[] { "ContinueButton", "CancelButton" })
+                    Set(brokenSaves.GetComponent(GameType("BrokenSavesWindow")), button, Child(brokenSaves, button, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
                 var installer = context.GetComponent(GameType("StartGameInstaller"));
                 Set(installer, "startGame", startGame.GetComponent(GameType("StartGame")));
                 Set(installer, "uiParent", ui.transform);
@@ -39,16 +41,18 @@ namespace Host
                 Set(savesWindow, "slotUI", SaveSlot());
                 Set(savesWindow, "slotsParent", savesWindow.transform);
                 // These windows' prefabs are saved inactive: their presenters close and apply a window that is active when they
-                // subscribe, which these can't do before they are opened. The menu and the saves window are active (slots made at once).
-                var closed = new[] { ("settingsWindow", "SettingsWindow"), ("deleteSaveWindow", "DeleteSaveWindow"), ("exitWindow", "ExitWindow") };
+                // subscribe, which these can't do before they are opened; the menu is opened once the saves are loaded whole
+                // (BrokenSavesWindowPresenter). The saves window is active (slots made at once).
+                var closed = new[] { ("menuWindow", "MenuWindow"), ("settingsWindow", "SettingsWindow"), ("deleteSaveWindow", "DeleteSaveWindow"), ("exitWindow", "ExitWindow") };
                 foreach (var (field, type) in closed)
                 {
                     var window = Engine.Prefab(type, GameType(type));
                     window.SetActive(false);
                     Set(installer, field, Engine.Load(window).GetComponent(GameType(type)));
                 }
-                // The windows that the menu and the saves open as they close themselves are not single (the closing one still counts as open then).
-                foreach (var field in new[] { "savesWindow", "settingsWindow", "exitWindow", "deleteSaveWindow" })
+                // The windows that the menu, the saves, the settings and the exit window open as they close themselves are not single
+                // (the closing one still counts as open then).
+                foreach (var field in new[] { "menuWindow", "savesWindow", "settingsWindow", "exitWindow", "deleteSaveWindow" })
                     Set(Get(installer, field), "<IsSingle>k__BackingField", false);
                 // The menu scene's windows pause nothing (there is no play to pause; a new game leaves the menu with a slot's window open).
                 foreach (var field in new[] { "menuWindow", "savesWindow", "settingsWindow", "deleteSaveWindow", "exitWindow" })

@@ -64,7 +64,7 @@ namespace Game.Tests
             Start(data);
             var game = new GameData(2,
                 new ResettableGameData(1, 0, 0, "ForestBase", false, false, null, null, null, null),
-                new PermanentGameData(0, null, -1, false, false, 0, null, null, null, null, null, null, null, null, null, new Managers.StoryData()),
+                new PermanentGameData(0, "Warrior", -1, false, false, 0, null, null, null, null, null, null, null, null, null, new Managers.StoryData()),
                 Application.version);
             Project<SaveManager>().SaveGameDataAsync(new SaveManager.SaveSettings(game, SaveManager.SaveType.Main));
             Engine.Step(3);
@@ -75,11 +75,60 @@ namespace Game.Tests
 
             Assert.True(loaded.isDataOk);
             Assert.Equal("ForestBase", loaded.saveData.GameData[2].ResettableGameData.CurrentScene);
-            // In the menu: the saves, the slot selected, its second action asks the delete window, whose delete button deletes it.
-            var keys = Host.Keyboard.Parse(new[] { "1 click menuWindow/startGame", "6 select savesWindow/SaveSlot[2]/Button", "8 UI/Additional press", "14 click deleteButton" });
-            for (int i = 0; i < 16; i++) { keys.Act(Time.frameCount + 1); Engine.Step(); }
+            // In the menu (open once the saves are loaded): the saves, the slot selected, its second action asks the delete window, whose delete button deletes it.
+            var keys = Host.Keyboard.Parse(new[] { "6 click menuWindow/startGame", "11 select savesWindow/SaveSlot[2]/Button", "13 UI/Additional press", "19 click deleteButton" });
+            for (int i = 0; i < 20; i++) { keys.Act(Time.frameCount + 1); Engine.Step(); }
             saves.ClearCache();
             Assert.Null(saves.LoadData().saveData.GameData[2]);
+        }
+
+        private static void Play(params string[] lines)
+        {
+            var keys = Host.Keyboard.Parse(lines);
+            for (int i = 0; i < 24; i++) { keys.Act(Time.frameCount + 1); Engine.Step(); }
+        }
+
+        [Fact]
+        public void BackFromTheSettingsWindowOpensTheMenuAgainAndItsStartOpensTheSaves()
+        {
+            Start();
+            Play("6 click menuWindow/settings", "12 click settingsWindow/backButton", "20 click menuWindow/startGame");
+
+            Assert.True(Object.FindObjectOfType<SavesWindow>().IsOpened);
+        }
+
+        [Fact]
+        public void TheSecondActionOnAnEmptySlotAsksNoDeletion()
+        {
+            Start();
+            Play("6 click menuWindow/startGame", "11 select savesWindow/SaveSlot[1]/Button", "13 UI/Additional press");
+
+            Assert.True(Object.FindObjectOfType<SavesWindow>().IsOpened);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void BrokenSavesHideTheMenuUntilContinueDeletesThemAndCancelQuits()
+        {
+            var data = NewDataFolder();
+            var save = Path.Combine(data, "gameData.sv");
+            Directory.CreateDirectory(data);
+            File.WriteAllText(save, "garbage");
+            Start(data);
+            Engine.Step(3);
+            var broken = Object.FindObjectOfType<BrokenSavesWindow>();
+
+            Assert.Null(Object.FindObjectOfType<MenuWindow>());
+            Ui.Click(broken.ContinueButton.gameObject);
+            Engine.Step(3);
+            Assert.True(Object.FindObjectOfType<MenuWindow>().IsOpened);
+            Assert.False(File.Exists(save));
+
+            File.WriteAllText(save, "garbage");
+            Start(data);
+            Engine.Step(3);
+            Ui.Click(Object.FindObjectOfType<BrokenSavesWindow>().CancelButton.gameObject);
+            Assert.True(Engine.QuitRequested);
         }
 
         [Fact]

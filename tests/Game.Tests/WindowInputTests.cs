@@ -64,6 +64,7 @@ namespace Game.Tests
         [Fact]
         public void ApplyStillReachesTheWindowsAfterAWindowFailedToApply()
         {
+            Engine.Step(3); // the menu opens once the saves are loaded
             Object.FindObjectOfType<MenuWindow>().Exit();
             Engine.Step(3);
             var exit = Object.FindObjectOfType<ExitWindow>();

@@ -20,6 +20,7 @@ public class SavesWindowPresenter : WindowPresenter<SavesWindow>
 
     private SaveManager saveManager;
     private GameManager gameManager;
+    private GameData selectedData;
 
     public SavesWindowPresenter(Modifiers.WindowInputManager windowInput, SavesWindow window, WindowsManager windowsManager,
         SaveManager saveManager, GameManager gameManager) : base(windowInput, window, windowsManager)
@@ -27,7 +28,9 @@ public class SavesWindowPresenter : WindowPresenter<SavesWindow>
         this.saveManager = saveManager;
         this.gameManager = gameManager;
         window.OnDataChosen.Subscribe(OnDataChosen).AddTo(disposable);
-        windowInput.Apply2.Where(x => x && window.gameObject.activeInHierarchy && window.GetCurrentSlot() >= 0).Subscribe(_ =>
+        window.OnDataSelected.Subscribe(data => selectedData = data).AddTo(disposable);
+        // An empty slot (no player played in it, as SaveSlotUI tells it) has nothing to delete.
+        windowInput.Apply2.Where(x => x && window.gameObject.activeInHierarchy && selectedData?.PermanentGameData.LastPlayerType != null).Subscribe(_ =>
         {
             var slot = window.GetCurrentSlot();
             Close();
