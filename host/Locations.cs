@@ -214,6 +214,7 @@ namespace Host
             var installer = context.GetComponent(GameType("Custom.SceneInstaller"));
             ClosedWindows(installer);
             Economy.Items(installer, ui);
+            PauseWindow(installer);
             // The full map's picture in the description window (a render texture asset in the prefab; its size is a guess).
             var fullMap = (UnityEngine.UI.RawImage)Get(Get(Get(installer, "descriptionWindow"), "fullMapWidget"), "fullMap");
             fullMap.texture = new Texture2D(256, 256);

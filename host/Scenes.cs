@@ -102,6 +102,7 @@ namespace Host
             if (!isBase) Economy.Hub(installer);
             if (!isBase) StoryPlace();
             WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
+            PauseWindow(installer);
             SettingsControls(Get(installer, "settingsWindow"));
             if (exit != null) Set(exit.GetComponent(GameType("Hub.HubExit")), "highlightedObject", exit.GetComponent(GameType("HighlightedObject")));
             Set(installer, "windowsParent", ui.transform);

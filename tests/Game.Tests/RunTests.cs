@@ -58,5 +58,27 @@ namespace Game.Tests
             Assert.NotNull(ProjectContext.Instance.Container.Resolve<PlayersManager>().Player);
             Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions.Select(e => e.GetType().Name + e.StackTrace?.Split("\n").FirstOrDefault())));
         }
+
+        [Fact]
+        public void InARoomThePauseWindowContinuesPlayAndReturnsToTheHubWhenTheExitWindowAgrees()
+        {
+            PlayerPlay.ToForest("Warrior");
+            var input = ProjectContext.Instance.Container.Resolve<PlayerInput>();
+            StandIn.Input.Tap(input.UI.Pause);
+            Engine.Step(3);
+            var pause = Object.FindObjectOfType<UI.Windows.PauseWindow>();
+            Assert.True(pause.IsOpened);
+            Assert.Equal(0f, Time.timeScale);
+
+            StandIn.Input.Tap(input.UI.Apply); // on its selected button, continue
+            Engine.Step(3);
+            Assert.False(pause.IsOpened);
+            Assert.Equal(1f, Time.timeScale);
+
+            StandIn.Input.Tap(input.UI.Pause);
+            Play(Keyboard.Parse(new[] { $"{Time.frameCount + 5} click pauseWindow/hubButton", $"{Time.frameCount + 10} click exitWindow/exitButton" }), 40);
+            Assert.Equal("BeachLocation", SceneManager.GetActiveScene().name);
+            Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+        }
     }
 }
