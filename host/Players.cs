@@ -70,7 +70,8 @@ namespace Host
             var projectiles = Projectiles(equipment[typeof(Bow)]);
             foreach (var c in Classes)
             {
-                var player = Prefab(c.player, c.primary, equipment, projectiles, Stats(c.player, equipment[c.primary], equipment[c.secondary], Ultimate(c.ultimate, c.logic)));
+                var own = ClassEquipment(c.player, equipment);
+                var player = Prefab(c.player, c.primary, own, projectiles, Stats(c.player, own[c.primary], own[c.secondary], Ultimate(c.ultimate, c.logic)));
                 playersSettings.AvailablePlayers.Add(player);
                 if (playersSettings.DefaultPlayer == null) playersSettings.ChangeDefaultPlayer(player);
             }
@@ -121,14 +122,33 @@ namespace Host
                     Set(arms, "weaponView", weapon);
                     WeaponAnimation(weapon);
                 }
-                ClassData(player);
+                ClassData(player, ((Bow)equipment[typeof(Bow)]).ShootLogic);
             });
             return Engine.Load(player);
         }
 
+        /// <summary>A class's equipment: the global assets, but a bow of its own (named after the class) where its states shoot
+        /// through the bow's logic another projectile than the arrow: the Warrior's jump, the Axeman's axe, the Rogue's knife, the
+        /// Miner's mine, each with the logic that its projectile fits.</summary>
+        private static Dictionary<Type, PlayerEquipment> ClassEquipment(Type player, Dictionary<Type, PlayerEquipment> equipment)
+        {
+            var logic = player == typeof(Warrior) ? Logic<JumpProjectileLogic>()
+                : player == typeof(Axeman) ? Logic<ThrowAxe>(("distance", 4f), ("duration", 0.5f))
+                : player == typeof(Rogue) ? Logic<ThrowKnife>(("interval", 3f), ("maxKnifeCount", 3), ("flyTime", 1f))
+                : player == typeof(Miner) ? Logic<MineLogic>(("interval", 3f), ("maxMineCount", 3), ("diameter", 2f), ("explosionTime", 3f))
+                : (ShootLogic)null;
+            if (logic == null) return equipment;
+            var bow = NewEquipment(typeof(Bow));
+            bow.name = player.Name + "Bow";
+            Set(bow, "shootLogic", logic);
+            AddressableCatalog.Register("equipment", bow);
+            return new Dictionary<Type, PlayerEquipment>(equipment) { [typeof(Bow)] = bow };
+        }
+
         /// <summary>A class's own numbers and assets that a blank placeholder leaves at zero or can't make (an abstract type): the
-        /// Warrior's jump, the Axeman's axe throw, the Rogue's charged attacks and knives, the Miner's mines.</summary>
-        private static void ClassData(PlayerStateBehaviour player)
+        /// Warrior's jump, the Axeman's axe throw, the Rogue's charged attacks and knives (its bow's logic), the Miner's mines (its
+        /// bow's logic).</summary>
+        private static void ClassData(PlayerStateBehaviour player, ShootLogic bowLogic)
         {
             switch (player)
             {
@@ -142,10 +162,10 @@ namespace Host
                 case Rogue _:
                     Set(player, "chargedAttackCooldownInterval", 3f);
                     Set(player, "chargedAttackMaxCount", 2);
-                    Set(player, "throwKnifeLogic", Logic<ThrowKnife>(("interval", 3f), ("maxKnifeCount", 3)));
+                    Set(player, "throwKnifeLogic", bowLogic);
                     break;
                 case Miner _:
-                    Set(player, "mineLogic", Logic<MineLogic>(("interval", 3f), ("maxMineCount", 3), ("diameter", 2f)));
+                    Set(player, "mineLogic", bowLogic);
                     break;
             }
         }

@@ -1,4 +1,5 @@
 using Effects.Concrete;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -45,6 +46,26 @@ namespace Game.Tests
             StandIn.Input.Release(attack);
             StandIn.Engine.Step(60);
             Assert.True(enemy.StatsManager.Health.Value < enemy.StatsManager.Health.MaxValue.Value);
+        }
+
+        /// <summary>The aim key held and let go, for the classes whose bow shoots another projectile than the arrow (the
+        /// Warrior's jump, the Axeman's axe, the Rogue's knife, the Miner's mine): that projectile goes off and the class is back to idle.</summary>
+        [Theory]
+        [InlineData("Warrior", typeof(JumpProjectile))]
+        [InlineData("Axeman", typeof(Projectiles.AxeProjectile.AxeProjectile))]
+        [InlineData("Rogue", typeof(KnifeProjectile))]
+        [InlineData("Miner", typeof(MineTrap))]
+        public void ABowOfAnotherProjectileGoesOffAndTheClassIsBackToIdle(string playerClass, System.Type projectile)
+        {
+            var player = PlayerPlay.ToForest(playerClass);
+            var shot = new System.Collections.Generic.List<Projectiles.Projectile>();
+            player.OnShoot.Subscribe(shot.Add);
+            PlayerPlay.Hold("Player/Aim", 40);
+            StandIn.Engine.Step(60);
+            Assert.NotEmpty(shot); // the Rogue throws its knives while the key is held
+            Assert.All(shot, p => Assert.IsType(projectile, p));
+            Assert.Equal("Idle", player.CurrentState.Value.Id);
+            Assert.True(StandIn.Engine.Exceptions.Count == 0, string.Join("\n", StandIn.Engine.Exceptions));
         }
 
         [Fact]

@@ -15,7 +15,8 @@ using Zenject;
 public class UltimateThrowStatePlayer : State
 {
     public override string Id { get; }
-    public override bool IsPerforming => bowView != null && bowView.AttackCharge.Value >= bowView.MinChargeSeconds;
+    // The bow view's charge is shared with the usual throw (AxeThrowState): only this state's own charge counts.
+    public override bool IsPerforming => playerContext.CurrentState.Value == this && bowView != null && bowView.AttackCharge.Value >= bowView.MinChargeSeconds;
     public bool IsFlying => isStartFlying || projectile != null && projectile.IsFlying != null && projectile.IsFlying.Value;
     public float StaminaCost => staminaCost();
 
