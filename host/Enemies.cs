@@ -72,9 +72,27 @@ namespace Host
             Set(enemy.GetComponent(GameType(name)), "Agent", enemy.GetComponent<NavMeshAgent>());
             Set(enemy.GetComponent(GameType(name)), "<AttackPoint>k__BackingField", attackPoint.transform);
             if (OwnPools.TryGetValue(name, out var pooled))
-                Set(enemy.AddComponent(GameType("Architecture.Common.PoolInstaller")), "poolableObjects",
-                    pooled.Select(p => (MonoBehaviour)Engine.Load(Engine.Prefab(p, GameType(p))).GetComponent(GameType(p))).ToList());
+                Set(enemy.AddComponent(GameType("Architecture.Common.PoolInstaller")), "poolableObjects", pooled.Select(Pooled).ToList());
             return Engine.Load(enemy).GetComponent(GameType(name));
+        }
+
+        /// <summary>An enemy's projectile (an arrow, a knife, a bubble, flies) as its prefab holds it: a body that its force moves,
+        /// a trigger that hears what it hits, its graphics as the first child ("GFX", which the arrow and the knife turn) with the
+        /// animator that the bubble plays, and its AudioContainer. Its layer touches the player's only (the project's physics
+        /// settings; a guess), so that it flies over the ground and the nav mesh's clamp and past the enemies to the player.</summary>
+        private static MonoBehaviour Pooled(string name)
+        {
+            var prefab = Engine.Prefab(name, GameType(name), typeof(Rigidbody2D), typeof(CircleCollider2D));
+            prefab.layer = LayerMask.NameToLayer("Ignore Raycast");
+            for (int layer = 0; layer < 32; layer++)
+                Physics2D.IgnoreLayerCollision(prefab.layer, layer, layer != LayerMask.NameToLayer("Player"));
+            AsAsset(() =>
+            {
+                prefab.GetComponent<CircleCollider2D>().isTrigger = true;
+                Child(prefab, "GFX", typeof(SpriteRenderer), typeof(Animator));
+                Child(prefab, "AudioContainer", GameType("AudioContainer"));
+            });
+            return (MonoBehaviour)Engine.Load(prefab).GetComponent(GameType(name));
         }
 
         /// <summary>An enemy's stats asset: level 1, 30 health, speed 2, 5 damage, no defence (guesses).</summary>

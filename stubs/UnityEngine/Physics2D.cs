@@ -1,7 +1,8 @@
 // Stand-in for Unity's API: 2D physics queries (Physics2D) answered from the enabled Collider2D components of active objects,
 // in world space (position + offset, rotated and scaled); circles, boxes and capsules by their shapes, polygons and edges by
 // their bounds. The fixed step (StandIn.Engine) moves each body by its velocity and sends the trigger and collision messages
-// of the colliders that touch; no forces, gravity or solver.
+// of the colliders that touch (but for the pairs of layers that the layer collision matrix keeps apart); no forces, gravity
+// or solver.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -210,6 +211,12 @@ namespace UnityEngine
 
         static Physics2D() => Engine.Resetting += () => touching.Clear();
 
+        /// <summary>The layer collision matrix (the project's physics settings): the pairs of layers whose colliders don't touch.</summary>
+        private static readonly bool[,] ignoredLayers = new bool[32, 32];
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) =>
+            ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore;
+
         /// <summary>The colliders that queries see: enabled, on active objects, not on a body that isn't simulated, in the mask.</summary>
         internal static IEnumerable<Collider2D> Candidates(int layerMask) =>
             Simulated(Engine.LiveObjects().Where(g => g.activeInHierarchy && ((1 << g.layer) & layerMask) != 0));
@@ -218,8 +225,8 @@ namespace UnityEngine
             active.SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.enabled && (c.attachedRigidbody is var rb && (rb == null || rb.simulated)));
 
         /// <summary>
-        /// The fixed step's contacts among the active objects' colliders: each pair on different bodies (one at least) whose
-        /// shapes overlap sends Enter, then Stay at each step, then Exit once the pair no longer
+        /// The fixed step's contacts among the active objects' colliders: each pair on different bodies (one at least), on layers
+        /// that the matrix doesn't keep apart, whose shapes overlap sends Enter, then Stay at each step, then Exit once the pair no longer
         /// touches, to both objects and their bodies' objects: OnTrigger…2D with the other collider if either is a trigger,
         /// else OnCollision…2D.
         /// </summary>
@@ -235,7 +242,7 @@ namespace UnityEngine
                 {
                     Collider2D a = colliders[i], b = colliders[j];
                     if (boxes[i].hi.x < boxes[j].lo.x || boxes[j].hi.x < boxes[i].lo.x || boxes[i].hi.y < boxes[j].lo.y || boxes[j].hi.y < boxes[i].lo.y ||
-                        bodies[i] == bodies[j] || !Shape2D.Overlap(shapes[i], shapes[j])) continue;
+                        bodies[i] == bodies[j] || ignoredLayers[a.gameObject.layer, b.gameObject.layer] || !Shape2D.Overlap(shapes[i], shapes[j])) continue;
                     now[a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a)] = a.isTrigger || b.isTrigger;
                 }
             var before = touching;

@@ -81,6 +81,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnArchersArrowFliesToThePlayerAndHurtsIt()
+        {
+            var player = Location("SwampGeneration");
+            var archer = Object.FindObjectsOfType<PechenegArcher>().First();
+            foreach (var enemy in Object.FindObjectsOfType<EnemyStateBehaviour>().Where(e => e != archer)) enemy.gameObject.SetActive(false);
+            archer.transform.position = player.transform.position + Vector3.right * 5f;
+            Engine.Advance(5f);
+            Assert.True(Vector3.Distance(archer.transform.position, player.transform.position) > 2f); // it shoots from afar
+            Assert.True(player.StatsManagerPlayer.Health.Value < player.StatsManagerPlayer.Health.MaxValue.Value);
+            Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+        }
+
+        [Fact]
         public void TheEliteWavesStartInTheRoomsMiddleAndEndWithTheExitOpen()
         {
             var player = Location("ForestEliteLocation");
