@@ -327,6 +327,7 @@ public sealed class Archer : PlayerStateBehaviour
         AddTransition(ShootState,DashState,isCanDash);
         
         AddTransition(DamageStateDefault, AimState,IsAiming);
+        AddTransition(AimState, IdleState, () => !IsAiming());
         AddTransition(DamageStateDefault,IdleState, isNotDamage);
         AddTransition(DamageStateDefault,AttackState, isCanAttack);
 

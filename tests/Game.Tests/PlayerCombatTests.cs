@@ -1,6 +1,7 @@
 using Effects.Concrete;
 using UniRx;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using Xunit;
 using Zenject;
 
@@ -66,6 +67,21 @@ namespace Game.Tests
             Assert.All(shot, p => Assert.IsType(projectile, p));
             Assert.Equal("Idle", player.CurrentState.Value.Id);
             Assert.True(StandIn.Engine.Exceptions.Count == 0, string.Join("\n", StandIn.Engine.Exceptions));
+        }
+
+        [Fact]
+        public void AnArcherHitWhileAimingIsBackToIdleWhenTheAimIsLetGo()
+        {
+            var player = PlayerPlay.ToForest("Archer");
+            var aim = ProjectContext.Instance.Container.Resolve<PlayerInput>().FindAction("Player/Aim");
+            StandIn.Input.Press(aim);
+            StandIn.Engine.Step(5);
+            player.ChangeState(player.DamageStateDefault); // a hit, as a trap gives it
+            StandIn.Engine.Step(60);
+            Assert.Equal("Aim", player.CurrentState.Value.Id);
+            StandIn.Input.Release(aim);
+            StandIn.Engine.Step(5);
+            Assert.Equal("Idle", player.CurrentState.Value.Id);
         }
 
         [Fact]
