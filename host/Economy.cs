@@ -153,14 +153,9 @@ namespace Host
             Actionable("Upgrade Tree", typeof(Custom.UpgradeTree), new Vector3(0f, -3f, 0f));
             Actionable("Call Board", typeof(Blessings.CallBoardOpener), new Vector3(3f, 3f, 0f), typeof(UsableObject), typeof(Highlight));
             Actionable("Hub Bird", typeof(Hub.HubBird), new Vector3(-3f, 3f, 0f));
-            // The blessing window's element prefabs, saved active (a placeholder is inactive), and their container in the window.
+            BlessingWindow(hubInstaller);
             AsAsset(() =>
             {
-                var window = Get(hubInstaller, "chooseBlessingsWindow");
-                foreach (var element in new[] { "blessingElement", "perkBlessingElement" }) ((Component)Get(window, element)).gameObject.SetActive(true);
-                var container = new GameObject("Blessings", typeof(RectTransform));
-                container.transform.SetParent(((Component)window).transform, false);
-                Set(window, "blessingsContainer", container.transform);
                 // The call board window's container of achievement elements.
                 var board = (Component)Get(hubInstaller, "callboardWindow");
                 var elements = new GameObject("Achievements", typeof(RectTransform));
@@ -182,11 +177,40 @@ namespace Host
                 var talents = new GameObject("Talents", typeof(RectTransform));
                 talents.transform.SetParent(line.transform, false);
                 Set(line, "talentContainer", talents.transform);
+                UpgradeTreeParts(tree, line);
             });
             Set(hubInstaller, "runesPlace", Engine.Load(new GameObject("Runes Place", typeof(RunesPlace))).GetComponent<RunesPlace>());
         }
 
-        private static GameObject Actionable(string name, Type type, Vector3 position, params Type[] more)
+        /// <summary>The upgrade tree window's description widget (a part of the window, injected with it), and its line prefab's
+        /// ornament (a child holding one ornament for each side: first, middle, last) and its header's lock and select sprites
+        /// for those sides.</summary>
+        private static void UpgradeTreeParts(Component tree, Component line)
+        {
+            var description = new GameObject("Description", typeof(RectTransform), typeof(UI.Upgrades.UpgradeTreeDescriptionWidget));
+            description.transform.SetParent(tree.transform, false);
+            Set(tree, "descriptionWidget", Engine.Load(description).GetComponent<UI.Upgrades.UpgradeTreeDescriptionWidget>());
+            var ornament = new GameObject("Ornament", typeof(RectTransform), typeof(TalentLineOrnament));
+            ornament.transform.SetParent(line.transform, false);
+            Set(ornament.GetComponent<TalentLineOrnament>(), "ornaments", Enum.GetNames(typeof(TalentLineOrnament.Side))
+                .Select(side => Child(ornament, side)).ToArray());
+            Set(line, "ornament", ornament.GetComponent<TalentLineOrnament>());
+            var header = Get(line, "header");
+            foreach (var sprites in new[] { "lockSprites", "selectSprites" })
+                Set(header, sprites, Enum.GetNames(typeof(TalentLineOrnament.Side)).Select(side => new Sprite { name = side }).ToArray());
+        }
+
+        /// <summary>The blessing window's element prefabs, saved active (a placeholder is inactive), and their container in the window.</summary>
+        internal static void BlessingWindow(Component hubInstaller) => AsAsset(() =>
+        {
+            var window = Get(hubInstaller, "chooseBlessingsWindow");
+            foreach (var element in new[] { "blessingElement", "perkBlessingElement" }) ((Component)Get(window, element)).gameObject.SetActive(true);
+            var container = new GameObject("Blessings", typeof(RectTransform));
+            container.transform.SetParent(((Component)window).transform, false);
+            Set(window, "blessingsContainer", container.transform);
+        });
+
+        internal static GameObject Actionable(string name, Type type, Vector3 position, params Type[] more)
         {
             var go = new GameObject(name, new[] { typeof(HighlightedObject), typeof(ActionedObject), type }.Concat(more).ToArray());
             go.transform.position = position;
@@ -215,6 +239,65 @@ namespace Host
             price.transform.SetParent(tag.transform, false);
             Set(locker, "priceText", price.GetComponent<ShopSlotPrice>());
             return trader;
+        }
+
+        /// <summary>A blacksmith's prefab at a room's point of interest (a <see cref="Blessings.WeaponUpgrader"/> or an
+        /// <see cref="Blessings.UltimateUpgrader"/>, which open their windows, or a <see cref="Assets.Scripts.Shop.HandUpgrager"/>,
+        /// which upgrades the primary hand for 100 coins a level and can be used again): a 1 x 1 trigger the player walks onto
+        /// and acts on, its references to its own parts.</summary>
+        public static GameObject Upgrader(Type type)
+        {
+            return AsAsset(() =>
+            {
+                var go = Engine.Prefab(type.Name, typeof(SpriteRenderer), typeof(HighlightedObject), typeof(ActionedObject), type);
+                Trigger(go, 1f);
+                var upgrader = go.GetComponent(type);
+                if (type == typeof(Assets.Scripts.Shop.HandUpgrager))
+                {
+                    Set(upgrader, "isPrimary", true);
+                    Set(upgrader, "pricePerLevel", 100);
+                    Set(go.GetComponent<ActionedObject>(), "isOneTimeActive", false);
+                    Set(upgrader, "ui", Child(go, "UI", typeof(Assets.Scripts.Shop.HandUpgraderUi)).GetComponent<Assets.Scripts.Shop.HandUpgraderUi>());
+                }
+                else
+                {
+                    Set(upgrader, "actionedObject", go.GetComponent<ActionedObject>());
+                    Set(upgrader, "triggeredObject", go.GetComponent<HighlightedObject>());
+                    Set(upgrader, "blacksmithSpriteRenderer", go.GetComponent<SpriteRenderer>());
+                }
+                return Engine.Load(go);
+            });
+        }
+
+        /// <summary>The upgrade windows that a room's installer names, as their prefabs hold them: the weapon window's panel for
+        /// each hand (its settings list: the primary hand's, then the secondary's), a child holding the parts the panel's settings
+        /// name; the ultimate window's container of elements, and its element prefab's selection image as the element's child
+        /// (the window finds the chosen element as the selected image's parent).</summary>
+        public static void UpgradeWindows(Component sceneInstaller)
+        {
+            AsAsset(() =>
+            {
+                var weapon = (Component)Get(sceneInstaller, "upgradeWeaponWindow");
+                var hands = (System.Collections.IList)Get(weapon, "weaponSettings");
+                var type = hands.GetType().GetGenericArguments()[0];
+                foreach (var hand in new[] { "Primary Hand", "Secondary Hand" })
+                {
+                    var panel = Child(weapon.gameObject, hand);
+                    var settings = Activator.CreateInstance(type);
+                    foreach (var f in type.GetFields())
+                        f.SetValue(settings, f.Name == "parentObject" ? panel
+                            : f.FieldType == typeof(GameObject) ? Child(panel, f.Name)
+                            : f.FieldType == typeof(System.Collections.Generic.List<UnityEngine.UI.Image>)
+                                ? new System.Collections.Generic.List<UnityEngine.UI.Image> { Child(panel, f.Name, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>() }
+                            : Child(panel, f.Name, f.FieldType).GetComponent(f.FieldType));
+                    hands.Add(settings);
+                    Engine.Load(panel);
+                }
+                var ultimate = (Component)Get(sceneInstaller, "upgradeUltimateWindow");
+                Set(ultimate, "container", Child(ultimate.gameObject, "Elements").transform);
+                var element = (Component)Get(ultimate, "elementPrefab");
+                Set(element, "selectionImage", Engine.Load(Child(element.gameObject, "Selection", typeof(UISelectionImage))).GetComponent<UISelectionImage>());
+            });
         }
 
         internal static Models.ArtifactSettings Artifact(string id, ArtifactItem.ItemRarity rarity, bool action, Type buff)

@@ -32,6 +32,8 @@ namespace Host
                 if (startGame == null || context == null || brokenSaves == null) return;
                 brokenSaves.transform.SetParent(ui.transform, false);
                 brokenSaves.SetActive(false);
+                foreach (var button in new[] { "ContinueButton", "CancelButton" })
+                    Set(brokenSaves.GetComponent(GameType("BrokenSavesWindow")), button, Child(brokenSaves, button, typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
                 var installer = context.GetComponent(GameType("StartGameInstaller"));
                 Set(installer, "startGame", startGame.GetComponent(GameType("StartGame")));
                 Set(installer, "uiParent", ui.transform);
@@ -39,16 +41,18 @@ namespace Host
                 Set(savesWindow, "slotUI", SaveSlot());
                 Set(savesWindow, "slotsParent", savesWindow.transform);
                 // These windows' prefabs are saved inactive: their presenters close and apply a window that is active when they
-                // subscribe, which these can't do before they are opened. The menu and the saves window are active (slots made at once).
-                var closed = new[] { ("settingsWindow", "SettingsWindow"), ("deleteSaveWindow", "DeleteSaveWindow"), ("exitWindow", "ExitWindow") };
+                // subscribe, which these can't do before they are opened; the menu is opened once the saves are loaded whole
+                // (BrokenSavesWindowPresenter). The saves window is active (slots made at once).
+                var closed = new[] { ("menuWindow", "MenuWindow"), ("settingsWindow", "SettingsWindow"), ("deleteSaveWindow", "DeleteSaveWindow"), ("exitWindow", "ExitWindow") };
                 foreach (var (field, type) in closed)
                 {
                     var window = Engine.Prefab(type, GameType(type));
                     window.SetActive(false);
                     Set(installer, field, Engine.Load(window).GetComponent(GameType(type)));
                 }
-                // The windows that the menu and the saves open as they close themselves are not single (the closing one still counts as open then).
-                foreach (var field in new[] { "savesWindow", "settingsWindow", "exitWindow", "deleteSaveWindow" })
+                // The windows that the menu, the saves, the settings and the exit window open as they close themselves are not single
+                // (the closing one still counts as open then).
+                foreach (var field in new[] { "menuWindow", "savesWindow", "settingsWindow", "exitWindow", "deleteSaveWindow" })
                     Set(Get(installer, field), "<IsSingle>k__BackingField", false);
                 // The menu scene's windows pause nothing (there is no play to pause; a new game leaves the menu with a slot's window open).
                 foreach (var field in new[] { "menuWindow", "savesWindow", "settingsWindow", "deleteSaveWindow", "exitWindow" })
@@ -77,7 +81,7 @@ namespace Host
             var context = Root(scene, "SceneContext", typeof(SceneContext).FullName, "Hub.HubInstaller", "Architecture.Common.PoolInstaller");
             var hub = isBase ? Root(scene, "HubManager", "Hub.HubManager")
                 : Root(scene, "HubManager", "Hub.HubManager", "Custom.BeachLocation", "Hub.HubCharactersCamp");
-            if (!isBase) Root(scene, "Slot Count Cutscene", "SlotCountCutsceneStarter"); // the camp asks it whether its cutscene runs
+            if (!isBase) SlotCutscene(hub, Root(scene, "Slot Count Cutscene", "SlotCountCutsceneStarter")); // the camp asks it whether its cutscene runs
             var ui = Ui(scene);
             var camera = CameraRig(scene);
             // The location choice: a spot the player walks onto and acts on (ActionedObject), which opens SelectLocationWindow.
@@ -96,8 +100,11 @@ namespace Host
             ClosedWindows(installer);
             Economy.Items(installer, ui);
             if (!isBase) Economy.Hub(installer);
+            if (isBase) Base(scene, installer);
             if (!isBase) StoryPlace();
+            if (!isBase) TrainingCorner(scene, context, opener, installer);
             WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
+            PauseWindow(installer);
             SettingsControls(Get(installer, "settingsWindow"));
             if (exit != null) Set(exit.GetComponent(GameType("Hub.HubExit")), "highlightedObject", exit.GetComponent(GameType("HighlightedObject")));
             Set(installer, "windowsParent", ui.transform);
@@ -229,6 +236,7 @@ namespace Host
             var prefab = Prefab("ProjectContext", typeof(ProjectContext).FullName, "Custom.ProjectInstaller", "Architecture.Common.PoolInstaller",
                 "Architecture.GameManager", "FPSDisplay", "SettingsManager", "SOLLALIO.Common.ErrorReporter");
             AsAsset(() => new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)).transform.SetParent(prefab.transform, false));
+            Languages(prefab);
             ProjectContext.Prefab = Engine.Load(prefab);
             GameData(prefab); // the instance is made when the first scene context asks for it (StartGame's), as in the player
         }
@@ -275,6 +283,8 @@ namespace Host
             DayCycle(installer);
             Economy.Make(installer);
             Quests(installer);
+            Hints((ScrObj.HintsSettings)Get(installer, "hintsSettings"));
+            Cutscenes((CutscenesStorage)Get(installer, "cutscenesStorage"));
 
             // Components that the installer's prefabs hold beside the one it names (the auto-save intervals are a guess: 1, 5, 15 minutes).
             var saveManager = (Component)Get(installer, "saveManager");
