@@ -177,6 +177,7 @@ namespace Host
             foreach (var output in new[] { "Players", "Exits", "Enemies", "Interests", "Chests" }) graph.OutputParameters.Add(output);
             var forest = manager == "MapGraphForestManager";
             if (scene == "ForestGeneration") QuestPlaces(graph); // the side quest's NPC
+            SideQuestPlaces(scene, graph);
             if (scene == "CastleGeneration") graph.Place("Chests Count", Economy.Chest()); // the castle's rooms without a point of interest
             foreach (var output in forest ? new[] { "Camp Enemies", "Mini Bosses" } : new[] { "Human Enemies", "Ground" }) graph.OutputParameters.Add(output);
             var component = map.GetComponent(GameType(manager));
@@ -200,6 +201,7 @@ namespace Host
             var navMesh = Root(scene, "NavMesh", typeof(NavMeshSurface2d).FullName, "NavMeshManager");
             if (navMesh != null) Child(navMesh, "Clamp", typeof(PolygonCollider2D), typeof(EdgeCollider2D));
             Root(scene, "WavesManager", "WavesManager");
+            Root(scene, "Localization", typeof(Lean.Localization.LeanLocalization).FullName); // compiles its phrases as the room is shown again
             // The points that enemies run to or come from, around the player whom the container follows (eight at 8 units: guesses).
             var spawnPoints = Root(scene, "SpawnPoints", "SpawnPointsContainer");
             for (int i = 0; spawnPoints != null && i < 8; i++)
@@ -222,6 +224,7 @@ namespace Host
             DeathPools(context);
             Set(installer, "windowsParent", ui.transform);
             Set(installer, "demoWindowParent", ui.transform);
+            QuestPanel(installer, ui);
             Set(installer, "targetGroup", camera.GetComponentInChildren(typeof(Cinemachine.CinemachineTargetGroup), true));
             var graph = map.GetComponent(GameType(manager));
             Set(graph, "mainParent", main.transform);

@@ -13,12 +13,23 @@ namespace Game.Tests
         private static DiContainer Project => ProjectContext.Instance.Container;
 
         /// <summary>The player acts on what it stands on, as a press of the action button does.</summary>
-        private static void ActOn(Component item)
+        internal static void ActOn(Component item)
         {
             item.transform.position = PlayerPlay.Player.transform.position;
             Engine.Step(3);
             PlayerPlay.Hold("Player/Action", 1);
             Engine.Step(2);
+        }
+
+        [Fact]
+        public void ARegionsMainQuestStartsInItsGenerationAndIsShownByTheQuestPanel()
+        {
+            PlayerPlay.ToForest("Warrior");
+            var quest = Assert.IsType<Quests.ForestQuest>(Project.Resolve<Quests.QuestManager>().MainQuest.Value);
+            Assert.True(quest.ResettableQuestData.IsStarted, string.Join("\n", Engine.Exceptions));
+            var panel = Object.FindObjectsOfType<QuestUIPanel>().Single(p => p.gameObject.activeInHierarchy);
+            var shown = Assert.Single(panel.transform.Find("Main Quest").GetComponentsInChildren<QuestUIElement>());
+            Assert.Equal(quest.QuestTitle.Value, shown.GetComponentInChildren<TMPro.TMP_Text>().text);
         }
 
         [Fact]
@@ -53,6 +64,8 @@ namespace Game.Tests
             Assert.True(quests.QuestIsCompleted(nameof(FindSilvanQuest)), string.Join("\n", Engine.Exceptions));
             Assert.Empty(player.ArtifactManager.Improvements);
             var progress = game.Progress.Value;
+            player.transform.position += Vector3.right * 3f; // off Silvan, who can still be spoken to
+            Engine.Step(3);
             ActOn(Object.FindObjectOfType<AmberObject>());
             Assert.Equal(progress + 1, game.Progress.Value);
         }
