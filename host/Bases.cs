@@ -45,6 +45,71 @@ namespace Host
             }
             Economy.BlessingWindow(hubInstaller);
             RunesRemover(hubInstaller);
+            StoryPlace(scene);
+            if (scene == "ForestBase") Ending();
+        }
+
+        /// <summary>Each base's story dialogues by its character (the cat's, Yaga's, Gorynych's): before the final boss is killed,
+        /// and after.</summary>
+        private static readonly (string scene, string[] before, string[] after)[] BaseStories =
+        {
+            ("ForestBase", new[] { StoryKeyStorage.DialoguesKeys.FirstCatDialogue, StoryKeyStorage.DialoguesKeys.SecondCatDialogue },
+                new[] { StoryKeyStorage.DialoguesKeys.CatDialogueAfterKillBoss }),
+            ("SwampBase", new[] { StoryKeyStorage.DialoguesKeys.FirstYagaDialogue }, new[] { StoryKeyStorage.DialoguesKeys.YagaDialogueAfterKillBoss }),
+            ("WastelandBase", new[] { StoryKeyStorage.DialoguesKeys.FirstGorynychDialogue }, new[] { StoryKeyStorage.DialoguesKeys.GorynychDialogueAfterKillBoss }),
+        };
+
+        /// <summary>A base's story trigger (a 1 x 1 trigger 3 units left of the fountain, where the forest's cat stands): its story
+        /// elements, children, each starting its dialogue through a dialogue starter; the first one still to show is shown.</summary>
+        private static void StoryPlace(string scene)
+        {
+            var story = BaseStories.Single(b => b.scene == scene);
+            var go = new GameObject("Story Trigger", typeof(StoryTrigger));
+            go.transform.position = new Vector3(-3f, 3f, 0f);
+            Trigger(go, 1f);
+            Set(go.GetComponent<StoryTrigger>(), "storyElements", story.before.Select(id => StoryStep(go, typeof(BeforeKillBoss), id))
+                .Concat(story.after.Select(id => StoryStep(go, typeof(AfterKillBoss), id))).ToArray());
+            Engine.Load(go);
+        }
+
+        private static StoryElement StoryStep(GameObject trigger, Type type, string id)
+        {
+            var go = Child(trigger, id, type, typeof(DialogueStarter));
+            var element = (StoryElement)go.GetComponent(type);
+            Set(element, "DialogueID", id);
+            Set(go.GetComponent<DialogueStarter>(), "DialogueID", id);
+            StandIn.Ui.AddPersistentListener((UnityEngine.Events.UnityEventBase)Get(element, "StartEvent"), go.GetComponent<DialogueStarter>(), "StartDialogue");
+            return element;
+        }
+
+        /// <summary>
+        /// The forest base's ending: the cat (3 units left of the fountain, a 1 x 1 trigger used with the action button; off until
+        /// the final trigger's dialogue ends), its farewell as the player comes near (a 3 x 3 trigger around it) and the final trigger
+        /// (with Koshchei's sword: the cat's final dialogue, then the cat's use opens the ask window; its answer plays an ending).
+        /// </summary>
+        private static void Ending()
+        {
+            var cat = new GameObject("Cat", typeof(UsableObject), typeof(Highlight), typeof(Actors.NPC.ForestBase.Cat));
+            cat.transform.position = new Vector3(-3f, 3f, 0f);
+            Trigger(cat, 1f);
+            cat.GetComponent<Actors.NPC.ForestBase.Cat>().enabled = false;
+            Engine.Load(cat);
+
+            var farewell = new GameObject("Forest Base Dialogues", typeof(ForestBaseDialogues));
+            farewell.transform.position = cat.transform.position;
+            Trigger(farewell, 3f);
+            Set(farewell.GetComponent<ForestBaseDialogues>(), "cat", cat.transform);
+            Engine.Load(farewell);
+
+            var go = new GameObject("Final Story Trigger", typeof(FinalStoryTrigger));
+            var final = go.GetComponent<FinalStoryTrigger>();
+            Set(final, "DialogueID", StoryKeyStorage.DialoguesKeys.FinalDialogueCat);
+            foreach (var ending in StoryKeyStorage.EndingIDs) Set(final, ending, ending); // each ending's cutscene: the video of its name
+            Set(final, "character", cat.GetComponent<Actors.NPC.ForestBase.Cat>());
+            foreach (var key in new[] { "title", "ask", "buttonYes", "buttonNo" }) Set(final, key, "FinalStoryTrigger/" + key);
+            StandIn.Ui.AddPersistentListener((UnityEngine.Events.UnityEventBase)Get(cat.GetComponent<Actors.NPC.ForestBase.Cat>(), "StartEvent"), final, "ShowAskWindow");
+            StandIn.Ui.AddPersistentListener((UnityEngine.Events.UnityEventBase)Get(final, "EndEvent"), final, "TeleportToBeach");
+            Engine.Load(go);
         }
 
         /// <summary>

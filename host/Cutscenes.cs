@@ -63,5 +63,9 @@ namespace Host
             StandIn.Ui.AddPersistentListener((UnityEngine.Events.UnityEventBase)Get(starter.GetComponent<SlotCountCutsceneStarter>(), "EndEvent"),
                 hub.GetComponent<Hub.HubCharactersCamp>(), "EnableAfterCutScene");
         }
+
+        /// <summary>The hub's opening cutscene: a cutscene starter with its own defaults (OpenerVideo, played as it wakes, saved as
+        /// shown), so that a new game begins with it once.</summary>
+        private static void OpenerCutscene(string scene) => Root(scene, "Opener Cutscene", "CutsceneStarter");
     }
 }

@@ -38,25 +38,9 @@ namespace Host
             AddTo(Get(ask, "yesButtonText"), typeof(UI.Custom.LeanLocalizedTextMeshPro));
             AddTo(Get(ask, "noButtonText"), typeof(UI.Custom.LeanLocalizedTextMeshPro));
 
-            // The story dialogues' asset: one dialogue (the hub's arrival, a guess) of two phrases.
-            var phrases = new[] { "Story/Arrival/1", "Story/Arrival/2" }.Select(key => new StoryPhrase { Name = "Story/Cat", Phrase = key }).ToList();
-            ((StoryDialoguesStorage)Get(installer, "storyDialoguesStorage")).Dialogues =
-                new System.Collections.Generic.List<StoryDialogue> { new StoryDialogue { ID = StoryDialogueId, Phrases = phrases } };
-        }
-
-        public const string StoryDialogueId = "Arrival";
-
-        /// <summary>The hub's story trigger: a 1 x 1 trigger the player walks into, whose default story element starts the
-        /// arrival dialogue through its dialogue starter.</summary>
-        private static void StoryPlace()
-        {
-            var go = new GameObject("Story Trigger", typeof(StoryElement), typeof(DialogueStarter), typeof(StoryTrigger));
-            go.transform.position = new Vector3(-3f, -3f, 0f);
-            Trigger(go, 1f);
-            Set(go.GetComponent<DialogueStarter>(), "DialogueID", StoryDialogueId);
-            Set(go.GetComponent<StoryTrigger>(), "defaultStoryElement", go.GetComponent<StoryElement>());
-            StandIn.Ui.AddPersistentListener((UnityEngine.Events.UnityEventBase)Get(go.GetComponent<StoryElement>(), "StartEvent"), go.GetComponent<DialogueStarter>(), "StartDialogue");
-            Engine.Load(go);
+            // The story dialogues' asset: a dialogue for each id the game names (StoryKeyStorage.DialoguesIDs), one phrase keyed after it.
+            ((StoryDialoguesStorage)Get(installer, "storyDialoguesStorage")).Dialogues = StoryKeyStorage.DialoguesIDs
+                .Select(id => new StoryDialogue { ID = id, Phrases = new System.Collections.Generic.List<StoryPhrase> { new StoryPhrase { Name = id + "/Name", Phrase = id } } }).ToList();
         }
 
         /// <summary>The forest graph's node that lays Silvan (a quest's character: host/Missions.cs) as many times as its input says.</summary>

@@ -101,7 +101,7 @@ namespace Host
             Economy.Items(installer, ui);
             if (!isBase) Economy.Hub(installer);
             if (isBase) Base(scene, installer);
-            if (!isBase) StoryPlace();
+            if (!isBase) OpenerCutscene(scene);
             if (!isBase) TrainingCorner(scene, context, opener, installer);
             WindowButton(Get(installer, "selectLocationWindow"), "applyButton", "Play");
             PauseWindow(installer);

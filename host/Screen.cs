@@ -28,14 +28,16 @@ namespace Host
             var enemies = UnityEngine.Object.FindObjectsOfType<EnemyStateBehaviour>()
                 .Where(e => !(e.CurrentState?.Value is DeathStateAI) && e.StatsManager != null && e.StatsManager.Health.Value > 0)
                 .Select(e => $"{e.GetType().Name} {e.CurrentState?.Value?.Id ?? "-"} {N(e.StatsManager.Health.Value)}/{N(e.StatsManager.Health.MaxValue.Value)}");
-            return $"[f {Time.frameCount}] scene={SceneManager.GetActiveScene().name} windows=[{string.Join(", ", windows)}] {Player()} enemies=[{string.Join(", ", enemies)}]{Dialogue()}{Quests()}";
+            return $"[f {Time.frameCount}] scene={SceneManager.GetActiveScene().name} windows=[{string.Join(", ", windows)}] {Player()} enemies=[{string.Join(", ", enemies)}]{Dialogue()}{Quests()}{Cutscene()}";
         }
 
         /// <summary>The phrase that a shown dialogue bubble (a character's, the trainer's) writes, when one is shown.</summary>
         private static string Dialogue()
         {
             var shown = UnityEngine.Object.FindObjectsOfType<DialogueUI>().Where(d => d.gameObject.activeInHierarchy)
-                .Select(d => ((TMPro.TMP_Text)Scenes.Get(d, "phraseField")).text.Replace("\n", " / ")).ToList();
+                .Select(d => ((TMPro.TMP_Text)Scenes.Get(d, "phraseField")).text.Replace("\n", " / "))
+                .Concat(UnityEngine.Object.FindObjectsOfType<StoryDialoguesUIView>().Where(d => d.gameObject.activeInHierarchy) // a story dialogue's
+                    .Select(d => ((TMPro.TMP_Text)Scenes.Get(d, "phraseField")).text)).ToList();
             return shown.Count == 0 ? "" : $" dialogue=[{string.Join(", ", shown)}]";
         }
 
@@ -59,6 +61,13 @@ namespace Host
             var shown = UnityEngine.Object.FindObjectsOfType<QuestUIElement>().Where(q => q.gameObject.activeInHierarchy)
                 .OrderBy(q => q.transform.parent.name).Select(q => q.GetComponentInChildren<TMPro.TMP_Text>().text);
             return $" quests=[{string.Join(", ", shown)}]";
+        }
+
+        /// <summary>The cutscene shown, by its video's name.</summary>
+        private static string Cutscene()
+        {
+            var shown = UnityEngine.Object.FindObjectsOfType<global::Cutscene>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+            return shown == null ? "" : $" cutscene={((UnityEngine.Video.VideoPlayer)Scenes.Get(shown, "player")).clip?.name}";
         }
 
         private static string N(float v) => v.ToString("0.#", CultureInfo.InvariantCulture);

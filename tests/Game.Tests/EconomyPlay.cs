@@ -18,8 +18,7 @@ namespace Game.Tests
             Engine.Step(90); // the menu shown a moment (1.5 s) before a slot is chosen, as a player does
             Object.FindObjectOfType<SceneContext>().Container.Resolve<SavesWindowPresenter>().Open();
             Engine.Step(3);
-            Ui.Click(Object.FindObjectsOfType<SaveSlotUI>().Single(s => s.SlotId == 1).Button.gameObject);
-            Engine.Step(200);
+            PlayerPlay.ChooseSlot1();
             return Object.FindObjectOfType<SceneContext>().Container;
         }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using Managers;
 using Player;
 using StandIn;
+using UniRx;
 using UI.Windows;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -22,8 +23,7 @@ namespace Game.Tests
             settings.ChangeDefaultPlayer(settings.AvailablePlayers.Single(p => p.GetType().Name == playerClass));
             Object.FindObjectOfType<SceneContext>().Container.Resolve<SavesWindowPresenter>().Open();
             Engine.Step(3);
-            Ui.Click(Object.FindObjectsOfType<SaveSlotUI>().Single(s => s.SlotId == 1).Button.gameObject);
-            Engine.Step(200);
+            ChooseSlot1();
             Object.FindObjectOfType<SceneContext>().Container.Resolve<SelectLocationWindowPresenter>().Open();
             Engine.Step(5);
             Object.FindObjectOfType<SelectLocationWindow>().Play();
@@ -32,6 +32,27 @@ namespace Game.Tests
             foreach (var enemy in Object.FindObjectsOfType<EnemyStateBehaviour>().Where(e => e != Object.FindObjectOfType<Boar>())) enemy.gameObject.SetActive(false);
             Engine.Step(195);
             return Player;
+        }
+
+        /// <summary>Save slot 1 chosen in the open saves window: its game (a new one or the one saved there) in the hub; a new game's
+        /// opening cutscene skipped as a player does it (a press offers the skip, a second press skips it).</summary>
+        internal static void ChooseSlot1()
+        {
+            var opening = false;
+            ProjectContext.Instance.Container.Resolve<CutsceneManager>().onShowCutscene.Where(id => id == StoryKeyStorage.VideoKeys.FirstVideo).Subscribe(_ => opening = true);
+            Ui.Click(Object.FindObjectsOfType<SaveSlotUI>().Single(s => s.SlotId == 1).Button.gameObject);
+            Engine.Step(200);
+            if (opening) SkipCutscene();
+        }
+
+        /// <summary>The cutscene shown, skipped as a player does it: a press offers the skip, a second press skips it.</summary>
+        internal static void SkipCutscene()
+        {
+            var apply = ProjectContext.Instance.Container.Resolve<PlayerInput>().UI.Apply;
+            StandIn.Input.Tap(apply);
+            Engine.Step(60);
+            StandIn.Input.Tap(apply);
+            Engine.Step(5);
         }
 
         public static PlayerStateBehaviour Player => ProjectContext.Instance.Container.Resolve<PlayersManager>().Player;

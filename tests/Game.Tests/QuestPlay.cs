@@ -71,32 +71,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AStoryDialogueIsShownOnceAndNotAgainAfterASaveAndARestart()
-        {
-            var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.IO.Path.GetRandomFileName());
-            EconomyPlay.Hub(data);
-            PlayerPlay.Player.transform.position = Object.FindObjectOfType<StoryTrigger>().transform.position;
-            Engine.Step(3);
-            var view = Object.FindObjectsOfType<StoryDialoguesUIView>().Single(v => v.gameObject.activeInHierarchy);
-            for (int phrase = 0; phrase < 2; phrase++)
-            {
-                Engine.Step(200); // the phrase is written (2.8 s)
-                StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply);
-                Engine.Step(3);
-            }
-            Assert.False(view.gameObject.activeInHierarchy, string.Join("\n", Engine.Exceptions));
-            Project.Resolve<GameManager>().SaveAsync();
-            Engine.Step(5);
-
-            EconomyPlay.Hub(data); // slot 1 continues the saved game
-            StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply); // the camp's character chosen
-            Engine.Step(3);
-            PlayerPlay.Player.transform.position = Object.FindObjectOfType<StoryTrigger>().transform.position;
-            Engine.Step(3);
-            Assert.DoesNotContain(Object.FindObjectsOfType<StoryDialoguesUIView>(), v => v.gameObject.activeInHierarchy);
-        }
-
-        [Fact]
         public void ARunsPlayerStateIsSavedAndContinuedFromTheSlotAtTheNextStart()
         {
             var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.IO.Path.GetRandomFileName());

@@ -24,7 +24,7 @@ namespace Game.Tests
             Program.Boot(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
             var keys = Keyboard.Parse(new[]
             {
-                "20 click menuWindow/startGame", "40 click savesWindow/SaveSlot[1]/Button",
+                "20 click menuWindow/startGame", "40 click savesWindow/SaveSlot[1]/Button", "120 UI/Apply press", "160 UI/Apply press", // the opening cutscene skipped
                 "200 Player/Right 1", "228 Player/Right 0", "240 Player/Action press", "300 click applyButton",
             });
             Play(keys, 200);
