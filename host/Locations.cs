@@ -218,6 +218,7 @@ namespace Host
             Economy.Items(installer, ui);
             Economy.UpgradeWindows(installer);
             PauseWindow(installer);
+            SettingsControls(Get(installer, "settingsWindow"));
             // The full map's picture in the description window (a render texture asset in the prefab; its size is a guess).
             var fullMap = (UnityEngine.UI.RawImage)Get(Get(Get(installer, "descriptionWindow"), "fullMapWidget"), "fullMap");
             fullMap.texture = new Texture2D(256, 256);
