@@ -159,6 +159,72 @@ namespace Host
             }
             WindowPart(window, "autoAimToggle", typeof(UnityEngine.UI.Toggle));
             WindowButton(window, "backButton", null);
+            SettingsPanels(window);
+        }
+
+        /// <summary>
+        /// The settings window's panels: the display panel (a resolution element made for each screen mode, the full-screen and
+        /// v-sync toggles) and the input panel (a rebinding row for each button action of the Player map, on its keyboard-and-mouse
+        /// binding of the game's input actions; reset-all and back), each closed until the window's button opens it; the gamepad
+        /// scheme's and the language's panels, each a slider with the next and previous buttons.
+        /// </summary>
+        private static void SettingsPanels(object window)
+        {
+            WindowButton(window, "displaySettingsButton", null); // the window opens its panels itself
+            WindowButton(window, "inputSettingsButton", null);
+            var display = WindowPart(window, "displaySettingsWindow", GameType("Custom.DisplaySettingsWindow")).GetComponent(GameType("Custom.DisplaySettingsWindow"));
+            Set(display, "settingsWindow", window);
+            var content = WindowPart(display, "container", typeof(RectTransform));
+            WindowPart(display, "resolutionsScrollRect", typeof(UnityEngine.UI.ScrollRect)).GetComponent<UnityEngine.UI.ScrollRect>().content = (RectTransform)content.transform;
+            Set(display, "firstSelected", WindowPart(display, "fullScreenToggle", typeof(UnityEngine.UI.Toggle)));
+            WindowPart(display, "vSyncToggle", typeof(UnityEngine.UI.Toggle));
+            var element = Engine.Prefab("Resolution", GameType("UI.Elements.UIResolutionElement"));
+            WindowPart(element.GetComponent(GameType("UI.Elements.UIResolutionElement")), "text", typeof(TMPro.TextMeshProUGUI));
+            Set(display, "resolutionElementPrefab", Engine.Load(element).GetComponent(GameType("UI.Elements.UIResolutionElement")));
+            display.gameObject.SetActive(false);
+
+            var input = WindowPart(window, "inputSettingsWindow", GameType("Custom.InputSettingsWindow")).GetComponent(GameType("Custom.InputSettingsWindow"));
+            Set(input, "settingsWindow", window);
+            WindowButton(input, "resetAllButton", null);
+            WindowButton(input, "backButton", null);
+            var rows = WindowPart(input, "buttonsContainer", typeof(RectTransform));
+            WithProjectInput(playerInput =>
+            {
+                foreach (var action in playerInput.Player.Get().actions.Where(a => a.type == UnityEngine.InputSystem.InputActionType.Button))
+                {
+                    var row = AsAsset(() => Child(rows, action.name, typeof(UnityEngine.InputSystem.Samples.RebindUI.RebindActionUI)));
+                    var rebind = row.GetComponent<UnityEngine.InputSystem.Samples.RebindUI.RebindActionUI>();
+                    rebind.actionReference = UnityEngine.InputSystem.InputActionReference.Create(action);
+                    rebind.bindingId = action.bindings.First(b => b.groups == "Keyboard and mouse").id.ToString();
+                    if (rows.transform.childCount == 1) Set(input, "firstSelected", row);
+                }
+            });
+            input.gameObject.SetActive(false);
+
+            foreach (var (panel, view, next, previous) in new[] { ("GamepadPanel", "gamepadView", "nextGamepad", "prevGamepad"), ("LanguagePanel", "languageView", "nextLanguage", "prevLanguage") })
+            {
+                var part = WindowPart(window, panel, GameType(panel)).GetComponent(GameType(panel));
+                if (panel == "GamepadPanel") Set(part, "settingsWindow", window);
+                WindowPart(part, view, typeof(TMPro.TextMeshProUGUI));
+                WindowPart(part, "slider", typeof(UnityEngine.UI.Slider)).GetComponent<UnityEngine.UI.Slider>().wholeNumbers = true;
+                WindowButton(part, next, null);
+                WindowButton(part, previous, null);
+            }
+        }
+
+        /// <summary>Acts with the game's input actions (the project context's PlayerInput, which the scene file's action references
+        /// name): at once in a scene loaded after the project context is made, else as the scene becomes active, just before its
+        /// scene context makes the project context.</summary>
+        private static void WithProjectInput(Action<PlayerInput> act)
+        {
+            if (ProjectContext.HasInstance) { act(ProjectContext.Instance.Container.Resolve<PlayerInput>()); return; }
+            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.Scene> once = null;
+            once = (_, __) =>
+            {
+                UnityEngine.SceneManagement.SceneManager.activeSceneChanged -= once;
+                act(ProjectContext.Instance.Container.Resolve<PlayerInput>());
+            };
+            UnityEngine.SceneManagement.SceneManager.activeSceneChanged += once;
         }
 
         /// <summary>A trigger the player walks into: a box collider of the given size on the object.</summary>
