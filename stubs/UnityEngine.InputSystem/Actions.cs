@@ -39,8 +39,18 @@ namespace UnityEngine.InputSystem
         static InputAction()
         {
             Engine.EndOfFrame += () => endedFrame = Time.frameCount;
-            Engine.Resetting += () => endedFrame = 0;
+            Engine.Resetting += () => { endedFrame = 0; initialChecks.Clear(); };
+            // Unity's initial state check: in the update after it is enabled, a value action whose control is actuated performs.
+            // Of the controls here only the mouse's position is: the pointer rests right of the screen's centre (a guess), where the player faces.
+            Engine.Updated += () =>
+            {
+                foreach (var a in initialChecks.Where(a => a.enabled && a.currentPhase == InputActionPhase.Waiting).ToList())
+                    StandIn.Input.SetValue(a, new Vector2(Screen.width * 0.75f, Screen.height / 2f));
+                initialChecks.Clear();
+            };
         }
+
+        private static readonly List<InputAction> initialChecks = new List<InputAction>();
 
         /// <summary>The frame an input belongs to: the current one, or the next one when it comes between frames.</summary>
         internal static int Frame => endedFrame == Time.frameCount ? Time.frameCount + 1 : Time.frameCount;
@@ -88,7 +98,11 @@ namespace UnityEngine.InputSystem
 
         internal void SetBinding(int index, InputBinding b) => bindingList[index] = b;
 
-        public void Enable() => enabled = true;
+        public void Enable()
+        {
+            if (!enabled && type == InputActionType.Value && bindingList.Any(b => b.effectivePath == "<Mouse>/position")) initialChecks.Add(this);
+            enabled = true;
+        }
 
         public void Disable()
         {

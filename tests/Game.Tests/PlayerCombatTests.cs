@@ -29,7 +29,7 @@ namespace Game.Tests
         public void AChargedSwingHurtsAnEnemyInFront()
         {
             var player = PlayerPlay.ToForest("Warrior");
-            var enemy = PlayerPlay.EnemyAhead(1f);
+            var enemy = PlayerPlay.EnemyAhead(2.5f); // far enough that the boar's charge comes in as the swing is charged
             PlayerPlay.Hold("Player/Attack", 40);
             StandIn.Engine.Step(40);
             Assert.True(enemy.StatsManager.Health.Value < enemy.StatsManager.Health.MaxValue.Value);
