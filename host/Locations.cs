@@ -179,6 +179,7 @@ namespace Host
             if (scene == "ForestGeneration") QuestPlaces(graph); // the side quest's NPC
             SideQuestPlaces(scene, graph);
             if (scene == "CastleGeneration") graph.Place("Chests Count", Economy.Chest()); // the castle's rooms without a point of interest
+            TrapPlaces(scene, graph); // the region's traps, at the cells of the "Traps Percent" input
             foreach (var output in forest ? new[] { "Camp Enemies", "Mini Bosses" } : new[] { "Human Enemies", "Ground" }) graph.OutputParameters.Add(output);
             var component = map.GetComponent(GameType(manager));
             foreach (var (field, classes) in enemies) Set(component, field, Enemies(classes));

@@ -1,7 +1,8 @@
 // Stand-in for Insane Scatterbrain's Script Graph / Map Graph (the procedural map generator), plain: its graphs are
 // editor data that this project doesn't hold, so a graph knows only the names of the input and output parameters given
 // to it, and a run computes each declared output from the inputs that were set, in the plainest way: a room's points
-// (Players, Exits and the point sets such as Enemies or Chests); a graph's prefab-placing node lays its prefab at random cells, as many as its count input says.
+// (Players, Exits and the point sets such as Enemies or Chests); a graph's prefab-placing node lays its prefab (or one of its prefab set's at each
+// cell) at random cells, as many as its count input says (or its percent input's share of the room's cells), drawn from the graph's own random source.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,13 +27,14 @@ namespace InsaneScatterbrain.ScriptGraph
     {
         public ScriptGraphParameters InputParameters { get; } = new ScriptGraphParameters();
         public ScriptGraphParameters OutputParameters { get; } = new ScriptGraphParameters();
-        internal Dictionary<string, GameObject> Placed { get; } = new Dictionary<string, GameObject>();
+        internal Dictionary<string, GameObject[]> Placed { get; } = new Dictionary<string, GameObject[]>();
 
-        /// <summary>A prefab-placing node (editor data): the graph lays the prefab as many times as the count input says.</summary>
-        public void Place(string countInput, GameObject prefab)
+        /// <summary>A prefab-placing node (editor data): the graph lays the prefab (or one of the set, drawn at each cell) as many
+        /// times as the count input says, or at the percent input's share of the room's cells.</summary>
+        public void Place(string countInput, params GameObject[] prefabs)
         {
             InputParameters.Add(countInput);
-            Placed[countInput] = prefab;
+            Placed[countInput] = prefabs;
         }
     }
 
@@ -52,6 +54,12 @@ namespace InsaneScatterbrain.ScriptGraph
         private readonly Dictionary<string, object> inputs = new Dictionary<string, object>();
 
         public event Action<IReadOnlyDictionary<string, object>> OnProcessed;
+
+        /// <summary>The prefab-placing nodes' random source: the graph's own (it draws nothing from UnityEngine.Random), the same seed
+        /// after each reset of the engine, so that runs repeat; a seed other than UnityEngine.Random's, whose draws give the points.</summary>
+        private static System.Random placing = new System.Random(PlacingSeed);
+        private const int PlacingSeed = 271828;
+        static ScriptGraphRunner() => StandIn.Engine.Resetting += () => placing = new System.Random(PlacingSeed);
 
         public ScriptGraphGraph Graph
         {
@@ -78,8 +86,8 @@ namespace InsaneScatterbrain.ScriptGraph
         {
             foreach (var placed in Graph.Placed)
                 if (inputs.TryGetValue(placed.Key, out var count))
-                    foreach (var cell in Cells(Convert.ToInt32(count)))
-                        Instantiate(placed.Value, new Vector3(cell.x, cell.y), Quaternion.identity, transform);
+                    foreach (var cell in Cells(placed.Key.EndsWith(" Percent") ? Share(count) : Convert.ToInt32(count), placing))
+                        Instantiate(placed.Value[placing.Next(placed.Value.Length)], new Vector3(cell.x, cell.y), Quaternion.identity, transform);
             OnProcessed?.Invoke(Graph.OutputParameters.Names.ToDictionary(name => name, Output));
         }
 
@@ -113,21 +121,29 @@ namespace InsaneScatterbrain.ScriptGraph
         /// of the room's cells; one where the graph has neither.</summary>
         private Vector2Int[] Points(string name)
         {
-            var size = (Vector2Int)inputs["Size"];
             return Cells(inputs.TryGetValue(name + " Count", out var n) ? Convert.ToInt32(n)
-                : inputs.TryGetValue(name + " Percent", out var p) ? Mathf.RoundToInt(size.x * size.y * Convert.ToSingle(p) / 100f)
+                : inputs.TryGetValue(name + " Percent", out var p) ? Share(p)
                 : 1);
         }
 
-        /// <summary>Distinct random cells of the room, as many as asked (at most all of them).</summary>
-        private Vector2Int[] Cells(int count)
+        /// <summary>A percent input's share of the room's cells.</summary>
+        private int Share(object percent)
+        {
+            var size = (Vector2Int)inputs["Size"];
+            return Mathf.RoundToInt(size.x * size.y * Convert.ToSingle(percent) / 100f);
+        }
+
+        /// <summary>Distinct random cells of the room, as many as asked (at most all of them), drawn from UnityEngine.Random or the
+        /// source given.</summary>
+        private Vector2Int[] Cells(int count, System.Random random = null)
         {
             var size = (Vector2Int)inputs["Size"];
             int cells = size.x * size.y;
             var points = new List<Vector2Int>();
             while (points.Count < Mathf.Min(count, cells))
             {
-                var point = new Vector2Int(UnityEngine.Random.Range(0, size.x), UnityEngine.Random.Range(0, size.y));
+                var point = random == null ? new Vector2Int(UnityEngine.Random.Range(0, size.x), UnityEngine.Random.Range(0, size.y))
+                    : new Vector2Int(random.Next(size.x), random.Next(size.y));
                 if (!points.Contains(point)) points.Add(point);
             }
             return points.ToArray();

@@ -11,10 +11,12 @@ namespace Game.Tests
     /// <summary>The forest's first room's enemies as the host makes them: they chase and hit the player, and die into loot.</summary>
     public class EnemyPlay
     {
-        /// <summary>A run's first forest room with its player; the room's first boar is put the given distance right of the player.</summary>
+        /// <summary>A run's first forest room with its player, its traps put away; the room's first boar is put the given distance
+        /// right of the player.</summary>
         private static (PlayerStateBehaviour player, Boar boar) ForestRoom(float distance)
         {
             var player = Location("ForestGeneration");
+            TrapPlay.PutAway();
             var boar = Object.FindObjectOfType<MapGraphManager>().Enemies.OfType<Boar>().First();
             boar.transform.position = player.transform.position + Vector3.right * distance;
             return (player, boar);

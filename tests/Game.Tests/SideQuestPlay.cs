@@ -31,8 +31,8 @@ namespace Game.Tests
 
         private static MapRoom[] QuestRooms => Project.Resolve<MapData>().Rooms.Where(r => r.IsQuestRoom).ToArray();
 
-        /// <summary>The player goes into the room through a door, as a location exit takes it; the room's enemies are put away (the
-        /// quests' own stay), and the player stands off the door a second.</summary>
+        /// <summary>The player goes into the room through a door, as a location exit takes it; the room's enemies and traps are put
+        /// away (the quests' own enemies stay), and the player stands off the door a second.</summary>
         private static PlayerStateBehaviour Enter(MapRoom room)
         {
             var map = Project.Resolve<MapData>();
@@ -46,6 +46,7 @@ namespace Game.Tests
             }
             foreach (var enemy in Object.FindObjectsOfType<EnemyStateBehaviour>().Where(e => !e.GetComponent<TugarinsPechenegGhost>()))
                 enemy.gameObject.SetActive(false);
+            TrapPlay.PutAway();
             PlayerPlay.Player.transform.position = new Vector3(10f, 10f);
             Engine.Step(60); // a blow taken as the room came up wears off
             return PlayerPlay.Player;
