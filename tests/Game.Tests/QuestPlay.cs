@@ -50,6 +50,7 @@ namespace Game.Tests
                 Engine.Step(200);
             }
             var player = PlayerPlay.Player;
+            TrapPlay.PutAway();
             player.transform.position = new Vector3(10f, 10f); // off the door the player came in by
             Assert.True(quest.ResettableQuestData.IsStarted, string.Join("\n", Engine.Exceptions));
             var silvan = Object.FindObjectsOfType<QuestableSilvan>().Single(s => s.gameObject.activeInHierarchy);
