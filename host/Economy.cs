@@ -50,6 +50,9 @@ namespace Host
             runes.runeSettings = effects.Select(t => new ScrObj.RuneSettings.RuneData { EffectType = new TypeReference(t), Key = t.Name }).ToList();
             runes.defaultRuneTypes = effects.Select(t => new TypeReference(t)).ToList();
             ((ScrObj.EffectsSettings)Get(projectInstaller, "effectsSettings")).Datas.OfType<Effects.Concrete.FireEffect.FireData>().Single().ChangeValuesFromFactory(5f, 2f, 3f);
+            // Each talent's name key: its class's name and "/Name" (a talent's view is found by its name).
+            foreach (var talent in ((Storages.TalentStorage)Get(projectInstaller, "talentStorage")).EditorSettings)
+                talent.LocalizatonKeyName = talent.GetType().DeclaringType.Name + "/Name";
             // The hub stone's drop-chance blessings: each adds 5 to its chance (a percent, as the enemies' drops read it).
             var blessings = (BlessingStorage)Get(projectInstaller, "blessingStorage");
             foreach (var chance in blessings.Settings.Values.Where(b => b.GetType().GetField("DropChence") != null))
@@ -162,14 +165,16 @@ namespace Host
                 elements.transform.SetParent(board.transform, false);
                 Set(board, "elementsContainer", elements.transform);
                 // The upgrade tree window's line prefab (its lock button, a button the window applies, and its talents' container)
-                // and talent view prefab, saved active, and the lines' container in the window.
+                // and talent view prefab (a button too), saved active, and the lines' container in the window.
                 var tree = (Component)Get(hubInstaller, "upgradeTreeWindow");
                 var lines = new GameObject("Lines", typeof(RectTransform));
                 lines.transform.SetParent(tree.transform, false);
                 Set(tree, "container", lines.transform);
                 var line = (Component)Get(tree, "line");
                 line.gameObject.SetActive(true);
-                ((Component)Get(tree, "view")).gameObject.SetActive(true);
+                var view = (Component)Get(tree, "view");
+                view.gameObject.SetActive(true);
+                Engine.Load(view.gameObject.AddComponent<UnityEngine.UI.Button>()); // the window's Apply chooses a selected view's talent
                 var lockButton = new GameObject("Lock", typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(TalentLineLock));
                 lockButton.transform.SetParent(line.transform, false);
                 Set(lockButton.GetComponent<TalentLineLock>(), "line", line);

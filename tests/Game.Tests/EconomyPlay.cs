@@ -246,6 +246,31 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void ABoughtTalentChosenWithApplyActsOnThePlayerAndIsKeptAfterARestart()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+            Hub(data);
+            var ui = ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI;
+            ProjectContext.Instance.Container.Resolve<Architecture.GameManager>().Exp.Value = 700;
+            var health = Player.StatsManagerPlayer.Health.MaxValue.Value;
+
+            ActOn(Object.FindObjectOfType<Custom.UpgradeTree>());
+            var view = Object.FindObjectsOfType<TalentView>().Single(v => v.Settings is Talents.MaxHPTalent.Settings);
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(view.gameObject);
+            StandIn.Input.Tap(ui.Additional); // bought: level 1
+            Engine.Step(3);
+            StandIn.Input.Tap(ui.Apply); // chosen
+            Engine.Step(3);
+            StandIn.Input.Tap(ui.Close);
+            Engine.Step(3);
+
+            Assert.Equal(health + 10, Player.StatsManagerPlayer.Health.MaxValue.Value); // its 10 a level
+            Hub(data); // slot 1 continues the saved game
+            var preset = ProjectContext.Instance.Container.Resolve<TalentManager>().TalentData.CharactersPresets[Player.GetType()];
+            Assert.Contains(view.Settings.Name, preset);
+        }
+
+        [Fact]
         public void AFireRuneSetIntoTheWeaponBurnsTheEnemyItHits()
         {
             var player = PlayerPlay.ToForest("Warrior");
