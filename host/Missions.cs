@@ -56,8 +56,9 @@ namespace Host
         }
 
         /// <summary>The other stages' side quests, each in its region's generation: the forest's second stage (the first holds Silvan)
-        /// the brownies to catch and the forge's stones to light, two rooms each; the swamp's first the mermaid, who asks for an
-        /// artifact; the wasteland's first the firebird's grains to catch, Tugarin's ghost to lay and Viy's lever to pull in time.
+        /// the brownies to catch and the forge's stones to light, two rooms each, and Sirin's cage opened with the keys that two rooms'
+        /// human enemies drop; the swamp's first the mermaid, who asks for an artifact, Kikimora, who exchanges two, and Polkan, whose
+        /// waves are to be fought; the wasteland's first the firebird's grains to catch, Tugarin's ghost to lay and Viy's lever to pull in time.
         /// A quest's map input names what its stage's graph lays.</summary>
         private static void SideQuests(QuestStorage storage)
         {
@@ -82,9 +83,26 @@ namespace Host
             tugarin.MapGraphInputId = "Tugarin";
             tugarin.GhostCountRequested = 1;
             ((HelpViyQuest.Settings)storage.GetSettings(typeof(HelpViyQuest))).Timer = 60;
+            var polkan = (DefendPolkanQuest.Settings)storage.GetSettings(typeof(DefendPolkanQuest));
+            polkan.MapGraphInputId = "Polkan";
+            polkan.Requested = 2; // waves
+            polkan.EnemiesInWaveCount = 2;
+            polkan.EnemyPrefabs = (EnemyStateBehaviour[])Enemies("Slug", "Mole"); // the swamp's that come up out of their coming state on their own
+            polkan.Radius = 6f;
+            polkan.SafeRadius = 2f;
+            polkan.WaveDelay = 30f;
+            var kikimora = (ExchangeWithKikimoraQuest.Settings)storage.GetSettings(typeof(ExchangeWithKikimoraQuest));
+            kikimora.MapGraphInputId = "Kikimora";
+            kikimora.Requested = 1;
+            kikimora.ArtifactsCount = 2;
+            var sirin = (RescueSirinQuest.Settings)storage.GetSettings(typeof(RescueSirinQuest));
+            sirin.MapGraphInputId = "Sirin Gate";
+            sirin.Requested = 1;
+            sirin.RequestedKeys = 2;
+            sirin.QuestableKey = AsAsset(() => Engine.Load(SirinsKey())).GetComponent<QuestableKey>();
             storage.QuestSettingAssets = storage.QuestSettingAssets
-                .Append(SideQuestSet(GameStage.Forest2, "ForestGeneration", typeof(CatchBrowniesQuest), typeof(IgniteForgeQuest)))
-                .Append(SideQuestSet(GameStage.Swamp1, "SwampGeneration", typeof(MermaidHolyWaterQuest)))
+                .Append(SideQuestSet(GameStage.Forest2, "ForestGeneration", typeof(CatchBrowniesQuest), typeof(IgniteForgeQuest), typeof(RescueSirinQuest)))
+                .Append(SideQuestSet(GameStage.Swamp1, "SwampGeneration", typeof(MermaidHolyWaterQuest), typeof(ExchangeWithKikimoraQuest), typeof(DefendPolkanQuest)))
                 .Append(SideQuestSet(GameStage.Wasteland1, "WastelandGeneration", typeof(CatchGrainsQuest), typeof(HelpTugarinQuest), typeof(HelpViyQuest)))
                 .ToArray();
         }
@@ -107,8 +125,14 @@ namespace Host
                 {
                     graph.Place("Brownie", Brownie());
                     graph.Place("Stone", Stone());
+                    graph.Place("Sirin Gate", Engine.Load(Npc("Sirin Gate", typeof(SirinGate))));
                 }
-                if (scene == "SwampGeneration") graph.Place("Mermaid", Engine.Load(Npc("Mermaid", typeof(QuestableMermaid))));
+                if (scene == "SwampGeneration")
+                {
+                    graph.Place("Mermaid", Engine.Load(Npc("Mermaid", typeof(QuestableMermaid))));
+                    graph.Place("Kikimora", Engine.Load(Npc("Kikimora", typeof(QuestableKikimora))));
+                    graph.Place("Polkan", Polkan());
+                }
                 if (scene == "WastelandGeneration")
                 {
                     graph.Place("Sirin", Sirin());
@@ -131,6 +155,35 @@ namespace Host
             Set(component, "runTrigger", CircleTrigger(brownie, "Run Trigger", 3f));
             Set(component, "catchTrigger", CircleTrigger(brownie, "Catch Trigger", 0.5f));
             return Engine.Load(brownie);
+        }
+
+        /// <summary>Polkan stuck in the swamp: his two looks (in the swamp, free) as children, and the ground around him that his waves'
+        /// enemies come up on: eight 1 x 1 triggers on the Environment layer tagged Respawn, 4 units around him.</summary>
+        private static GameObject Polkan()
+        {
+            var polkan = Npc("Polkan", typeof(QuestablePolkan));
+            var component = polkan.GetComponent<QuestablePolkan>();
+            Set(component, "<QuestType>k__BackingField", new TypeReferences.TypeReference(typeof(DefendPolkanQuest)));
+            Set(component, "polkanInSwamp", Child(polkan, "In Swamp"));
+            Set(component, "polkanFree", Child(polkan, "Free"));
+            for (int i = 0; i < 8; i++)
+            {
+                var tile = Child(polkan, "Ground " + i);
+                tile.transform.localPosition = Quaternion.Euler(0f, 0f, i * 45f) * Vector3.right * 4f;
+                tile.layer = LayerMask.NameToLayer("Environment");
+                tile.tag = "Respawn";
+                Trigger(tile, 1f);
+            }
+            return Engine.Load(polkan);
+        }
+
+        /// <summary>A key to Sirin's cage, dropped where a quest room's last human enemy dies: a 1 x 1 trigger the player acts on, with a
+        /// body (linear drag 5, as the loot's) that its drop pushes.</summary>
+        private static GameObject SirinsKey()
+        {
+            var key = Npc("Key", typeof(QuestableKey), typeof(Rigidbody2D));
+            key.GetComponent<Rigidbody2D>().drag = 5f;
+            return key;
         }
 
         /// <summary>A forge's stone: a 1 x 1 collider that the player's blows hit (a fire rune's blow lights it).</summary>

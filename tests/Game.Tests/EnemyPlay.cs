@@ -31,7 +31,7 @@ namespace Game.Tests
         }
 
         /// <summary>The player hits the enemy until its health is down to the value given (a hundred hits at most).</summary>
-        private static void Hit(PlayerStateBehaviour player, EnemyStateBehaviour enemy, float health)
+        internal static void Hit(PlayerStateBehaviour player, EnemyStateBehaviour enemy, float health)
         {
             for (int i = 0; i < 100 && enemy.StatsManager.Health.Value > health; i++)
             {

@@ -157,5 +157,66 @@ namespace Game.Tests
             Engine.Step(10 * 60); // his thanks
             AssertCompletedForAmber<HelpTugarinQuest>();
         }
+
+        [Fact]
+        public void PolkansWavesAreKilledAroundHimAndHeIsFree()
+        {
+            SideQuest<DefendPolkanQuest>(GameStage.Swamp1, "SwampGeneration");
+            var player = Enter(QuestRooms.Single());
+            var polkan = Laid<QuestablePolkan>();
+            QuestPlay.ActOn(polkan);
+            Engine.Step(9 * 60); // his plea; the first wave comes a second later
+            for (int wave = 0; wave < 2; wave++)
+            {
+                Engine.Step(90);
+                var enemies = polkan.GetComponentsInChildren<EnemyStateBehaviour>().Where(e => e.StatsManager.Health.Value > 0).ToArray();
+                Assert.Equal(2, enemies.Length);
+                Assert.All(enemies, e => Assert.InRange(Vector3.Distance(e.transform.position, polkan.transform.position), 2f, 6f));
+                foreach (var enemy in enemies) EnemyPlay.Hit(player, enemy, 0f);
+            }
+            Engine.Step(10 * 60); // his thanks
+            AssertCompletedForAmber<DefendPolkanQuest>();
+        }
+
+        [Fact]
+        public void KikimoraExchangesThePlayersTwoArtifactsForTwoOthers()
+        {
+            SideQuest<ExchangeWithKikimoraQuest>(GameStage.Swamp1, "SwampGeneration");
+            var player = Enter(QuestRooms.Single());
+            var scene = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.activeInHierarchy).Container;
+            var given = new[] { nameof(Buffs.DamageByMaxHealthBuff), nameof(HealOnChangeRoomBuff) };
+            foreach (var id in given) QuestPlay.ActOn(scene.Resolve<ArtifactItem.Factory>().Create(Project.Resolve<ResourcesManager>().Artifacts[id]));
+            QuestPlay.ActOn(Laid<QuestableKikimora>());
+            Engine.Step(9 * 60); // her words: the ask window opens
+            StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply); // yes
+            Engine.Step(10 * 60); // her thanks
+            Assert.Equal(2, player.ArtifactManager.Improvements.Count);
+            Assert.DoesNotContain(player.ArtifactManager.Improvements, a => given.Contains(a.ResourceId));
+            AssertCompletedForAmber<ExchangeWithKikimoraQuest>();
+        }
+
+        [Fact]
+        public void SirinsCageOpensWithTheKeysThatTheOtherQuestRoomsHumanEnemiesDrop()
+        {
+            var quest = SideQuest<RescueSirinQuest>(GameStage.Forest2, "ForestGeneration");
+            var rooms = QuestRooms;
+            Enter(rooms[0]);
+            QuestPlay.ActOn(Laid<SirinGate>());
+            Engine.Step(9 * 60); // her plea
+            foreach (var room in rooms.Skip(1))
+            {
+                var player = Enter(room);
+                var humans = player.MapGraphManager.HumanEnemies.ToArray();
+                Assert.NotEmpty(humans);
+                foreach (var enemy in humans) { enemy.gameObject.SetActive(true); EnemyPlay.Hit(player, enemy, 0f); }
+                Engine.Step(30);
+                QuestPlay.ActOn(Laid<QuestableKey>());
+            }
+            Assert.Equal(2, quest.ResettableQuestData.FoundKeys);
+            Enter(rooms[0]); // back to her cage
+            QuestPlay.ActOn(Laid<SirinGate>());
+            Engine.Step(10 * 60); // her thanks
+            AssertCompletedForAmber<RescueSirinQuest>();
+        }
     }
 }

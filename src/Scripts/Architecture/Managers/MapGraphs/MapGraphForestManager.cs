@@ -82,6 +82,7 @@ public class MapGraphForestManager : MapGraphManager
                     new Vector3(position.x, position.y),
                     stateBehaviour => stateBehaviour.IdleStateDefault
                 );
+                AddHumanEnemy(entry);
                 AddEnemy(entry);
             });
         miniBosses
