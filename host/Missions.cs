@@ -83,6 +83,7 @@ namespace Host
             tugarin.MapGraphInputId = "Tugarin";
             tugarin.GhostCountRequested = 1;
             ((HelpViyQuest.Settings)storage.GetSettings(typeof(HelpViyQuest))).Timer = 60;
+            ((YagaHealthQuest.Settings)storage.GetSettings(typeof(YagaHealthQuest))).HealthCount = 20; // the blood she asks for
             var polkan = (DefendPolkanQuest.Settings)storage.GetSettings(typeof(DefendPolkanQuest));
             polkan.MapGraphInputId = "Polkan";
             polkan.Requested = 2; // waves

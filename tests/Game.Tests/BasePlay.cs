@@ -85,5 +85,26 @@ namespace Game.Tests
             var rune = Object.FindObjectOfType<RunesPlace>().GetComponentInChildren<Modifiers.Runes.RuneView>();
             Assert.True(rune != null, string.Join("\n", Engine.Exceptions));
         }
+
+        [Fact]
+        public void YagaRefusesAPlayerWithTooLittleHealthAndTakesTheBloodSheAsksFor()
+        {
+            EconomyPlay.Hub();
+            var player = ToBase("SwampBase");
+            var yaga = Object.FindObjectOfType<QuestableYaga>();
+            var health = player.StatsManagerPlayer.Health;
+
+            health.ChangeTo(20f, true); // no more than she asks for
+            EconomyPlay.ActOn(yaga);
+            Assert.DoesNotContain(Object.FindObjectsOfType<AskWindow>(), w => w.IsOpened);
+            Engine.Step(9 * 60); // her words on too little blood
+
+            health.ChangeTo(health.MaxValue.Value, true);
+            EconomyPlay.ActOn(yaga);
+            StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply); // yes
+            Engine.Step(3);
+            Assert.Equal(health.MaxValue.Value - 20f, health.Value);
+            Assert.True(Project.Resolve<Quests.QuestManager>().QuestIsCompleted(typeof(YagaHealthQuest)), string.Join("\n", Engine.Exceptions));
+        }
     }
 }
