@@ -28,6 +28,11 @@ namespace Host
                 return (object)Artifact(buff.Name, action ? ArtifactItem.ItemRarity.Active : rarities[passive++ % rarities.Length], action, buff);
             }).ToArray();
             AddressableCatalog.Register("artifacts", artifacts);
+            // The old artifacts' prefabs that their buffs place (Addressables' "artifactsOld" label): the fire totem, named by its key,
+            // shooting from its "Attack Point" child.
+            var totem = Engine.Prefab(nameof(ArtifactKeyStorage.FireTotem_Action), typeof(FireTotemArtifact));
+            AsAsset(() => Child(totem, "Attack Point"));
+            AddressableCatalog.Register("artifactsOld", Engine.Load(totem));
 
             // Each achievement's outputs: named after its class (a number after the first), reached once (where the asset left
             // the goal at 0), each giving 10 reputation.

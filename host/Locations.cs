@@ -201,6 +201,7 @@ namespace Host
             var navMesh = Root(scene, "NavMesh", typeof(NavMeshSurface2d).FullName, "NavMeshManager");
             if (navMesh != null) Child(navMesh, "Clamp", typeof(PolygonCollider2D), typeof(EdgeCollider2D));
             Root(scene, "WavesManager", "WavesManager");
+            Root(scene, "Visit Location", "Analytics.VisitLocation"); // reports the visited location
             Root(scene, "Localization", typeof(Lean.Localization.LeanLocalization).FullName); // compiles its phrases as the room is shown again
             // The points that enemies run to or come from, around the player whom the container follows (eight at 8 units: guesses).
             var spawnPoints = Root(scene, "SpawnPoints", "SpawnPointsContainer");

@@ -217,7 +217,8 @@ namespace Host
         }
 
         /// <summary>A scene pool's prefab dressed with what its code reads: the flying text's RectTransform; the auto-bow's and the
-        /// power shot's arrows' body, graphics ("GFX", the first child) and AudioContainer, the power shot's trigger.</summary>
+        /// power shot's arrows' body, graphics ("GFX", the first child) and AudioContainer, the power shot's trigger; the coin and
+        /// experience loot's magnet (FollowedLoot); the iron trap's parts; the effect spark's spheres.</summary>
         public static void DressPooled(GameObject prefab)
         {
             AsAsset(() =>
@@ -236,7 +237,51 @@ namespace Host
                     collider.GetComponent<CircleCollider2D>().isTrigger = true;
                     Set(powerShot, "collider", collider);
                 }
+                if (prefab.GetComponent<ScoreLoot>() != null || prefab.GetComponent<Projectiles.ExpLoot>() != null) prefab.AddComponent<FollowedLoot>();
+                if (prefab.GetComponent<IronTrap>() != null) IronTrap(prefab.GetComponent<IronTrap>());
+                if (prefab.GetComponent<Effects.EffectSpark>() != null) EffectSpheres(prefab.GetComponent<Effects.EffectSpark>());
             });
+        }
+
+        /// <summary>The iron trap: a 1 x 1 trigger that slams what steps on it, its graphics ("GFX", the first child, with its animator,
+        /// sorting group and twinkle) and its taker, a 1 x 1 trigger child (HighlightedTrap) that a player with TakeTrapBuff acts on,
+        /// showing the trap's hint of the action key.</summary>
+        private static void IronTrap(IronTrap trap)
+        {
+            Trigger(trap.gameObject, 1f);
+            var gfx = Child(trap.gameObject, "GFX", typeof(SpriteRenderer), typeof(Animator), typeof(UnityEngine.Rendering.SortingGroup), typeof(TwinklingSpriteEffect));
+            Set(trap, "gfxTransform", gfx.transform);
+            var taker = Child(trap.gameObject, "Taker", typeof(IronTrapTaker), typeof(HighlightedTrap));
+            Trigger(taker, 1f);
+            Set(taker.GetComponent<IronTrapTaker>(), "trigger", taker.GetComponent<HighlightedTrap>());
+            Set(taker.GetComponent<IronTrapTaker>(), "trap", trap);
+            Set(taker.GetComponent<IronTrapTaker>(), "gfx", gfx.GetComponent<SpriteRenderer>());
+            Set(trap, "trapTaker", taker.GetComponent<IronTrapTaker>());
+            var hint = Child(trap.gameObject, "Hint", typeof(TrapButtonHint)).GetComponent<TrapButtonHint>();
+            Set(hint, "selectedInputAction", "Player/Action");
+            Set(trap, "hint", hint);
+            Set(taker.GetComponent<IronTrapTaker>(), "buttonHint", hint);
+        }
+
+        /// <summary>The effect spark's spheres: for each effect that spawns one (burning, curse, knockback, bleeding, slowdown) a child
+        /// sphere, saved inactive, with its body and trigger.</summary>
+        private static void EffectSpheres(Effects.EffectSpark spark)
+        {
+            var settings = (System.Collections.IList)Activator.CreateInstance(spark.GetType().GetField("particleSystems", BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
+            Set(spark, "particleSystems", settings);
+            var setting = settings.GetType().GetGenericArguments()[0];
+            foreach (var effect in new[] { typeof(Effects.Concrete.FireEffect), typeof(Effects.Concrete.CurseEffect), typeof(Effects.Concrete.KnockbackEffect),
+                         typeof(Effects.Concrete.BleedingEffect), typeof(Effects.Concrete.SlowdownEffect) })
+            {
+                var sphere = Child(spark.gameObject, effect.Name + " Sphere", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(Effects.EffectSphere));
+                sphere.GetComponent<CircleCollider2D>().isTrigger = true;
+                Set(sphere.GetComponent<Effects.EffectSphere>(), "effectSpark", spark);
+                sphere.SetActive(false);
+                var entry = Activator.CreateInstance(setting, true);
+                Set(entry, "EffectType", new TypeReferences.TypeReference(effect));
+                Set(entry, "EffectSphere", sphere.GetComponent<Effects.EffectSphere>());
+                settings.Add(entry);
+            }
         }
 
         /// <summary>The effects' settings as its editor OnValidate fills them: one data of each effect's own kind, with its defaults.</summary>

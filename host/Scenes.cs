@@ -347,7 +347,7 @@ namespace Host
             // the effects' own pools: the project's EffectFactory makes the effects
             "Effects.EffectSpark", "Effects.EffectParticle", "Custom.CurseExplosionParticles", "DamageText",
             // the buffs' own pools (the potions' text, the artifacts' effects): the project's BuffFactory makes the buffs
-            "PotionText", "ExplosionVFX", "FireBallAxle", "GhostEffect", "InvulnerabilityVFX", "IronTrap", "KoshcheiSwordArtifactVFX",
+            "PotionText", "ExplosionVFX", "FireBallAxle", "GhostEffect", "InvulnerabilityVFX", "IronTrap", "KoshcheiSwordArtifactVFX", "TotemFire",
             "MagnetBall", "OutpostArtifact", "PlayPushVFX", "PlayStunVFX", "Projectiles.Arrows.PlayerBatteringRam", "RestoringVFX" };
 
         /// <summary>The save slot prefab: the slot and the button a player clicks to choose it.</summary>
