@@ -239,6 +239,12 @@ namespace Host
                 }
                 if (prefab.GetComponent<ScoreLoot>() != null || prefab.GetComponent<Projectiles.ExpLoot>() != null) prefab.AddComponent<FollowedLoot>();
                 if (prefab.GetComponent<IronTrap>() != null) IronTrap(prefab.GetComponent<IronTrap>());
+                if (prefab.GetComponent<TotemFire>() != null) // the fire totem's shot: a trigger body of radius 0.5 with its sound
+                {
+                    prefab.AddComponent<Rigidbody2D>();
+                    prefab.AddComponent<AudioSource>();
+                    prefab.AddComponent<CircleCollider2D>().isTrigger = true;
+                }
                 if (prefab.GetComponent<Effects.EffectSpark>() != null) EffectSpheres(prefab.GetComponent<Effects.EffectSpark>());
             });
         }

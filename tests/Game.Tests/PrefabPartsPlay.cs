@@ -69,6 +69,9 @@ namespace Game.Tests
             var totem = Object.FindObjectOfType<FireTotemArtifact>();
             Assert.True(totem != null, string.Join("\n", Engine.Exceptions));
             Assert.True(Vector2.Distance(totem.transform.position, player.transform.position) < 0.1f);
+            var boar = PlayerPlay.EnemyAhead(2f); // within its 3 units: it shoots at the boar
+            Engine.Advance(2f);
+            Assert.True(boar.StatsManager.Health.Value < boar.StatsManager.Health.MaxValue.Value, string.Join("\n", Engine.Exceptions));
         }
 
         [Fact]
