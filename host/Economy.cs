@@ -58,6 +58,8 @@ namespace Host
             // Each talent's name key: its class's name and "/Name" (a talent's view is found by its name).
             foreach (var talent in ((Storages.TalentStorage)Get(projectInstaller, "talentStorage")).EditorSettings)
                 talent.LocalizatonKeyName = talent.GetType().DeclaringType.Name + "/Name";
+            // Koshchei's sword's cutscene: the death by the sword (StoryKeyStorage's video of that name).
+            ((Storages.BuffStorage)Get(projectInstaller, "buffStorage")).Settings.Values.OfType<KoshcheiSword.Settings>().Single().VideoId = StoryKeyStorage.VideoKeys.DieFromSwordInCastle;
             // The hub stone's drop-chance blessings: each adds 5 to its chance (a percent, as the enemies' drops read it).
             var blessings = (BlessingStorage)Get(projectInstaller, "blessingStorage");
             foreach (var chance in blessings.Settings.Values.Where(b => b.GetType().GetField("DropChence") != null))

@@ -78,6 +78,7 @@ namespace Game.Tests
         public void ABurningEnemySpawnsAFireSphere()
         {
             var player = PlayerPlay.ToForest("Warrior");
+            TrapPlay.PutAway();
             var boar = PlayerPlay.EnemyAhead(5f);
             Project.Resolve<ScrObj.EffectsSettings>().Datas.OfType<FireEffect.FireData>().Single().SpawnFireSphereChance = 100; // at each burn
             boar.AddEffect(Project.Resolve<EffectFactory>().Create(typeof(FireEffect), 1, player));

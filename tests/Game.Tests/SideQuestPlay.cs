@@ -49,6 +49,7 @@ namespace Game.Tests
             TrapPlay.PutAway();
             PlayerPlay.Player.transform.position = new Vector3(10f, 10f);
             Engine.Step(60); // a blow taken as the room came up wears off
+            PlayerPlay.Player.StatsManagerPlayer.Health.ChangeAt(PlayerPlay.Player.StatsManagerPlayer.Health.MaxValue.Value, true); // and is healed
             return PlayerPlay.Player;
         }
 
