@@ -29,12 +29,11 @@ namespace Game.Tests
             Engine.Step(5); // the menu opens once the saves are loaded
         }
 
-        /// <summary>The game started, the mouse moved over the menu (the device in use), the menu's settings window opened.</summary>
+        /// <summary>The game started, the menu's settings window opened.</summary>
         private global::PlayerInput OpenSettings()
         {
             Start();
             var input = Project<global::PlayerInput>();
-            StandIn.Input.SetValue(input.Player.MousePos, new Vector2(400f, 300f));
             Object.FindObjectOfType<MenuWindow>().Settings();
             Engine.Step(3);
             return input;
