@@ -14,7 +14,7 @@ namespace Game.Tests
         private static DiContainer Project => ProjectContext.Instance.Container;
 
         /// <summary>A new game's run taken to the base given, as a boss's exit takes it there.</summary>
-        private static PlayerStateBehaviour ToBase(string scene)
+        internal static PlayerStateBehaviour ToBase(string scene)
         {
             Project.Resolve<LocationManager>().RestartTo(scene);
             Engine.Step(300);

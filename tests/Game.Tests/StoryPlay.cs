@@ -15,13 +15,6 @@ namespace Game.Tests
     {
         private static DiContainer Project => ProjectContext.Instance.Container;
 
-        /// <summary>A new game's run taken to the base given, as a boss's exit takes it there.</summary>
-        private static PlayerStateBehaviour ToBase(string scene)
-        {
-            Project.Resolve<LocationManager>().RestartTo(scene);
-            Engine.Step(300);
-            return PlayerPlay.Player;
-        }
 
         private static void Apply()
         {
@@ -58,7 +51,7 @@ namespace Game.Tests
         public void ABasesStoryDialogueIsShownOnceAndNotAtTheNextVisit()
         {
             EconomyPlay.Hub();
-            var player = ToBase("SwampBase");
+            var player = BasePlay.ToBase("SwampBase");
             player.transform.position = Object.FindObjectOfType<StoryTrigger>().transform.position;
             Engine.Step(3);
             Assert.True(DialogueShown(), string.Join("\n", Engine.Exceptions));
@@ -67,7 +60,7 @@ namespace Game.Tests
             Assert.False(DialogueShown());
             Assert.True(Project.Resolve<StoryDialoguesController>().CutsceneWasShowed(StoryKeyStorage.DialoguesKeys.FirstYagaDialogue));
 
-            player = ToBase("SwampBase");
+            player = BasePlay.ToBase("SwampBase");
             player.transform.position = Object.FindObjectOfType<StoryTrigger>().transform.position;
             Engine.Step(3);
             Assert.False(DialogueShown());
@@ -80,7 +73,7 @@ namespace Game.Tests
             var artifacts = Project.Resolve<ResourcesManager>().Artifacts;
             EconomyPlay.ActOn(hub.Resolve<ArtifactItem.Factory>().Create(artifacts[nameof(LatexGloves)])); // the gloves that hold the sword
             EconomyPlay.ActOn(hub.Resolve<ArtifactItem.Factory>().Create(artifacts[nameof(KoshcheiSword)]));
-            var player = ToBase("ForestBase");
+            var player = BasePlay.ToBase("ForestBase");
             var shown = new List<string>();
             Project.Resolve<CutsceneManager>().onShowCutscene.Subscribe(shown.Add);
             Assert.True(DialogueShown(), string.Join("\n", Engine.Exceptions)); // the cat's final dialogue
