@@ -92,7 +92,7 @@ namespace Game.Tests
         private static T Blacksmith<T>() where T : Component =>
             Object.FindObjectOfType<SceneContext>().Container.InstantiatePrefab(Host.Economy.Upgrader(typeof(T))).GetComponent<T>();
 
-        private static void Apply()
+        internal static void Apply()
         {
             StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply);
             Engine.Step(3);

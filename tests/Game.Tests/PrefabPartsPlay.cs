@@ -18,7 +18,7 @@ namespace Game.Tests
         private static PlayerStateBehaviour WithArtifact(string buff)
         {
             var player = PlayerPlay.ToForest("Warrior");
-            QuestPlay.ActOn(Object.FindObjectOfType<SceneContext>().Container.Resolve<ArtifactItem.Factory>().Create(Project.Resolve<ResourcesManager>().Artifacts[buff]));
+            EconomyPlay.ActOn(Object.FindObjectOfType<SceneContext>().Container.Resolve<ArtifactItem.Factory>().Create(Project.Resolve<ResourcesManager>().Artifacts[buff]));
             return player;
         }
 

@@ -12,15 +12,6 @@ namespace Game.Tests
     {
         private static DiContainer Project => ProjectContext.Instance.Container;
 
-        /// <summary>The player acts on what it stands on, as a press of the action button does.</summary>
-        internal static void ActOn(Component item)
-        {
-            item.transform.position = PlayerPlay.Player.transform.position;
-            Engine.Step(3);
-            PlayerPlay.Hold("Player/Action", 1);
-            Engine.Step(2);
-        }
-
         [Fact]
         public void ARegionsMainQuestStartsInItsGenerationAndIsShownByTheQuestPanel()
         {
@@ -57,8 +48,8 @@ namespace Game.Tests
             var scene = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.activeInHierarchy).Container;
 
             // Silvan asks for the artifact that the player brings, thanks and drops an amber.
-            ActOn(scene.Resolve<ArtifactItem.Factory>().Create(quest.QuestSettings.ArtifactSettings));
-            ActOn(silvan);
+            EconomyPlay.ActOn(scene.Resolve<ArtifactItem.Factory>().Create(quest.QuestSettings.ArtifactSettings));
+            EconomyPlay.ActOn(silvan);
             StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply);
             Engine.Step(10 * 60); // the thanks is written (2.8 s) and read (6 s)
 
@@ -67,7 +58,7 @@ namespace Game.Tests
             var progress = game.Progress.Value;
             player.transform.position += Vector3.right * 3f; // off Silvan, who can still be spoken to
             Engine.Step(3);
-            ActOn(Object.FindObjectOfType<AmberObject>());
+            EconomyPlay.ActOn(Object.FindObjectOfType<AmberObject>());
             Assert.Equal(progress + 1, game.Progress.Value);
         }
 
@@ -77,7 +68,7 @@ namespace Game.Tests
             var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.IO.Path.GetRandomFileName());
             var player = PlayerPlay.ToForest("Warrior", data);
             var scene = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.activeInHierarchy).Container;
-            ActOn(scene.Resolve<ArtifactItem.Factory>().Create(Project.Resolve<Managers.ResourcesManager>().Artifacts[nameof(Buffs.DamageByMaxHealthBuff)]));
+            EconomyPlay.ActOn(scene.Resolve<ArtifactItem.Factory>().Create(Project.Resolve<Managers.ResourcesManager>().Artifacts[nameof(Buffs.DamageByMaxHealthBuff)]));
             player.StatsManagerPlayer.Score.Value = 123;
             player.StatsManagerPlayer.Health.ChangeAt(-30, true);
             var health = player.StatsManagerPlayer.Health.Value;

@@ -59,7 +59,7 @@ namespace Game.Tests
         private static void FireRune()
         {
             var scene = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.activeInHierarchy).Container;
-            QuestPlay.ActOn(scene.Resolve<Modifiers.Runes.RuneView.Factory>().CreateConcreteRune(typeof(Effects.Concrete.FireEffect)));
+            EconomyPlay.ActOn(scene.Resolve<Modifiers.Runes.RuneView.Factory>().CreateConcreteRune(typeof(Effects.Concrete.FireEffect)));
             StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply);
             Engine.Step(3);
         }
@@ -110,7 +110,7 @@ namespace Game.Tests
         {
             var quest = SideQuest<CatchGrainsQuest>(GameStage.Wasteland1, "WastelandGeneration");
             var player = Enter(QuestRooms.Single());
-            QuestPlay.ActOn(Laid<QuestableSirinWasteland>());
+            EconomyPlay.ActOn(Laid<QuestableSirinWasteland>());
             Engine.Step(9 * 60); // its words are written and read: it throws the first grain
             for (int grain = 0; grain < 3; grain++)
             {
@@ -128,10 +128,10 @@ namespace Game.Tests
             SideQuest<HelpViyQuest>(GameStage.Wasteland1, "WastelandGeneration");
             var rooms = QuestRooms;
             Enter(rooms[0]);
-            QuestPlay.ActOn(Laid<QuestableViy>());
+            EconomyPlay.ActOn(Laid<QuestableViy>());
             Engine.Step(9 * 60); // his words: the time starts
             Enter(rooms[1]);
-            QuestPlay.ActOn(Laid<QuestableLever>());
+            EconomyPlay.ActOn(Laid<QuestableLever>());
             Engine.Step(10 * 60);
             AssertCompletedForAmber<HelpViyQuest>();
         }
@@ -143,7 +143,7 @@ namespace Game.Tests
             var rooms = QuestRooms;
             Enter(rooms[0]);
             FireRune();
-            QuestPlay.ActOn(Laid<QuestableTugarin>());
+            EconomyPlay.ActOn(Laid<QuestableTugarin>());
             Engine.Step(9 * 60); // his words
             var player = Enter(rooms[1]);
             var ghost = Laid<TugarinsPechenegGhost>();
@@ -155,7 +155,7 @@ namespace Game.Tests
             }
             Assert.Equal(1, quest.ResettableQuestData.GhostCount);
             Enter(rooms[0]); // back to him
-            QuestPlay.ActOn(Laid<QuestableTugarin>());
+            EconomyPlay.ActOn(Laid<QuestableTugarin>());
             Engine.Step(10 * 60); // his thanks
             AssertCompletedForAmber<HelpTugarinQuest>();
         }
@@ -166,7 +166,7 @@ namespace Game.Tests
             SideQuest<DefendPolkanQuest>(GameStage.Swamp1, "SwampGeneration");
             var player = Enter(QuestRooms.Single());
             var polkan = Laid<QuestablePolkan>();
-            QuestPlay.ActOn(polkan);
+            EconomyPlay.ActOn(polkan);
             Engine.Step(9 * 60); // his plea; the first wave comes a second later
             for (int wave = 0; wave < 2; wave++)
             {
@@ -187,8 +187,8 @@ namespace Game.Tests
             var player = Enter(QuestRooms.Single());
             var scene = Object.FindObjectsOfType<SceneContext>().Single(c => c.gameObject.activeInHierarchy).Container;
             var given = new[] { nameof(Buffs.DamageByMaxHealthBuff), nameof(HealOnChangeRoomBuff) };
-            foreach (var id in given) QuestPlay.ActOn(scene.Resolve<ArtifactItem.Factory>().Create(Project.Resolve<ResourcesManager>().Artifacts[id]));
-            QuestPlay.ActOn(Laid<QuestableKikimora>());
+            foreach (var id in given) EconomyPlay.ActOn(scene.Resolve<ArtifactItem.Factory>().Create(Project.Resolve<ResourcesManager>().Artifacts[id]));
+            EconomyPlay.ActOn(Laid<QuestableKikimora>());
             Engine.Step(9 * 60); // her words: the ask window opens
             StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply); // yes
             Engine.Step(10 * 60); // her thanks
@@ -203,7 +203,7 @@ namespace Game.Tests
             var quest = SideQuest<RescueSirinQuest>(GameStage.Forest2, "ForestGeneration");
             var rooms = QuestRooms;
             Enter(rooms[0]);
-            QuestPlay.ActOn(Laid<SirinGate>());
+            EconomyPlay.ActOn(Laid<SirinGate>());
             Engine.Step(9 * 60); // her plea
             foreach (var room in rooms.Skip(1))
             {
@@ -212,11 +212,11 @@ namespace Game.Tests
                 Assert.NotEmpty(humans);
                 foreach (var enemy in humans) { enemy.gameObject.SetActive(true); EnemyPlay.Hit(player, enemy, 0f); }
                 Engine.Step(30);
-                QuestPlay.ActOn(Laid<QuestableKey>());
+                EconomyPlay.ActOn(Laid<QuestableKey>());
             }
             Assert.Equal(2, quest.ResettableQuestData.FoundKeys);
             Enter(rooms[0]); // back to her cage
-            QuestPlay.ActOn(Laid<SirinGate>());
+            EconomyPlay.ActOn(Laid<SirinGate>());
             Engine.Step(10 * 60); // her thanks
             AssertCompletedForAmber<RescueSirinQuest>();
         }

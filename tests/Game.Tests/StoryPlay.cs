@@ -15,13 +15,6 @@ namespace Game.Tests
     {
         private static DiContainer Project => ProjectContext.Instance.Container;
 
-
-        private static void Apply()
-        {
-            StandIn.Input.Tap(Project.Resolve<global::PlayerInput>().UI.Apply);
-            Engine.Step(3);
-        }
-
         private static bool DialogueShown() => Object.FindObjectsOfType<StoryDialoguesUIView>().Any(v => v.gameObject.activeInHierarchy);
 
         [Fact]
@@ -55,8 +48,8 @@ namespace Game.Tests
             player.transform.position = Object.FindObjectOfType<StoryTrigger>().transform.position;
             Engine.Step(3);
             Assert.True(DialogueShown(), string.Join("\n", Engine.Exceptions));
-            Apply(); // the phrase written at once
-            Apply(); // closed
+            EconomyPlay.Apply(); // the phrase written at once
+            EconomyPlay.Apply(); // closed
             Assert.False(DialogueShown());
             Assert.True(Project.Resolve<StoryDialoguesController>().CutsceneWasShowed(StoryKeyStorage.DialoguesKeys.FirstYagaDialogue));
 
@@ -77,12 +70,12 @@ namespace Game.Tests
             var shown = new List<string>();
             Project.Resolve<CutsceneManager>().onShowCutscene.Subscribe(shown.Add);
             Assert.True(DialogueShown(), string.Join("\n", Engine.Exceptions)); // the cat's final dialogue
-            Apply();
-            Apply();
+            EconomyPlay.Apply();
+            EconomyPlay.Apply();
 
             EconomyPlay.ActOn(Object.FindObjectOfType<Actors.NPC.ForestBase.Cat>()); // the ask window: the cat's end or the wood's
             Assert.True(Object.FindObjectOfType<AskWindow>().IsOpened, string.Join("\n", Engine.Exceptions));
-            Apply(); // yes: the cat's
+            EconomyPlay.Apply(); // yes: the cat's
             Assert.Equal(new[] { StoryKeyStorage.VideoKeys.NotDrunkWaterKillCat }, shown);
             PlayerPlay.SkipCutscene();
             Assert.Equal("Death", player.CurrentState.Value.Id);
