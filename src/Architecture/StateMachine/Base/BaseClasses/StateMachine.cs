@@ -112,13 +112,15 @@ public sealed class StateMachine
             this.condition = condition;
             To = to;
                 
-            if (!delay.HasValue || disposable == null)
+            if (!delay.HasValue)
                 return;
                 
             updateIsReady = new Subject<bool>();
-            updateIsReady.Delay(delay.Value).Subscribe(value => 
+            var subscription = updateIsReady.Delay(delay.Value).Subscribe(value => 
                 isReady = value
-            ).AddTo(disposable);
+            );
+            if (disposable != null)
+                subscription.AddTo(disposable);
         }
 
         public bool Condition()
