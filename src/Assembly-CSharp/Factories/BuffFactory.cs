@@ -24,7 +24,7 @@ namespace Factories
                 BuffSettings settings = buffStorage.GetSettings(type);
                 BuffData data = buffStorage.GetData(type);
 
-                return (IBuff)container.Instantiate(typeof(AoeStunBuff), new object[] { settings, data });
+                return (IBuff)container.Instantiate(type, new object[] { settings, data });
             }
             catch (Exception e)
             {
