@@ -44,6 +44,7 @@ namespace UniRx
 
         public static IObservable<T> CreateSafe<T>(Func<IObserver<T>, IDisposable> subscribe) => RxO.Create(subscribe);
         public static IObservable<T> Empty<T>() => RxO.Empty<T>(immediate);
+        public static IObservable<T> Return<T>(T value) => RxO.Return(value, immediate);
         public static IObservable<T> ToObservable<T>(this IEnumerable<T> source) => RxO.ToObservable(source, CurrentThreadScheduler.Instance);
 
         public static IObservable<Unit> FromEvent(Action<Action> addHandler, Action<Action> removeHandler) =>

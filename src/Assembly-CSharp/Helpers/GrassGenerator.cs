@@ -82,8 +82,11 @@ namespace Helpers
                 .SelectTo(true)
                 .Merge(transform
                     .OnBecameInvisibleAsObservable()
-                    .DelayFrame(2)
                     .SelectTo(false))
+                .Select(visible => visible
+                    ? Observable.Return(true)
+                    : Observable.Return(false).DelayFrame(2))
+                .Switch()
                 .Subscribe(isVisible =>
                 {
                     if (this.isVisible && !isVisible)

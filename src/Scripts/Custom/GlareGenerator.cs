@@ -39,7 +39,11 @@ namespace Custom
 
             Observable.Merge(
                     transform.OnBecameVisibleAsObservable().SelectTo(true),
-                    transform.OnBecameInvisibleAsObservable().DelayFrame(2).SelectTo(false))
+                    transform.OnBecameInvisibleAsObservable().SelectTo(false))
+                .Select(visible => visible
+                    ? Observable.Return(true)
+                    : Observable.Return(false).DelayFrame(2))
+                .Switch()
                 .Subscribe(isVisible =>
                 {
                     if (this.isVisible && !isVisible)
