@@ -52,11 +52,13 @@ namespace Custom
 
         private HighlightedObject highlightedObject;
         private PlayerStateBehaviour player;
+        private Vector3 gfxOriginalScale;
 
 
         private void Awake()
         {
             highlightedObject = GetComponent<HighlightedObject>();
+            gfxOriginalScale = gfxTransform.localScale;
             buttonHint.SetVisible( false );
         }
 
@@ -90,7 +92,7 @@ namespace Custom
 
         public void PlayAnimation()
         {
-          var originalScale =  gfxTransform.localScale;
+          var originalScale =  gfxOriginalScale;
             var sequence = DOTween.Sequence().AppendInterval(delay).Append( gfxTransform.DOScale(originalScale, animationDuration ).From(Vector3.zero).SetEase(Ease.OutBack ));
             if ( isAutoHide )
             {
