@@ -70,6 +70,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRoguesSameEnemyPerkAddsItsStepOncePerKnife()
+        {
+            var player = PlayerPlay.ToForest("Rogue");
+            var perks = ProjectContext.Instance.Container.Resolve<Factories.PerkFactory>();
+            player.PerkManager.Add(perks.Create(typeof(RoguePerks.MoreDamagePerThrowSameEnemy), null));
+            var hits = new System.Collections.Generic.List<float>();
+            player.OnPreArrowHit.Subscribe(d => hits.Add(d.Value));
+            PlayerPlay.EnemyAhead(3f);
+            PlayerPlay.Hold("Player/Aim", 40);
+            StandIn.Engine.Step(60);
+            Assert.True(hits.Count >= 2);
+            Assert.Equal(hits[0] * 1.1f, hits[1], 3); // the second knife in the same enemy: the perk's step (10%) once
+        }
+
+        [Fact]
         public void AnArcherHitWhileAimingIsBackToIdleWhenTheAimIsLetGo()
         {
             var player = PlayerPlay.ToForest("Archer");

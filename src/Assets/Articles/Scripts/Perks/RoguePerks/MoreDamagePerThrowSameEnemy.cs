@@ -47,21 +47,6 @@ namespace RoguePerks
       })
       .AddTo(disposable);
       
-      player.OnPreArrowHit
-      .Do(x =>
-      {
-        if (targetEnemy != x.Target)
-        {
-          targetEnemy = x.Target;
-          hitCount = 0;
-        }
-        else
-        {
-          hitCount++;
-        }
-      })
-      .Subscribe(x => x.Value += x.Value * hitCount * CalculateValue())
-      .AddTo(disposable);
     }
 
     public override void Cancel()
