@@ -103,7 +103,7 @@ namespace Game.Tests
             Assert.False(exit.enabled);
             player.transform.position = Object.FindObjectsOfType<Collider2D>().Single(c => c.name == "Start Waves Trigger").transform.position;
             Engine.Advance(1.5f);
-            for (int wave = 0; wave <= 3; wave++) // the first wave and the three (waveCount) that the kills bring
+            for (int wave = 0; wave < 3; wave++) // the three waves (waveCount): the first and the two that the kills bring
             {
                 var enemies = Object.FindObjectsOfType<EnemyStateBehaviour>().Where(e => e.StatsManager.Health.Value > 0).ToArray();
                 Assert.Equal(3, enemies.Length);

@@ -67,7 +67,7 @@ namespace Actors.Enemies.Bosses
                 });
                 
             }).AddTo(this);
-            StartWavesTrigger.OnTriggerEnter2DAsObservable().Where(_ => wavesStarted == false).Subscribe(_ =>
+            StartWavesTrigger.OnTriggerEnter2DAsObservable().Where(_ => wavesStarted == false).Take(1).Subscribe(_ =>
             {
                 onWaveStart.OnNext(Unit.Default);
                 audioManager.PauseMusic(false);
@@ -89,7 +89,7 @@ namespace Actors.Enemies.Bosses
             }).AddTo(this);
             spawnedEnemies.ObserveRemove().Where(_ => spawnedEnemies.Count == 0).Delay(TimeSpan.FromSeconds(1)).Subscribe(_ =>
             {
-                if (progress >= waveCount)
+                if (progress + 1 >= waveCount)
                 {
                     mapGraphManager.ExitPrefabs.ForEach(x =>
                     {
