@@ -139,7 +139,8 @@ public abstract class StateBehaviour : MonoBehaviour, IStatsValidator, ICommunic
             .Select(_ => transform.position.ToVector2())
             .Pairwise((previous, current) => (current - previous).normalized)
             .Where(x => x != Vector2.zero)
-            .ToReadOnlyReactiveProperty(Vector2.zero);
+            .ToReadOnlyReactiveProperty(Vector2.zero)
+            .AddTo(this);
     }
 
     protected virtual void Start()
