@@ -66,6 +66,9 @@ public class AskWindow : ProjectWindow
 
     public override void Apply()
     {
+        if (EventSystem.current.currentSelectedGameObject == null)
+            return;
+
         EventSystem.current.currentSelectedGameObject.TryGetComponent<Button>(out var button);
 
         if (button == null)

@@ -29,6 +29,9 @@ public class CallboardDemoWindow : Window
 
     public override void Apply()
     {
+        if (EventSystem.current.currentSelectedGameObject == null)
+            return;
+
         EventSystem.current.currentSelectedGameObject.TryGetComponent<Button>(out var button);
 
         if (button == null)

@@ -55,6 +55,9 @@ namespace UI.Windows
 
         public override void Apply()
         {
+            if (EventSystem.current.currentSelectedGameObject == null)
+                return;
+
             EventSystem.current.currentSelectedGameObject.TryGetComponent(out Button button);
 
             if (button == null)

@@ -85,6 +85,9 @@ namespace UI.Windows
 
         private void TryUpgradeUltimate()
         {
+            if (EventSystem.current.currentSelectedGameObject == null)
+                return;
+
             var element = EventSystem.current.currentSelectedGameObject.transform.parent.GetComponent<UpgradeUltimateElement>();
             var cost = GetCost();
 
