@@ -91,6 +91,9 @@ namespace UI.Windows
             var element = EventSystem.current.currentSelectedGameObject.transform.parent.GetComponent<UpgradeUltimateElement>();
             var cost = GetCost();
 
+            if (element == null || element.UpgradeDatas == null || !element.UpgradeDatas.Any())
+                return;
+
             if (player.StatsManagerPlayer.Score.Value < cost)
                 return;
 
