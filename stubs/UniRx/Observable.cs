@@ -196,6 +196,7 @@ namespace UniRx
         public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period) => RxO.Timer(dueTime, period, Main);
         public static IObservable<long> Interval(TimeSpan period) => RxO.Interval(period, Main);
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) => RxO.Delay(source, dueTime, Main);
+        public static IObservable<T> Throttle<T>(this IObservable<T> source, TimeSpan dueTime) => RxO.Throttle(source, dueTime, Main);
         /// <summary>Each value (and the end) is delivered on the main loop after the next Update, each on its own as UniRx posts
         /// them: one whose subscriber throws is reported, and the later ones still come.</summary>
         public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source) =>

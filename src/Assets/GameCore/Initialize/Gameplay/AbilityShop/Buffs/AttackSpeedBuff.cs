@@ -42,7 +42,7 @@ namespace Buffs
                 {
                     modifiableChargeValueData.Value = 1 - ImprovementSettings.SpeedMultiplier * ImprovementSavableData.Count;
                     modifiableDurationValueData.Value = 1 - ImprovementSettings.SpeedMultiplier * ImprovementSavableData.Count;
-                }).Delay(TimeSpan.FromSeconds(ImprovementSettings.Timer))
+                }).Throttle(TimeSpan.FromSeconds(ImprovementSettings.Timer))
                 .Subscribe(_ =>
                 {
                     modifiableDurationValueData.Value = 1;
