@@ -170,7 +170,10 @@ namespace LitJson {
                                 object val = null;
                                 try {
                                     val = iItem.GetValue(instance, s_arrayOne);
-                                } catch (KeyNotFoundException) {}
+                                } catch (KeyNotFoundException) {
+                                } catch (TargetInvocationException e) {
+                                    if (!(e.InnerException is KeyNotFoundException)) throw;
+                                }
 
                                 val = ToObject(data[key], vType, val, strictTypes).Cast(vType, strictTypes);                            
                                 s_arrayOne[0] = key;
@@ -341,8 +344,8 @@ namespace LitJson {
                         var miAdd = type.GetMethod("Add");
                         lock (s_arrayTwo) {
                             foreach (var key in data.Keys) {
-                                s_arrayTwo[0] = key;
                                 s_arrayTwo[1] = ToObject(data[key], vType, strictTypes).Cast(vType, strictTypes);
+                                s_arrayTwo[0] = key;
                                 miAdd.Invoke(target, s_arrayTwo);
                             }
                         }
@@ -466,7 +469,7 @@ namespace LitJson {
                         return Enum.Parse(t, obj as string);
                     } else return Enum.ToObject(t, obj);
                 }
-                return Convert.ChangeType(obj, t);
+                return Convert.ChangeType(obj, obj == null ? t : Nullable.GetUnderlyingType(t) ?? t);
 
             } catch (Exception e) {
                 if (e is InvalidCastException || e is FormatException ||
