@@ -69,12 +69,14 @@ public class GamepadPanel : MonoBehaviour
         
         slider.OnValueChangedAsObservable().Skip(1).Subscribe(x =>
         {
-            ChangeGamepad((int)x);
+            index = (int)x;
+            ChangeGamepad(index);
         }).AddTo(this);
         
         nextGamepad.OnClickAsObservable().Subscribe(_ =>
         {
             index = Mathf.Clamp(++index, 0, controlSchemes.Count - 1);
+            slider.SetValueWithoutNotify(index);
             ChangeGamepad(index);
         }).AddTo(this);
         
@@ -82,6 +84,7 @@ public class GamepadPanel : MonoBehaviour
         {
             index--;
             index = Mathf.Clamp(index, 0, controlSchemes.Count - 1);
+            slider.SetValueWithoutNotify(index);
             ChangeGamepad(index);
         }).AddTo(this);
     }
