@@ -30,19 +30,20 @@ public class LanguagePanel : MonoBehaviour
 
         slider.OnValueChangedAsObservable().Subscribe(x =>
         {
-            ChangeLanguage((int)x);
+            index = (int)x;
+            ChangeLanguage(index);
         }).AddTo(this);
         
         nextLanguage.OnClickAsObservable().Subscribe(_ =>
         {
             index = Mathf.Clamp(++index, 0, languages.Count - 1);
-            ChangeLanguage(index);
+            slider.value = index;
         }).AddTo(this);
         
         prevLanguage.OnClickAsObservable().Subscribe(_ =>
         {
             index = Mathf.Clamp(--index, 0, languages.Count - 1);
-            ChangeLanguage(index);
+            slider.value = index;
         }).AddTo(this);
     }
 
