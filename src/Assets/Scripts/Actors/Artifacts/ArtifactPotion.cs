@@ -46,8 +46,7 @@ namespace Custom
                 var buffs = new List<Buff<BuffSettings, BuffData>>();
                 return container.Instantiate<ArtifactPotion>(new object[]
                 {
-                    buffs, artifactData.Rarity,
-                    artifactData.IsAction, artifactData.Id
+                    new ArtifactSettings(), artifactData, buffFactory
                 });
             }
         }
