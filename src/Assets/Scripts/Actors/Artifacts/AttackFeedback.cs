@@ -83,7 +83,7 @@ namespace Custom
             {
                 feedbackSequence
                     .Join(transform.DOMove(startPositionOffset, animationDuration).SetEase(Ease.OutSine))
-                    .Join(transform.DOMove(startPosition, animationDuration).SetEase(Ease.OutSine));
+                    .Append(transform.DOMove(startPosition, animationDuration).SetEase(Ease.OutSine));
             }
 
             var startRotation = transform.rotation.eulerAngles;
@@ -102,7 +102,7 @@ namespace Custom
             {
                 feedbackSequence
                     .Join(transform.DORotate(rotation, animationDuration).SetEase(Ease.OutSine))
-                    .Join(transform.DORotate(startRotation, animationDuration).SetEase(Ease.OutSine));
+                    .Append(transform.DORotate(startRotation, animationDuration).SetEase(Ease.OutSine));
             }
 
             feedbackSequence
