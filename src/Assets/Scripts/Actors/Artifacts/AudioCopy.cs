@@ -24,6 +24,10 @@ namespace Custom
         {
             if (parent == null)
             {
+                if ((object)parent != null && Time.time >= startedTime + duration)
+                {
+                    pool.Despawn(this);
+                }
                 return;
             }
             transform.position = parent.position;
