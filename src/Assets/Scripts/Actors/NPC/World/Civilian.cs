@@ -112,7 +112,7 @@ namespace Actors.NPC.World
                 () => accelerationMoveState,
                 "Walking",
                 () => goPosition,
-                () => isRetreating ? runAwaySpeed : StatsManager.Speed.Value + UnityEngine.Random.Range(StatsManager.Speed.Value, StatsManager.Speed.Value + randomSpeed));
+                () => isRetreating ? runAwaySpeed : UnityEngine.Random.Range(StatsManager.Speed.Value, StatsManager.Speed.Value + randomSpeed));
 
             DamageState = new DamageState(
                 this,
@@ -126,7 +126,7 @@ namespace Actors.NPC.World
             DamageStateDefault = DamageState;
 
             AddTransition(IdleState, MoveState, () => Time.time >= IdleState.StartedTime + idleWaitTime && !IsOffended && !isRetreating);
-            AddTransition(MoveState, IdleState, () => MoveState.IsTargetReached && !isRetreating || Time.time >= MoveState.StartTime + maxMovementTime);
+            AddTransition(MoveState, IdleState, () => (MoveState.IsTargetReached || Time.time >= MoveState.StartTime + maxMovementTime) && !isRetreating);
             AddTransition(DamageState, MoveState, () => !DamageState.IsPerforming);
 
             CurrentState
