@@ -165,6 +165,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheShieldBuffTakenAgainWhileItsShieldIsUpStillDropsTheShield()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            foreach (var enemy in Object.FindObjectsOfType<EnemyStateBehaviour>()) enemy.gameObject.SetActive(false);
+            var buffs = ProjectContext.Instance.Container.Resolve<Factories.BuffFactory>();
+            player.BuffManager.Add(buffs.Create(typeof(Buffs.DamageImmunityBuff)));
+            player.DealDamage(new DamageData(10f, 0f, 1f, Color.white, player.transform.position + Vector3.right));
+            StandIn.Engine.Step(2);
+            Assert.True(player.DamageImmunity);
+            player.BuffManager.Add(buffs.Create(typeof(Buffs.DamageImmunityBuff))); // a second one while the shield is up
+            StandIn.Engine.Advance(3f);
+            Assert.False(player.DamageImmunity);
+        }
+
+        [Fact]
         public void AHealEffectHealsThePlayer()
         {
             var player = PlayerPlay.ToForest("Warrior");

@@ -52,6 +52,12 @@ namespace Buffs
                     vfx.Show(false);
                 })
                 .AddTo(disposable);
+            Disposable.Create(() =>
+                {
+                    player.DamageImmunity = false;
+                    vfx.Show(false);
+                })
+                .AddTo(disposable);
         }
     }
 }
