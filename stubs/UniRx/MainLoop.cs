@@ -90,6 +90,17 @@ namespace UniRx
         }
     }
 
+    /// <summary>UniRx's schedulers as the game names them: only the main thread's, whose work runs on the main loop.</summary>
+    public static class Scheduler
+    {
+        public static readonly MainThreadScheduler MainThread = new MainThreadScheduler();
+
+        public sealed class MainThreadScheduler
+        {
+            internal IScheduler Rx => FrameScheduler.MainThread;
+        }
+    }
+
     /// <summary>UniRx's MainThread scheduler for System.Reactive: its clock is the simulated (scaled) time; work runs after
     /// the frame's Update, once it is due.</summary>
     internal sealed class FrameScheduler : IScheduler

@@ -66,6 +66,7 @@ namespace UniRx
         /// <summary>Runs the function on the main loop (after the next Update), once, whether or not anyone subscribes.</summary>
         public static IObservable<T> Start<T>(Func<T> function) => RxO.Start(function, Main);
         public static IObservable<Unit> Start(Action action) => RxO.Start(() => { action(); return Unit.Default; }, Main);
+        public static IObservable<Unit> Start(Action action, Scheduler.MainThreadScheduler scheduler) => RxO.Start(() => { action(); return Unit.Default; }, scheduler.Rx);
 
         // ---- combining ----------------------------------------------------------------------------------------
 

@@ -344,7 +344,7 @@ namespace Architecture
 
         public IObservable<bool> DeleteAllAsync(IObservable<Unit> source)
         {
-            var deleteAsync = source.SelectMany(_ => Observable.Start(DeleteAll))
+            var deleteAsync = source.SelectMany(_ => Observable.Start(DeleteAll, Scheduler.MainThread))
                 .SelectTo(true);
                 
             return Observable.Merge(
