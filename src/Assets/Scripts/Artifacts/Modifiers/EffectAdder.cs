@@ -21,6 +21,7 @@ namespace Modifiers
 
         private void Start()
         {
+            modifiable = GetComponent<IModifiable>();
             gameObject.UpdateAsObservable().Where(_ => isAdd).Subscribe(_ =>
             {
                 modifiable.Slot.AddEffect(effectId, effectLevel);
