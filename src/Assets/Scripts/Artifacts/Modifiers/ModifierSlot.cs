@@ -157,6 +157,7 @@ namespace Modifiers
         public void Load(ModifierSlotData modifierSlotData)
         {
             EffectKey = null;
+            Extensions.Clear();
             SetActive(false);
 
             if (string.IsNullOrEmpty(modifierSlotData.EffectKey))
