@@ -89,6 +89,7 @@ public class MovableCameraTarget : MonoBehaviour
     {
         stateBehaviour.PlayerInputManager.Direction
             .Where(_ => stateBehaviour.PlayerInputManager.CurrentDeviceType.Value == PlayerInputManager.DeviceType.Gamepad)
+            .Where(_ => stateBehaviour.BowView != null && stateBehaviour.BowView.Bow != null)
             .Subscribe(direction =>
             {
                 var distance = stateBehaviour.BowView.Bow.AimDistance;
@@ -101,6 +102,7 @@ public class MovableCameraTarget : MonoBehaviour
         
         stateBehaviour.PlayerInputManager.PointerPosition
             .Where(_ => stateBehaviour.PlayerInputManager.CurrentDeviceType.Value == PlayerInputManager.DeviceType.KeyboardAndMouse)
+            .Where(_ => stateBehaviour.BowView != null && stateBehaviour.BowView.Bow != null)
             .Subscribe(position =>
             {
                 var playerTransform = stateBehaviour.transform;
