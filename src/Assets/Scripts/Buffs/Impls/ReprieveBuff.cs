@@ -42,6 +42,14 @@ namespace Buffs
 
             healSound = player.AudioManagerFmod.Play(new Models.FmodAudioData("SFX/AOE/ValerianHeal/Loop", player.transform, null, 0f, true, true));
             healSound.setPaused(true);
+
+            var sound = healSound;
+            Disposable.Create(() =>
+            {
+                sound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+                sound.release();
+                restoringPool.Despawn(vfx);
+            }).AddTo(disposable);
             
             Observable.Interval(TimeSpan.FromSeconds(0.1f))
                 .Select(_ => Physics2D.OverlapCircleAll(
