@@ -72,6 +72,8 @@ public class FinalBossDamageArea : MonoBehaviour, IPoolable<Vector3, bool>
                 .Select(x => (x.GetComponent<PlayerStateBehaviour>(), false)))
             .Do(tuple => {
                 collidedPlayer = tuple.Item2 ? tuple.Item1 : null;
+                if (!tuple.Item2) return;
+                canAttack = false;
                 tuple.Item1.DealDamage(new DamageData(damage, 0, 0, ColorStorage.UI.White, transform.position));
                 })
             .Delay(System.TimeSpan.FromSeconds(damageInterval))
