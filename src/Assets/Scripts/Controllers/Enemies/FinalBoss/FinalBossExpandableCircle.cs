@@ -46,6 +46,7 @@ public class FinalBossExpandableCircle : MonoBehaviour, IPoolable<Vector3, Vecto
 
     private EventInstance flySound;
     private Sequence scaleSequence;
+    private System.IDisposable lifeTimer;
 
     [Inject]
     private void Init(
@@ -97,7 +98,7 @@ public class FinalBossExpandableCircle : MonoBehaviour, IPoolable<Vector3, Vecto
         outerCollider.gameObject.SetActive(false);
         audioManager.Play(new FmodAudioData("Actors/Enemies/FinalBoss/WaveCast", transform, null, 0f, true));
 
-        Observable
+        lifeTimer = Observable
             .Timer(System.TimeSpan.FromSeconds(delayForAttack))
             .First()
             .Do(_ =>
@@ -109,7 +110,11 @@ public class FinalBossExpandableCircle : MonoBehaviour, IPoolable<Vector3, Vecto
                 scaleSequence = DOTween.Sequence()
                     .Append(outerCollider.transform.DOScale(endingScale, animationDuration)
                         .SetEase(ease))
-                    .AppendCallback(() => selfPool.Despawn(this));
+                    .AppendCallback(() =>
+                    {
+                        lifeTimer?.Dispose();
+                        selfPool.Despawn(this);
+                    });
             })
             .Delay(System.TimeSpan.FromSeconds(LifeTime))
             .Subscribe(_ => 
