@@ -99,7 +99,7 @@ namespace Effects.Concrete
         
         public override float GetExtensionValue(string extensionName, int level)
         {
-            Type type = Type.GetType(extensionName);
+            Type type = Type.GetType($"{GetType().Namespace}.{extensionName}");
             int count = ExtensionsCount(type, level);
 
             return extensionName switch
