@@ -54,8 +54,9 @@ namespace Effects
                 .Where(x => x != null)
                 .Do(x =>
                 {
-                    if (x.TryGetComponent<PlayerStateBehaviour>(out lastCollidedPlayer))
+                    if (x.TryGetComponent<PlayerStateBehaviour>(out var collidedPlayer))
                     {
+                        lastCollidedPlayer = collidedPlayer;
                         lastCollidedTime = Time.time;
                     }
                 })
