@@ -126,7 +126,7 @@ public class AxeThrowState : State
             return;
 
         var bow = bowView.Bow;
-        var charge = Mathf.InverseLerp(bow.MinChargeSeconds, bow.MaxChargeSeconds, weaponView.AttackCharge.Value);
+        var charge = Mathf.InverseLerp(bow.MinChargeSeconds, bow.MaxChargeSeconds, bowView.AttackCharge.Value);
         var distance = Mathf.Lerp(throwUltimate.MinChargeThrowDistance, throwUltimate.MaxChargeThrowDistance, charge);
 
         axeProjectile = throwUltimate.ThrowLogic.Throw(targetManager, playerInputManager, projectileFactory,
