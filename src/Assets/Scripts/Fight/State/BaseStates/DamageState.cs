@@ -9,7 +9,7 @@ public class DamageState : State
 {
     public sealed override Color StateColor
     {
-        get => new Color(1, 1, 1, 0.75f);
+        get => base.StateColor;
         protected set => base.StateColor = value;
     }
     public override string Id { get; }
@@ -47,8 +47,9 @@ public class DamageState : State
         spriteRenderer = context.SpriteRenderer;
         playerSpriteRenderers = context.SpriteRenderers;
         agent = (context as EnemyStateBehaviour)?.Agent;
-        Duration = ThrottleHitAudioTime;
+        Duration = duration;
 
+        StateColor = new Color(1, 1, 1, 0.75f);
         if (damageColor != null)
         {
             StateColor = damageColor.Value;
