@@ -422,7 +422,7 @@ public class PlayerInputManager : MonoBehaviour
             .Where(x => x.StartPosition.x <= halfScreenWidth);
 
         pressPerformedLeft = Observable.Merge(pressPerformedLeft1, pressPerformedLeft2)
-            .Where(_ => !IsEnabled);
+            .Where(_ => IsEnabled);
 
         var dragPerformedLeft1 = Observable.FromEvent<SwipeInput>(
                 action => gestureController.Dragged += action,
@@ -435,7 +435,7 @@ public class PlayerInputManager : MonoBehaviour
             .Where(x => x.StartPosition.x <= halfScreenWidth);
 
         dragPerformedLeft = Observable.Merge(dragPerformedLeft1, dragPerformedLeft2)
-            .Where(_ => !IsEnabled);
+            .Where(_ => IsEnabled);
 
         var tapPerformedLeft1 = Observable.FromEvent<TapInput>(
                 action => gestureController.Tapped += action,
@@ -467,7 +467,7 @@ public class PlayerInputManager : MonoBehaviour
                 action => gestureController.Released += action,
                 action => gestureController.Released -= action)
             .Where(x => x.PressPosition.x <= halfScreenWidth)
-            .Where(_ => !IsEnabled)
+            .Where(_ => IsEnabled)
             .Select(x => x);
 
         var releasePerformedLeft2 = Observable.FromEvent<TapInput>(
@@ -488,7 +488,7 @@ public class PlayerInputManager : MonoBehaviour
             .Where(x => x.StartPosition.x > halfScreenWidth);
 
         pressPerformedRight = Observable.Merge(pressPerformedRight1, pressPerformedRight2)
-            .Where(_ => !IsEnabled);
+            .Where(_ => IsEnabled);
 
         var dragPerformedRight1 = Observable.FromEvent<SwipeInput>(
                 action => gestureController.Dragged += action,
