@@ -168,8 +168,8 @@ namespace Managers
 
                         SceneManager.SetActiveScene(currentLocation.Scene);
                         oldPlayer.Load(playerDataResettable);
-                        OnVisitedLoad.OnNext(player);
-                        OnLocationChanged.OnNext(player);
+                        OnVisitedLoad.OnNext(oldPlayer);
+                        OnLocationChanged.OnNext(oldPlayer);
                         Observable.First(Observable.TimerFrame(2))
                             .Subscribe(_ =>
                             {
