@@ -175,10 +175,18 @@ public class UIManager : MonoBehaviour
 
         //Экран смерти
 
+        var diedSubscription = new SerialDisposable().AddTo(this);
         if (playersManager.Player != null)
         {
-            playersManager.Player.OnDied.Subscribe(_ => StartOverlap()).AddTo(this);
+            diedSubscription.Disposable = playersManager.Player.OnDied.Subscribe(_ => StartOverlap());
         }
+
+        playersManager.OnPlayerChanged
+            .Where(player => player.gameObject.scene == gameObject.scene)
+            .Subscribe(_ => diedSubscription.Disposable = playersManager.Player != null
+                ? playersManager.Player.OnDied.Subscribe(__ => StartOverlap())
+                : null)
+            .AddTo(this);
         
         CanvasGroup = gameObject.AddComponent<CanvasGroup>();
 
