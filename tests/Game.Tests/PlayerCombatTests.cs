@@ -111,6 +111,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheShieldUltimateSpendsItsStamina()
+        {
+            var player = PlayerPlay.ToForest("Shieldbearer");
+            typeof(WeaponUltimate).GetField("cost", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(player.UltimateManager.WeaponUltimate, 1); // as the ultimate's asset gives it
+            var stamina = player.StatsManagerPlayer.Stamina.Value;
+            PlayerPlay.Hold("Player/Attack2", 1);
+            Assert.IsType<ShieldUltimateStatePlayer>(player.CurrentState.Value);
+            Assert.True(player.StatsManagerPlayer.Stamina.Value < stamina);
+        }
+
+        [Fact]
         public void ADashingPlayerTakesNoDamage()
         {
             var player = PlayerPlay.ToForest("Rogue");

@@ -150,7 +150,7 @@ public class ShieldUltimateStatePlayer : State
                 }).AddTo(disposable);
 
             shieldUltimate.Use();
-            player.StatsManagerPlayer.Stamina.ChangeAt(staminaCost);
+            player.StatsManagerPlayer.Stamina.ChangeAt(-staminaCost);
         }
     }
 
