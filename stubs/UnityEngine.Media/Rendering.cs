@@ -39,6 +39,7 @@ namespace UnityEngine
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
         public Material sharedMaterial { get => sharedMats.FirstOrDefault(); set { sharedMats = new[] { value }; ownMaterials = false; } }
+        public Material[] sharedMaterials { get => (Material[])sharedMats.Clone(); set { sharedMats = (Material[])value.Clone(); ownMaterials = false; } }
 
         /// <summary>As in Unity: the first use makes the renderer's own copies of its shared materials.</summary>
         public Material[] materials

@@ -79,7 +79,8 @@ public class IronTrapTaker : MonoBehaviour, IActionable
     private void Show(PlayerStateBehaviour player)
     {
         Material material;
-        if (player.ResourcesManager.Materials.TryGetValue("OutlineMaterial", out material))
+        if (!gfx.sharedMaterials.Any(x => x != null && x.name.Contains("OutlineMaterial")) &&
+            player.ResourcesManager.Materials.TryGetValue("OutlineMaterial", out material))
         {
             material.color = ColorStorage.Effects.Eletricity.Ui;
             gfx.materials = gfx.materials.Append(material).ToArray();
