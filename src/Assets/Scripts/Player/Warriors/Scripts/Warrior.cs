@@ -283,7 +283,7 @@ public class Warrior : PlayerStateBehaviour
         Func<bool> isNotRotating() => () => !RotateState.IsPerforming;
         Func<bool> isPreparingJump() => () => BowView != null && inputAiming()() && IsChangingStaminaAllowed(playerStats.ShootData.shootStaminaCost);
         Func<bool> isNotPreparingJump() => () => !inputAiming()() && PrepareJumpState.IsMaxCharge && BowView != null;
-        Func<bool> isNotJumping() => () => WeaponView.isActiveAndEnabled && !JumpState.IsPerforming && PrepareJumpState.IsCharged;
+        Func<bool> isNotJumping() => () => (WeaponView == null || WeaponView.isActiveAndEnabled) && !JumpState.IsPerforming && PrepareJumpState.IsCharged;
 
         AddTransition(IdleState, MovementState, isMoving());
         AddTransition(MovementState, IdleState, isNotMoving());
