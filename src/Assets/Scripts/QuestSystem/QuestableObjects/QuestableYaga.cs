@@ -38,6 +38,7 @@ public class QuestableYaga : QuestableObject
             var quest = questFactory.Create(questData);
             questManager.CurrentQuest.Value = quest;
             questManager.CurrentQuest.Value.Apply(playersManager);
+            disposable.AddTo(this);
 
             if (questManager.CurrentQuest.Value is YagaHealthQuest yagaQuest)
             {
