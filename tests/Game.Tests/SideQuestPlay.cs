@@ -137,6 +137,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ViysLeverPulledWithoutHisTimeStartedDoesNotCompleteTheQuest()
+        {
+            SideQuest<HelpViyQuest>(GameStage.Wasteland1, "WastelandGeneration");
+            var rooms = QuestRooms;
+            Enter(rooms[0]); // Viy is there, but not talked to
+            Enter(rooms[1]);
+            EconomyPlay.ActOn(Laid<QuestableLever>());
+            Engine.Step(10 * 60);
+            Assert.False(Project.Resolve<QuestManager>().QuestIsCompleted(typeof(HelpViyQuest)));
+        }
+
+        [Fact]
         public void TugarinsGhostBurntAndKilledAndTugarinToldInHisRoom()
         {
             var quest = SideQuest<HelpTugarinQuest>(GameStage.Wasteland1, "WastelandGeneration");

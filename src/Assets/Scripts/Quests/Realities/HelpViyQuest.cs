@@ -69,7 +69,7 @@ namespace Quests
                 ResettableQuestData.MapGraphInputId = "Questable Lever";
                 ResettableQuestData.LeverWasShowed = true;
 
-                player.OnObjectAction.Where(x => !ResettableQuestData.IsFailed).Where(x => x is QuestableLever).Select(x => x as QuestableLever)
+                player.OnObjectAction.Where(x => !ResettableQuestData.IsFailed && ResettableQuestData.IsTimerStarted).Where(x => x is QuestableLever).Select(x => x as QuestableLever)
                     .Subscribe(lever =>
                 {
                     ResettableQuestData.IsTimerStarted = false;
