@@ -53,6 +53,9 @@ namespace Assets.Scripts.Shop
 		{
 			var equipmentView = isPrimary ? playerInventory.PrimaryWeaponView.Value : playerInventory.SecondaryWeaponView.Value;
 
+			if (equipmentView == null)
+				return;
+
 			price = minimalPrice + equipmentView.Level * pricePerLevel;
 
 			ui.Show(equipmentView, price);
