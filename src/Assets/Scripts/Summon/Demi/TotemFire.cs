@@ -24,6 +24,7 @@ public class TotemFire : MonoBehaviour, IPoolable<Vector3, Vector3, PlayerStateB
     private float speed;
     private float damage;
     private float lifeTime = 2f;
+    private IDisposable lifeTimer;
 
     private TotemFire.Pool pool;
     private AudioManagerFmod audioManager;
@@ -77,6 +78,9 @@ public class TotemFire : MonoBehaviour, IPoolable<Vector3, Vector3, PlayerStateB
     public void OnDespawned()
     {
         targetDirection = Vector3.zero;
+        rb.velocity = Vector2.zero;
+        lifeTimer?.Dispose();
+        lifeTimer = null;
         owner = null;
         flyingSound.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
         flyingSound.release();
@@ -97,7 +101,7 @@ public class TotemFire : MonoBehaviour, IPoolable<Vector3, Vector3, PlayerStateB
         this.buff =  buff;
         flyingSound = audioManager.Play(new FmodAudioData("SFX/FireTotemProjectile",
             transform));
-        Observable.Timer(TimeSpan.FromSeconds(lifeTime)).FirstOrDefault().Subscribe(_ =>
+        lifeTimer = Observable.Timer(TimeSpan.FromSeconds(lifeTime)).FirstOrDefault().Subscribe(_ =>
         {
             pool.Despawn(this);
         });
