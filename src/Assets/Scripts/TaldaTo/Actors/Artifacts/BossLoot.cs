@@ -117,7 +117,7 @@ namespace Custom
 
             dropables.Shuffle(new Random());
 
-            var offset = throwAngle / (dropables.Count - 1);
+            var offset = (float)throwAngle / (dropables.Count - 1);
 
             var dirToTarget = (dropDirection.position - transform.position).normalized;
             var forwardAngle = Mathf.Atan2(dirToTarget.y, dirToTarget.x) * Mathf.Rad2Deg;
@@ -125,7 +125,7 @@ namespace Custom
             var startAngle = forwardAngle - throwAngle / 2;
             var endAngle = forwardAngle + throwAngle / 2;
             var lootPosition = 0;
-            for (float currentAngle = startAngle; currentAngle <= endAngle; currentAngle += offset)
+            for (float currentAngle = startAngle; lootPosition < dropables.Count; currentAngle += offset)
             {
                 float angle = (currentAngle + 90f) * Mathf.Deg2Rad;
 
