@@ -44,6 +44,7 @@ public class Mushroom : Trap
         gameObject.OnTriggerEnter2DAsObservable()
             .Select(x => x.GetComponent<StateBehaviour>())
             .Where(x => x != null && x.IsTriggeredByTraps)
+            .Take(1)
             .Subscribe(_ =>
             {
                 animator.Play(Animator.StringToHash("Prepare"));
