@@ -49,6 +49,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AThornIsGoneAfterItsThirdStepEvenIfTheLastOneHurtNoOne()
+        {
+            var thorn = Laid<Thorn>("ForestGeneration");
+            for (int step = 0; step < 2; step++)
+            {
+                WalkInto(thorn);
+                Engine.Step(60);
+                WalkInto(thorn, Vector3.right * 5f);
+                Engine.Step(60);
+            }
+            PlayerPlay.Hold("Player/Dash", 1);
+            Engine.Step();
+            WalkInto(thorn); // a dash takes no damage
+            Engine.Step(2);
+            Assert.True(thorn == null);
+        }
+
+        [Fact]
         public void AMushroomSteppedOnExplodesUnderThePlayerOneAndAHalfSecondsLater()
         {
             var health = WalkInto(Laid<Mushroom>("SwampGeneration"));

@@ -56,7 +56,13 @@ public class Thorn : Trap
                 audioManager.Play(new FmodAudioData("SFX/BushDamage", transform, null, 0f));
                 
                 if (!stateBehaviour.DealDamage(thornDamageData).IsDamaged)
+                {
+                    if (usageCount == maxUsageCount)
+                    {
+                        Destroy(gameObject);
+                    }
                     return;
+                }
                 stateBehaviour.ChangeState(stateBehaviour.DamageStateDefault);
 
                 if (stateBehaviour.gameObject.tag == "Player")
