@@ -83,6 +83,7 @@ public class TrapButtonHint : MonoBehaviour {
     public void Refresh(PlayerInput playerInput) {
         OnRefreshStart.OnNext(Unit.Default);
         images.ForEach(DestroyImmediate);
+        images.Clear();
         if (isUseSprite) {
             var sprites = isMultiple ? SelectedMultipleInputActions.Select(x => hintsSettings.FindSettings(x, playerInput).Sprite) : new[] { hintsSettings.FindSettings(inputAction, playerInput).Sprite };
             foreach (var sprite in sprites) {

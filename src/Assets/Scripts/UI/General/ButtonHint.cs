@@ -73,6 +73,7 @@ namespace UI.General
             OnRefreshStart.OnNext(Unit.Default);
 
             images.ForEach(DestroyImmediate);
+            images.Clear();
 
             if (isUseSprite)
             {
