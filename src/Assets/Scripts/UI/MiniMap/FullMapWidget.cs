@@ -60,7 +60,7 @@ namespace UI.MiniMap
                     SetupFullMap();
                     SetupFogOfWar();
                 })
-                .SelectManyLatest((Unit _) => Observable.Interval(System.TimeSpan.FromSeconds(updateInterval)))
+                .SelectManyLatest((Unit _) => mapGraphManager.Size == Vector2Int.zero ? Observable.Empty<long>() : Observable.Interval(System.TimeSpan.FromSeconds(updateInterval)))
                 .Where((long _) => player.gameObject.activeInHierarchy)
                 .Subscribe((long _) =>
                 {

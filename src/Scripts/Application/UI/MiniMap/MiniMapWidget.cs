@@ -58,7 +58,7 @@ public class MiniMapWidget : MonoBehaviour
             SetupFogOfWar();
         }).AddTo(this);
 
-        Observable.Interval(TimeSpan.FromSeconds(updateInterval)).Where(_ => mapEnabled).Subscribe(_ => UpdateMap())
+        Observable.Interval(TimeSpan.FromSeconds(updateInterval)).Where(_ => mapEnabled && fogOfWarTexture != null).Subscribe(_ => UpdateMap())
             .AddTo(this);
         
         eventManager.UpdatePOIonMap.Where(_ => mapEnabled).Delay(TimeSpan.FromSeconds(0.5)).Subscribe(_ => UpdatePOI())
