@@ -81,7 +81,8 @@ namespace UI.PopUp.DescriptionPopUps
             }
             if (equip.Perk != null)
             {
-                infoText = string.Format(perk, equip.Perk.GetDescription());
+                var perkText = string.Format(perk, equip.Perk.GetDescription());
+                infoText = string.IsNullOrEmpty(infoText) ? perkText : string.Format(combinedInfo, infoText, perkText);
             }
 
             popUpSettings.SettedText = string.Format(combinedInfo, valuesText, infoText);
