@@ -51,6 +51,7 @@ namespace UI.PopUp
             
             if (popUp != null)
                 popUp.Close(popUpPool);
+            popUp = null;
         }
 
         public void OnSelect(BaseEventData eventData)

@@ -74,6 +74,7 @@ public class DesctiptionPopUpOpenerStatistic : MonoBehaviour, ISelectHandler, ID
     {
         onOpenClose.OnNext(false);
         popUp?.Close(popUpPool);
+        popUp = null;
     }
 
     public void OnSelect(BaseEventData eventData)
