@@ -41,11 +41,6 @@ namespace UI.Windows
                 blessings.Add(blessing);
             }
             window.SetBlessings(blessings.ToArray());
-            windowInput.Apply.Where(_ => window.gameObject.activeInHierarchy)
-                .Where(_ => gameManager.Progress.Value > 0).Subscribe(_ =>
-                {
-                    ApplyBlessing();
-                }).AddTo(disposable);
         }
 
         public void SetBlessings(BlessingSettingsAsset blessings) =>
