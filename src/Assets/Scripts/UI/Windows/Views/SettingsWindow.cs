@@ -168,6 +168,11 @@ public class SettingsWindow : Window
 
     public override void Apply()
     {
+        if (EventSystem.current.currentSelectedGameObject == null)
+        {
+            return;
+        }
+
         if (inputSettingsWindow.activeInHierarchy)
         {
             EventSystem.current.currentSelectedGameObject.TryGetComponent<Button>(out var button);
