@@ -30,6 +30,10 @@ public class TrainerWindow : Window
 
     public override void Apply()
     {
+        if (EventSystem.current.currentSelectedGameObject == null)
+        {
+            return;
+        }
         EventSystem.current.currentSelectedGameObject.TryGetComponent<Button>(out var button);
         if (button == null)
         {
