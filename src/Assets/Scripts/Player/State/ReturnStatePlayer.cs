@@ -56,7 +56,7 @@ public class ReturnStatePlayer : State
     
     public override string Id { get; }
     
-    public bool IsPerforming => Time.time <= startTime + duration;
+    public override bool IsPerforming => Time.time <= startTime + duration;
 
     public override void Tick()
     {

@@ -31,7 +31,7 @@ public class RotateStatePlayer : State
     private ModifiableValueData speedModifier;
     
     public override string Id { get; }
-    public bool IsPerforming => weaponView != null && Time.time <= startTime + duration;
+    public override bool IsPerforming => weaponView != null && Time.time <= startTime + duration;
     public float StaminaCost => staminaCost();
 
     private WeaponView weaponView => playerContext.WeaponView;

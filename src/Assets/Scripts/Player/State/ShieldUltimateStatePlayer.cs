@@ -46,7 +46,7 @@ public class ShieldUltimateStatePlayer : State
     
     public override string Id => id;
     public int StaminaCost => staminaCost;
-    public bool IsPerforming => Time.time <= startTime + duration;
+    public override bool IsPerforming => Time.time <= startTime + duration;
     
     private WeaponView weaponView => player.WeaponView;
 

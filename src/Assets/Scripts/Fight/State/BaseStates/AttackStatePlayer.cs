@@ -9,7 +9,7 @@ using UnityEngine;
 public class AttackStatePlayer : State
 {
     public override string Id { get; }
-    public bool IsPerforming => Time.time <= startTime + duration;
+    public override bool IsPerforming => Time.time <= startTime + duration;
     public Func<float> StaminaCost { get; private set; }
     public IObservable<Unit> OnInterrupted => onInterrupted;
     public IObservable<Unit> OnEnterState => onEnter;

@@ -12,7 +12,7 @@ using Zenject;
 public class AxeThrowState : State
 {
     public override string Id { get; }
-    public bool IsPerforming => weaponView != null && bowView.AttackCharge.Value >= bowView.MinChargeSeconds;
+    public override bool IsPerforming => weaponView != null && bowView.AttackCharge.Value >= bowView.MinChargeSeconds;
     public bool IsFlying => isStartFlying || axeProjectile != null && axeProjectile.IsFlying.Value;
     public float StaminaCost => staminaCost();
     private Vector2 movement => playerContext.PlayerInputManager.Movement.Value;

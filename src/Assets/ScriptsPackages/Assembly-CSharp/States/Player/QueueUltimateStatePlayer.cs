@@ -23,7 +23,7 @@ namespace States.Player
         private string idleAnimationId;
         private float startTime;
 
-        public bool IsPerforming => Time.time <= startTime + ultimate.ShootDuration + bowView.Bow.MaxChargeSeconds;
+        public override bool IsPerforming => Time.time <= startTime + ultimate.ShootDuration + bowView.Bow.MaxChargeSeconds;
 
         private Rigidbody2D rb => playerContext.Rigidbody;
         private Animator animator => playerContext.Animator;

@@ -22,7 +22,7 @@ namespace States.Player
         private string idleAnimationId;
         private float startTime;
 
-        public bool IsPerforming => Time.time <= startTime + ultimate.ShootDuration + bowView.Bow.MaxChargeSeconds;
+        public override bool IsPerforming => Time.time <= startTime + ultimate.ShootDuration + bowView.Bow.MaxChargeSeconds;
         public float StaminaCost => staminaCost;
 
         private Rigidbody2D rb => playerContext.Rigidbody;

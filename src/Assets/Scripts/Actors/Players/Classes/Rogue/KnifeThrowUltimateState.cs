@@ -24,7 +24,7 @@ public class KnifeThrowUltimateState : State
     public override string Id { get; }
 
     public float StaminaCost { get; private set; }
-    public bool IsPerforming => Time.time <= startTime + duration;
+    public override bool IsPerforming => Time.time <= startTime + duration;
     private Animator animator => playerContext.Animator;
     private Vector2 direction => playerContext.TargetManager.Direction.Value;
     private WeaponView weaponView => playerContext.WeaponView;

@@ -16,7 +16,7 @@ public class ParryStatePlayer : State
     private readonly string animatorId;
 
     public override string Id { get; }
-    public bool IsPerforming => Time.time <= startTime + duration;
+    public override bool IsPerforming => Time.time <= startTime + duration;
     private Vector2 direction => playerContext.PlayerInputManager.LastDirection.Value;
     private bool playSound => playerContext.PlayerInputManager.ParryReleased.Value;
 

@@ -31,7 +31,7 @@ public class PrepareJumpStatePlayer : State
               < maxJumpDistance;
     private float duration => playerContext.StatsManagerPlayer.ShootStats.ShootDurationMultiplier.Value;
 
-    public bool IsPerforming => bowView != null &&  bowView.AttackCharge.Value >= bowView.Bow.MinChargeSeconds;
+    public override bool IsPerforming => bowView != null &&  bowView.AttackCharge.Value >= bowView.Bow.MinChargeSeconds;
     public bool IsCharged => Time.time > startTime + bowView.Bow.MaxChargeSeconds;
     public bool IsMaxCharge => bowView != null && bowView.AttackCharge.IsMaxValue;
 

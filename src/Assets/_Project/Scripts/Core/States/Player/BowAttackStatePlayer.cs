@@ -44,7 +44,7 @@ public class BowAttackStatePlayer : State
     public bool IsPerfect =>
         weaponView != null && perfectTimer.IsPerfect && !isAttacking && weaponView.HasPerfect && hasPerfect;
 
-    public bool IsPerforming =>
+    public override bool IsPerforming =>
         weaponView != null && weaponView.AttackCharge.Value >= weaponView.Bow.MinChargeSeconds;
 
     private float staminaCost => playerContext.StatsManagerPlayer.ShootStats.ShootStaminaCost.Value;

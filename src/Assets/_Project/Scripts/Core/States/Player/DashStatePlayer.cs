@@ -9,7 +9,7 @@ using UnityEngine;
 public class DashStatePlayer : State
 {
     public float StaminaCost => staminaCost;
-    public bool IsPerforming => Time.time <= startTime + duration;
+    public override bool IsPerforming => Time.time <= startTime + duration;
     
     public override string Id { get; }
 

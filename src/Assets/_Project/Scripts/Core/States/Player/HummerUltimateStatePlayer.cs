@@ -5,7 +5,7 @@ using ScrObj.PlayerEquipments.DamagingEquipments;
 public class HummerUltimateStatePlayer : State
 {
     public float StaminaCost { get; private set; }
-    public bool IsPerforming => Time.time <= startTime + duration;
+    public override bool IsPerforming => Time.time <= startTime + duration;
     public override string Id { get; }
 
     private PlayerStateBehaviour playerContext;

@@ -17,7 +17,7 @@ public class JumpStatePlayer : State
     public IObservable<Unit> OnExitState => onExit;
 
     public Func<bool> IsJump => () => isJump;
-    public bool IsPerforming => Time.time <= StartJumpTime + flyTime;
+    public override bool IsPerforming => Time.time <= StartJumpTime + flyTime;
     private PlayerStateBehaviour playerContext;
 
     private Transform transform;
