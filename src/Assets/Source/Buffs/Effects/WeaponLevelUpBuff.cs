@@ -47,8 +47,11 @@ namespace Buffs
             base.Apply(player);
 
             preLevel = ImprovementSavableData.Count;
-            TryLevelUp(player.Inventory.PrimaryWeaponView.Value);
-            TryLevelUp(player.Inventory.SecondaryWeaponView.Value);
+            for (int i = 0; i < ImprovementSavableData.Count; i++)
+            {
+                TryLevelUp(player.Inventory.PrimaryWeaponView.Value);
+                TryLevelUp(player.Inventory.SecondaryWeaponView.Value);
+            }
         }
 
 
