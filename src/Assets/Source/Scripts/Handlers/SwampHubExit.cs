@@ -27,7 +27,7 @@ public class SwampHubExit : Hub.HubExit
             }).AddTo(this);
         
         player
-            .Where(playerState => playerState != null && playerState.ArtifactManager.Improvements.Any(x =>
+            .Where(playerState => playerState == null || playerState.ArtifactManager.Improvements.Any(x =>
                 x.Buffs.First().GetType() == artifactSettings.Buffs.First().Type))
             .SelectManyLatest(x => x != null
                 ? x.PlayerInputManager.Action.Skip(1).Where(b => b).Select(_ => x)
