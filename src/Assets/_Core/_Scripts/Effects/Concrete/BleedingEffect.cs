@@ -163,7 +163,7 @@ namespace Effects.Concrete
         {
             int stacks;
             float value;
-            stacks = ExtensionsCount(System.Type.GetType(extensionName), level);
+            stacks = ExtensionsCount(System.Type.GetType($"{GetType().Namespace}.{extensionName}"), level);
             switch (extensionName)
             {
                 case nameof(ElectricEffect):
@@ -273,7 +273,7 @@ namespace Effects.Concrete
                     x.materials = x.materials.Where(a => !a.name.Contains(effectKey)).ToArray();
                 });
             }
-            else
+            else if (ApplyedObject.SpriteRenderer != null)
             {
                 ApplyedObject.SpriteRenderer.materials = ApplyedObject.SpriteRenderer.materials.Where(x => !x.name.Contains(effectKey)).ToArray();
             }
