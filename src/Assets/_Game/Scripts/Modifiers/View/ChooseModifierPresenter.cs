@@ -34,6 +34,9 @@ namespace Modifiers
 
         public override void Apply()
         {
+            if (window.SelectedSlot == null)
+                return;
+
             base.Apply();
             
             rune.IsActed = true;

@@ -50,7 +50,7 @@ namespace Modifiers
                 activeSlots.Add(element);
             }
 
-            SelectedSlot = player.Inventory.ActiveEquipmentViews.First().Slot;
+            SelectedSlot = availableEquipments.FirstOrDefault()?.Slot;
         }
 
         public override void Open()
