@@ -156,7 +156,8 @@ namespace Effects.Concrete {
                 return;
             }
 
-            stateBehaviour.SpriteRenderer.materials = stateBehaviour.SpriteRenderer.materials.Where(x => x.name.Contains(effectKey) == false).ToArray();
+            if (stateBehaviour.SpriteRenderer != null)
+                stateBehaviour.SpriteRenderer.materials = stateBehaviour.SpriteRenderer.materials.Where(x => x.name.Contains(effectKey) == false).ToArray();
         }
 
         [Serializable]

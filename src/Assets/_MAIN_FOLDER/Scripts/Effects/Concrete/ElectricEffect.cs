@@ -278,7 +278,8 @@ namespace Effects.Concrete
                     });
                     break;
                 default:
-                    ApplyedObject.SpriteRenderer.materials = ApplyedObject.SpriteRenderer.materials.Where(x => !x.name.Contains(effectKey)).ToArray();
+                    if (ApplyedObject.SpriteRenderer != null)
+                        ApplyedObject.SpriteRenderer.materials = ApplyedObject.SpriteRenderer.materials.Where(x => !x.name.Contains(effectKey)).ToArray();
                     break;
             }
         }
