@@ -74,6 +74,9 @@ namespace Effects.Concrete {
         public override void OnExit() {
             stateBehaviour.AudioContainer.hitAudioSource.pitch = 1;
             disposables.Dispose();
+            if (isPlayer == false)
+                stateBehaviour.SpriteRenderer.materials = stateBehaviour.SpriteRenderer.materials.Where(x => 
+                    x.name.Contains("EnemyOutlineMaterial") == false).ToArray();
             if (isPlayer) {
                 playerOutlineCamera.SetActive(false);
                 outlineRawImage.SetActive(false);
