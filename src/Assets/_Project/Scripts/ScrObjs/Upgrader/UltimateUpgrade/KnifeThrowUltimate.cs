@@ -95,7 +95,7 @@ namespace ScrObj.PlayerEquipments.DamagingEquipments
 
         private EnemyStateBehaviour GetEnemy(EnemyStateBehaviour[] enemies)
         {
-            if (enemyUnderAttack.Count == enemies.Length)
+            if (enemies.All(enemyUnderAttack.Contains))
             {
                 enemyUnderAttack.Clear();
             }
