@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace UI.Elements
 {
-    public class UIPerkBlessingElement : MonoBehaviour
+    public class UIPerkBlessingElement : MonoBehaviour, ISelectHandler, IDeselectHandler
     {
         [SerializeField] private Image icon;
         [SerializeField] private TMP_Text title;
