@@ -80,7 +80,7 @@ public class ActionedObject : MonoBehaviour
     public void EnableUse(bool status)
     {
         highlightedObject.enabled = status;
-        buttonHint.SetVisible(status);
+        SetVisibleHints(status);
     }
 
     private void OnEnable()
