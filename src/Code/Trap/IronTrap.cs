@@ -109,11 +109,16 @@ public class IronTrap : Trap, IPoolable<GameObject, IronTrap.Pool>
         transform.rotation = Quaternion.identity;
         
         owner = null;
+        isOpen = true;
+        IsBroken = false;
+        playerIsExit = false;
+        twinklingSpriteEffect.enabled = true;
     }
 
     public void OnSpawned(GameObject owner, Pool pool)
     {
         this.owner = owner;
+        this.pool = pool;
         transform.position = owner.transform.position;
         transform.SetParent(owner.transform);
         transform.SetParent(null);
