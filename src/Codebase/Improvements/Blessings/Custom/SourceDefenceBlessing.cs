@@ -24,6 +24,7 @@ public class SourceDefenceBlessing : Blessing<SourceDefenceBlessing.Settings,
     public override void Apply(PlayerStateBehaviour player)
     {
         this.statsManagerPlayer = player.StatsManagerPlayer;
+        modifiableValueData.Value = 1 + ImprovementSettings.Modifier * ImprovementSavableData.Count;
         this.statsManagerPlayer.Defence.AddModifier(this.modifiableValueData, false);
 
         player.OnObjectAction
