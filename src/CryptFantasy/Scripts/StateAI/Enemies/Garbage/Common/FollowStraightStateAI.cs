@@ -89,7 +89,7 @@ public class FollowStraightStateAI : State
         }
         
         Transform currentTransform = animator.transform;
-        Vector3 targetDirection = target().transform.position - enemyContext.transform.position;
+        Vector3 targetDirection = currentTarget.position - enemyContext.transform.position;
         
         enemyContext.Rigidbody.AddForce(targetDirection.normalized * speed() * 7f);
 
