@@ -120,6 +120,8 @@ public class TemporaryMaxHealthBuff : Buff<TemporaryMaxHealthBuff.Settings, Temp
                       ? Mathf.Min(ImprovementSavableData.HealthOnStart, player.StatsManagerPlayer.Health.Value)
                       : player.StatsManagerPlayer.Health.Value;
         player.StatsManagerPlayer.Health.ChangeTo(min + ImprovementSavableData.HealValue, true);
+        ImprovementSavableData.HealthOnStart = 0;
+        ImprovementSavableData.HealValue = 0;
     }
 
     private void DebugData(string from)
