@@ -1,3 +1,4 @@
+using System.Linq;
 using TypeReferences;
 using UniRx;
 using UnityEngine;
@@ -43,6 +44,11 @@ namespace Achievements
         public override void Apply(PlayerStateBehaviour player)
         {
             base.Apply(player);
+
+            if (!ImprovementSettings.PlayerTypes.Any(x => x.Type == player.GetType()))
+            {
+                return;
+            }
 
             if (IsCompleted(ImprovementSettings.Output.Id))
             {
