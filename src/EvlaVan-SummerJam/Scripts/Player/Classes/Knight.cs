@@ -607,7 +607,7 @@ public sealed class Knight : PlayerStateBehaviour
         {
             return () => IsPreparingHummerUltimate() &&
                          !AttackState.IsPerforming &&
-                         IsChangingStaminaAllowed(UltimateThrowState.StaminaCost) &&
+                         IsChangingStaminaAllowed(HummerUltimateState.StaminaCost) &&
                          !IsAiming();
         }
 
