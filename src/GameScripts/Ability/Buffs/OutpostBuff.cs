@@ -67,6 +67,7 @@ namespace Buffs
                          if (artifact != null)
                          {
                              artifactPool.Despawn(artifact);
+                             artifact = null;
                          }
                      })
                     .Subscribe(x =>
@@ -74,6 +75,7 @@ namespace Buffs
                         if (artifact != null)
                         {
                             artifactPool.Despawn(artifact);
+                            artifact = null;
                         }
                     })
                 .AddTo(disposable);
@@ -96,6 +98,7 @@ namespace Buffs
             if (artifact != null)
             {
                 artifactPool.Despawn(artifact);
+                artifact = null;
             }
         }
 
