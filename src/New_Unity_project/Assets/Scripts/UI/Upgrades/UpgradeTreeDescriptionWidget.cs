@@ -105,6 +105,11 @@ namespace UI.Upgrades
                     return;
                 }
             }
+            else
+            {
+                upgradeButtonText.text = LocalizationManager.GetText(buyKey);
+                activateButton.gameObject.SetActive(false);
+            }
 
             var talentPrice = settings.GetPrice(level);
             price.text = string.Format("{0}", talentPrice);
