@@ -50,8 +50,11 @@ public class OutpostArtifact : MonoBehaviour, IPoolable<Vector3, float, float, f
         radiusView.gameObject.OnTriggerExit2DAsObservable().Select(collider => collider.GetComponent<PlayerStateBehaviour>())
             .Where(player => player != null).Subscribe(player =>
             {
-                modifiableDurationValueData.Value = 0f;
-                modifiableChargeValueData.Value = 0f;
+                if (players.Count <= 1)
+                {
+                    modifiableDurationValueData.Value = 0f;
+                    modifiableChargeValueData.Value = 0f;
+                }
                 player.StatsManagerPlayer.ShootStats.ShootDurationMultiplier.DeleteModifier(speedRange);
                 player.StatsManagerPlayer.AttackStats.AttackDuration.DeleteModifier(modifiableDurationValueData);
                 player.StatsManagerPlayer.FirstSkillMinCharge.DeleteModifier(modifiableChargeValueData);
