@@ -82,6 +82,7 @@ public class BowWeaponView : DamagingEquipmentView<BowWeapon>
             return;
 
         base.Change(newEquipmentInfo);
+        Bow = newEquipment;
         OnWeaponChange.OnNext(newEquipment);
 
         secondaryHandView.EquipmentViews.ForEach(x => x.Hide());
