@@ -24,7 +24,7 @@ namespace BehaviourDesigner.Targeting.Conditional
             Vector3 direction = (transform.position - player.transform.position).normalized;
             Vector2 playerLook = player.PlayerInputManager.Direction.Value.normalized;
             float dot = Vector3.Dot(direction, playerLook);
-            if (dot <= dotProduct)
+            if (dot >= dotProduct)
             {
                 return TaskStatus.Success;
             }
