@@ -21,7 +21,7 @@ namespace BehaviourDesigner.StateBehavior.Conditional
         
         public override TaskStatus OnUpdate()
         {
-            if (currentBehavior.Value.StateMachine.currentState.Value.Id != currentState)
+            if (currentBehavior.Value.StateMachine.currentState.Value?.Id != currentState)
             {
                 return TaskStatus.Failure;
             }
