@@ -21,6 +21,7 @@ namespace DG.Tweening
             ShortcutExtensions.Alpha(null, getter, setter, endValue, duration);
 
         public static int KillAll(bool complete = false) => Kill(t => true, complete);
+        public static int Kill(object targetOrId, bool complete = false) => Kill(t => Equals(t.target, targetOrId) || Equals(t.id, targetOrId), complete);
 
         /// <summary>Capacity is a pool size in DOTween; nothing to do here.</summary>
         public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity) { }

@@ -11,6 +11,8 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
+        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+
         // ---- Transform ---------------------------------------------------------------------------------------------
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>

@@ -32,6 +32,7 @@ namespace Projectiles.AxeProjectile
         private GameObject owner;
         private StatsManager statsManager;
         private Vector3 targetPoint;
+        private Vector3 throwDirection;
         private float speed;
         private Tweener returnTween;
         private float damage;
@@ -78,7 +79,7 @@ namespace Projectiles.AxeProjectile
                         position: transform.position,
                         damagable: damagable,
                         reactAnimationOverride:stateReactionType,
-                        hitDirection:targetPoint.normalized,
+                        hitDirection:throwDirection.normalized,
                         damageSource: DamageSource.SecondarySkill);
 
                     damageData.Value = DamageAdditive;
@@ -124,6 +125,7 @@ namespace Projectiles.AxeProjectile
         public override void OnDespawned()
         {
             base.OnDespawned();
+            transform.DOKill();
             targetPoint = Vector3.zero;
             transform.GetChild(0).localRotation = Quaternion.identity;
             transform.rotation = Quaternion.identity;
@@ -138,6 +140,7 @@ namespace Projectiles.AxeProjectile
                 direction = Vector3.right;
             }
             targetPoint = transform.position + direction;
+            throwDirection = direction;
             this.owner = owner;
             transform.position = owner.transform.position;
             image.sprite = weapon.FrontSprite;
