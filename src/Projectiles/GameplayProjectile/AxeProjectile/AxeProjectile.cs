@@ -97,7 +97,7 @@ namespace Projectiles.AxeProjectile
                     
                     DamageResponseData damageResponseData = damagable.DealDamage(damageData);
                      
-                    if (damageResponseData.IsDamaged)
+                    if (damageResponseData != null && damageResponseData.IsDamaged)
                     {
                         if (ownerBehaviourPre != null)
                         {

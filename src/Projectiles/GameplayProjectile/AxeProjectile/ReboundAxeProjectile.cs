@@ -176,7 +176,7 @@ namespace Projectiles.AxeProjectile
 
             DamageResponseData damageResponseData = ((IDamagable)damagable).DealDamage(damageData);
 
-            if (damageResponseData.IsDamaged)
+            if (damageResponseData != null && damageResponseData.IsDamaged)
             {
                 OnHit.OnNext(damageResponseData);
             }
@@ -203,7 +203,7 @@ namespace Projectiles.AxeProjectile
                 result = Physics2D.OverlapCircleAll(oldTarget, throwUltimate.SearchRadius,
                         LayerMask.GetMask("Enemy", "GhostEnemy"))
                     .Select(x => x.GetComponent<ICommunicate>())
-                    .Where(newTarget => !ObjectsUnderAttack.Contains(newTarget) && newTarget != null)
+                    .Where(newTarget => !ObjectsUnderAttack.Contains(newTarget) && newTarget != null && ((IDamagable)newTarget).GameObject.transform != target)
                     .OrderBy(newTarget => Vector3.Distance(((IDamagable)newTarget).GameObject.transform.position, transform.position))
                     .FirstOrDefault();
             }

@@ -164,7 +164,7 @@ public class MineTrap : Projectile
                 new FmodAudioData("SFX/ShieldBlock", enemy.GameObject.transform),
                 new FmodAudioData("SFX/ShieldStun", enemy.GameObject.transform),
             }, 20);
-            if (damageResponseData.IsDamaged)
+            if (damageResponseData != null && damageResponseData.IsDamaged)
             {
                 OnHit.OnNext(damageResponseData);
                 state.OnHit.OnNext(damageResponseData);
