@@ -56,7 +56,7 @@ namespace Projectiles.ProjectileConstructor.Damagers
 
             audioContainer.hitAudioSource.Play();
             cameraManager.Shake(2f, 0.2f);
-            return onComplete.AsObservable();
+            return Observable.Return(Unit.Default);
         }
 
         public override void Dispose()
