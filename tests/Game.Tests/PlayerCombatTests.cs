@@ -123,6 +123,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheAxemansReboundThrowIsChargedThrownAndBackToIdle()
+        {
+            var player = PlayerPlay.ToForest("Axeman");
+            PlayerPlay.Hold("Player/Attack2", 90);
+            StandIn.Engine.Step(5);
+            Assert.Equal("Idle", player.CurrentState.Value.Id);
+            Assert.False(player.UltimateManager.IsAvailable);
+        }
+
+        [Fact]
         public void ADashingPlayerTakesNoDamage()
         {
             var player = PlayerPlay.ToForest("Rogue");

@@ -237,7 +237,7 @@ public class Axeman : PlayerStateBehaviour
         Func<bool> isNotDamaging() =>
             () => !DamageStateDefault.IsPerforming && StateMachine.previousState.Value is not PrepareStatePlayer;
         Func<bool> isPreparingUltimateThrow() =>
-            () => WeaponView != null && IsPreparingThrow() && !AttackState.IsPerforming &&
+            () => WeaponView != null && BowView != null && IsPreparingThrow() && !AttackState.IsPerforming &&
                   IsChangingStaminaAllowed(UltimateThrowState.StaminaCost) && !UltimateThrowState.IsFlying &&
                   !IsAiming();
         Func<bool> isPreparingThrow() =>
@@ -252,7 +252,8 @@ public class Axeman : PlayerStateBehaviour
                                                  !PlayerInputManager.Attack.Value && UltimateThrowState.IsPerforming;
         Func<bool> isThrowing() => () => BowView != null && !PlayerInputManager.Aiming.Value &&
                                          BowView.AttackCharge.IsMaxValue &&
-                                         UltimateManager.WeaponUltimate != null && WeaponView.isActiveAndEnabled &&
+                                         UltimateManager.WeaponUltimate != null &&
+                                         (WeaponView == null || WeaponView.isActiveAndEnabled) &&
                                          IsChangingStaminaAllowed(UltimateThrowState.StaminaCost) &&
                                          !PlayerInputManager.Attack.Value && !UltimateThrowState.IsPerforming;
 
