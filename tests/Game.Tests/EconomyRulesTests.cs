@@ -40,6 +40,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnAchievementMissingFromAnOlderSaveIsTrackedAfterTheLoad()
+        {
+            Start();
+            var manager = Project<AchievementManager>();
+            var count = manager.Achievements.Count;
+            var older = typeof(BarrelHitAchievement).ToString(); // an achievement that the older save didn't know yet
+
+            manager.Load(manager.SaveResetable().Where(d => d.Type != older).ToArray(),
+                manager.SavePermanent().Where(d => d.Type != older).ToArray(), false);
+
+            Assert.Equal(count, manager.Achievements.Count(a => a != null));
+            Assert.Contains(manager.Achievements, a => a is BarrelHitAchievement);
+        }
+
+        [Fact]
         public void EachDropChanceBlessingRaisesItsOwnChance()
         {
             Start();

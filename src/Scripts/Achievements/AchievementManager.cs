@@ -132,10 +132,12 @@ namespace Achievements
                 types = types.Concat(resetableData.Select(x => x.Type)).Distinct().ToArray();
             }
 
+            types = types.Concat(storage.Settings.Keys).Distinct().ToArray();
+
             foreach (var type in types)
             {
-                var runtimeData = resetableData != null ? resetableData.FirstOrDefault(x => x.Type.Equals(type)) : storage.GetResetableData(type);
-                var permanentDataSaved = permanentData.FirstOrDefault(x => x.Type.Equals(type));
+                var runtimeData = resetableData?.FirstOrDefault(x => x.Type.Equals(type)) ?? storage.GetResetableData(type);
+                var permanentDataSaved = permanentData.FirstOrDefault(x => x.Type.Equals(type)) ?? storage.GetPermanentData(type);
                 var achievement = factory.Create(runtimeData, permanentDataSaved);
                 Achievements.Add(achievement);
             }
