@@ -52,15 +52,16 @@ public class BarrelHitAchievement : Achievements.Achievement<BarrelHitAchievemen
     public override void Apply(PlayerStateBehaviour player)
     {
         base.Apply(player);
-        foreach (var setting in ImprovementSettings.Settingses.Where(x=>IsCompleted(x.Output.Id) == false))
-        {
-            player.OnPreHit.Where(x=>x.Target is DestructableObject)
+        var hits = player.OnPreHit.Where(x=>x.Target is DestructableObject)
                 .Select(_ =>
                 {
                     var result = ++ImprovementPermanentData.BarrelCount;
 
                     return result;
-                }).Where(x=>x >= setting.UnlockCount).Do(_ =>
+                }).Share();
+        foreach (var setting in ImprovementSettings.Settingses.Where(x=>IsCompleted(x.Output.Id) == false))
+        {
+            hits.Where(x=>x >= setting.UnlockCount).Do(_ =>
                 {
                     Unlock(setting.Output);;
                 }).Where(x=>x >= setting.Output.CurrentMaxValue).Subscribe(x =>
