@@ -117,14 +117,14 @@ public class MagnetBall : MonoBehaviour, IPoolable<Vector3, Vector3, float, floa
         particleSystem.Play();
         if (isInited == false)
         {
-            onSpawned.Delay(TimeSpan.FromSeconds(delay))
+            onSpawned.SelectMany(_ => Observable.Timer(TimeSpan.FromSeconds(delay)))
                 .Do(_ =>
                 {
                     magnetIsActive = true;
                     targetDirection = Vector3.zero;
                     loopAudio = audioManager.Play(new FmodAudioData("SFX/ItemTake/RuneItem/BlackHoleLoop", transform));
                 })
-                .Delay(TimeSpan.FromSeconds(magnetDuration))
+                .SelectMany(_ => Observable.Timer(TimeSpan.FromSeconds(magnetDuration)))
                 .DoOnCancel(() =>
                 {
                     loopAudio.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
