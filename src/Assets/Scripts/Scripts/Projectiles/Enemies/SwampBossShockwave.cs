@@ -34,6 +34,8 @@ namespace Projectiles
         {
             base.OnDespawned();
             targetDirection = Vector3.zero;
+            rb.velocity = Vector2.zero;
+            rb.angularVelocity = 0f;
             transform.GetChild(0).localRotation = Quaternion.identity;
             transform.rotation = Quaternion.identity;
             owner = null;

@@ -61,6 +61,8 @@ public class SwampBossPechenegArrow : Projectile
     public override void OnDespawned()
     {
         targetDirection = Vector3.zero;
+        rb.velocity = Vector2.zero;
+        rb.angularVelocity = 0f;
         owner = null;
         lifeTimeTrigger?.Dispose();
     }

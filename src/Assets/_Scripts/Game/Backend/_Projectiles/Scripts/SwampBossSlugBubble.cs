@@ -75,6 +75,8 @@ public class SwampBossSlugBubble : Projectile
     public override void OnDespawned()
     {
         targetDirection = Vector3.zero;
+        rb.velocity = Vector2.zero;
+        rb.angularVelocity = 0f;
         owner = null;
         isDead = false;
     }

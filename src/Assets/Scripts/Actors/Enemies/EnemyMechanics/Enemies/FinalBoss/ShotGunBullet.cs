@@ -106,6 +106,8 @@ public class ShotGunBullet : MonoBehaviour, IPoolable<Vector3, Vector3, GameObje
     {
         disposable?.Clear();
         targetDirection = Vector3.zero;
+        rb.velocity = Vector2.zero;
+        rb.angularVelocity = 0f;
         owner = null;
         isDead = false;
     }

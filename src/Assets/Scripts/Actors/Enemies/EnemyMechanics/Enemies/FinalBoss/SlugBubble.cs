@@ -113,6 +113,8 @@ public class SlugBubble : MonoBehaviour, IPoolable<Vector3, Vector3, GameObject>
     {
         disposable?.Clear();
         targetDirection = Vector3.zero;
+        rb.velocity = Vector2.zero;
+        rb.angularVelocity = 0f;
         owner = null;
         isDead = false;
     }

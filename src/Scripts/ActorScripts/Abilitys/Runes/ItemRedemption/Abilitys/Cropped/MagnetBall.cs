@@ -86,6 +86,8 @@ public class MagnetBall : MonoBehaviour, IPoolable<Vector3, Vector3, float, floa
     public void OnDespawned()
     {
         particleSystem.Stop();
+        rb.velocity = Vector2.zero;
+        rb.angularVelocity = 0f;
         transform.GetChild(0).localRotation = Quaternion.identity;
         transform.rotation = Quaternion.identity;
     }
