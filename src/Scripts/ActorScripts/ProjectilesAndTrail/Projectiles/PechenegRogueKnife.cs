@@ -104,6 +104,8 @@ public class PechenegRogueKnife : MonoBehaviour, IPoolable<Vector3, Vector3, Gam
         //Очищаем свойства
         //Стрела больше не двигается
         targetDirection = Vector3.zero;
+        rb.velocity = Vector2.zero;
+        rb.angularVelocity = 0f;
         transform.GetChild(0).localRotation = Quaternion.identity;
         transform.rotation = Quaternion.identity;
         owner = null;
