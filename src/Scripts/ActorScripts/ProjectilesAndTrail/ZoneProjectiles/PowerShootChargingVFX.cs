@@ -47,6 +47,7 @@ public class PowerShootChargingVFX : MonoBehaviour, IPoolable<Transform>
         }
     }
     private bool destroyed;
+    private IDisposable updateSubscription;
     private void OnDestroy()
     {
         destroyed = true;
@@ -57,7 +58,8 @@ public class PowerShootChargingVFX : MonoBehaviour, IPoolable<Transform>
         vfx.Stop();
         light.SetActive(false);
         gameObject.SetActive(false);
-        Observable
+        updateSubscription?.Dispose();
+        updateSubscription = Observable
         .EveryUpdate()
         .Where(_ => destroyed == false)
         .Where(_ => gameObject != null && gameObject.activeInHierarchy)
