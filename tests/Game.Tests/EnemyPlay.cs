@@ -96,6 +96,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFlySwarmStopsHurtingThePlayerWhoLeftIt()
+        {
+            var player = Location("SwampGeneration");
+            var caller = Object.FindObjectsOfType<FlyCaller>(true).First();
+            foreach (var enemy in Object.FindObjectsOfType<EnemyStateBehaviour>().Where(e => e != caller)) enemy.gameObject.SetActive(false);
+            caller.gameObject.SetActive(true);
+            caller.transform.position = player.transform.position + Vector3.left * 30f;
+            caller.GetComponent<GameObjectContext>().Container.Resolve<RiseOfFlyes.Pool>().Spawn(player.transform.position, caller.gameObject);
+            Engine.Advance(1f);
+            var health = player.StatsManagerPlayer.Health.Value;
+            Assert.True(health < player.StatsManagerPlayer.Health.MaxValue.Value);
+
+            player.transform.position += Vector3.right * 5f;
+            Engine.Advance(2f);
+            Assert.Equal(health, player.StatsManagerPlayer.Health.Value);
+        }
+
+        [Fact]
         public void TheEliteWavesStartInTheRoomsMiddleAndEndWithTheExitOpen()
         {
             var player = Location("ForestEliteLocation");

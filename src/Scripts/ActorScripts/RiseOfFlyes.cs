@@ -72,6 +72,11 @@ public class RiseOfFlyes : MonoBehaviour, IPoolable<Vector3, GameObject>
             {
                 player = collider.GetComponent<PlayerStateBehaviour>();
             }).AddTo(this);
+        gameObject
+            .OnTriggerExit2DAsObservable()
+            .Where(x => player != null && x.GetComponent<PlayerStateBehaviour>() == player)
+            .Subscribe(_ => player = null)
+            .AddTo(this);
     }
 
     private void DamagePlayer()
