@@ -132,6 +132,7 @@ namespace Equipment
             shieldAttackHint.SetActive(false);
 
             SetImage(null);
+            disposable.Clear();
         }
 
         private void SetEquipment(EquipmentInfo equipmentInfo)
@@ -141,6 +142,7 @@ namespace Equipment
             primaryHint.SetActive(true);
             timer.gameObject.SetActive(false);
 
+            disposable.Clear();
             if (player is IPrimaryCooldownable primaryCooldownable) cooldownable = primaryCooldownable;
 
             if (cooldownable != null)
