@@ -93,6 +93,10 @@ namespace Equipment
         {
             if (!IsAppropriate(equipmentInfo.settings)) return;
 
+            disposable.Clear();
+            timer.gameObject.SetActive(false);
+            uiGlowFlash.gameObject.SetActive(false);
+
             bowHint.gameObject.SetActive(false);
             shieldHint.gameObject.SetActive(false);
 
@@ -101,14 +105,14 @@ namespace Equipment
 
         private void SetEquipment(EquipmentInfo equipmentInfo)
         {
-            disposable.Clear();
-
             var equipment = equipmentInfo.settings;
+
+            if (!IsAppropriate(equipment)) return;
+
+            disposable.Clear();
 
             timer.gameObject.SetActive(false);
             uiGlowFlash.gameObject.SetActive(false);
-
-            if (!IsAppropriate(equipment)) return;
 
             if (equipmentInfo.data != null)
             {
