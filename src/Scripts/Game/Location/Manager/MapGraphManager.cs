@@ -453,8 +453,6 @@ public class MapGraphManager : MonoBehaviour
 
     protected virtual void ConfigureDifficulty()
     {
-        if (enemiesPercent <= 0)
-            return;
         var currentDifficulty = GameManager.Difficulty.Value - 1;
         float stageMultiplier = 1;
         if (GameManager.GameStage.ToString().Contains("2"))
