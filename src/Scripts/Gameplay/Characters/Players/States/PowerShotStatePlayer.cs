@@ -23,7 +23,7 @@ namespace States.Player {
         private Vector2 direction => playerContext.TargetManager.Direction.Value;
         public float StaminaCost => playerContext.StatsManagerPlayer.ShootStats.ShootStaminaCost.Value;
         public override string Id { get; }
-        public bool IsPerforming => !bowView.AttackCharge.IsMaxValue;
+        public override bool IsPerforming => !bowView.AttackCharge.IsMaxValue;
 
         private FMOD.Studio.EventInstance chargingSound;
 
