@@ -97,9 +97,10 @@ public class LykhoLaserBeam : MonoBehaviour, IPoolable<Vector3, Transform, Actor
             .Do(tuple =>
             {
                 collidedPlayer = tuple.Item2 ? tuple.Item1 : null;
-                tuple.Item1.DealDamage(new DamageData(damage, 0, 0, ColorStorage.UI.White, transform.position));
                 if (collidedPlayer != null)
                 {
+                    canAttack = false;
+                    tuple.Item1.DealDamage(new DamageData(damage, 0, 0, ColorStorage.UI.White, transform.position));
                     audioManager.Play(new FmodAudioData("Actors/Enemies/Likho/LaserBeamDamage", collidedPlayer.transform));
                 }
             })
@@ -205,6 +206,7 @@ public class LykhoLaserBeam : MonoBehaviour, IPoolable<Vector3, Transform, Actor
         isEnabled = false;
         lykho.SortingGroup.sortingLayerName = defaultLykhoSortingLayer;
         lykho.SortingGroup.sortingOrder = defaultLykhoSortingLayerOrder;
+        lykho = null;
         rigidbody.angularVelocity = 0;
 
         beamSound.stop(STOP_MODE.ALLOWFADEOUT);
