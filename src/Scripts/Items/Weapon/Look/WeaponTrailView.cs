@@ -60,7 +60,7 @@ public class WeaponTrailView : MonoBehaviour
 
     private float GetSpeed(AttackDirection direction, float duration)
     {
-        return duration / initDurations[direction];
+        return initDurations[direction] / duration;
     }
 
     private void PlayShowAnimationName(Weapon weapon, AttackDirection attackDirection, Vector2 movementDirection)
