@@ -202,6 +202,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AShieldPutOnAgainAfterItWasTakenOffLastsItsWholeTime()
+        {
+            var player = PlayerPlay.ToForest("Warrior");
+            var enemy = PlayerPlay.EnemyAhead(8f);
+            var factory = ProjectContext.Instance.Container.Resolve<EffectFactory>();
+            enemy.AddEffect(factory.Create(typeof(ShieldEffect), 1, 1, 0, 5, Rarity.None, player));
+            StandIn.Engine.Step(120);
+            enemy.EffectManager.RemoveEffect(typeof(ShieldEffect).FullName);
+            var shield = factory.Create(typeof(ShieldEffect), 1, 1, 0, 5, Rarity.None, player);
+            enemy.AddEffect(shield);
+            StandIn.Engine.Step(240); // past the first shield's end, before the second's
+            Assert.Same(shield, enemy.EffectManager.EffectDict[typeof(ShieldEffect).FullName]);
+        }
+
+        [Fact]
         public void AHealEffectHealsThePlayer()
         {
             var player = PlayerPlay.ToForest("Warrior");

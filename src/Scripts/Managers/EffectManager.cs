@@ -56,7 +56,8 @@ public class EffectManager : IDisposable
     public IEnumerator RemoveEffectWithDelay(Effect effect, float removeTime)
     {
         yield return new WaitForSeconds(removeTime);
-        RemoveEffect(effect);
+        if (EffectDict.TryGetValue(effect.BaseData.Type, out Effect current) && current == effect)
+            RemoveEffect(effect);
     }
     public void RemoveEffect(Effect effect)
     {
