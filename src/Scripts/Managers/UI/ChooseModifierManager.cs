@@ -72,7 +72,7 @@ public class ChooseModifierManager : MonoBehaviour
         descriptionTextLeft.text = "";
         descriptionTextRight.text = "";
 
-        List<Modifiers.Modifiers.Modifier> playerModifiers = null;
+        List<Modifiers.Modifiers.Modifier> playerModifiers = new List<Modifiers.Modifiers.Modifier>();
         var playerEffects = playerModifiers.Select(x => x.EffectId);
         var playerStates = playerModifiers.Select(x => x.StateId);
 
