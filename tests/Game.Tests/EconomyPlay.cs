@@ -88,6 +88,18 @@ namespace Game.Tests
             Assert.Single(Player.ArtifactManager.Improvements);
         }
 
+        [Fact]
+        public void TheTradersArtifactsAreAllTheUnlockedOnesEachOnce()
+        {
+            var factory = Hub().Resolve<ArtifactItem.Factory>();
+            var unlocked = ProjectContext.Instance.Container.Resolve<UnlockManager>().UnlockedData;
+            var count = unlocked.StartedArtifactsKeys.Union(unlocked.UnlockedArtifactsKeys).Count();
+
+            var sold = Enumerable.Range(0, count).Select(_ => factory.CreateUnique().Artifact.ResourceId).ToList();
+
+            Assert.Equal(count, sold.Distinct().Count());
+        }
+
         /// <summary>A blacksmith's prefab laid in the forest's first room, as a point of interest lays it.</summary>
         private static T Blacksmith<T>() where T : Component =>
             Object.FindObjectOfType<SceneContext>().Container.InstantiatePrefab(Host.Economy.Upgrader(typeof(T))).GetComponent<T>();

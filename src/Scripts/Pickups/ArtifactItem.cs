@@ -30,7 +30,9 @@ public class ArtifactItem : MonoBehaviour, IActionable
 		public ArtifactItem CreateUnique()
 		{
 			var artifactItem = base.Create();
-			var artifact = GetArtifactByRarity(artifactSettingsList);
+			var artifact = GetArtifactByRarity(artifactSettingsList)
+				?? artifactSettingsList.Where(x => unlockManager.UnlockedData.StartedArtifactsKeys.Contains(x.Id)
+					|| unlockManager.UnlockedData.UnlockedArtifactsKeys.Contains(x.Id)).GetRandomElement();
 			artifactItem.artifactSettings = artifact;
 			artifactItem.CreateArtifact(artifact);
 			artifactItem.SetDescription();
@@ -61,19 +63,19 @@ public class ArtifactItem : MonoBehaviour, IActionable
 
 			if (rand < ItemRarityEx.EpicChance)
 			{
-				return availbleArtifactSettings.Where(x => x.Rarity == ItemRarity.Epic).GetRandomElement();
+				return availbleArtifactSettings.Where(x => x.Rarity == ItemRarity.Epic).DefaultIfEmpty().GetRandomElement();
 			}
 			if (rand < ItemRarityEx.RareChance)
 			{
-				return availbleArtifactSettings.Where(x => x.Rarity == ItemRarity.Rare).GetRandomElement();
+				return availbleArtifactSettings.Where(x => x.Rarity == ItemRarity.Rare).DefaultIfEmpty().GetRandomElement();
 			}
 			if (rand < ItemRarityEx.ActiveChance)
 			{
-				return availbleArtifactSettings.Where(x => x.Rarity == ItemRarity.Active).GetRandomElement();
+				return availbleArtifactSettings.Where(x => x.Rarity == ItemRarity.Active).DefaultIfEmpty().GetRandomElement();
 			}
 
 			return rand < ItemRarityEx.CommonChance
-				? availbleArtifactSettings.Where(x => x.Rarity == ItemRarity.Common).GetRandomElement()
+				? availbleArtifactSettings.Where(x => x.Rarity == ItemRarity.Common).DefaultIfEmpty().GetRandomElement()
 				: availbleArtifactSettings.GetRandomElement();
 		}
 
