@@ -76,8 +76,9 @@ public class LyingEquipmentView : PlayerEquipmentView<PlayerEquipment>, IActiona
             else
             {
                 if (equipmentView.Equipment.PossiblePerks.Length == 0) return equipmentView;
+                var possiblePerks = equipmentView.Equipment.PossiblePerks;
                 var perk =
-                    perkFactory.Create(typeof(AttackStaminaCostPerk), equipmentView.Equipment.name, 1);
+                    perkFactory.Create(possiblePerks[UnityEngine.Random.Range(0, possiblePerks.Length)], equipmentView.Equipment.name, 1);
 
                 equipmentView.Perk = perk;
             }
