@@ -103,13 +103,19 @@ namespace ScrObj.PlayerEquipments.DamagingEquipments.RotationLogic
                     break;
                 }
 
-                Vector2 newTarget = nearEnemy
+                Vector2? newTarget = nearEnemy
                                         .Where(x => !targets.Contains(x))
                                         .Where(x => !targets.Any(y => Vector2.Distance(y, x) >= radius))
                                         .OrderBy(x => Vector2.Distance(oldTarget, x))
+                                        .Select(x => (Vector2?)x)
                                         .FirstOrDefault();
 
-                targets.Add(newTarget);
+                if (newTarget == null)
+                {
+                    break;
+                }
+
+                targets.Add(newTarget.Value);
             }
             
             if (targets.Count < minCount)
