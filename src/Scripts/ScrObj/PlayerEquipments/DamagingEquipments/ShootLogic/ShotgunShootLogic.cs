@@ -23,7 +23,7 @@ namespace ScrObj.PlayerEquipments.DamagingEquipments.ShootLogic
         public override IEnumerable<Projectile> Shoot(TargetManager targetManager, IFactory<Vector2, Projectile> projectileFactory, GameObject owner,
             StatsManager statsManager)
         {
-            int stepAngle = maxAngle / projectileCount;
+            int stepAngle = Mathf.Max(1, maxAngle / Mathf.Max(1, projectileCount));
             
             moveVectors.Clear();
             Vector2 direction = targetManager.Direction.Value.normalized;
