@@ -168,6 +168,8 @@ public class ArtifactPanel : MonoBehaviour
         {
             Destroy(child.gameObject);
         }
+        shovedArtifactsPanel.DetachChildren();
+        hidenArtifactsPanel.DetachChildren();
     }
     public void SetInteractable(bool status)
     {
