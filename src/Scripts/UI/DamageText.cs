@@ -88,10 +88,14 @@ public class DamageText : MonoBehaviour, IPoolable<DamageText.Settings>
 		}).AddTo(this);
 	}
 
-	private void Start()
+	private void Awake()
 	{
 		this.tempSize = this.textMesh.fontSize;
 		this.tempStyle = this.textMesh.fontStyle;
+	}
+
+	private void Start()
+	{
 		(from _ in Observable.EveryUpdate().Where((_) => gameObject.activeSelf)
 		select _).Subscribe(delegate(long _)
 		{
