@@ -25,6 +25,8 @@ public class RunesRemoverPresenter : DataWindowPresenter<RunesRemoverWindow, Ble
         window.SetViews(datas);
         windowInput.Apply.Where(x => window.gameObject.activeInHierarchy).Where(_ => gameManager.Progress.Value > 0).Subscribe(_ =>
         {
+            if (window.ActiveView == null) return;
+            gameManager.Progress.Value--;
             RemoveRunes();
         }).AddTo(disposable);
     }
