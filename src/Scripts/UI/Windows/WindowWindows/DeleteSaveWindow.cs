@@ -52,6 +52,10 @@ public class DeleteSaveWindow : Window
 
     public override void Apply()
     {
+        if (EventSystem.current.currentSelectedGameObject == null)
+        {
+            return;
+        }
         var button = EventSystem.current.currentSelectedGameObject.GetComponent<Button>();
         if (button == null)
         {
