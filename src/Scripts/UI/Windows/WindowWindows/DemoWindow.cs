@@ -33,6 +33,10 @@ public class DemoWindow : Window
     }
     public override void Apply()
     {
+        if (UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject == null)
+        {
+            return;
+        }
         var button = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponent<Button>();
         if (button == null)
         {
