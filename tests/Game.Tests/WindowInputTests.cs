@@ -72,14 +72,14 @@ namespace Game.Tests
             int applied = 0;
             exit.OnApplied.Subscribe(_ => applied++);
 
-            EventSystem.current.SetSelectedGameObject(null); // with nothing selected the exit window's Apply throws
+            EventSystem.current.SetSelectedGameObject(null); // with nothing selected the exit window's Apply does nothing
             StandIn.Input.Tap(input.UI.Apply);
             Engine.Step();
             EventSystem.current.SetSelectedGameObject(back);
             StandIn.Input.Tap(input.UI.Apply);
             Engine.Step();
 
-            Assert.Single(Engine.Exceptions);
+            Assert.Empty(Engine.Exceptions);
             Assert.Equal(1, applied);
         }
     }

@@ -56,6 +56,10 @@ public class ExitWindow : Window
 
     public override void Apply()
     {
+        if (EventSystem.current.currentSelectedGameObject == null)
+        {
+            return;
+        }
         var button = EventSystem.current.currentSelectedGameObject.GetComponent<Button>();
         if (button == null)
         {
