@@ -14,8 +14,8 @@ namespace BehaviourDesigner.Targeting.Action
   
         public TransformReactiveProperty Target { get; } = new TransformReactiveProperty();
 
-        public readonly float OverlapRadius;
-        public readonly LayerMask Layer;
+        public float OverlapRadius;
+        public LayerMask Layer;
 
         public override TaskStatus OnUpdate()
         {
