@@ -49,7 +49,7 @@ public class DropItem : MonoBehaviour
         {
             if (playersManager.Player.ArtifactManager.Improvements.Any(x => x.Buffs.Any(y => y is LatexGloves)))
             {
-                Destroy(item.gameObject);
+                if (item != null) Destroy(item.gameObject);
             }
         }
     }
