@@ -38,7 +38,7 @@ public class SlotCountCutsceneStarter : MonoBehaviour
         if (!cutsceneManager.SlotCutsceneWasShowed(slotNumber) && cutsceneManager.CanShowSlotCutscene(slotNumber))
         {
             IsWorking = true;
-            cutsceneManager.ShowSlotCutscene(slotNumber, StartEvent.Invoke, EndEvent.Invoke);
+            cutsceneManager.ShowSlotCutscene(slotNumber, StartEvent.Invoke, () => { OnEnd.OnNext(UniRx.Unit.Default); EndEvent.Invoke(); });
         }
         else
         {
