@@ -39,6 +39,7 @@ public class EarthSplash : MonoBehaviour, IPoolable<Vector2, GameObject, Action<
         transform.position = position;
         animator.Play(GetAnimationName);
         this.onHit = onHit;
+        this.owner = owner;
     }
 
     public void OnDespawned()
