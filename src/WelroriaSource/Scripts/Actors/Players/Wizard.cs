@@ -481,7 +481,7 @@ public sealed class Wizard : PlayerStateBehaviour
             return () =>
                 WeaponView != null
                 && !PlayerInputManager.Attack.Value
-                && IsChangingStaminaAllowed(DashState.StaminaCost)
+                && IsChangingStaminaAllowed(AttackState.StaminaCost.Invoke())
                 && WeaponView.isActiveAndEnabled
                 && PrepareState.HasCharged
                 && !UltimateThrowState.IsFlying
