@@ -43,7 +43,7 @@ public class FireBallAxle : MonoBehaviour, IPoolable<Buffs.SpiritGuardian.Settin
                     {
                         x.TryGetComponent<EnemyStateBehaviour>(out var b);
                         return b;
-                    }).ToList())
+                    }).Where(e => e != null).ToList())
             .Where(enemyes => enemyes.Count > 0)
             .Subscribe(enemyes =>
             {
