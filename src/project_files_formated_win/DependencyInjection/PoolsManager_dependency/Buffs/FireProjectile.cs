@@ -11,6 +11,7 @@ public class FireProjectile : MonoBehaviour, IPoolable<Vector3, GameObject>
     public Rigidbody2D Rigidbody2D { get; private set; }
     private Managers.AudioManagerFmod audioManager;
     private Managers.ResourcesManager resourcesManager;
+    private readonly SerialDisposable magneticSubscription = new SerialDisposable();
 
     [Inject]
     private void Init(Managers.AudioManagerFmod audioManager,Managers.ResourcesManager resourcesManager)
@@ -22,6 +23,7 @@ public class FireProjectile : MonoBehaviour, IPoolable<Vector3, GameObject>
     private void Awake()
     {
         Rigidbody2D = GetComponent<Rigidbody2D>();
+        magneticSubscription.AddTo(this);
     }
 
     private void Start()
@@ -40,7 +42,7 @@ public class FireProjectile : MonoBehaviour, IPoolable<Vector3, GameObject>
     {
         Debug.LogError($"ApplyMagnetic!");
         
-        Observable.EveryFixedUpdate().Subscribe(_ =>
+        magneticSubscription.Disposable = Observable.EveryFixedUpdate().Subscribe(_ =>
         {
             var collider = Physics2D.OverlapCircleAll(transform.position, radius,LayerMask.GetMask(mask)).OrderBy(x=>Vector2.Distance(transform.position,x.transform.position)).FirstOrDefault();
 
@@ -55,12 +57,13 @@ public class FireProjectile : MonoBehaviour, IPoolable<Vector3, GameObject>
             var dir = collider.transform.position - transform.position;
 
             Rigidbody2D.velocity = dir.normalized.ToVector2() * force;
-        }).AddTo(this);
+        });
     }
 
     public void OnDespawned()
     {
         fireEffect = null;
+        magneticSubscription.Disposable = null;
     }
 
     public void OnSpawned(Vector3 position, GameObject parent)
