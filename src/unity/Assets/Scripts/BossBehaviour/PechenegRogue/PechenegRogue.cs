@@ -174,7 +174,7 @@ public sealed class PechenegRogue : EnemyStateBehaviour
                         StateMachine.SetState(DeathState);
                     }).AddTo(disposable);
       
-        CurrentState.Where(x => x != null && x == ThrowState).Subscribe(currentState =>
+        CurrentState.Where(x => x != null && x == ThrowState && Target.Value != null).Subscribe(currentState =>
         {
             int halfAngle = throwAngle / (throwCount - 1);
             Vector3 directionToShoot = (Target.Value.transform.position - transform.position).normalized;
