@@ -267,6 +267,8 @@ namespace Game.Tests
 
             ActOn(Object.FindObjectOfType<Custom.UpgradeTree>());
             var view = Object.FindObjectsOfType<TalentView>().Single(v => v.Settings is Talents.MaxHPTalent.Settings);
+            // its line opened, as the line's lock button does (the lines follow the talents' order in the build)
+            ProjectContext.Instance.Container.Resolve<TalentManager>().Unlock(view.Line.TalentsSettings, 0, view.Line.Level);
             UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(view.gameObject);
             StandIn.Input.Tap(ui.Additional); // bought: level 1
             Engine.Step(3);
