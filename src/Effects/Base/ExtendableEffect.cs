@@ -57,6 +57,11 @@ namespace Effects.Base
         protected int ExtensionsCount(Type type, int level) =>
             level > 0 ? level : System.Math.Max(1, type == null ? 0 : ExtendsCount(type));
 
+        /// <summary>The same for an extension named by its class's short name, as GetExtensionValue is given it (an effect of
+        /// this effect's namespace).</summary>
+        protected int ExtensionsCount(string extensionName, int level) =>
+            ExtensionsCount(Type.GetType($"{GetType().Namespace}.{extensionName}"), level);
+
         public override void OnEnter(ICommunicate target)
         {
             SetTarget(target);

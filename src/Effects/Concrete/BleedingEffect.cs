@@ -163,7 +163,7 @@ namespace Effects.Concrete
         {
             int stacks;
             float value;
-            stacks = ExtensionsCount(System.Type.GetType($"{GetType().Namespace}.{extensionName}"), level);
+            stacks = ExtensionsCount(extensionName, level);
             switch (extensionName)
             {
                 case nameof(ElectricEffect):

@@ -48,7 +48,7 @@ namespace Effects.Concrete
 
         public override float GetExtensionValue(string extensionName, int level)
         {
-            int count = ExtensionsCount(Type.GetType($"{GetType().Namespace}.{extensionName}"), level);
+            int count = ExtensionsCount(extensionName, level);
             
             switch (extensionName)
             {

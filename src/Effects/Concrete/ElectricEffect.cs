@@ -99,8 +99,7 @@ namespace Effects.Concrete
         
         public override float GetExtensionValue(string extensionName, int level)
         {
-            Type type = Type.GetType($"{GetType().Namespace}.{extensionName}");
-            int count = ExtensionsCount(type, level);
+            int count = ExtensionsCount(extensionName, level);
 
             return extensionName switch
             {

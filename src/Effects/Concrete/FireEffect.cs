@@ -161,7 +161,7 @@ namespace Effects.Concrete
 
         public override float GetExtensionValue(string extensionName, int level)
         {
-            var count = ExtensionsCount(Type.GetType($"{GetType().Namespace}.{extensionName}"), level);
+            var count = ExtensionsCount(extensionName, level);
             return extensionName switch
             {
                 nameof(ElectricEffect) => data.ElectricMerge.AdditionalFireSphereChance + data.ElectricMerge.IncrementPerLevel * (count - 1),

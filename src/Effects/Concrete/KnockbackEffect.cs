@@ -100,7 +100,7 @@ namespace Effects.Concrete
         
         public override float GetExtensionValue(string extensionName, int level)
         {
-            var count = ExtensionsCount(Type.GetType($"{GetType().Namespace}.{extensionName}"), level);
+            var count = ExtensionsCount(extensionName, level);
             return extensionName switch
             {
                 nameof(ElectricEffect) => Factory.Create(typeof(KnockbackEffect), count).BaseData.Value,

@@ -36,7 +36,7 @@ namespace Effects.Concrete {
         public override ColorStorage.Effects.EffectColors AssociatedColors => ColorStorage.Effects.SlowDown;
 
         public override float GetExtensionValue(string extensionName, int level) {
-            int count = ExtensionsCount(Type.GetType($"{GetType().Namespace}.{extensionName}"), level); 
+            int count = ExtensionsCount(extensionName, level); 
             return extensionName switch {
                 "ElectricEffect" => data.ElectricMerge.TransferCount + data.ElectricMerge.IncrementPerLevel * (count - 1),
                 "SlowdownEffect" => data.Value,
