@@ -43,7 +43,6 @@ namespace Custom
 
             public ArtifactPotion Create(ArtifactData artifactData)
             {
-                var buffs = new List<Buff<BuffSettings, BuffData>>();
                 return container.Instantiate<ArtifactPotion>(new object[]
                 {
                     new ArtifactSettings(), artifactData, buffFactory
