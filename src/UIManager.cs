@@ -183,9 +183,7 @@ public class UIManager : MonoBehaviour
 
         playersManager.OnPlayerChanged
             .Where(player => player.gameObject.scene == gameObject.scene)
-            .Subscribe(_ => diedSubscription.Disposable = playersManager.Player != null
-                ? playersManager.Player.OnDied.Subscribe(__ => StartOverlap())
-                : null)
+            .Subscribe(player => diedSubscription.Disposable = player.OnDied.Subscribe(_ => StartOverlap()))
             .AddTo(this);
         
         CanvasGroup = gameObject.AddComponent<CanvasGroup>();
