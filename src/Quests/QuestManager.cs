@@ -274,7 +274,6 @@ namespace Quests
                 return;
             }
             
-            onLoad.OnNext(resettable);
             resettableData = resettable;
             
             if (permanent.CompletedQuests != null)
@@ -291,6 +290,8 @@ namespace Quests
             {
                 completedQuestsPermanent = new List<string>(permanent.CompletedQuestsPermanent);
             }
+
+            onLoad.OnNext(resettable);
 
             GetRandomStage();
             
