@@ -46,7 +46,8 @@ namespace Achievements
                 var permanentData = storage.GetPermanentData(settingsKey);
 
                 var achievement = factory.Create(resetableData, permanentData);
-                Achievements.Add(achievement);
+                if (achievement != null)
+                    Achievements.Add(achievement);
             }
 
             ObserveAchievements();
@@ -139,7 +140,8 @@ namespace Achievements
                 var runtimeData = resetableData?.FirstOrDefault(x => x.Type.Equals(type)) ?? storage.GetResetableData(type);
                 var permanentDataSaved = permanentData.FirstOrDefault(x => x.Type.Equals(type)) ?? storage.GetPermanentData(type);
                 var achievement = factory.Create(runtimeData, permanentDataSaved);
-                Achievements.Add(achievement);
+                if (achievement != null)
+                    Achievements.Add(achievement);
             }
 
             ObserveAchievements();
