@@ -34,9 +34,14 @@ public class MenuLoadGameButton : MonoBehaviour {
     }
 
     private void StartGame() {
+        saveManager.SaveSlot = saveSlot;
+        if (gameData != null)
+            gameManager.StartGame(gameData);
         SceneHelper.ChangeScene("Laboratory");
     }
 
     public void SetGameData(GameData gameData, int saveSlot) {
+        this.gameData = gameData;
+        this.saveSlot = saveSlot;
     }
 }
