@@ -14,12 +14,12 @@ public class TemporaryLevelUPBlessing : Blessing<TemporaryLevelUPBlessing.Settin
     public class TemporaryWeaponUpgradeData
     {
         public Models.Memento.EquipmentData EquipmentData { get; private set; }
-        public float StartTime { get; private set; }
+        public long StartTime { get; private set; }
 
         public TemporaryWeaponUpgradeData(Models.Memento.EquipmentData equipmentData)
         {
             EquipmentData = equipmentData;
-            StartTime = Time.time;
+            StartTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         }
     }
 
@@ -50,7 +50,7 @@ public class TemporaryLevelUPBlessing : Blessing<TemporaryLevelUPBlessing.Settin
         {
             foreach (var data in ImprovementSavableData.WeaponData)
             {
-                if (Time.time - data.StartTime > ImprovementSettings.Duration * 60)
+                if (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - data.StartTime > ImprovementSettings.Duration * 60)
                 {
                     datasToRemove.Add(data);
                     
