@@ -56,6 +56,12 @@ namespace RoguePerks
       .AddTo(disposable);
     }
 
+    public override void Cancel()
+    {
+      base.Cancel();
+      player.StatsManagerPlayer.CritMultiplier.DeleteModifier(modifiableValueData);
+    }
+
     private float CalculateValue() => ImprovementSettings.CritDamage + ImprovementSettings.CritDamagePerLevel * (ImprovementSavableData.Level - 1);
 
     [Serializable]
