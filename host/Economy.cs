@@ -182,6 +182,9 @@ namespace Host
                 var view = (Component)Get(tree, "view");
                 view.gameObject.SetActive(true);
                 Engine.Load(view.gameObject.AddComponent<UnityEngine.UI.Button>()); // the window's Apply chooses a selected view's talent
+                var slider = new GameObject("Slider", typeof(RectTransform), typeof(UnityEngine.UI.Slider)); // each view's own level slider
+                slider.transform.SetParent(view.transform, false);
+                Set(view, "slider", Engine.Load(slider).GetComponent<UnityEngine.UI.Slider>());
                 var lockButton = new GameObject("Lock", typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(TalentLineLock));
                 lockButton.transform.SetParent(line.transform, false);
                 Set(lockButton.GetComponent<TalentLineLock>(), "line", line);

@@ -37,8 +37,8 @@ public class TalentView : MonoBehaviour, ISelectHandler, IDeselectHandler
         title.text = name;
         icon.sprite = settings.Icon;
         icon.preserveAspect = true;
-        slider.value = currentLevel;
         slider.maxValue = settings.MaxLevel;
+        slider.value = currentLevel;
         talentLevel.text = string.Format("{0}/{1}", currentLevel, settings.MaxLevel);
         Settings = settings;
         onSelectTalent = onSelect;
