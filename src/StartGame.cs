@@ -83,7 +83,7 @@ public class StartGame : MonoBehaviour
 
     public void HideMenuWindow()
     {
-        windowsManager.Open(menuWindow);
+        windowsManager.Close(menuWindow);
     }
 
     private void OnLoaded(Scene scene, LoadSceneMode mode)
