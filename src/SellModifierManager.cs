@@ -20,7 +20,7 @@ public class SellModifierManager : MonoBehaviour
     private Button nextButton;
     private AudioSource audioSource;
     private InfoPanel infoPanel;
-    private Modifier[] playerModifiers;
+    private Modifier[] playerModifiers = new Modifier[0];
     private int lastEffectIndex;
     private int lastStateIndex;
 
