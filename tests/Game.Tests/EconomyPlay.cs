@@ -272,15 +272,23 @@ namespace Game.Tests
             UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(view.gameObject);
             StandIn.Input.Tap(ui.Additional); // bought: level 1
             Engine.Step(3);
+            StandIn.Input.Tap(ui.Additional); // and level 2
+            Engine.Step(3);
             StandIn.Input.Tap(ui.Apply); // chosen
             Engine.Step(3);
             StandIn.Input.Tap(ui.Close);
             Engine.Step(3);
 
-            Assert.Equal(health + 10, Player.StatsManagerPlayer.Health.MaxValue.Value); // its 10 a level
+            Assert.Equal(health + 20, Player.StatsManagerPlayer.Health.MaxValue.Value); // its 10 a level
             Hub(data); // slot 1 continues the saved game
             var preset = ProjectContext.Instance.Container.Resolve<TalentManager>().TalentData.CharactersPresets[Player.GetType()];
             Assert.Contains(view.Settings.Name, preset);
+            StandIn.Input.Tap(ProjectContext.Instance.Container.Resolve<global::PlayerInput>().UI.Apply); // the class kept at the camp, where a continued game starts
+            Engine.Step(60);
+            ActOn(Object.FindObjectOfType<Custom.UpgradeTree>());
+            var shown = Object.FindObjectsOfType<TalentView>().Single(v => v.Settings is Talents.MaxHPTalent.Settings);
+            var slider = (UnityEngine.UI.Slider)typeof(TalentView).GetField("slider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(shown);
+            Assert.Equal(2, slider.value); // its level, above the slider's first maximum
         }
 
         [Fact]

@@ -55,6 +55,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnAchievementThatTheGameNoLongerHasIsLeftOutOfTheLoadOfAnOlderSave()
+        {
+            Start();
+            var manager = Project<AchievementManager>();
+            var count = manager.Achievements.Count;
+            const string removed = "Achievements.RemovedAchievement";
+
+            manager.Load(manager.SaveResetable().Append(new AchievementResetableData { Type = removed }).ToArray(),
+                manager.SavePermanent().Append(new AchievementPermanentData { Type = removed }).ToArray(), false);
+
+            Assert.Equal(count, manager.Achievements.Count);
+        }
+
+        [Fact]
+        public void ARegionsQuestsAllCompletedGiveOneBackAtTheLoadEvenWithTheQuestPanelUpBeforeIt()
+        {
+            Start();
+            var quests = Project<Quests.QuestManager>();
+            var storage = Project<Quests.QuestFactory>().Storage;
+            var region = storage.QuestSettingAssets.Single(a => a.AvaliableStages.Contains(GameStage.Forest2));
+            region.CompleteScene = "ForestBase"; // as the asset names the base where its quests are counted
+            var ids = region.Quests.Select(q => storage.GetSettings(q.Type).ID).ToList();
+            Project<LocationManager>().CurrentGenerationType = "ForestBase";
+            quests.OnUILoaded.OnNext(Unit.Default); // as a scene's quest panel signals at its start
+
+            quests.Load(new Quests.QuestManager.PermanentQuestData { CompletedQuests = ids, CompletedQuestsPermanent = ids }, null);
+
+            Assert.Single(ids, id => !quests.QuestIsCompleted(id));
+            Assert.Single(quests.deletedQuests["ForestBase"]);
+        }
+
+        [Fact]
         public void EachDropChanceBlessingRaisesItsOwnChance()
         {
             Start();

@@ -98,6 +98,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMenuHiddenByTheStartGameIsClosed()
+        {
+            Start();
+            Engine.Step(12);
+            var menu = Object.FindObjectOfType<MenuWindow>();
+            Assert.True(menu.IsOpened);
+
+            Object.FindObjectOfType<StartGame>().HideMenuWindow();
+            Engine.Step(3);
+
+            Assert.False(menu.IsOpened);
+        }
+
+        [Fact]
         public void TheSecondActionOnAnEmptySlotAsksNoDeletion()
         {
             Start();

@@ -85,6 +85,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRoguesPenetrationPerkTakenAwayLeavesNoCritDamageBehind()
+        {
+            var player = PlayerPlay.ToForest("Rogue");
+            var perk = ProjectContext.Instance.Container.Resolve<Factories.PerkFactory>().Create(typeof(RoguePerks.CritDamageByPenetrationEnemy), null);
+            player.PerkManager.Add(perk);
+            player.PerkManager.Remove(perk.SavableData.Id);
+            Assert.DoesNotContain(player.StatsManagerPlayer.CritMultiplier.SumModifiers, m => m.Id == typeof(RoguePerks.CritDamageByPenetrationEnemy));
+        }
+
+        [Fact]
         public void AnArcherHitWhileAimingIsBackToIdleWhenTheAimIsLetGo()
         {
             var player = PlayerPlay.ToForest("Archer");
